@@ -1,0 +1,11 @@
+namespace Belvabex.Common.App.Core
+{
+    /// <summary>
+    /// Size of the text on vehicle layout buttons. Default is the first member, value 0.
+    /// </summary>
+    public enum VehicleLayoutButtonTextSize
+    {
+        Default,
+        Large
+    }
+}

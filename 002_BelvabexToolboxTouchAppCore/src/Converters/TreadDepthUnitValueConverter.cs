@@ -1,0 +1,37 @@
+using System;
+using System.Globalization;
+using Belvabex.ToolboxTouch.Domain.Model;
+using MvvmCross.Converters;
+
+namespace Belvabex.ToolboxTouch.App.Core.Converters
+{
+    public class TreadDepthUnitValueConverter : MvxValueConverter<TreadDepthUnit?, string>
+    {
+        /// <summary>
+        /// Returns the unit label. Null or an unlisted unit gives an empty string.
+        /// </summary>
+        protected override string Convert(TreadDepthUnit? value, Type targetType, object parameter,
+            CultureInfo culture)
+        {
+            string result = string.Empty;
+
+            if (value.HasValue)
+            {
+                switch (value.Value)
+                {
+                    case TreadDepthUnit.MM:
+                        result = "mm";
+                        break;
+                    case TreadDepthUnit.R32nds:
+                        result = "32nds";
+                        break;
+                    case TreadDepthUnit.Inch:
+                        result = "inch";
+                        break;
+                }
+            }
+
+            return result;
+        }
+    }
+}

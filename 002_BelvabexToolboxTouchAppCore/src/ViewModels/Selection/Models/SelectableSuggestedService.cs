@@ -1,0 +1,25 @@
+using Belvabex.Common.App.Core.ViewModels.Selection.Models;
+using Belvabex.ToolboxTouch.Domain.Model;
+
+namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Selection.Models
+{
+    /// <summary>
+    /// Suggested service entry shown by name.
+    /// </summary>
+    public class SelectableSuggestedService : Selectable
+    {
+        readonly SuggestedService suggestedService;
+
+        public SelectableSuggestedService(SuggestedService suggestedService)
+        {
+            this.suggestedService = suggestedService;
+        }
+
+        public override string DisplayText => suggestedService.Name;
+
+        /// <summary>
+        /// The cast narrows the Id to int and can overflow if the source type is wider.
+        /// </summary>
+        public override int? Id => (int)suggestedService.Id;
+    }
+}

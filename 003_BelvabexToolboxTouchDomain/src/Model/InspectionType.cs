@@ -1,0 +1,14 @@
+namespace Belvabex.ToolboxTouch.Domain.Model
+{
+    /// <summary>
+    /// Mount, Demount and Inspection are numbered differently here than in InspectionAction.
+    /// </summary>
+    public enum InspectionType
+    {
+        Mount = 0,
+
+        Demount = 1,
+
+        Inspection = 2
+    }
+}

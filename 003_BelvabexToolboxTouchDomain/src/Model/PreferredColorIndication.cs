@@ -1,0 +1,13 @@
+using Belvabex.ToolboxTouch.Domain.Attributes;
+
+namespace Belvabex.ToolboxTouch.Domain.Model
+{
+	/// <summary>
+	/// Numbered from 0 in declaration order, so reordering changes their values.
+	/// </summary>
+	public enum PreferredColorIndication
+	{
+		TireSpec,
+		InspectProgress
+	}
+}

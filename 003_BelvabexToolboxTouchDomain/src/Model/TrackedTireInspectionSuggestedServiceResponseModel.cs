@@ -1,0 +1,10 @@
+namespace Belvabex.ToolboxTouch.Domain.Model
+{
+    /// <summary>
+    /// Per-record upload result for a suggested service.
+    /// </summary>
+    public class TrackedTireInspectionSuggestedServiceResponseModel : ResponseResult
+    {
+        public TrackedTireInspectionSuggestedService TrackedTireInspectionSuggestedService { get; set; }
+    }
+}
