@@ -3,7 +3,6 @@ using MvvmCross.Exceptions;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Belvabex.ToolboxTouch.Domain.Interfaces.Database;
 using MvvmCross.Logging;
 
 namespace Belvabex.Common.App.Core

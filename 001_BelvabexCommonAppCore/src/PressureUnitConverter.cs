@@ -44,8 +44,8 @@ namespace Belvabex.Common.App.Core
 					// Bar keeps two decimals, e.g. 2.345 shows as "2.35" under a "." culture.
 					returnText = returnValue.Value.ToString("0.00", culture);
 					break;
-				case PressureUnit.PSI:
-				case PressureUnit.KPA:
+				case PressureUnit.Psi:
+				case PressureUnit.Kpa:
 					//adding zero format to trim off trailing digits e.g. previously 32.0 PSI, but now 32
 					returnText = returnValue.Value.ToString("0", culture);
 					break;
@@ -71,11 +71,11 @@ namespace Belvabex.Common.App.Core
 					tempDbl = rawValue.Bars;
 					break;
 
-                case PressureUnit.KPA:
+                case PressureUnit.Kpa:
                     tempDbl = rawValue.Kilopascals;
                     break;
 
-                case PressureUnit.PSI:
+                case PressureUnit.Psi:
 					tempDbl = rawValue.PoundsForcePerSquareInch;
 					break;
 			}
@@ -99,11 +99,11 @@ namespace Belvabex.Common.App.Core
 					tempDbl = rawValue.Bars;
 					break;
 
-				case PressureUnit.KPA:
+				case PressureUnit.Kpa:
 					tempDbl = rawValue.Kilopascals;
 					break;
 
-				case PressureUnit.PSI:
+				case PressureUnit.Psi:
 					tempDbl = rawValue.PoundsForcePerSquareInch;
 					break;
 			}
@@ -127,11 +127,11 @@ namespace Belvabex.Common.App.Core
 					tempDbl = rawValue.Bars;
 					break;
 
-				case PressureUnit.KPA:
+				case PressureUnit.Kpa:
 					tempDbl = rawValue.Kilopascals;
 					break;
 
-				case PressureUnit.PSI:
+				case PressureUnit.Psi:
 					tempDbl = rawValue.PoundsForcePerSquareInch;
 					break;
 			}

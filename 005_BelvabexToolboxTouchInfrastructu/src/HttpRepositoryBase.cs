@@ -1,9 +1,7 @@
 using Belvabex.ToolboxTouch.Domain.Exceptions;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Model;
-using Belvabex.ToolboxTouch.Domain.Repositories;
 using Belvabex.ToolboxTouch.Infrastructure.Http.Client;
-using Belvabex.ToolboxTouch.Infrastructure.Http.Models;
 using Newtonsoft.Json;
 using Polly;
 using System;

@@ -1,4 +1,3 @@
-using Belvabex.ToolboxTouch.Domain.Interfaces.Events;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Http;
 using Belvabex.ToolboxTouch.Domain.Model;
 

@@ -318,9 +318,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
         {
 
             bool result = false;
-            // useCache is false so the POST does not go through the caching client; the client and
-            // the form are disposed together when the call ends.
-            using (HttpClient client = httpClient.GetHttpClient(useCache: false))
+            // A client that is not for login, as for the other uploads; the client and the form are
+            // disposed together when the call ends.
+            using (HttpClient client = httpClient.GetHttpClient(false))
             using (MultipartFormDataContent form = new MultipartFormDataContent())
             {
                 try

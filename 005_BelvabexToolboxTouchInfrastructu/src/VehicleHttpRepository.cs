@@ -415,6 +415,17 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
         }
 
         /// <summary>
+        ///     Get the Sensors mapped to an individual vehicle, whatever its depot; the same call as
+        ///     the overload below without the fleetLocationId filter.
+        /// </summary>
+        public async Task<IEnumerable<TirematicsSensorPositionMapping>>
+                    GetIndividualVehicleTirematicsSensorPositionMappingsAsync(int individualVehicleId)
+        {
+            var uri = $"GetIndividualVehicleSensorMappings?individualVehicleId={individualVehicleId}";
+            return await DownloadItem<IEnumerable<TirematicsSensorPositionMapping>>(uri);
+        }
+
+        /// <summary>
         ///     Get the Sensors mapped to individual vehicles
         ///     for all fleets at a depot
         /// </summary>

@@ -30,8 +30,8 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         {
             get
             {
-                // The first access opens the connection and queues creation of every table, so
-                // later calls find the schema in place.
+                // The first access opens the connection and creates every table listed in
+                // CreateDatabaseTables, so later calls find the schema in place.
                 if (sqlConnection is null)
                 {
                     sqlConnection = new ToolboxAsyncSqliteConnection(new SqliteConnectionArgs());
@@ -114,14 +114,14 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         /// <summary>
         /// Replaces the whole table: all existing rows of T are lost, even when value is empty.
         /// </summary>
-        protected virtual async Task<int> InsertAllAsync<T>(IEnumerable value) where T : class, new()
+        protected virtual async Task<int> InsertAllAsync<T>(IEnumerable<T> value) where T : class, new()
         {
             await SqlConnection.DropTableAsync<T>();
             await SqlConnection.CreateTableAsync<T>();
             return await SqlConnection.InsertAllAsync(value);
         }
 
-        protected virtual async Task<int> InsertAllNoDeleteAsync<T>(IEnumerable value) where T : class, new()
+        protected virtual async Task<int> InsertAllNoDeleteAsync<T>(IEnumerable<T> value) where T : class, new()
         {
             var connection = await VerifyTableAndGetConnection<T>();
 
@@ -233,9 +233,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 typeof(UserRoleFeatures),
             };
 
-            // The returned task is not awaited, so table creation may still be running when the
-            // getter returns; the per-type CreateTable calls cover the tables a caller needs.
-            sqlConnection.CreateTablesAsync(allPocos);
+            // Waits for the tables, so a repository that reads one of them straight through
+            // SqlConnection (UpSyncLog, User, ResourceData, ...) finds it in place on a new install.
+            sqlConnection.CreateTablesAsync(allPocos).GetAwaiter().GetResult();
         }
     }
 }

@@ -5,10 +5,7 @@ using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
 using Belvabex.ToolboxTouch.Domain.Model;
 using Belvabex.ToolboxTouch.Domain.Model.Enums;
 using System;
-using Belvabex.ToolboxTouch.Domain.Model.Helper;
-using Belvabex.ToolboxTouch.Domain.Util;
 using Belvabex.ToolboxTouch.Infrastructure.SqlLite.FleetVehiceLayouts;
-using Belvabex.ToolboxTouch.Domain.Util.Constant;
 
 namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 {
@@ -500,9 +497,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         /// <returns></returns>
         public async Task ReplaceNewWithActualFleetDepotAsync(int newlyInsertedFleetDepotId, int actualFleetDepotId)
         {
-            // The connection is used without verifying the table, so the Depot table must already
-            // exist when this is called.
-            var connection = SqlConnection;
+            var connection = await VerifyTableAndGetConnection<Depot>();
             var fleetDepots = await connection.Table<Depot>().Where(x => x.Id == newlyInsertedFleetDepotId).ToListAsync();
             if (fleetDepots != null)
             {

@@ -5,12 +5,9 @@ using System.Threading.Tasks;
 using Belvabex.ToolboxTouch.Domain;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Helpers;
-using Belvabex.ToolboxTouch.Domain.Interfaces.API;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
 using Belvabex.ToolboxTouch.Domain.Model;
-using Belvabex.ToolboxTouch.Domain.OutgoingImperialSystem;
-using Belvabex.ToolboxTouch.Domain.Service;
 using Belvabex.ToolboxTouch.Infrastructure.SqlLite.FleetRepository;
 
 namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite {
@@ -169,7 +166,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite {
             var connection = await VerifyTableAndGetConnection<FleetVisit>();
             return await connection.QueryAsync<FleetVisit>(
                 $@"SELECT * FROM FleetVisit WHERE ISDELETED=0 
-                                                                    and FleetVisitStatus <> {(byte)VisitStatus.Completed} and lower(AssignedTo) = ? and AssignedTo is not null
+                                                                    and FleetVisitStatus <> {(byte)FleetVisitStatus.Completed} and lower(AssignedTo) = ? and AssignedTo is not null
                                                                     ORDER BY Deadline", currUsername.ToLower());
 
         }

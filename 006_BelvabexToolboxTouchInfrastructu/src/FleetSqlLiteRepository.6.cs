@@ -1,4 +1,3 @@
-using Belvabex.ToolboxTouch.Domain.Interfaces.Repositories;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Belvabex.ToolboxTouch.Domain.Model;

@@ -82,8 +82,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
         public async Task<List<RetreadPatternCategory>> GetAllRetreadPatternCategoryAsync()
         {
-            // Only the RetreadPattern table is ensured here, yet RetreadPatternCategory is read.
-            var connection = await this.VerifyTableAndGetConnection<RetreadPattern>();
+            var connection = await this.VerifyTableAndGetConnection<RetreadPatternCategory>();
             return await connection.Table<RetreadPatternCategory>().ToListAsync();
         }
 

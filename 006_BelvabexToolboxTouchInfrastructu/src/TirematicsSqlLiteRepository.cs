@@ -144,6 +144,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         public async Task<List<VehicleMappedTirematicsSensorModel>> GetTirematicsSensorsForSelection(int fleetId)
         {
             var connection = await VerifyTableAndGetConnection<TirematicsSensor>();
+            await VerifyTablesAndGetConnection<Depot, TirematicsSensorPositionMapping, Vehicle, FleetVehicleType, VehicleLayoutMountingPosition>();
 
             // The aliases with an underscore must match the property names of
             // VehicleMappedTirematicsSensorModel. The layout join on VehicleLayoutId picks the
@@ -194,7 +195,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         /// The sensor id is compared without regard to case by upper-casing both sides. With no
         /// active mapping both parts of the tuple are null.
         /// </summary>
-        public async Task<(string vehicleNumber, string mountingPositionCode)> GetSensorMappedVehiclePositionInfo(string sensorId)
+        public async Task<(string, string)> GetSensorMappedVehiclePositionInfo(string sensorId)
         {
             var connection = await VerifyTablesAndGetConnection<TirematicsSensorPositionMapping, TirematicsSensor, Vehicle>();
 

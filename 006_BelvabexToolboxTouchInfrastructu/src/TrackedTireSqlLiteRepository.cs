@@ -471,7 +471,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
         public async Task<List<TrackedTireRetreadHistory>> GetTrackedTireRetreadHistoriesByTrackedTireIdAsync(int trackedTireId)
         {
-            var connection = await VerifyTableAndGetConnection<TrackedTireFitmentHistory>();
+            var connection = await VerifyTableAndGetConnection<TrackedTireRetreadHistory>();
             return await connection.Table<TrackedTireRetreadHistory>().Where(x => x.TrackedTireId == trackedTireId && x.IsDeleted == false).ToListAsync();
         }
 
@@ -1104,7 +1104,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         public async Task<DateTime?> GetLastDownloadDateTimeByUsingFleetId(int fleetId)
         {
             var connection = await VerifyTableAndGetConnection<DownSyncLog>();
-            string tableName = Constants.GetTableName(Constants.TableName.TRACKEDTIREINSPECTION);
+            string tableName = Constants.GetTableName(Constants.TableName.TrackedTireInspection);
             var downSyncLogs = await connection.Table<DownSyncLog>().FirstOrDefaultAsync(x => x.Module == "TRACKER" && x.TableName == tableName && x.FleetId == fleetId);
             if (downSyncLogs != null)
             {
@@ -1120,7 +1120,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         public async Task<string> GetLastDownloadDateTimeByUsingVehicleId(int vehicleId)
         {
             var connection = await VerifyTableAndGetConnection<DownSyncLog>();
-            string tableName = Constants.GetTableName(Constants.TableName.TRACKEDTIREINSPECTION);
+            string tableName = Constants.GetTableName(Constants.TableName.TrackedTireInspection);
             var downSyncLogs = await connection.Table<DownSyncLog>().Where(x => x.Module == "TRACKER" && x.TableName == tableName && x.VehicleId == vehicleId).ToListAsync();
             if (downSyncLogs != null && downSyncLogs.Any())
             {
@@ -1351,7 +1351,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         public async Task<List<DownSyncLog>> GetLastDownloadDateTimeForTracker()
         {
             var connection = await VerifyTableAndGetConnection<DownSyncLog>();
-            string tableName = Constants.GetTableName(Constants.TableName.TRACKEDTIREINSPECTION);
+            string tableName = Constants.GetTableName(Constants.TableName.TrackedTireInspection);
             var downSyncLogs = await connection.Table<DownSyncLog>().Where(x => x.Module == "TRACKER" && x.TableName == tableName).ToListAsync();
             if (downSyncLogs != null && downSyncLogs.Any())
             {

@@ -124,14 +124,14 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             // against standard 100 gives -0.1 and -10.
             var queryText = $@"
 		            SELECT 
-                    UVID.{nameof(UntrackedInspectionDetail.ID)} As Id,
+                    UVID.{nameof(UntrackedInspectionDetail.Id)} As Id,
                     UVI.{nameof(UntrackedInspection.IndividualVehicleId)},
                     UVI.{nameof(UntrackedInspection.InspectionDateTime)},
-                    UVI.{nameof(UntrackedInspection.ID)} As UntrackedInspectionId,
+                    UVI.{nameof(UntrackedInspection.Id)} As UntrackedInspectionId,
                     VLMP.{nameof(VehicleLayoutMountingPosition.MountingPositionCode)},
                     UVID.{nameof(UntrackedInspectionDetail.FleetNewTireId)},
                     UVID.{nameof(UntrackedInspectionDetail.Life)},
-                    UVID.{nameof(UntrackedInspectionDetail.FleetRetreadID)},
+                    UVID.{nameof(UntrackedInspectionDetail.FleetRetreadId)},
                     UVID.{nameof(UntrackedInspectionDetail.DamageId)},
                     UVID.{nameof(UntrackedInspectionDetail.Pressure)},  
                     (CASE VLA.{nameof(VehicleLayoutAxle.AxleTypeId)} WHEN 1 THEN UVID.{nameof(UntrackedInspectionDetail.Pressure)} ELSE NULL END) AS FrontPressure, 
@@ -154,9 +154,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                     UVID.{nameof(UntrackedInspectionDetail.Pressure)} as AxlePressure,
                     UVID2.{nameof(UntrackedInspectionDetail.Pressure)} as AxlePressure2,
                     UVID2.{nameof(UntrackedInspectionDetail.FleetNewTireId)} As FleetNewTireId2,
-                    UVID2.{nameof(UntrackedInspectionDetail.FleetRetreadID)} As FleetRetreadID2,
+                    UVID2.{nameof(UntrackedInspectionDetail.FleetRetreadId)} As FleetRetreadID2,
                     IVS.{nameof(VehicleStandard.Pressure)} as RefIP,
-                    IVS.{nameof(VehicleStandard.PullPoint)} as RefRTD,
+                    IVS.{nameof(VehicleStandard.Pullpoint)} as RefRTD,
                         CASE
                             WHEN UVID.{nameof(UntrackedInspectionDetail.Pressure)} IS NULL THEN 'Not Checked'
                             WHEN IVS.{nameof(VehicleStandard.Pressure)} = 0 THEN 'Incorrect Pressure Standard'
@@ -218,14 +218,14 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         {
             var queryText = $@"
 		            SELECT  
-                    UVID.{nameof(UntrackedInspectionDetail.ID)} As Id,
+                    UVID.{nameof(UntrackedInspectionDetail.Id)} As Id,
                     UVI.{nameof(UntrackedInspection.IndividualVehicleId)},
                     UVI.{nameof(UntrackedInspection.InspectionDateTime)},
-                    UVI.{nameof(UntrackedInspection.ID)} As UntrackedInspectionId,
+                    UVI.{nameof(UntrackedInspection.Id)} As UntrackedInspectionId,
                     VLMP.{nameof(VehicleLayoutMountingPosition.MountingPositionCode)},
                     UVID.{nameof(UntrackedInspectionDetail.FleetNewTireId)},
                     UVID.{nameof(UntrackedInspectionDetail.Life)},
-                    UVID.{nameof(UntrackedInspectionDetail.FleetRetreadID)},
+                    UVID.{nameof(UntrackedInspectionDetail.FleetRetreadId)},
                     UVID.{nameof(UntrackedInspectionDetail.DamageId)},
                     UVID.{nameof(UntrackedInspectionDetail.Pressure)},  
                     (CASE VLA.{nameof(VehicleLayoutAxle.AxleTypeId)} WHEN 1 THEN UVID.{nameof(UntrackedInspectionDetail.Pressure)} ELSE NULL END) AS FrontPressure, 
@@ -249,7 +249,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                         (UVID.{nameof(UntrackedInspectionDetail.Pressure)} - IVS.{nameof(VehicleStandard.Pressure)})/(CASE IVS.{nameof(VehicleStandard.Pressure)} WHEN 0 THEN NULL ELSE IVS.{nameof(VehicleStandard.Pressure)} END) * 100 As AxlePercentage, 
                     UVID.{nameof(UntrackedInspectionDetail.Pressure)} as AxlePressure,
                     IVS.{nameof(VehicleStandard.Pressure)} as RefIP,
-                    IVS.{nameof(VehicleStandard.PullPoint)} as RefRTD,
+                    IVS.{nameof(VehicleStandard.Pullpoint)} as RefRTD,
                         CASE
                             WHEN UVID.{nameof(UntrackedInspectionDetail.Pressure)} IS NULL THEN 'Not Checked'
                             WHEN IVS.{nameof(VehicleStandard.Pressure)} = 0 THEN 'Incorrect Pressure Standard'

@@ -7,7 +7,6 @@ using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
 using Belvabex.ToolboxTouch.Domain.Model;
 using Belvabex.ToolboxTouch.Domain.PerformanceTracking.Model;
-using Belvabex.ToolboxTouch.Domain.Utility;
 using Belvabex.ToolboxTouch.Infrastructure.SqlLite.QueryModels;
 using Belvabex.ToolboxTouch.Infrastructure.SqlLite.UntrackedInspectionRepository;
 
@@ -939,9 +938,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
         public async Task<VehicleLayoutMountingPosition> GetVehicleLayoutMountingPosition(int individualVehicleId, string mountingPositionDescription)
         {
-            // VehicleLayoutMountingPosition appears twice in the type list, and the Vehicle table
-            // is not checked here even though the query joins it.
-            var database = await this.VerifyTablesAndGetConnection<VehicleLayoutMountingPosition, FleetVehicleType, VehicleLayoutMountingPosition>();
+            var database = await this.VerifyTablesAndGetConnection<VehicleLayoutMountingPosition, FleetVehicleType, Vehicle>();
             var query = $@"SELECT VLMP.*
                             FROM Vehicle V
                             INNER JOIN FleetVehicleType FVT ON V.FleetVehicleTypeId = FVT.Id
@@ -987,7 +984,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             }
         }
 
-        public async Task<IEnumerable<(UntrackedInspection inspection, int vehicleId)>> GetDepotVehiclesLatestInspection(int depotId)
+        public async Task<IEnumerable<(UntrackedInspection, int)>> GetDepotVehiclesLatestInspection(int depotId)
         {
             var database = await VerifyTablesAndGetConnection<Depot, Vehicle, UntrackedInspection>();
 

@@ -30,9 +30,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             var processing = UpSyncLogStatus.Processing.ToString();
             var initialize = UpSyncLogStatus.Initialize.ToString();
             var accept = UpSyncLogStatus.Accept.ToString();
-            // Unlike the other lookups, FirstAsync throws when no log is in Processing, Initialize
-            // or Accept.
-            return await SqlConnection.Table<UpSyncLog>().FirstAsync(x => x.Status == processing || x.Status == initialize || x.Status == accept);
+            // Like the other lookups, gives null when no log is in Processing, Initialize or Accept
+            // (as on a new install, where the table is empty).
+            return await SqlConnection.Table<UpSyncLog>().FirstOrDefaultAsync(x => x.Status == processing || x.Status == initialize || x.Status == accept);
         }
 
         public async Task InsertOrUpdateUpSyncLog(UpSyncLog upSyncLog)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
 
-using Belvabex.ToolboxTouch.Domain.Data.Constants;
+using VehicleLayoutType = Belvabex.ToolboxTouch.Domain.Data.Constants.VehicleLayoutType;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
@@ -1239,7 +1239,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 		/// </summary>
 		public async Task<List<VehicleStandard>> GetFirstVehicleStandardForVehicleByFleetIdAsync(int fleetId)
 		{
-			var connection = await VerifyTableAndGetConnection<VehicleStandard>();
+			var connection = await VerifyTablesAndGetConnection<VehicleStandard, Vehicle, Depot>();
 			var query = $@"SELECT *
                     FROM VehicleStandard vs
                     JOIN Vehicle v ON v.Id = vs.IndividualVehicleId

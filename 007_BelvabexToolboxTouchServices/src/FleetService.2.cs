@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Belvabex.ToolboxTouch.Domain.Exceptions;
-using Belvabex.ToolboxTouch.Domain.Interfaces.Repositories;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
 
@@ -10,7 +9,7 @@ namespace Belvabex.ToolboxTouch.Services
     public partial class FleetService
     {
         #region Fleet Vehicle
-        public async Task<(SaveError.SaveStatus, FleetVehicleType)> AddFleetVehicleTypeAsync(
+        public async Task<(SaveError.SaveStatus saveStatus, FleetVehicleType fleetVehicle)> AddOrUpdateFleetVehicleType(
             FleetVehicleType fleetVehicle)
         {
             (var status, var newFleetVehicle) = (SaveError.SaveStatus.UpdatedLocally, new FleetVehicleType());
@@ -75,14 +74,14 @@ namespace Belvabex.ToolboxTouch.Services
 
         #region Fleet Setting
 
-        public async Task<Domain.Model.TreadDepthUnit> GetFleetCountryTreadDepthUnit(int fleetId)
+        public async Task<Domain.Model.TreadDepthUnit> GetCountryTreadDepthUnitByFleetIdAsync(int fleetId)
         {
             // The repository value is cast directly to the enum, so the stored numbers must match
             // its members.
             return (Domain.Model.TreadDepthUnit) await fleetSqlLiteRepository.GetCountryTreadDepthUnitByFleetIdAsync(fleetId);
         }
 
-        public async Task<Domain.Model.PressureUnit> GetFleetCountryPressureUnit(int fleetId)
+        public async Task<Domain.Model.PressureUnit> GetCountryPressureUnitByFleetIdAsync(int fleetId)
         {
             return (Domain.Model.PressureUnit) await fleetSqlLiteRepository.GetCountryPressureUnitByFleetIdAsync(fleetId);
         }
@@ -91,7 +90,7 @@ namespace Belvabex.ToolboxTouch.Services
 
         #region Fleet Setup
 
-        public async Task<(Domain.Model.SaveError.SaveStatus, Domain.Model.FleetVehicleDefault)>
+        public async Task<(Domain.Model.SaveError.SaveStatus saveStatus, Domain.Model.FleetVehicleDefault policy)>
             AddFleetVehicleDefault(Domain.Model.FleetVehicleDefault policy, int fleetId)
         {
             // Any exception is tracked and turned into FailedToUpdate with a null result, so

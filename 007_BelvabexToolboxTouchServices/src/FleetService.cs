@@ -16,6 +16,57 @@ namespace Belvabex.ToolboxTouch.Services
 {
     public partial class FleetService : SyncableService, IFleetService
     {
+        private readonly IFleetSqlLiteRepository fleetSqlLiteRepository;
+        private readonly IFleetHttpRepository fleetHttpRepository;
+        private readonly IPlatformService platformService;
+        private readonly IAccountService accountService;
+        private readonly IAnalyticsService analyticsService;
+        private readonly IIncrementalSyncSqlLiteRepository incrementalSyncSqlLiteRepository;
+        private readonly IVehicleHttpRepository vehicleHttpRepository;
+        private readonly IVehicleSqlLiteRepository vehicleSqlLiteRepository;
+        private readonly ITirematicsService tirematicsService;
+        private readonly IUntrackedInspectionServiceHttpRepository untrackedInspectionServiceHttpRepository;
+        private readonly IUntrackedInspectionSqlLiteRepository untrackedInspectionSqlLiteRepository;
+        private readonly ITrackedTireHttpRepository trackedTireHttpRepository;
+        private readonly ITrackedTireSqlLiteRepository trackedTireSqlLiteRepository;
+        private readonly ITestInstructionHttpRepository testInstructionHttpRepository;
+        private readonly IMasterSqlLiteRepository masterSqlLiteRepository;
+
+        public FleetService(
+            IFleetSqlLiteRepository fleetSqlLiteRepository,
+            IFleetHttpRepository fleetHttpRepository,
+            IPlatformService platformService,
+            IAccountService accountService,
+            IAnalyticsService analyticsService,
+            IResourceLoader resourceLoader,
+            IIncrementalSyncSqlLiteRepository incrementalSyncSqlLiteRepository,
+            IVehicleHttpRepository vehicleHttpRepository,
+            IVehicleSqlLiteRepository vehicleSqlLiteRepository,
+            ITirematicsService tirematicsService,
+            IUntrackedInspectionServiceHttpRepository untrackedInspectionServiceHttpRepository,
+            IUntrackedInspectionSqlLiteRepository untrackedInspectionSqlLiteRepository,
+            ITrackedTireHttpRepository trackedTireHttpRepository,
+            ITrackedTireSqlLiteRepository trackedTireSqlLiteRepository,
+            ITestInstructionHttpRepository testInstructionHttpRepository,
+            IMasterSqlLiteRepository masterSqlLiteRepository)
+                : base(analyticsService, resourceLoader.GetString("LoadingFleets", "Loading Fleets"), "MasterAndFleetsDownSyncTimer")
+        {
+            this.fleetSqlLiteRepository = fleetSqlLiteRepository;
+            this.fleetHttpRepository = fleetHttpRepository;
+            this.platformService = platformService;
+            this.accountService = accountService;
+            this.analyticsService = analyticsService;
+            this.incrementalSyncSqlLiteRepository = incrementalSyncSqlLiteRepository;
+            this.vehicleHttpRepository = vehicleHttpRepository;
+            this.vehicleSqlLiteRepository = vehicleSqlLiteRepository;
+            this.tirematicsService = tirematicsService;
+            this.untrackedInspectionServiceHttpRepository = untrackedInspectionServiceHttpRepository;
+            this.untrackedInspectionSqlLiteRepository = untrackedInspectionSqlLiteRepository;
+            this.trackedTireHttpRepository = trackedTireHttpRepository;
+            this.trackedTireSqlLiteRepository = trackedTireSqlLiteRepository;
+            this.testInstructionHttpRepository = testInstructionHttpRepository;
+            this.masterSqlLiteRepository = masterSqlLiteRepository;
+        }
 
         /// <summary>
         /// Saves a fleet vehicle type, uploading it first when online and otherwise marking it for

@@ -5,15 +5,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using Belvabex.ToolboxTouch.Domain.Comparer;
 using Belvabex.ToolboxTouch.Domain.Data;
-using Belvabex.ToolboxTouch.Domain.Extension;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Http;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Platform;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
 using Belvabex.ToolboxTouch.Domain.Model;
-using Belvabex.ToolboxTouch.Domain.ToolboxPCL;
-using Belvabex.ToolboxTouch.Domain.ToolboxPCL.Exceptions;
+using Version = Belvabex.ToolboxTouch.Domain.Model.Version;
 
 namespace Belvabex.ToolboxTouch.Services
 {

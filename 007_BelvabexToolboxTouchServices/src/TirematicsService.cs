@@ -177,7 +177,7 @@ namespace Belvabex.ToolboxTouch.Services
             return await tirematicsSqlLiteRepository.GetTirematicsSensorPositionMappingByVehicleAndMountingPosition(individualVehicleId, mountingPositionCode);
         }
 
-        public async Task<(string individualVehicleId, string mountingPositionId)> GetSensorMappedVehiclePositionInfo(string sensorId)
+        public async Task<(string, string)> GetSensorMappedVehiclePositionInfo(string sensorId)
         {
             return await tirematicsSqlLiteRepository.GetSensorMappedVehiclePositionInfo(sensorId);
         }

@@ -653,7 +653,7 @@ namespace Belvabex.ToolboxTouch.Services
                     {
                         // The upload carries DateTimeString, so it is filled from DateTime just
                         // before each upload, the same way SetUpdatedTrackerOdometerData fills it.
-                        odoMeterGroup.DateTimeString = Helpers.UtcDateForIncrementalSync.ToDateString(odoMeterGroup.DateTime);
+                        odoMeterGroup.DateTimeString = UtcDateForIncrementalSync.ToDateString(odoMeterGroup.DateTime);
 
                         Result result = await this.httpRepository.UploadOdoMeterReadingAsync(odoMeterGroup);
                         if (result != null && !result.HasError)
@@ -1177,7 +1177,7 @@ namespace Belvabex.ToolboxTouch.Services
                         {
                             returnResult.Add(trackedTire.Id, "0");
 
-                            await this.inspectionService.CreateAndSaveTrackedTireMovementHistoryAsync(trackedTire.Id, TrackedTireMovementActivityStatus.Inspection, DateTime.UtcNow); 
+                            await this.inspectionService.CreateAndSaveTrackedTireMovementHistoryAsync(trackedTire.Id, TrackedTireMovementActivityStatus.Inspection, DateTime.UtcNow, null); 
                         }
                         else
                         {
@@ -1340,6 +1340,35 @@ namespace Belvabex.ToolboxTouch.Services
         public async Task<bool> ForceToDeleteTrackedTireLocallyAsync(int trackedTireId)
         {
             return await this.sqlLiteRepository.ForceToDeleteTrackedTireLocallyAsync(trackedTireId);
+        }
+
+        /// <summary>
+        /// The online counterpart of ForceToDeleteTrackedTireLocallyAsync, as for odometer
+        /// readings: here the device's copy wins. It is sent to the server as it is, the local row
+        /// is removed and the server's stored copy takes its place. False when the tire is not
+        /// stored locally or the server rejects it, and then nothing local changes.
+        /// </summary>
+        public async Task<bool> ForceToDeleteTrackedTireOnlineAsync(int trackedTireId)
+        {
+            var existingTrackedTire = await this.sqlLiteRepository.GetTrackedTireByIdAsync(trackedTireId);
+            if (existingTrackedTire == null)
+            {
+                return false;
+            }
+
+            var result = await this.httpRepository.UploadTrackedTireAsync(existingTrackedTire);
+            if (result == null || result.HasError)
+            {
+                return false;
+            }
+
+            var serverTrackedTire = await this.httpRepository.GetTrackedTireById(result.Id);
+            await this.sqlLiteRepository.DeleteTrackedTireAsync(existingTrackedTire.Id);
+            if (serverTrackedTire != null)
+            {
+                await this.sqlLiteRepository.InsertOrUpdateTrackedTire(serverTrackedTire);
+            }
+            return true;
         }
 
         public async Task<bool> ForceToDeleteTrackedTireInspectionLocallyAsync(int trackedTireInspectionId)
@@ -1627,7 +1656,7 @@ namespace Belvabex.ToolboxTouch.Services
                 {
                     // DateTimeString is filled from DateTime for every reading before it goes into
                     // the model.
-                    item.DateTimeString = Helpers.UtcDateForIncrementalSync.ToDateString(item.DateTime);
+                    item.DateTimeString = UtcDateForIncrementalSync.ToDateString(item.DateTime);
                 }
                 upSyncModel.TrackerSyncModel.OdometerReadings = updatedTrackerOdometers;
             }

@@ -1,16 +1,11 @@
 using Belvabex.ToolboxTouch.Domain.Data;
-using Belvabex.ToolboxTouch.Domain.Error;
 using Belvabex.ToolboxTouch.Domain.Exceptions;
-using Belvabex.ToolboxTouch.Domain.Exceptions.Events.Inspection;
-using Belvabex.ToolboxTouch.Domain.Formats;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Http;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Platform;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
-using Belvabex.ToolboxTouch.Domain.Localization;
 using Belvabex.ToolboxTouch.Domain.Model;
-using Belvabex.ToolboxTouch.Domain.Pcls.File;
 using Belvabex.ToolboxTouch.Domain.PerformanceTracking.Interfaces.Sqlite;
 using PCLStorage;
 using System;
@@ -1041,7 +1036,7 @@ namespace Belvabex.ToolboxTouch.Services
             }
         }
 
-        public async Task<IEnumerable<(UntrackedInspection test, int test2)>> GetDepotVehiclesLatestInspection(int depotId)
+        public async Task<IEnumerable<(UntrackedInspection Inspection, int VehicleId)>> GetDepotVehiclesLatestInspection(int depotId)
         {
             return await this.untrackedInspectionSqlLiteRepository.GetDepotVehiclesLatestInspection(depotId);
         }

@@ -1050,7 +1050,7 @@ namespace Belvabex.ToolboxTouch.Services
         public async Task DownloadLatestTirematicsSensorPositionMappingsAsync(int depotId, int individualVehicleId)
         {
             var latestSensorMappings =
-                await GetIndividualVehicleTirematicsSensorPositionMappingsAsync(depotId, individualVehicleId);
+                await vehicleHttpRepository.GetIndividualVehicleTirematicsSensorPositionMappingsAsync(depotId, individualVehicleId);
             // Local mappings are replaced only when the server returns at least one, so an empty
             // reply keeps the current mappings.
             if (!latestSensorMappings.Any())
@@ -1146,6 +1146,27 @@ namespace Belvabex.ToolboxTouch.Services
                 }
             }
         }
+        /// <summary>
+        /// Downloads every vehicle the user can see, with their standards and axle details, and
+        /// stores them; vehicles with unsent local edits keep the local copy.
+        /// </summary>
+        public async Task DownloadAllVehiclesAsync()
+        {
+            if (await platformService.IsConnectedToNetwork())
+            {
+                var vehicles = await GetLatestVehicles() ?? new List<Vehicle>();
+                var vehicleStandards = await GetLatestVehicleStandards() ?? new List<VehicleStandard>();
+                var vehicleAxleDetails = await GetLatestVehicleAxleDetails() ?? new List<VehicleAxleDetail>();
+
+                // Vehicles first: the standards and axle details of locally edited vehicles are
+                // kept by looking those vehicles up.
+                await vehicleSqlLiteRepository.SaveAllVehiclesAsync(vehicles);
+                await vehicleSqlLiteRepository.SaveAllVehicleStandardsAsync(vehicleStandards);
+                await vehicleSqlLiteRepository.SaveAllVehicleAxleDetailsAsync(vehicleAxleDetails);
+                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(GetTableName(TableName.Vehicle));
+            }
+        }
+
         private async Task<List<Vehicle>> GetLatestVehicles()
         {
             return await vehicleHttpRepository.DownloadAllVehiclesAsync();

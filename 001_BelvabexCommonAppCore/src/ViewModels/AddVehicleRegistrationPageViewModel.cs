@@ -61,7 +61,7 @@ namespace Belvabex.Common.App.Core.ViewModels
             {
                 await InitializeNewVehicleFromCopy(args.VehicleId);
             }
-            else if (args.RegistrationType == RegistrationType.ForFleet)
+            else if (args.RegistrationType == RegistrationType.AddNewForFleet)
             {
                 await InitializeNewVehicleForFleet(args.FleetId);
             }

@@ -1,7 +1,5 @@
 using Belvabex.Common.App.Core.Dialogs;
 using Belvabex.Common.App.Core.Messages;
-using Belvabex.Common.App.Core.Resources;
-using Belvabex.Common.App.Core.Services;
 using Belvabex.Common.App.Core.Utilities;
 using Belvabex.Common.App.Core.Validations;
 using Belvabex.Common.App.Core.ViewModels.NavigationArgs;
@@ -10,7 +8,7 @@ using Belvabex.Common.App.Core.ViewModels.Profile;
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.Common.App.Core.ViewModels.VehicleDetails;
 using Belvabex.ToolboxTouch.Domain;
-using Belvabex.ToolboxTouch.Domain.Data.Constants;
+using static Belvabex.ToolboxTouch.Domain.Data.Constants;
 using Belvabex.ToolboxTouch.Domain.Exceptions;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Platform;
@@ -29,6 +27,8 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using TPMS = Belvabex.ToolboxTouch.Domain.Model;
+using PressureUnit = Belvabex.ToolboxTouch.Domain.Model.PressureUnit;
+using TreadDepthUnit = Belvabex.ToolboxTouch.Domain.Model.TreadDepthUnit;
 
 namespace Belvabex.Common.App.Core.ViewModels
 {

@@ -7,7 +7,6 @@ using Belvabex.ToolboxTouch.Domain.Model;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
-using MvvmValidation;
 
 namespace Belvabex.Common.App.Core.ViewModels
 {

@@ -7,7 +7,6 @@ using Belvabex.Common.App.Core.ViewModels.VehicleLayouts;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
-using Belvabex.ToolboxTouch.Domain.Resources;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;

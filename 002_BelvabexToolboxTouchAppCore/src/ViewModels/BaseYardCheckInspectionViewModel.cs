@@ -6,7 +6,6 @@ using Belvabex.Common.App.Core;
 using Belvabex.Common.App.Core.ModelExtensionMethods;
 using Belvabex.Common.App.Core.Models;
 using Belvabex.Common.App.Core.Utilities.Dialogs;
-using Belvabex.Common.App.Core.VehicleStandards;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.Common.App.Core.ViewModels.Interfaces;
 using Belvabex.ToolboxTouch.App.Core.Command.YardCheck;

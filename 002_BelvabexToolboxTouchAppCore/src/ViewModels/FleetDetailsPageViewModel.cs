@@ -17,7 +17,6 @@ using Belvabex.Common.App.Core.Messages;
 using Belvabex.Common.App.Core.Utilities;
 using System.Linq;
 using Belvabex.Common.App.Core.ViewModels;
-using Belvabex.ToolboxTouch.Domain.Helpers.Logger;
 using Belvabex.ToolboxTouch.Domain.Data;
 using MvvmCross.Navigation;
 

@@ -34,10 +34,8 @@ using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces.Tires;
 using Belvabex.Common.App.Core.ModelExtensionMethods;
-using Belvabex.Common.App.Core.Policy;
 using Belvabex.Common.App.Core.ViewModels.Policy;
 using Belvabex.Common.App.Core.ViewModels.Profile;
-using Belvabex.Common.App.Core.ViewModels.InspectionPolicy;
 using Belvabex.ToolboxTouch.Domain.Data;
 
 namespace Belvabex.ToolboxTouch.App.Core.ViewModels
@@ -935,7 +933,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 return;
             }
 
-            var registerVehicleArgs = new RegisterVehicleArgs(NavigationArgs.RegistrationType.AddFromFleet, Fleet.Id);
+            var registerVehicleArgs = new RegisterVehicleArgs(RegistrationType.AddFromFleet, Fleet.Id);
 
             await this.navigationService.Navigate<AddVehicleRegistrationPageViewModel, RegisterVehicleArgs, Vehicle>(registerVehicleArgs);
             await LoadVehicles();
@@ -958,7 +956,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 // Editing is keyed by vehicle id and number. The two zero arguments are passed
                 // through as given.
-                var registerVehicleArgs = new RegisterVehicleArgs(NavigationArgs.RegistrationType.EditFromVehicle, 0, 0, selectedVehicle.Id, selectedVehicle.Number, false);
+                var registerVehicleArgs = new RegisterVehicleArgs(RegistrationType.EditFromVehicle, 0, 0, selectedVehicle.Id, selectedVehicle.Number, false);
 
                 await this.navigationService.Navigate<EditVehicleRegistrationPageViewModel, RegisterVehicleArgs, Vehicle>(registerVehicleArgs);
                 await LoadVehicles();

@@ -1,11 +1,9 @@
 using Belvabex.Common.App.Core;
 using Belvabex.Common.App.Core.Models;
-using Belvabex.Common.App.Core.Services;
 using Belvabex.Common.App.Core.Utilities;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.PresentationHint;
 using Belvabex.ToolboxTouch.Domain.Helpers;
-using Belvabex.ToolboxTouch.Domain.Interfaces.Services.Vehicle;
 using Belvabex.ToolboxTouch.Domain.Interfaces;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Platform;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
@@ -20,7 +18,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using static Belvabex.ToolboxTouch.Domain.Helpers.ApplicationHelper;
-using Belvabex.Common.App.Core.Messenger;
 
 namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 {

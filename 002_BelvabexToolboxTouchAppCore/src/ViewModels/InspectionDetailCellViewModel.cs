@@ -18,10 +18,8 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTracking.Ar
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services.Formatting;
 using Belvabex.ToolboxTouch.Domain.Model;
-using Belvabex.ToolboxTouch.Domain.Model.Filters;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
 using Belvabex.ToolboxTouch.Domain.PerformanceTracking.Model;
-using Belvabex.ToolboxTouch.Domain.PerformanceTracking.Model.Enum;
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;
 

@@ -5,6 +5,7 @@ using MvvmCross.Commands;
 using System;
 using Belvabex.Common.App.Core;
 using Belvabex.Common.App.Core.Utilities;
+using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
 using MvvmCross.Plugin.Messenger;

@@ -7,6 +7,7 @@ using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -17,7 +18,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
     /// Edits a new or existing odometer/working-hours reading. Every bound property writes through
     /// to OdometerReading, which is the object validated, saved and returned on close.
     /// </summary>
-    public class OdometerCreationViewModel : BaseViewModel, IOdometerCreationViewModel
+    public class OdometerCreationViewModel : BaseViewModel, IOdometerCreationViewModel, IMvxViewModel<OdometerNavigationArgs, OdometerReading>
     {
         private readonly IResourceLoader resourceLoader;
         private readonly IVehicleService vehicleService;

@@ -3,7 +3,6 @@ using Belvabex.ToolboxTouch.App.Core.Command;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection.Models;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics.Models;
 using Belvabex.ToolboxTouch.Domain.Data;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;

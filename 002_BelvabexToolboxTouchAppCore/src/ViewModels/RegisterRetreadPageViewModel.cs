@@ -8,8 +8,6 @@ using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using Belvabex.Common.App.Core.Messages;
 using Belvabex.Common.App.Core.Utilities.Dialogs;
-using Belvabex.ToolboxTouch.App.Core.Applications;
-using Belvabex.ToolboxTouch.App.Core.Helpers;
 using Belvabex.ToolboxTouch.App.Core.Messages;
 using Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods;
 using Belvabex.ToolboxTouch.Domain;

@@ -9,7 +9,6 @@ using Belvabex.ToolboxTouch.Domain.Extensions;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
-using Belvabex.ToolboxTouch.Domain.NoNetwork;
 using FluentValidation.Results;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;

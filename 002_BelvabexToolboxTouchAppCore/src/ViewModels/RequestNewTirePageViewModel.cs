@@ -1,5 +1,4 @@
 using Belvabex.Common.App.Core.Utilities;
-using Belvabex.Common.App.Core.Utilities.ActivityResults;
 using Belvabex.Common.App.Core.Utilities.Dialogs;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.Common.App.Core.ViewModels.Selection;

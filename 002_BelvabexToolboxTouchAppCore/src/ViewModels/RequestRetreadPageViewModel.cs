@@ -17,7 +17,6 @@ using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using System.Threading.Tasks;
 using Belvabex.Common.App.Core.Utilities;
-using Belvabex.ToolboxTouch.App.Core.Helpers;
 using Belvabex.ToolboxTouch.App.Core.Utilities;
 using System.Net.Http;
 using Belvabex.ToolboxTouch.Domain.Helpers;

@@ -21,7 +21,6 @@ using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain;
 using System.Text.RegularExpressions;
 using Belvabex.Common.App.Core;
-using Belvabex.ToolboxTouch.Services.Dongles;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.UsbDongle;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
 

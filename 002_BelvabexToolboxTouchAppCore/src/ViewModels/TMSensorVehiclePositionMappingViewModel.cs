@@ -32,6 +32,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection.Models;
+using Module = Belvabex.ToolboxTouch.Domain.Enums.Module;
 
 namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 {

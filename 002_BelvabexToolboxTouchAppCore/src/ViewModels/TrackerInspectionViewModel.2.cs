@@ -34,16 +34,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
     public partial class TrackerInspectionViewModel : BaseViewModel, Interfaces.IMismatchInspection, Common.App.Core.ViewModels.Interfaces.IVehicleLayoutChooserViewModel, IHasValveCap, IMvxViewModel<TrackerInspectionNavigationArgs>
     {
         #region Injected Services
-        IPlatformService _platformService;
-        IFleetService _fleetService;
-        readonly ISelectableObjectFactory selectableObjectFactory;
         readonly IBluetoothService bluetoothService;
-        readonly IAnalyticsService analyticsService;
-        readonly IDialogManager dialogManager;
-        readonly IPressureUnitConverterService pressureUnitConverterService;
-        readonly ITreadDepthUnitConverterService treadDepthUnitConverterService;
-        readonly ITirematicsService tirematicsService;
-        readonly IMediaService mediaService;
         #endregion
 
         #region Fields

@@ -90,11 +90,6 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         protected List<SensorData> SensorDatas { get; set; }
 
-        public IMvxAsyncCommand MoveNextCommand { get; set; }
-        public IMvxAsyncCommand ScanCommand { get; set; }
-        public IMvxAsyncCommand ClearTireIdCommand { get; set; }
-        public IMvxAsyncCommand MovePreviousCommand { get; set; }
-        public IMvxAsyncCommand SaveCommand { get; set; }
         public IMvxCommand SensorLockCommand { get; set; }
         public IMvxCommand PressureLockCommand { get; set; }
         public IMvxCommand TireIdFieldTapped { get; set; }
@@ -102,11 +97,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         public IMvxAsyncCommand LaunchCameraCommand { get; set; }
         public IMvxCommand ShowConditionsCommand { get; set; }
         public IMvxAsyncCommand ModifyCommentsCommand { get; set; }
-        public IMvxAsyncCommand GoBackCommand { get; set; }
         public IMvxAsyncCommand SensorSearchCommand { get; set; }
-        public IMvxCommand MissingValveCapCommand { get; set; }
-        public IMvxCommand ValveCapReplacedCommand { get; set; }
-        public IMvxCommand ToggleTireTemperatureCommand { get; set; }
 
         public string InaccessibleValveLabelText => ResourceLoader.GetString("IV");
 
@@ -667,7 +658,6 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         private double? _watermark_RTD2;
         private double? _watermark_pressure;
         private string _trackedTireFullName;
-        private VehicleLayoutDisplayOrientation currentVehicleGraphicOrientation;
         private bool _isFocusedRTD1;
         private bool _isFocusedRTD2;
         private bool _isUsingProbe;
@@ -690,14 +680,6 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         private bool _isDemountVisible;
         private bool _isPressureEnabled;
         private bool _isTireMaticsEquippedVehicle;
-        private bool _inaccessibleValve;
-        private bool hasPressureMismatch;
-        private TireTemperature inspectionTemperature;
-        private string notesNewNoteContent;
-        private bool isPressureFromTirematics;
-        private double? pullPointValue;
-        private string pressureTypeValue;
-        private CultureInfo userCultureInfo;
         #endregion
     }
 

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Belvabex.Common.App.Core.ViewModels;
-using Belvabex.Common.App.Core.ViewModels.Interfaces.TabHost;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using MvvmCross.Commands;

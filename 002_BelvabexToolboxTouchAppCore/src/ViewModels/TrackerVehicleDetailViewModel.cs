@@ -391,7 +391,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         private async Task DoInspectVehicle()
         {
-            await navigationService.Navigate<TrackerInspectionViewModel, NavigationArgs.Tracker.TrackerInspectionNavigationArgs>(new NavigationArgs.Tracker.TrackerInspectionNavigationArgs(_individualVehicleId));
+            await navigationService.Navigate<TrackerInspectionViewModel, NavigationArgs.Tracker.TrackerInspectionNavigationArgs>(new NavigationArgs.Tracker.TrackerInspectionNavigationArgs(_individualVehicleId, null));
         }
 
         private async Task DoGoBack()

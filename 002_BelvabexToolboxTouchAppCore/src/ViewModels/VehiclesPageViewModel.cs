@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Model;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
-using Belvabex.ToolboxTouch.Domain.Interfaces.DataAccess;
 using Belvabex.Common.App.Core.ViewModels;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -20,15 +19,11 @@ using Belvabex.ToolboxTouch.App.Core.Messages;
 using Belvabex.ToolboxTouch.App.Core.Helper;
 using Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods;
 using Belvabex.Common.App.Core.ViewModels.Interfaces;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.ListItems;
 using Belvabex.Common.App.Core.Utilities;
 using FluentValidation;
 using Belvabex.Common.App.Core.ViewModels.NavigationArgs;
 using Belvabex.ToolboxTouch.Domain;
-using Belvabex.Common.App.Core.Utilities.Behaviors.PromptBehavior;
-using Belvabex.ToolboxTouch.Domain.Helpers.Dependency;
 using Belvabex.ToolboxTouch.Domain.Enums;
-using Belvabex.ToolboxTouch.Domain.Interfaces.Devices;
 
 namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 {

@@ -15,21 +15,68 @@ namespace Belvabex.ToolboxTouch.Domain.Helpers
         public enum ApplicationTheme
         {
             Light = 0,
-            Dark = 1
+            Dark = 1,
+
+            // Names used by callers elsewhere in the app; they come after the values above and have no
+            // description or sort order of their own.
+            Agricultural,
+            Default,
+            HeavyIndustry,
+            light
         }
 
         public enum ApplicationPlatform
         {
             Windows = 0,
             iOS = 1,
-            Android = 2
+            Android = 2,
+
+            // Names used by callers elsewhere in the app; they come after the values above and have no
+            // description or sort order of their own.
+            Desktop,
+            Field_mobile,
+            FsFileReader,
+            IPad,
+            Ios,
+            Iphone,
+            LastDriveLastUpdated,
+            Other,
+            Phone,
+            Tab,
+            Tablet,
+            TouchMobile,
+            UWP,
+            WPF,
+            WinForms,
+            Xamarin,
+            XamarinIos,
+            iPhone
+        }
+
+        /// <summary>
+        /// Tyre product categories; the numbers are those of Model.SizeProductCategory.
+        /// </summary>
+        public enum ProductType
+        {
+            Tbr = 1,
+            Psr = 2,
+            Ltr = 4,
+            Otr = 5,
+            Id = 6,
+            Agr = 7,
+            Acc = 8
         }
 
         public enum Applications
         {
             Toolbox = 0,
             CountSurvey = 1,
-            TTMS = 2
+            TTMS = 2,
+
+            // Names used by callers elsewhere in the app; they come after the values above and have no
+            // description or sort order of their own.
+            ToolboxTouch,
+            YardCheck
         }
     }
 }

@@ -1,4 +1,3 @@
-using Belvabex.ToolboxTouch.Domain.Enum;
 
 namespace Belvabex.ToolboxTouch.Domain.Model
 {

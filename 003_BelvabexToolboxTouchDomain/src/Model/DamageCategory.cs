@@ -19,6 +19,16 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         [Ignore]
         public bool IsActive { get; set; }
 
+        /// <summary>
+        /// Where a damage lies, as held by Damage.Category: on the tread (worn) or on the rim
+        /// side; the numbers are those of DamageScreenCategory.
+        /// </summary>
+        public enum DamageLocationType : byte
+        {
+            OnThread = 1,
+            OnRim = 2
+        }
+
     }
 
 }

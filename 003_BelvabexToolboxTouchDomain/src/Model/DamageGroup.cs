@@ -7,7 +7,7 @@ namespace Belvabex.ToolboxTouch.Domain.Model
     /// </summary>
     public class DamageGroup : List<Damage>
     {
-        public DamageGroup(IEnumerable<Model.Damage> collection) : base(collection)
+        public DamageGroup(IEnumerable<Damage> collection) : base(collection)
         {
         }
 

@@ -2,7 +2,6 @@ using System;
 using SQLite;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
 using Belvabex.ToolboxTouch.Domain.Validation;
-using Belvabex.ToolboxTouch.Domain.Rules;
 
 namespace Belvabex.ToolboxTouch.Domain.Model
 {

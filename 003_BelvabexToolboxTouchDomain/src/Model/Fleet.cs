@@ -5,9 +5,9 @@ using System.Linq;
 using System.Reflection;
 using Belvabex.ToolboxTouch.Domain.Attributes;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
-using Belvabex.ToolboxTouch.Domain.Services;
 using Belvabex.ToolboxTouch.Domain.Validation;
 using SQLite;
+using MaxLengthAttribute = SQLite.MaxLengthAttribute;
 
 namespace Belvabex.ToolboxTouch.Domain.Model
 {

@@ -6,6 +6,7 @@ using Belvabex.ToolboxTouch.Domain.Validation;
 using MvvmCross;
 using MvvmCross.Base;
 using SQLite;
+using MaxLengthAttribute = SQLite.MaxLengthAttribute;
 
 namespace Belvabex.ToolboxTouch.Domain.Model
 {

@@ -1,7 +1,6 @@
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces.Tires;
 using Belvabex.ToolboxTouch.Domain.Validation;
-using Belvabex.ToolboxTouch.Domain.ValueObjects;
 using SQLite;
 using System;
 

@@ -9,6 +9,11 @@ namespace Belvabex.ToolboxTouch.Domain.Model
 
         Demount = 1,
 
-        Inspection = 2
+        Inspection = 2,
+
+        // Names used by callers elsewhere in the app; they come after the values above and have no
+        // description or sort order of their own.
+        Fitment,
+        YardCheck
     }
 }

@@ -14,6 +14,12 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         Bar = 1,
 
         [Description(ResourceCode = "kPa")]
-        Kpa = 2
+        Kpa = 2,
+
+        // Names used by callers elsewhere in the app; they come after the values above and have no
+        // description or sort order of their own.
+        KPA,
+        KiloPascal,
+        PSI
     }
 }

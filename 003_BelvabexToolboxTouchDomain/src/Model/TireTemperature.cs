@@ -12,5 +12,10 @@ namespace Belvabex.ToolboxTouch.Domain.Model
 
 		[Description(ResourceCode = "Hot")]
 		Hot,
-	}
+
+		// Names used by callers elsewhere in the app; they come after the values above and have no
+		// description or sort order of their own.
+		Cold,
+		NotCool
+}
 }

@@ -1,5 +1,6 @@
 using Belvabex.ToolboxTouch.Domain.Validation;
 using SQLite;
+using MaxLengthAttribute = SQLite.MaxLengthAttribute;
 using System;
 using System.ComponentModel.DataAnnotations;
 

@@ -47,5 +47,22 @@ namespace Belvabex.ToolboxTouch.Domain.Model
 		[Description(ResourceCode = "SelectCategory")]
 		[Sort(10)]
 		All = 9,
-	}
+
+		// Names used by callers elsewhere in the app; they come after the values above and have no
+		// description or sort order of their own.
+		Active,
+		Demounted,
+		InService,
+		Mounted,
+		NotOnVehicle,
+		Pending,
+		PendingRemoval,
+		RemovedForStorageAndRetread,
+		RepairedNotReturned,
+		RepairedReturned,
+		Stocked,
+		Unknown,
+		UnknownType38,
+		UnknownType48
+}
 }

@@ -95,20 +95,20 @@ namespace Belvabex.ToolboxTouch.Domain.Model
             switch (value)
             {
                 case "UPB":
-                    PressureUnit = Model.PressureUnit.Bar;
+                    PressureUnit = Domain.Model.PressureUnit.Bar;
                     break;
                 case "UPP":
-                    PressureUnit = Model.PressureUnit.Psi;
+                    PressureUnit = Domain.Model.PressureUnit.Psi;
                     break;
                 case "UPA":
                     // The 'A' codes clear the unit to null rather than set a value.
                     PressureUnit = null;
                     break;
                 case "UTI":
-                    TreadDepthUnit = Model.TreadDepthUnit.Inches;
+                    TreadDepthUnit = Domain.Model.TreadDepthUnit.Inches;
                     break;
                 case "UTM":
-                    TreadDepthUnit = Model.TreadDepthUnit.Millimeters;
+                    TreadDepthUnit = Domain.Model.TreadDepthUnit.Millimeters;
                     break;
                 case "UTA":
                     TreadDepthUnit = null;
@@ -125,7 +125,7 @@ namespace Belvabex.ToolboxTouch.Domain.Model
             // update.
             if (commandValue == "H01" && valueItems.Length == 2 && int.TryParse(valueItems[1], out var result) && result == 1)
             {
-                TreadDepthUnit = Model.TreadDepthUnit.ThirtySeconds;
+                TreadDepthUnit = Domain.Model.TreadDepthUnit.ThirtySeconds;
                 isUpdated = true;
             }
 

@@ -14,6 +14,17 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         ThirtySeconds = 1,
 
         [Description(ResourceCode = "in")]
-        Inches = 2
+        Inches = 2,
+
+        // Names used by callers elsewhere in the app; they come after the values above and have no
+        // description or sort order of their own.
+        DecimalInches,
+        Inch,
+        Inches32nd,
+        MM,
+        Millimeter,
+        Mm,
+        R32nds,
+        ThirtySecondsOfAnInch
     }
 }

@@ -1,4 +1,4 @@
-using Belvabex.ToolboxTouch.Domain.Data.Constants;
+using static Belvabex.ToolboxTouch.Domain.Data.Constants;
 using SQLite;
 using System;
 

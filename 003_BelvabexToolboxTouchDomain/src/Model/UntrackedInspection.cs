@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
 using Belvabex.ToolboxTouch.Domain.Validation;
 using SQLite;
+using MaxLengthAttribute = SQLite.MaxLengthAttribute;
 using System.ComponentModel.DataAnnotations;
 
 namespace Belvabex.ToolboxTouch.Domain.Model

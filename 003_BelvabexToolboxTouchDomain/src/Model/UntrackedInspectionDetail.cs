@@ -1,4 +1,5 @@
 using SQLite;
+using MaxLengthAttribute = SQLite.MaxLengthAttribute;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -215,7 +215,7 @@ namespace Belvabex.ToolboxTouch.Domain.Model
                 // from VehicleLayoutId. For example, layout 7 on the light theme gives
                 // "Assets/Vehicle Layouts/LightTheme/7.png". Any theme other than Light selects
                 // the dark folder.
-                if (ApplicationHelper.SelectedTheme == Theme.Light)
+                if (ApplicationHelper.SelectedTheme == ApplicationHelper.ApplicationTheme.Light)
                     return string.Format("{0}{1}", "Assets/Vehicle Layouts/LightTheme/" + this.VehicleLayoutId.ToString(), ".png");
                 else
                     return string.Format("{0}{1}", "Assets/Vehicle Layouts/DarkTheme/" + this.VehicleLayoutId.ToString(), ".png");

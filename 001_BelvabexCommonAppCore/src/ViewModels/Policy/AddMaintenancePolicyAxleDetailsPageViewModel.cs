@@ -595,7 +595,7 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
                 return false;
             }
 
-            dialogManager.ShowBusyIndicator(resourceLoader.GetString("Loading"), "", busyIndicatorCanceled: true);
+            dialogManager.ShowBusyIndicator(resourceLoader.GetString("Loading"), "", true);
             // The four downloads run concurrently, and the busy indicator is hidden only once all
             // have finished.
             await Task.WhenAll(

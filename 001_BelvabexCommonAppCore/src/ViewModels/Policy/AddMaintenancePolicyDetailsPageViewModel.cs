@@ -8,14 +8,12 @@ using Belvabex.Common.App.Core.Dialogs;
 using Belvabex.Common.App.Core.Languages;
 using Belvabex.Common.App.Core.ModelExtensionMethods;
 using Belvabex.Common.App.Core.Utilities;
-using Belvabex.Common.App.Core.ViewModels.GenericList;
 using Belvabex.Common.App.Core.ViewModels.NavigationArgs.Policies;
 using Belvabex.Common.App.Core.ViewModels.Policy.Adapters;
 using Belvabex.Common.App.Core.ViewModels.Policy.Validators;
 using Belvabex.Common.App.Core.ViewModels.Profile;
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.Common.App.Core.ViewModels.Selection.Models;
-using Belvabex.Common.App.Core.Views;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Platform;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
@@ -33,7 +31,7 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
     /// This page edits the policy details for a fleet. It returns the axle page's result when that
     /// page saved, and an empty result when the user discards.
     /// </summary>
-    public class AddMaintenancePolicyDetailsPageViewModel : MvxViewModel<AddPolicyNavigationArgs, PolicyNavigationReturnArgs>, IMvxViewModelResult<FullPolicyNavigationReturnArgs>
+    public class AddMaintenancePolicyDetailsPageViewModel : MvxViewModel<AddPolicyNavigationArgs, PolicyNavigationReturnArgs>, IMvxViewModel<AddPolicyNavigationArgs, FullPolicyNavigationReturnArgs>
     {
         #region Constants
 
@@ -621,7 +619,7 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
             {
                 // The busy indicator can be cancelled, but cancelling does not stop the downloads
                 // from running.
-                this.dialogManager.ShowBusyIndicator(this.resourceLoader.GetString(ResourceConstants.Loading), "", cancellable: true);
+                this.dialogManager.ShowBusyIndicator(this.resourceLoader.GetString(ResourceConstants.Loading), "", true);
 
                 // The three downloads run at the same time. If any one of them fails, the whole
                 // sync fails, and the finally block still hides the indicator.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Belvabex.Common.App.Core.Models;
-using Belvabex.Common.App.Core.Models.Layout;
 
 namespace Belvabex.Common.App.Core.ViewModels.VehicleLayouts
 {

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Belvabex.Common.App.Core.Commands;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.OdometerCreation;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Inspections.InspectionDetail;
 using Belvabex.ToolboxTouch.Domain.Model;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Belvabex.Common.App.Core.Analytics.Interfaces;
 using Belvabex.Common.App.Core.ViewModels.Interfaces;
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.Common.App.Core.ViewModels.Selection.Models;

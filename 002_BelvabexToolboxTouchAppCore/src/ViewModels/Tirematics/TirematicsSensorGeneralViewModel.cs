@@ -6,6 +6,7 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection.Models;
 using Belvabex.ToolboxTouch.Domain.Comparer;
 using Belvabex.ToolboxTouch.Domain.Constants;
 using Belvabex.ToolboxTouch.Domain.Data;
+using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
 using System;

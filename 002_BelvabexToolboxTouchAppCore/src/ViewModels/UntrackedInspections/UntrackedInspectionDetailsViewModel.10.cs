@@ -2,39 +2,26 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Acr.UserDialogs;
 using Belvabex.Common.App.Core.Messages;
 using Belvabex.Common.App.Core.ModelExtensionMethods;
-using Belvabex.Common.App.Core.Services;
 using Belvabex.Common.App.Core.ViewModels;
-using Belvabex.Common.App.Core.ViewModels.FormView;
 using Belvabex.ToolboxTouch.App.Core.Messages;
 using Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods;
 using Belvabex.ToolboxTouch.App.Core.Services;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Camera;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.UntrackedInspection;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Popups;
-using Belvabex.ToolboxTouch.Domain.Common.Enums;
 using Belvabex.ToolboxTouch.Domain.Constants;
 using Belvabex.ToolboxTouch.Domain.Data;
 using Belvabex.ToolboxTouch.Domain.Extensions;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Model;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
-using Belvabex.ToolboxTouch.DTO.Request;
-using LanguageExt;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using Newtonsoft.Json;
-using Stateless;
-using Xamarin.Forms;
 using MvvmCross;
 
-using static Belvabex.ToolboxTouch.App.Core.Commons.Constants;
-using static Belvabex.Common.App.Core.Common.Constants;
-using static Belvabex.ToolboxTouch.App.Core.ViewModels.Constants;
 
 namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 {

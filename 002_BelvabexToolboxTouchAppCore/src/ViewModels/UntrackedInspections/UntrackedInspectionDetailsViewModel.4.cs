@@ -4,14 +4,10 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Belvabex.Common.App.Core.Messages;
-using Belvabex.Common.App.Core.Utilities.Constants;
 using Belvabex.Common.App.Core.Utilities.Dialogs;
 using Belvabex.ToolboxTouch.App.Core.Utilities.Constants;
-using Belvabex.ToolboxTouch.App.Core.Utilities.Extensions;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Bluetooth;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.Common;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.UntrackedInspection;
-using Belvabex.ToolboxTouch.Common.Entities;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Platform;
@@ -24,39 +20,6 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 	public partial class UntrackedInspectionDetailsViewModel
 		: Belvabex.Common.App.Core.ViewModels.BaseViewModel, MvvmCross.ViewModels.IMvxViewModel<UntrackedInspectionDetailsArgs>
 	{
-		private readonly IAccountService _accountService;
-		private readonly IPlatformService _platformService;
-		private readonly IPressureFormatService _pressureFormatService;
-		private readonly ITreadDepthFormatService _treadDepthFormatService;
-		private readonly IAnalyticsService analyticsService; // uses for logging any issues
-		private readonly CultureInfo _userCultureInfo;
-		private List<string> _selectedMountingPositions;
-		private Dictionary<string, int> _untrackedInspectionRemovedCasingDict;
-
-		public bool IsShowInspectionDetailsEdit { get; set; }
-		public bool IsShowInspectionDetails { get; set; }
-		public bool IsFocusedRTD1 { get; set; }
-		public bool IsFocusedRTD2 { get; set; }
-		public bool IsFocusedRTD3 { get; set; }
-		public bool IsFocusedRTD4 { get; set; }
-		public bool IsFocusedPressure { get; set; }
-		public string CurrentPosition { get; set; }
-		public string CurrentPositionCode { get; set; }
-		public string StrPressure { get; set; } = string.Empty;
-		public string StrRTD1 { get; set; } = string.Empty;
-		public string StrRTD2 { get; set; } = string.Empty;
-		public string StrRTD3 { get; set; } = string.Empty;
-		public string StrRTD4 { get; set; } = string.Empty;
-		List<VehicleLayoutMountingPosition> VehicleLayoutMountingPositions { get; set; }
-		public Damage SelectedDamageName { get; set; }
-		public FleetNewTire SelectedCasing { get; set; }
-		public string SelectedCasingProductName { get; set; }
-		public string SelectedRetreadProductName { get; set; }
-		public UntrackedInspectionDetail UntrackedInspectionDetail { get; set; }
-		public IReadOnlyCollection<SuggestedServices> SuggestedServices { get; set; }
-		public string SelectedSuggestedServices { get; set; }
-		public IReadOnlyCollection<SuggestedService> SuggestedServiceList { get; set; }
-		public string SelectedDamageDisplayName { get; set; }
 
 
 		/// <summary>
@@ -279,7 +242,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
 				// Id keeps the enum's integer value, so stored services map back to list entries
 				// by Id. The list is sorted by localized name, not by enum order.
-				SuggestedServiceList = SuggestedServices.Select(x => new SuggestedService() { Id = (int)x, Name = this.Get(x.ToString()) }).OrderBy(x => x.Name).ToList();
+				SuggestedServiceList = SuggestedServices.Select(x => new SuggestedService((byte)x, this[x.ToString()])).OrderBy(x => x.Name).ToList();
 			}
 			catch (Exception e)
 			{
@@ -527,7 +490,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
 		private async Task AddInspectionCommand()
 		{
-			await Add(navigateBackOnSuccess: true);
+			await Add(IsReload: true);
 
 			SelectedCasingProductName = string.Empty;
 			SelectedRetreadProductName = string.Empty;

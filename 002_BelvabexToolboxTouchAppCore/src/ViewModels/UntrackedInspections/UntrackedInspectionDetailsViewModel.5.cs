@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Belvabex.Common.App.Core.ViewModels;
-using Belvabex.Common.App.Core.Wrappers.Interfaces;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.UntrackedInspection;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Extensions;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
-using Belvabex.ToolboxTouch.Domain.ResourceDictionaries;
 using MvvmCross.ViewModels;
 
 using MvvmCross.Plugin.Messenger;

@@ -1,13 +1,9 @@
 using Belvabex.Common.App.Core.Messages;
 using Belvabex.Common.App.Core.ViewModels;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Inspections;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.UntrackedInspection;
 using Belvabex.ToolboxTouch.Domain.Data;
-using Belvabex.ToolboxTouch.Domain.Interfaces.Repositories;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
-using Belvabex.ToolboxTouch.Domain.Model.TreadDepthConditions;
-using Belvabex.ToolboxTouch.Infrastructure.Http.Services.Api.Settings;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Logging;

@@ -4,7 +4,6 @@ using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.Common.App.Core.ViewModels.Selection.Models;
 using Belvabex.ToolboxTouch.App.Core.Models.Conditions;
-using Belvabex.ToolboxTouch.App.Core.Models.Validators;
 using Belvabex.ToolboxTouch.App.Core.Resources;
 using Belvabex.ToolboxTouch.App.Core.Services;
 using Belvabex.ToolboxTouch.App.Core.Utilities;
@@ -304,10 +303,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections {
                     selectableCasings,
                     selectableCasings.FirstOrDefault(item => item.Id == this.SelectedCasing?.Id),
                     this.ResourceLoader.GetString(@"Casing"),
-                    secondaryButtonText: this.ResourceLoader.GetString(@"SearchForACasing"),
-                    showHeaderLeftButton: this.SelectedCasing != null,
-                    headerLeftButtonText: this.ResourceLoader.GetString("Clear"),
-                    showAddHeaderRightButton: true)
+                    searchPlaceholder: this.ResourceLoader.GetString(@"SearchForACasing"),
+                    shouldShowHeaderActionButton: this.SelectedCasing != null,
+                    headerActionButtonText: this.ResourceLoader.GetString("Clear"))
                 .AddSelectableItemFor(this.selectableObjectFactory.BuildPlaceholderSelectable("AddNewCasing"));
             var selection =
                 await this.navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(selectionArgs);
@@ -345,10 +343,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections {
                     selectableProducts,
                     selectableProducts.FirstOrDefault(item => item.Id == this.SelectedRetread?.Id),
                     this.ResourceLoader.GetString(@"RetreadProduct"),
-                    secondaryButtonText: this.ResourceLoader.GetString(@"SearchForARetread"),
-                    showHeaderLeftButton: this.SelectedRetread != null,
-                    headerLeftButtonText: this.ResourceLoader.GetString("Clear"),
-                    showAddHeaderRightButton: true)
+                    searchPlaceholder: this.ResourceLoader.GetString(@"SearchForARetread"),
+                    shouldShowHeaderActionButton: this.SelectedRetread != null,
+                    headerActionButtonText: this.ResourceLoader.GetString("Clear"))
                 .AddSelectableItemFor(this.selectableObjectFactory.BuildPlaceholderSelectable("AddRetreadProduct"));
             var selection =
                 await this.navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(selectionArgs);
@@ -382,8 +379,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections {
             var selectionArgs = BaseMultiSelectionArgs.CreateMultiSelect(items,
                                                                 selectedItems,
                                                                 this.ResourceLoader.GetString("SuggestedServices"),
-                                                                buttonTitle: null,
-                                                                secondaryButtonText: this.ResourceLoader.GetString("SearchForSuggestedServices"));
+                                                                searchPlaceholder: this.ResourceLoader.GetString("SearchForSuggestedServices"));
 
             var selectionResult = await this.navigationService.Navigate<BaseMultiSelectionViewModel, BaseMultiSelectionArgs, BaseMultiSelectionResult>(selectionArgs);
 

@@ -1,3 +1,4 @@
+using Belvabex.Common.App.Core;
 using Belvabex.Common.App.Core.Models;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;

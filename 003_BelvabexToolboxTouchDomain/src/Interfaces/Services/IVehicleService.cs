@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using Belvabex.ToolboxTouch.Domain.Model;
-using Belvabex.ToolboxTouch.Domain.Data.Constants;
+using static Belvabex.ToolboxTouch.Domain.Data.Constants;
 using System;
 
 namespace Belvabex.ToolboxTouch.Domain.Interfaces.Services

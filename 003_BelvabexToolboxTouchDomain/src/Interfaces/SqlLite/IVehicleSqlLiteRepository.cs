@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Belvabex.ToolboxTouch.Domain.Data.Constants;
+using static Belvabex.ToolboxTouch.Domain.Data.Constants;
 using Belvabex.ToolboxTouch.Domain.Model;
 
 namespace Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite

@@ -82,7 +82,7 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy.Validators
         {
             switch (treadDepthUnit)
             {
-                case TreadDepthUnit.Mm:
+                case TreadDepthUnit.Millimeters:
                     return new MMValidator(resourceLoader);
                 case TreadDepthUnit.ThirtySeconds:
                     return new ThirtySecondsValidator(resourceLoader);

@@ -93,12 +93,12 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy.Validators
         /// </summary>
         public async Task<FluentValidation.Results.ValidationResult> ValidatePolicyName(AddMaintenancePolicyDetailsPageViewModel viewModel)
         {
-            return await ValidateAsync(viewModel, ruleSet: POLICY_NAME);
+            return await this.ValidateAsync(viewModel, o => o.IncludeRuleSets(POLICY_NAME));
         }
 
         public async Task<FluentValidation.Results.ValidationResult> ValidateAll(AddMaintenancePolicyDetailsPageViewModel viewModel)
         {
-            return await ValidateAsync(viewModel, ruleSet: ALL_RULE_SETS);
+            return await this.ValidateAsync(viewModel, o => o.IncludeRuleSets(ALL_RULE_SETS.Split(',')));
         }
 
         private async Task<bool> CheckPolicyNameExists(string policyName, CancellationToken a)

@@ -23,7 +23,6 @@ using NetStd = System.StringComparison;
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
-using Belvabex.Common.App.Core.ViewModels.Messenger;
 using Belvabex.ToolboxTouch.App.Core.Messages;
 using Belvabex.Common.App.Core.ViewModels.NavigationArgs;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services.PerformanceTracking;

@@ -17,7 +17,7 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy.Validators.Units
             // unit this validator accepts every value.
             RuleFor(vm => vm.PullPointValue)
                 .InclusiveBetween(0, 200)
-                .When(vm => vm.TreadDepthUnit == TreadDepthUnit.Mm)
+                .When(vm => vm.TreadDepthUnit == TreadDepthUnit.Millimeters)
                 .WithMessage(resourceLoader.GetString("MustBeBetween") + $" 0 -" + $" {200}");
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Belvabex.Common.App.Core.Commands;
 using Belvabex.Common.App.Core.Utilities;
 using Belvabex.ToolboxTouch.App.Core.Command.YardCheck;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Inspections.Logic.Save;

@@ -1,8 +1,6 @@
-using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;
 namespace Belvabex.ToolboxTouch.Infrastructure.Http.Client
 {
-    [ExcludeFromCodeCoverage]
     public interface IHttpClient
     {
         /// <summary>

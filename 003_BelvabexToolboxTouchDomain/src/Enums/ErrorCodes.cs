@@ -1,0 +1,11 @@
+namespace Belvabex.ToolboxTouch.Domain.Enums
+{
+    /// <summary>
+    /// Error codes put in Result.ErrorCode by local saves.
+    /// </summary>
+    public enum ErrorCodes
+    {
+        SaveInspection = 1,
+        MountedTireNotFound = 2
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using Belvabex.ToolboxTouch.Domain.Validation;
+using SQLite;
+using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
+
+namespace Belvabex.ToolboxTouch.Domain.Model
+{
+    /// <summary>
+    /// A new tyre product the user asked to be added; it waits for approval. The names are kept as typed next to the ids chosen.
+    /// </summary>
+    public class NewTireProductpending : ValidatableBindableBase, IHasId, IIsUpdated
+    {
+        [PrimaryKey]
+        public int Id { get; set; }
+        public int SizeId { get; set; }
+        [MaxLength(100)]
+        public string Size { get; set; }
+        public int BrandId { get; set; }
+        [MaxLength(100)]
+        public string Brand { get; set; }
+        public int PatternId { get; set; }
+        [MaxLength(100)]
+        public string Pattern { get; set; }
+        [MaxLength(200)]
+        public string ProductCategories { get; set; }
+        public byte StarRating { get; set; }
+        public int TRACodeId { get; set; }
+        [MaxLength(10)]
+        public string SpeedSymbol { get; set; }
+        public int LoadIndexSingle { get; set; }
+        public int LoadIndexDual { get; set; }
+        public int PlyRating { get; set; }
+        [MaxLength(100)]
+        public string RubberCompound { get; set; }
+        public decimal OTD { get; set; }
+        [MaxLength(800)]
+        public string Comment { get; set; }
+        public bool IsUpdated { get; set; }
+        [MaxLength(50)]
+        public string CreatedBy { get; set; }
+        public DateTime CreatedDateTime { get; set; }
+        [MaxLength(50)]
+        public string LastUpdateBy { get; set; }
+        public DateTime LastUpdateDateTime { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Belvabex.ToolboxTouch.Domain.Model
+{
+    public class ViewVehicleTypeNewVehicleLayoutMappingWithGroup : ViewVehicleTypeNewVehicleLayoutMapping
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
+using Belvabex.ToolboxTouch.Domain.Model;
+using Belvabex.ToolboxTouch.Infrastructure.SqlLite.Sync.Evaluator;
+using Belvabex.ToolboxTouch.Infrastructure.SqlLite.Sync.Interfaces;
+using System.Threading.Tasks;
+
+namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite.FleetRepository.SyncEvaluators
+{
+	/// <summary>
+	/// Reports whether fleet vehicle type rows need a sync, judged on their updated state only, as in
+	/// GetUpdatedFleetVehicleType.
+	/// </summary>
+	public class FleetVehicleTypeSyncEvaluator : BaseSyncEvaluator, IRequireSyncCheck
+	{
+		public FleetVehicleTypeSyncEvaluator(IToolboxAsyncSqliteConnection connection) : base(connection)
+		{
+		}
+
+		public Task<bool> RequiresSync()
+		{
+			return ByIsUpdated<FleetVehicleType>();
+		}
+	}
+}

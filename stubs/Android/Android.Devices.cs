@@ -1,0 +1,265 @@
+// Stand-in for the device services of the Android SDK: Android.Hardware.Usb and Android.Bluetooth
+// report no device (no USB device attached, an adapter that is off and finds nothing),
+// Android.Provider gives plain settings and no media, Android.Media reads no EXIF data, and
+// Android.Renderscripts copies a bitmap unchanged instead of blurring it.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Graphics;
+
+namespace Android.Hardware.Usb
+{
+    public class UsbDevice : Java.Lang.Object
+    {
+        public string DeviceName { get; set; }
+
+        public int VendorId { get; set; }
+
+        public int ProductId { get; set; }
+    }
+
+    /// <summary>No USB device is attached to the stand-in device.</summary>
+    public class UsbManager : Java.Lang.Object
+    {
+        public const string ActionUsbDeviceAttached = "android.hardware.usb.action.USB_DEVICE_ATTACHED";
+        public const string ActionUsbDeviceDetached = "android.hardware.usb.action.USB_DEVICE_DETACHED";
+        public const string ExtraDevice = "device";
+        public const string ExtraPermissionGranted = "permission";
+
+        public IDictionary<string, UsbDevice> DeviceList { get; } = new Dictionary<string, UsbDevice>();
+
+        public bool HasPermission(UsbDevice device) => false;
+
+        /// <summary>Answers at once, by broadcasting the pending intent with permission refused.</summary>
+        public void RequestPermission(UsbDevice device, Android.App.PendingIntent pi)
+        {
+            if (pi?.Intent == null) return;
+            var answer = new Intent(pi.Intent);
+            answer.PutExtra(ExtraPermissionGranted, false);
+            Android.App.Application.Context.SendBroadcast(answer);
+        }
+    }
+}
+
+namespace Android.Bluetooth
+{
+    public class BluetoothDevice : Java.Lang.Object
+    {
+        public const string ActionFound = "android.bluetooth.device.action.FOUND";
+        public const string ExtraDevice = "android.bluetooth.device.extra.DEVICE";
+
+        public string Name { get; set; }
+
+        public string Address { get; set; }
+    }
+
+    /// <summary>An adapter that is switched off: it knows no devices and finds none.</summary>
+    public class BluetoothAdapter : Java.Lang.Object
+    {
+        public const string ActionDiscoveryStarted = "android.bluetooth.adapter.action.DISCOVERY_STARTED";
+        public const string ActionDiscoveryFinished = "android.bluetooth.adapter.action.DISCOVERY_FINISHED";
+        public const string ActionRequestEnable = "android.bluetooth.adapter.action.REQUEST_ENABLE";
+
+        public static BluetoothAdapter DefaultAdapter { get; } = new BluetoothAdapter();
+
+        public bool IsEnabled => false;
+
+        public bool IsDiscovering { get; private set; }
+
+        public ICollection<BluetoothDevice> BondedDevices { get; } = new List<BluetoothDevice>();
+
+        /// <summary>Starts and at once finishes a scan that finds nothing (reported by broadcast).</summary>
+        public bool StartDiscovery()
+        {
+            IsDiscovering = true;
+            Android.App.Application.Context.SendBroadcast(new Intent(ActionDiscoveryStarted));
+            IsDiscovering = false;
+            Android.App.Application.Context.SendBroadcast(new Intent(ActionDiscoveryFinished));
+            return true;
+        }
+
+        public bool CancelDiscovery()
+        {
+            IsDiscovering = false;
+            return true;
+        }
+    }
+
+    public class BluetoothManager : Java.Lang.Object
+    {
+        public BluetoothAdapter Adapter => BluetoothAdapter.DefaultAdapter;
+    }
+}
+
+namespace Android.Provider
+{
+    public static class Settings
+    {
+        public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
+
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+            public const string DefaultInputMethod = "default_input_method";
+
+            /// <summary>The device's secure settings; the host may set them. Unknown names give null.</summary>
+            public static IDictionary<string, string> Values { get; } = new Dictionary<string, string>
+            {
+                [AndroidId] = "0000000000000000",
+            };
+
+            public static string GetString(ContentResolver resolver, string name) =>
+                name != null && Values.TryGetValue(name, out var value) ? value : null;
+        }
+    }
+
+    public static class MediaStore
+    {
+        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+        public const string ExtraOutput = "output";
+
+        public static class Images
+        {
+            public static class Media
+            {
+                public static Android.Net.Uri ExternalContentUri { get; } = Android.Net.Uri.Parse("content://media/external/images/media");
+
+                public static class InterfaceConsts
+                {
+                    public const string Id = "_id";
+                    public const string Data = "_data";
+                }
+            }
+        }
+    }
+
+    public static class DocumentsContract
+    {
+        /// <summary>The last path segment of a document URI.</summary>
+        public static string GetDocumentId(Android.Net.Uri documentUri)
+        {
+            var text = documentUri?.ToString() ?? string.Empty;
+            var slash = text.LastIndexOf('/');
+            return System.Uri.UnescapeDataString(slash >= 0 ? text.Substring(slash + 1) : text);
+        }
+    }
+}
+
+namespace Android.Media
+{
+    /// <summary>Reads no EXIF data: every tag is absent.</summary>
+    public class ExifInterface : Java.Lang.Object
+    {
+        public const string TagOrientation = "Orientation";
+
+        public ExifInterface(string filename) { FileName = filename; }
+
+        public string FileName { get; }
+
+        public string GetAttribute(string tag) => null;
+    }
+
+    public static class ThumbnailUtils
+    {
+        public static Bitmap ExtractThumbnail(Bitmap source, int width, int height) =>
+            source == null ? null : Bitmap.CreateScaledBitmap(source, width, height, true);
+    }
+}
+
+namespace Android.Renderscripts
+{
+    public class RenderScript : Java.Lang.Object
+    {
+        public static RenderScript Create(Context context) => new RenderScript();
+    }
+
+    public class Element : Java.Lang.Object
+    {
+        public static Element U8_4(RenderScript rs) => new Element();
+    }
+
+    public class Allocation : Java.Lang.Object
+    {
+        private Allocation(Bitmap bitmap) { Bitmap = bitmap; }
+
+        internal Bitmap Bitmap { get; }
+
+        internal Allocation Source { get; set; }
+
+        public static Allocation CreateFromBitmap(RenderScript rs, Bitmap b) => new Allocation(b);
+
+        public void CopyTo(Bitmap b) { }
+    }
+
+    /// <summary>Blurs nothing: the output keeps the input's pixels.</summary>
+    public class ScriptIntrinsicBlur : Java.Lang.Object
+    {
+        private Allocation input;
+
+        public static ScriptIntrinsicBlur Create(RenderScript rs, Element e) => new ScriptIntrinsicBlur();
+
+        public void SetRadius(float radius) { }
+
+        public void SetInput(Allocation ain) => input = ain;
+
+        public void ForEach(Allocation aout)
+        {
+            if (aout != null) aout.Source = input;
+        }
+    }
+}
+
+namespace Android.Webkit
+{
+    public class WebSettings : Java.Lang.Object
+    {
+        public bool JavaScriptEnabled { get; set; }
+    }
+
+    /// <summary>Loads nothing; keeps the last URL asked for.</summary>
+    public class WebView : Android.Widget.FrameLayout
+    {
+        public WebView(Context context) : base(context) { }
+
+        public WebView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+
+        public WebSettings Settings { get; } = new WebSettings();
+
+        public string Url { get; private set; }
+
+        public void LoadUrl(string url) => Url = url;
+    }
+}
+
+namespace Android.Icu.Text
+{
+    public class DecimalFormatSymbols : Java.Lang.Object
+    {
+        private DecimalFormatSymbols(char decimalSeparator) { DecimalSeparator = decimalSeparator; }
+
+        public char DecimalSeparator { get; }
+
+        /// <summary>The locale's decimal mark, from .NET's culture data.</summary>
+        public static DecimalFormatSymbols GetInstance(Java.Util.Locale locale)
+        {
+            var separator = '.';
+            try
+            {
+                var culture = System.Globalization.CultureInfo.GetCultureInfo(locale?.ToLanguageTag() ?? string.Empty);
+                separator = culture.NumberFormat.NumberDecimalSeparator[0];
+            }
+            catch (System.Globalization.CultureNotFoundException)
+            {
+            }
+            return new DecimalFormatSymbols(separator);
+        }
+    }
+}
+
+// Namespaces the app imports without using anything from them.
+namespace Android.Annotation { internal static class Placeholder { } }
+namespace Android.Hardware.Display { internal static class Placeholder { } }
+namespace Android.Nfc { internal static class Placeholder { } }
+namespace Android.Print.Pdf { internal static class Placeholder { } }
+namespace Android.Telephony { internal static class Placeholder { } }
+namespace Android.Widget.Helpers { internal static class Placeholder { } }

@@ -1,0 +1,336 @@
+// Stand-in for AndroidX.Fragment.App (AndroidX Fragment library): FragmentActivity with its support
+// fragment manager, Fragment and DialogFragment. Committing a transaction runs the lifecycle of the
+// fragments it adds or removes at once (attach, create, create view, start, resume / the reverse).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace AndroidX.Fragment.App
+{
+    public class FragmentActivity : Activity
+    {
+        private FragmentManager supportFragmentManager;
+
+        public FragmentActivity() { }
+
+        protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public FragmentManager SupportFragmentManager => supportFragmentManager ??= new FragmentManager(this);
+    }
+
+    public class Fragment : Java.Lang.Object
+    {
+        public Fragment() { }
+
+        protected Fragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public FragmentActivity Activity { get; internal set; }
+
+        public Context Context => Activity;
+
+        public Bundle Arguments { get; set; }
+
+        public string Tag { get; internal set; }
+
+        public int Id { get; internal set; }
+
+        public View View { get; internal set; }
+
+        public bool IsAdded => Activity != null;
+
+        public bool IsVisible => IsAdded && View != null;
+
+        public bool IsResumed { get; private set; }
+
+        public bool HasOptionsMenu { get; private set; }
+
+        public Android.Content.Res.Resources Resources => (Activity ?? Android.App.Application.Context).Resources;
+
+        public FragmentManager FragmentManager => ParentFragmentManager;
+
+        public FragmentManager ParentFragmentManager { get; internal set; }
+
+        public FragmentManager ChildFragmentManager => childFragmentManager ??= new FragmentManager(Activity, this);
+
+        private FragmentManager childFragmentManager;
+
+        public Fragment ParentFragment => ParentFragmentManager?.Parent;
+
+        public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
+
+        public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment not attached to an activity.");
+
+        public Context RequireContext() => RequireActivity();
+
+        public string GetString(int resId) => Resources.GetString(resId);
+
+        public virtual void OnAttach(Context context) { }
+
+        public virtual void OnCreate(Bundle savedInstanceState) { }
+
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+
+        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
+
+        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
+
+        public virtual void OnStart() { }
+
+        public virtual void OnResume() { }
+
+        public virtual void OnPause() { }
+
+        public virtual void OnStop() { }
+
+        public virtual void OnDestroyView() { }
+
+        public virtual void OnDestroy() { }
+
+        public virtual void OnDetach() { }
+
+        public virtual void OnSaveInstanceState(Bundle outState) { }
+
+        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
+
+        public virtual void OnPrepareOptionsMenu(IMenu menu) { }
+
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+
+        public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
+
+        internal virtual void PerformAdd(FragmentActivity activity, FragmentManager manager, ViewGroup container)
+        {
+            Activity = activity;
+            ParentFragmentManager = manager;
+            OnAttach(activity);
+            OnCreate(Arguments == null ? null : null);
+            View = OnCreateView(activity.LayoutInflater, container, null);
+            if (View != null)
+            {
+                container?.AddView(View);
+                OnViewCreated(View, null);
+            }
+            OnActivityCreated(null);
+            OnStart();
+            OnResume();
+            IsResumed = true;
+        }
+
+        internal virtual void PerformRemove()
+        {
+            IsResumed = false;
+            OnPause();
+            OnStop();
+            if (View?.Parent is ViewGroup parent) parent.RemoveView(View);
+            OnDestroyView();
+            View = null;
+            OnDestroy();
+            OnDetach();
+            Activity = null;
+        }
+    }
+
+    public class DialogFragment : Fragment
+    {
+        public DialogFragment() { }
+
+        protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public Dialog Dialog { get; private set; }
+
+        public bool Cancelable { get; set; } = true;
+
+        public bool ShowsDialog { get; set; } = true;
+
+        public int Style { get; private set; }
+
+        public int Theme { get; private set; }
+
+        public void SetStyle(int style, int theme)
+        {
+            Style = style;
+            Theme = theme;
+        }
+
+        public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity, Theme);
+
+        public virtual void OnDismiss(IDialogInterface dialog) { }
+
+        public virtual void OnCancel(IDialogInterface dialog) { }
+
+        public virtual void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
+
+        public virtual int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
+
+        public virtual void Dismiss()
+        {
+            if (ParentFragmentManager == null) return;
+            ParentFragmentManager.BeginTransaction().Remove(this).Commit();
+        }
+
+        public virtual void DismissAllowingStateLoss() => Dismiss();
+
+        internal override void PerformAdd(FragmentActivity activity, FragmentManager manager, ViewGroup container)
+        {
+            Activity = activity;
+            ParentFragmentManager = manager;
+            OnAttach(activity);
+            OnCreate(null);
+            if (ShowsDialog) Dialog = OnCreateDialog(null);
+            View = OnCreateView(activity.LayoutInflater, null, null);
+            if (View != null)
+            {
+                Dialog?.SetContentView(View);
+                OnViewCreated(View, null);
+            }
+            OnActivityCreated(null);
+            if (Dialog != null)
+            {
+                Dialog.SetCancelable(Cancelable);
+                Dialog.DismissEvent += (s, e) => OnDismiss(Dialog);
+                Dialog.CancelEvent += (s, e) => OnCancel(Dialog);
+                Dialog.Show();
+            }
+            OnStart();
+            OnResume();
+        }
+
+        internal override void PerformRemove()
+        {
+            Dialog?.Dismiss();
+            base.PerformRemove();
+        }
+    }
+
+    /// <summary>Keeps the fragments of an activity (or of a parent fragment) by container id and tag.</summary>
+    public class FragmentManager : Java.Lang.Object
+    {
+        private readonly FragmentActivity activity;
+        private readonly List<Fragment> fragments = new List<Fragment>();
+        private readonly List<List<Fragment>> backStack = new List<List<Fragment>>();
+
+        internal FragmentManager(FragmentActivity activity, Fragment parent = null)
+        {
+            this.activity = activity;
+            Parent = parent;
+        }
+
+        internal Fragment Parent { get; }
+
+        public IList<Fragment> Fragments => fragments.ToList();
+
+        public int BackStackEntryCount => backStack.Count;
+
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
+
+        public Fragment FindFragmentByTag(string tag) => fragments.LastOrDefault(f => f.Tag == tag);
+
+        public Fragment FindFragmentById(int id) => fragments.LastOrDefault(f => f.Id == id);
+
+        /// <summary>Undoes the last transaction added to the back stack: removes what it added.</summary>
+        public bool PopBackStackImmediate()
+        {
+            if (backStack.Count == 0) return false;
+            var added = backStack[backStack.Count - 1];
+            backStack.RemoveAt(backStack.Count - 1);
+            foreach (var fragment in added) Remove(fragment);
+            return true;
+        }
+
+        public void PopBackStack() => PopBackStackImmediate();
+
+        internal void PushBackStack(List<Fragment> added) => backStack.Add(added);
+
+        private ViewGroup FindContainer(int containerId)
+        {
+            if (containerId == 0) return null;
+            return Parent?.View?.FindViewById<ViewGroup>(containerId) ?? activity.FindViewById<ViewGroup>(containerId);
+        }
+
+        internal void Add(int containerId, Fragment fragment, string tag)
+        {
+            fragment.Tag = tag;
+            fragment.Id = containerId;
+            fragments.Add(fragment);
+            fragment.PerformAdd(activity, this, FindContainer(containerId));
+        }
+
+        internal void Remove(Fragment fragment)
+        {
+            if (!fragments.Remove(fragment)) return;
+            fragment.PerformRemove();
+        }
+
+        internal void Replace(int containerId, Fragment fragment, string tag)
+        {
+            foreach (var old in fragments.Where(f => f.Id == containerId).ToList()) Remove(old);
+            Add(containerId, fragment, tag);
+        }
+    }
+
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        private readonly FragmentManager manager;
+        private readonly List<Action> operations = new List<Action>();
+        private readonly List<Fragment> added = new List<Fragment>();
+        private bool addToBackStack;
+
+        internal FragmentTransaction(FragmentManager manager) { this.manager = manager; }
+
+        public FragmentTransaction Add(Fragment fragment, string tag)
+        {
+            added.Add(fragment);
+            operations.Add(() => manager.Add(0, fragment, tag));
+            return this;
+        }
+
+        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag = null)
+        {
+            added.Add(fragment);
+            operations.Add(() => manager.Add(containerViewId, fragment, tag));
+            return this;
+        }
+
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag = null)
+        {
+            added.Add(fragment);
+            operations.Add(() => manager.Replace(containerViewId, fragment, tag));
+            return this;
+        }
+
+        public FragmentTransaction Remove(Fragment fragment)
+        {
+            operations.Add(() => manager.Remove(fragment));
+            return this;
+        }
+
+        public FragmentTransaction AddToBackStack(string name)
+        {
+            addToBackStack = true;
+            return this;
+        }
+
+        public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
+
+        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
+
+        public FragmentTransaction SetTransition(int transit) => this;
+
+        public int Commit()
+        {
+            foreach (var operation in operations) operation();
+            operations.Clear();
+            if (addToBackStack) manager.PushBackStack(added.ToList());
+            return 0;
+        }
+
+        public int CommitAllowingStateLoss() => Commit();
+
+        public void CommitNow() => Commit();
+    }
+}
