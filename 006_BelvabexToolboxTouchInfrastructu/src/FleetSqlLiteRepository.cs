@@ -214,8 +214,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
         public async Task SaveDepotPermissionsAsync(List<DepotPermissions> depotPermissions)
         {
-            // This appends without deleting. Calling it twice with the same rows may insert
-            // duplicates or fail on a key clash.
+            // InsertAllAsync drops and recreates the table, so these rows replace all earlier ones.
             await InsertAllAsync(depotPermissions);
         }
 

@@ -124,8 +124,8 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         /// <param name="version">Version details</param>
         public async Task SaveVersion(Version version)
         {
-           // This adds a row and never replaces one. Since GetVersionAsync reads only the first
-           // row, repeated saves can leave the newer version unread.
+           // InsertAllAsync drops and recreates the table, so the table holds only this row and
+           // GetVersionAsync reads it back.
            await InsertAllAsync(new List<Version> { version });
         }
 
@@ -158,7 +158,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         /// <param name="initialMasterDownload"></param>
         public async Task SaveInitialMasterDataDownload(InitialMasterDownload initialMasterDownload)
         {
-            // This only appends; a read returns the first stored row.
+            // InsertAllAsync drops and recreates the table, so this row replaces any earlier one.
             await InsertAllAsync(new List<InitialMasterDownload> { initialMasterDownload });
         }
 

@@ -110,7 +110,6 @@ namespace Android.App
             context ??= this;
         }
 
-        public virtual void OnTerminate() { }
     }
 
     /// <summary>The device's activity manager: starts activities, keeps the back stack and runs the
@@ -219,6 +218,11 @@ namespace Android.App
 
         public bool IsFinishing { get; private set; }
 
+        /// <summary>The activity's class name, as the activity manager reports it for the top activity.</summary>
+        public string LocalClassName => GetType().FullName;
+
+        public Android.Content.PM.ScreenOrientation RequestedOrientation { get; set; } = Android.Content.PM.ScreenOrientation.Unspecified;
+
         public bool IsDestroyed { get; private set; }
 
         public virtual string Title { get; set; }
@@ -254,12 +258,17 @@ namespace Android.App
         internal void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
         internal void PerformStart() => OnStart();
         internal void PerformRestart() => OnRestart();
-        internal void PerformResume() => OnResume();
+        internal void PerformResume()
+        {
+            OnResume();
+            ContentRoot.DispatchAttachedToWindow();
+        }
         internal void PerformPause() => OnPause();
         internal void PerformStop() => OnStop();
 
         internal void PerformDestroy()
         {
+            ContentRoot.DispatchDetachedFromWindow();
             OnDestroy();
             IsDestroyed = true;
         }
@@ -394,14 +403,26 @@ namespace Android.App
     /// <summary>The activity manager service: reports the activities started in this process.</summary>
     public class ActivityManager : Java.Lang.Object
     {
-        public IList<RunningTaskInfo> GetRunningTasks(int maxNum) =>
-            ActivityThread.Activities.Count == 0
-                ? new List<RunningTaskInfo>()
-                : new List<RunningTaskInfo> { new RunningTaskInfo { NumActivities = ActivityThread.Activities.Count } };
+        /// <summary>One task holding all the activities of this app, the top one in front.</summary>
+        public IList<RunningTaskInfo> GetRunningTasks(int maxNum)
+        {
+            var top = ActivityThread.TopActivity;
+            if (top == null || maxNum < 1) return new List<RunningTaskInfo>();
+            return new List<RunningTaskInfo>
+            {
+                new RunningTaskInfo
+                {
+                    NumActivities = ActivityThread.Activities.Count,
+                    TopActivity = new ComponentName(top.PackageName, top.LocalClassName),
+                },
+            };
+        }
 
         public class RunningTaskInfo : Java.Lang.Object
         {
             public int NumActivities { get; set; }
+
+            public ComponentName TopActivity { get; set; }
         }
     }
 
@@ -446,11 +467,10 @@ namespace Android.App
 
         public void SetCancelable(bool flag) => Cancelable = flag;
 
-        public void SetCanceledOnTouchOutside(bool cancel) { }
-
         public virtual void Show()
         {
             IsShowing = true;
+            content?.DispatchAttachedToWindow();
             OnShown();
             ShowEvent?.Invoke(this, EventArgs.Empty);
         }
@@ -470,12 +490,23 @@ namespace Android.App
             Dismiss();
         }
 
-        public void Hide() => IsShowing = false;
     }
 
     public class AlertDialog : Dialog
     {
+        public const int ButtonPositive = -1;
+        public const int ButtonNegative = -2;
+
+        private readonly Dictionary<int, EventHandler<DialogClickEventArgs>> buttons = new Dictionary<int, EventHandler<DialogClickEventArgs>>();
+
         protected AlertDialog(Context context) : base(context) { }
+
+        /// <summary>The user presses a button (ButtonPositive or ButtonNegative); the dialog closes.</summary>
+        public void Click(int which)
+        {
+            if (buttons.TryGetValue(which, out var handler)) handler?.Invoke(this, new DialogClickEventArgs(which));
+            Dismiss();
+        }
 
         public string Title { get; private set; }
 
@@ -513,9 +544,16 @@ namespace Android.App
 
             public Builder SetCancelable(bool cancelable) { this.cancelable = cancelable; return this; }
 
+            private readonly Dictionary<int, EventHandler<DialogClickEventArgs>> buttons = new Dictionary<int, EventHandler<DialogClickEventArgs>>();
+
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[ButtonPositive] = handler; return this; }
+
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[ButtonNegative] = handler; return this; }
+
             public AlertDialog Create()
             {
                 var dialog = new AlertDialog(context);
+                foreach (var pair in buttons) dialog.buttons[pair.Key] = pair.Value;
                 dialog.SetTitle(title);
                 dialog.SetMessage(message);
                 if (view != null) dialog.SetView(view);
@@ -584,6 +622,15 @@ namespace Android.App
             public int DayOfMonth { get; }
 
             public DateTime Date => new DateTime(Year, Month + 1, DayOfMonth);
+        }
+    }
+
+    /// <summary>The platform action bar; only its layout parameters are used.</summary>
+    public class ActionBar : Java.Lang.Object
+    {
+        public class LayoutParams : ViewGroup.MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
         }
     }
 
@@ -698,6 +745,8 @@ namespace Android.App
             transaction.Add(this, tag);
             transaction.Commit();
         }
+
+        public virtual int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
 
         public virtual void Dismiss()
         {

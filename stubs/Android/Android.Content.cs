@@ -21,8 +21,6 @@ namespace Android.Content
         public const string ActivityService = "activity";
         public const string UsbService = "usb";
         public const string BluetoothService = "bluetooth";
-        public const string LocationService = "location";
-        public const string WindowService = "window";
 
         private readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
 
@@ -43,8 +41,6 @@ namespace Android.Content
         public virtual PackageManager PackageManager => PackageManager.Shared;
 
         public virtual ContentResolver ContentResolver => ContentResolver.Shared;
-
-        public virtual Resources.Theme Theme => Resources.NewTheme();
 
         public string GetString(int resId) => Resources.GetString(resId);
 
@@ -163,7 +159,6 @@ namespace Android.Content
 
         public bool HasAction(string action) => action != null && actions.Contains(action);
 
-        public int CountActions() => actions.Count;
     }
 
     [Flags]
@@ -194,27 +189,15 @@ namespace Android.Content
     public class Intent : Java.Lang.Object
     {
         public const string ActionView = "android.intent.action.VIEW";
-        public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-        public const string ActionPick = "android.intent.action.PICK";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
-        public const string ExtraEmail = "android.intent.extra.EMAIL";
-        public const string ExtraSubject = "android.intent.extra.SUBJECT";
-        public const string ExtraText = "android.intent.extra.TEXT";
-        public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
 
         public Intent() { }
 
         public Intent(string action) { Action = action; }
-
-        public Intent(string action, Android.Net.Uri uri)
-        {
-            Action = action;
-            Data = uri;
-        }
 
         public Intent(Context packageContext, Type type)
         {
@@ -257,28 +240,15 @@ namespace Android.Content
 
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
 
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-
         public Intent PutExtra(string name, string value) { (Extras ??= new Bundle()).PutString(name, value); return this; }
-
-        public Intent PutExtra(string name, int value) { (Extras ??= new Bundle()).PutInt(name, value); return this; }
 
         public Intent PutExtra(string name, bool value) { (Extras ??= new Bundle()).PutBoolean(name, value); return this; }
 
-        public Intent PutExtras(Bundle extras)
-        {
-            Extras ??= new Bundle();
-            if (extras != null) foreach (var key in extras.KeySet().ToList()) Extras.PutString(key, extras.GetString(key));
-            return this;
-        }
+        public Intent PutExtra(string name, IParcelable value) { (Extras ??= new Bundle()).PutParcelable(name, value); return this; }
 
         public string GetStringExtra(string name) => Extras?.GetString(name);
 
-        public int GetIntExtra(string name, int defaultValue) => Extras?.GetInt(name, defaultValue) ?? defaultValue;
-
         public bool GetBooleanExtra(string name, bool defaultValue) => Extras?.GetBoolean(name, defaultValue) ?? defaultValue;
-
-        public bool HasExtra(string name) => Extras?.ContainsKey(name) ?? false;
 
         /// <summary>The activity of this app that handles the intent; outside apps are not installed here.</summary>
         public ComponentName ResolveActivity(PackageManager packageManager) =>
@@ -328,6 +298,13 @@ namespace Android.Content
         void OnDismiss(IDialogInterface dialog);
     }
 
+    public enum DialogButtonType
+    {
+        Positive = -1,
+        Negative = -2,
+        Neutral = -3,
+    }
+
     public class DialogClickEventArgs : EventArgs
     {
         public DialogClickEventArgs(int which) { Which = which; }
@@ -344,11 +321,7 @@ namespace Android.Database
 
         bool MoveToFirst();
 
-        bool MoveToNext();
-
         int GetColumnIndex(string columnName);
-
-        int GetColumnIndexOrThrow(string columnName);
 
         string GetString(int columnIndex);
 
@@ -518,13 +491,7 @@ namespace Android.Content.Res
 
         public int GetColor(int id, Theme theme) => Android.Graphics.Color.ParseColor(PlainColor);
 
-        public Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme) => new Android.Graphics.Drawables.Drawable();
-
-        public float GetDimension(int id) => 0f;
-
-        public int GetDimensionPixelSize(int id) => 0;
-
-        public Theme NewTheme() => new Theme();
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme) => new Android.Graphics.Drawables.ResourceDrawable(id);
 
         public class Theme : Java.Lang.Object { }
     }

@@ -159,6 +159,18 @@ namespace Android.Media
         public string GetAttribute(string tag) => null;
     }
 
+    /// <summary>Plays nothing: the stand-in device has no speaker.</summary>
+    public class MediaPlayer : Java.Lang.Object
+    {
+        public static MediaPlayer Create(Context context, int resid) => new MediaPlayer();
+
+        public bool IsPlaying { get; private set; }
+
+        public void Start() => IsPlaying = false;
+
+        public void Release() { }
+    }
+
     public static class ThumbnailUtils
     {
         public static Bitmap ExtractThumbnail(Bitmap source, int width, int height) =>
@@ -189,6 +201,8 @@ namespace Android.Renderscripts
         public static Allocation CreateFromBitmap(RenderScript rs, Bitmap b) => new Allocation(b);
 
         public void CopyTo(Bitmap b) { }
+
+        public void Destroy() { }
     }
 
     /// <summary>Blurs nothing: the output keeps the input's pixels.</summary>
@@ -199,6 +213,8 @@ namespace Android.Renderscripts
         public static ScriptIntrinsicBlur Create(RenderScript rs, Element e) => new ScriptIntrinsicBlur();
 
         public void SetRadius(float radius) { }
+
+        public void Destroy() { }
 
         public void SetInput(Allocation ain) => input = ain;
 

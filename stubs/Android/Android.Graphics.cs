@@ -10,7 +10,7 @@ namespace Android.Graphics
 {
     public struct Color : IEquatable<Color>
     {
-        private readonly int argb;
+        private int argb;
 
         public Color(int argb) { this.argb = argb; }
 
@@ -21,13 +21,29 @@ namespace Android.Graphics
             argb = ((a & 0xFF) << 24) | ((r & 0xFF) << 16) | ((g & 0xFF) << 8) | (b & 0xFF);
         }
 
-        public byte A => (byte)((argb >> 24) & 0xFF);
+        public byte A
+        {
+            get => (byte)((argb >> 24) & 0xFF);
+            set => argb = (argb & 0x00FFFFFF) | (value << 24);
+        }
 
-        public byte R => (byte)((argb >> 16) & 0xFF);
+        public byte R
+        {
+            get => (byte)((argb >> 16) & 0xFF);
+            set => argb = (int)((argb & 0xFF00FFFF) | (uint)(value << 16));
+        }
 
-        public byte G => (byte)((argb >> 8) & 0xFF);
+        public byte G
+        {
+            get => (byte)((argb >> 8) & 0xFF);
+            set => argb = (int)((argb & 0xFFFF00FF) | (uint)(value << 8));
+        }
 
-        public byte B => (byte)(argb & 0xFF);
+        public byte B
+        {
+            get => (byte)(argb & 0xFF);
+            set => argb = (int)((argb & 0xFFFFFF00) | value);
+        }
 
         public int ToArgb() => argb;
 
@@ -128,6 +144,13 @@ namespace Android.Graphics
 
         public static Bitmap CreateBitmap(Bitmap source) => new Bitmap(source.Width, source.Height, source.BitmapConfig);
 
+        /// <summary>The part (x, y, width, height) of the source, turned by the matrix.</summary>
+        public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter)
+        {
+            var turned = m != null && Math.Abs(m.Rotation % 180) == 90;
+            return new Bitmap(turned ? height : width, turned ? width : height, source?.BitmapConfig ?? Config.Argb8888);
+        }
+
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) =>
             new Bitmap(dstWidth, dstHeight, src?.BitmapConfig ?? Config.Argb8888);
 
@@ -143,6 +166,7 @@ namespace Android.Graphics
 
             public static Config Argb8888 { get; } = new Config(nameof(Argb8888));
             public static Config Rgb565 { get; } = new Config(nameof(Rgb565));
+            public static Config Argb4444 { get; } = new Config(nameof(Argb4444));
 
             public override string ToString() => name;
         }
@@ -213,6 +237,18 @@ namespace Android.Graphics
         private static int ReadBigEndian(byte[] b, int o) => (b[o] << 24) | (b[o + 1] << 16) | (b[o + 2] << 8) | b[o + 3];
     }
 
+    /// <summary>Keeps the rotation applied to it.</summary>
+    public class Matrix : Java.Lang.Object
+    {
+        public float Rotation { get; private set; }
+
+        public bool PostRotate(float degrees)
+        {
+            Rotation = (Rotation + degrees) % 360;
+            return true;
+        }
+    }
+
     public class Canvas : Java.Lang.Object
     {
         public Canvas() { }
@@ -238,6 +274,21 @@ namespace Android.Graphics
         public void DrawText(string text, float x, float y, Paint paint) { }
 
         public void DrawColor(Color color) { }
+
+        public void DrawARGB(int a, int r, int g, int b) { }
+
+        public void DrawRect(float left, float top, float right, float bottom, Paint paint) { }
+
+        private int saveCount;
+
+        public int Save() => ++saveCount;
+
+        public void Restore()
+        {
+            if (saveCount > 0) saveCount--;
+        }
+
+        public void Rotate(float degrees, float px, float py) { }
     }
 
     public class Paint : Java.Lang.Object
@@ -262,6 +313,14 @@ namespace Android.Graphics
 
         public void SetStyle(Style style) => CurrentStyle = style;
 
+        public PorterDuffXfermode Xfermode { get; private set; }
+
+        public PorterDuffXfermode SetXfermode(PorterDuffXfermode xfermode)
+        {
+            Xfermode = xfermode;
+            return xfermode;
+        }
+
         public Style CurrentStyle { get; private set; }
 
         public sealed class Style : Java.Lang.Object
@@ -282,6 +341,15 @@ namespace Android.Graphics
     public enum PaintFlags
     {
         AntiAlias = 1,
+        UnderlineText = 8,
+        FakeBoldText = 32,
+    }
+
+    public class PorterDuffXfermode : Java.Lang.Object
+    {
+        public PorterDuffXfermode(PorterDuff.Mode mode) { Mode = mode; }
+
+        public PorterDuff.Mode Mode { get; }
     }
 
     public enum TypefaceStyle
@@ -306,15 +374,10 @@ namespace Android.Graphics
 
         public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
 
-        public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
-
-        public static Typeface DefaultBold { get; } = new Typeface("sans-serif", TypefaceStyle.Bold);
-
         public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName, style);
 
         public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family, style);
 
-        public static Typeface CreateFromAsset(AssetManager mgr, string path) => new Typeface(path, TypefaceStyle.Normal);
     }
 
     public class Rect : Java.Lang.Object
@@ -346,6 +409,8 @@ namespace Android.Graphics
     {
         public RectF() { }
 
+        public RectF(Rect r) : this(r.Left, r.Top, r.Right, r.Bottom) { }
+
         public RectF(float left, float top, float right, float bottom)
         {
             Left = left;
@@ -370,7 +435,7 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
-    public class Drawable : Java.Lang.Object
+    public abstract class Drawable : Java.Lang.Object
     {
         public ColorFilter ColorFilter { get; private set; }
 
@@ -386,25 +451,31 @@ namespace Android.Graphics.Drawables
 
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
 
-        public void ClearColorFilter() => ColorFilter = null;
-
         public ColorStateList TintList { get; private set; }
 
         public void SetTint(int tintColor) => TintList = ColorStateList.ValueOf(new Color(tintColor));
 
         public void SetTintList(ColorStateList tint) => TintList = tint;
 
-        public void SetBounds(int left, int top, int right, int bottom) => Bounds = new Rect(left, top, right, bottom);
+        public virtual void SetBounds(int left, int top, int right, int bottom) => Bounds = new Rect(left, top, right, bottom);
 
-        public virtual void Draw(Canvas canvas) { }
+        public abstract void Draw(Canvas canvas);
+
+        public abstract int Opacity { get; }
 
         public virtual Drawable Mutate() => this;
+
+        public void InvalidateSelf() { }
 
         public virtual void SetAlpha(int alpha) => Alpha = alpha;
     }
 
     public class ColorDrawable : Drawable
     {
+        public override void Draw(Canvas canvas) { }
+
+        public override int Opacity => Color.A == 255 ? -1 : Color.A == 0 ? -2 : -3;
+
         public ColorDrawable() { }
 
         public ColorDrawable(Color color) { Color = color; }
@@ -414,6 +485,10 @@ namespace Android.Graphics.Drawables
 
     public class GradientDrawable : Drawable
     {
+        public override void Draw(Canvas canvas) { }
+
+        public override int Opacity => -3;
+
         public Color Color { get; private set; }
 
         public ColorStateList ColorList { get; private set; }
@@ -453,9 +528,25 @@ namespace Android.Graphics.Drawables
         Ring = 3,
     }
 
+    /// <summary>A drawable resource: keeps its id.</summary>
+    public class ResourceDrawable : Drawable
+    {
+        public ResourceDrawable(int resourceId) { ResourceId = resourceId; }
+
+        public int ResourceId { get; }
+
+        public override void Draw(Canvas canvas) { }
+
+        public override int Opacity => -3;
+    }
+
     public class BitmapDrawable : Drawable
     {
         public BitmapDrawable(Resources res, Bitmap bitmap) { Bitmap = bitmap; }
+
+        public override void Draw(Canvas canvas) { }
+
+        public override int Opacity => -3;
 
         public Bitmap Bitmap { get; }
     }

@@ -1,6 +1,5 @@
 // Stand-in for Android.OS (Android SDK): Bundle is a string-keyed property bag, Build reports a fixed
-// SDK level, Environment maps the public storage folders to folders under a settable root on disk,
-// and Handler/Looper run posted work at once on the caller's thread.
+// SDK level, and Environment maps the public storage folders to folders under a settable root on disk.
 using System;
 using System.Collections.Generic;
 
@@ -24,8 +23,6 @@ namespace Android.OS
             foreach (var pair in other.values) values[pair.Key] = pair.Value;
         }
 
-        public ICollection<string> KeySet() => values.Keys;
-
         public bool ContainsKey(string key) => values.ContainsKey(key);
 
         public void Remove(string key) => values.Remove(key);
@@ -36,21 +33,12 @@ namespace Android.OS
 
         public string GetString(string key, string defaultValue) => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 
-        public void PutInt(string key, int value) => values[key] = value;
-
-        public int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-
         public void PutBoolean(string key, bool value) => values[key] = value;
 
         public bool GetBoolean(string key, bool defaultValue = false) => values.TryGetValue(key, out var v) && v is bool b ? b : defaultValue;
 
-        public void PutLong(string key, long value) => values[key] = value;
+        public void PutParcelable(string key, IParcelable value) => values[key] = value;
 
-        public long GetLong(string key, long defaultValue = 0) => values.TryGetValue(key, out var v) && v is long l ? l : defaultValue;
-
-        public void PutBundle(string key, Bundle value) => values[key] = value;
-
-        public Bundle GetBundle(string key) => values.TryGetValue(key, out var v) ? v as Bundle : null;
     }
 
     public enum BuildVersionCodes
@@ -66,7 +54,6 @@ namespace Android.OS
 
     public static class Build
     {
-        public static string Manufacturer { get; set; } = "host";
 
         public static string Model { get; set; } = "host";
 
@@ -82,8 +69,6 @@ namespace Android.OS
     public static class Environment
     {
         public const string DirectoryPictures = "Pictures";
-        public const string DirectoryDownloads = "Download";
-        public const string DirectoryDcim = "DCIM";
 
         /// <summary>Folder standing for the device's shared storage; settable by the host. By default a
         /// "sdcard" folder in the user's Personal folder.</summary>
@@ -92,8 +77,6 @@ namespace Android.OS
         internal static string Root => ExternalStorageRoot ?? System.IO.Path.Combine(
             System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "sdcard");
 
-        public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(Root);
-
         /// <summary>The folder of the given type under the shared storage root (an absolute path is kept as it is).</summary>
         public static Java.IO.File GetExternalStoragePublicDirectory(string type) =>
             new Java.IO.File(System.IO.Path.Combine(Root, type ?? string.Empty));
@@ -101,9 +84,8 @@ namespace Android.OS
 
     public sealed class StrictMode
     {
-        public static VmPolicy CurrentVmPolicy { get; private set; }
 
-        public static void SetVmPolicy(VmPolicy policy) => CurrentVmPolicy = policy;
+        public static void SetVmPolicy(VmPolicy policy) { }
 
         public sealed class VmPolicy : Java.Lang.Object
         {
@@ -116,30 +98,4 @@ namespace Android.OS
         }
     }
 
-    public class Looper : Java.Lang.Object
-    {
-        public static Looper MainLooper { get; } = new Looper();
-
-        public static Looper MyLooper() => MainLooper;
-    }
-
-    /// <summary>Runs posted work at once on the calling thread (the stand-in has one UI thread: the caller's).</summary>
-    public class Handler : Java.Lang.Object
-    {
-        public Handler() { }
-
-        public Handler(Looper looper) { }
-
-        public bool Post(Action action)
-        {
-            action?.Invoke();
-            return true;
-        }
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            action?.Invoke();
-            return true;
-        }
-    }
 }

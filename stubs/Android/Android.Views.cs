@@ -20,12 +20,12 @@ namespace Android.Views
     {
         private readonly Dictionary<int, View> views = new Dictionary<int, View>();
 
-        public T Get<T>(int id, Context context, Func<int, View> existing = null) where T : View
+        public View Known(int id) => views.TryGetValue(id, out var known) ? known : null;
+
+        public T Get<T>(int id, Context context) where T : View
         {
             if (views.TryGetValue(id, out var known) && known is T same)
                 return same;
-            if (existing?.Invoke(id) is T found)
-                return found;
             var created = ViewFactory.Create<T>(context);
             if (created == null)
                 return null;
@@ -34,12 +34,6 @@ namespace Android.Views
             return created;
         }
 
-        public View Get(int id, Context context, Func<int, View> existing = null)
-        {
-            if (views.TryGetValue(id, out var known))
-                return known;
-            return Get<View>(id, context, existing);
-        }
     }
 
     internal static class ViewFactory
@@ -253,6 +247,12 @@ namespace Android.Views
 
         public virtual float Rotation { get; set; }
 
+        public virtual float ScaleX { get; set; } = 1f;
+
+        public virtual float ScaleY { get; set; } = 1f;
+
+        public int Top { get; set; }
+
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
 
         public virtual Drawable Background { get; set; }
@@ -260,6 +260,8 @@ namespace Android.Views
         public virtual ColorStateList BackgroundTintList { get; set; }
 
         public virtual TextAlignment TextAlignment { get; set; }
+
+        public virtual string ContentDescription { get; set; }
 
         public bool IsFocused { get; private set; }
 
@@ -309,22 +311,42 @@ namespace Android.Views
 
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
-        public event EventHandler<KeyEventArgs> KeyPress;
-
         public event EventHandler<ScrollChangeEventArgs> ScrollChange;
-
-        public event EventHandler<LayoutChangeEventArgs> LayoutChange;
 
         public static int GenerateViewId() => ++nextGeneratedId;
 
+        /// <summary>The view with this id if it is of the asked type; else one of that type, created
+        /// on first ask (a view group takes it in as a child) and handed out again after.</summary>
         public virtual T FindViewById<T>(int id) where T : View
         {
-            if (Id == id && id != 0 && this is T self)
-                return self;
-            return lookup.Get<T>(id, Context, FindInTree);
+            var found = FindInTree(id);
+            if (found is T same)
+                return same;
+            if (this is ViewGroup group)
+            {
+                var created = ViewFactory.Create<T>(Context);
+                if (created == null)
+                    return null;
+                created.Id = id;
+                if (found?.Parent is ViewGroup parent) parent.RemoveView(found);
+                group.AddView(created);
+                return created;
+            }
+            return lookup.Get<T>(id, Context);
         }
 
-        public View FindViewById(int id) => FindViewById<View>(id);
+        /// <summary>The view with this id; when none exists yet, one of the class the app's layouts give
+        /// it (LayoutInflater.LayoutViewTypes), else a plain view group.</summary>
+        public View FindViewById(int id)
+        {
+            var found = FindInTree(id) ?? (this is ViewGroup ? null : lookup.Known(id));
+            if (found != null) return found;
+            var type = LayoutInflater.LayoutViewTypes.TryGetValue(id, out var known) ? known : typeof(FrameLayoutView);
+            return (View)GenericFindViewById.MakeGenericMethod(type).Invoke(this, new object[] { id });
+        }
+
+        private static readonly System.Reflection.MethodInfo GenericFindViewById =
+            typeof(View).GetMethods().First(m => m.Name == nameof(FindViewById) && m.IsGenericMethodDefinition);
 
         internal virtual View FindInTree(int id) => Id == id && id != 0 ? this : null;
 
@@ -350,9 +372,19 @@ namespace Android.Views
 
         public void SetMinimumWidth(int minWidth) => MinimumWidth = minWidth;
 
-        public virtual void SetOnClickListener(IOnClickListener listener) => onClickListener = listener;
+        public bool HasOnClickListeners => Click != null;
 
-        private IOnClickListener onClickListener;
+        /// <summary>The visible part of the window: all of the root view, as no keyboard covers it.</summary>
+        public void GetWindowVisibleDisplayFrame(Rect outRect)
+        {
+            var root = RootView;
+            outRect.Left = 0;
+            outRect.Top = 0;
+            outRect.Right = root.Width;
+            outRect.Bottom = root.Height;
+        }
+
+        public virtual void Draw(Canvas canvas) => OnDraw(canvas);
 
         public void SetOnTouchListener(IOnTouchListener listener) => onTouchListener = listener;
 
@@ -375,7 +407,6 @@ namespace Android.Views
         public virtual bool PerformClick()
         {
             if (!Enabled) return false;
-            onClickListener?.OnClick(this);
             Click?.Invoke(this, EventArgs.Empty);
             return true;
         }
@@ -403,12 +434,6 @@ namespace Android.Views
 
         public virtual bool OnTouchEvent(MotionEvent e) => false;
 
-        public bool Post(Action action)
-        {
-            action?.Invoke();
-            return true;
-        }
-
         public bool PostDelayed(Action action, long delayMillis)
         {
             action?.Invoke();
@@ -434,19 +459,49 @@ namespace Android.Views
 
         protected virtual void OnDraw(Canvas canvas) { }
 
-        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh) { }
-
-        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
-
         protected virtual void OnAttachedToWindow() { }
 
         protected virtual void OnDetachedFromWindow() { }
 
+        public bool IsAttachedToWindow { get; private set; }
+
+        public event EventHandler<ViewAttachedToWindowEventArgs> ViewAttachedToWindow;
+
+        public event EventHandler<ViewDetachedFromWindowEventArgs> ViewDetachedFromWindow;
+
+        internal virtual void DispatchAttachedToWindow()
+        {
+            if (IsAttachedToWindow) return;
+            IsAttachedToWindow = true;
+            OnAttachedToWindow();
+            ViewAttachedToWindow?.Invoke(this, new ViewAttachedToWindowEventArgs(this));
+        }
+
+        internal virtual void DispatchDetachedFromWindow()
+        {
+            if (!IsAttachedToWindow) return;
+            IsAttachedToWindow = false;
+            OnDetachedFromWindow();
+            ViewDetachedFromWindow?.Invoke(this, new ViewDetachedFromWindowEventArgs(this));
+        }
+
+        public class ViewAttachedToWindowEventArgs : EventArgs
+        {
+            public ViewAttachedToWindowEventArgs(View attachedView) { AttachedView = attachedView; }
+
+            public View AttachedView { get; }
+        }
+
+        public class ViewDetachedFromWindowEventArgs : EventArgs
+        {
+            public ViewDetachedFromWindowEventArgs(View detachedView) { DetachedView = detachedView; }
+
+            public View DetachedView { get; }
+        }
+
         public virtual IList<View> GetFocusables(FocusSearchDirection direction) => new List<View> { this };
 
         public void StartAnimation(Animations.Animation animation) => animation?.Start();
-
-        public void ClearAnimation() { }
 
         public class MeasureSpec
         {
@@ -457,11 +512,6 @@ namespace Android.Views
             public static int GetSize(int measureSpec) => measureSpec & ~ModeMask;
 
             public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & ModeMask);
-        }
-
-        public interface IOnClickListener : IJavaObject
-        {
-            void OnClick(View v);
         }
 
         public interface IOnTouchListener : IJavaObject
@@ -496,22 +546,6 @@ namespace Android.Views
             public bool HasFocus { get; }
         }
 
-        public class KeyEventArgs : EventArgs
-        {
-            public KeyEventArgs(bool handled, Keycode keyCode, KeyEvent e)
-            {
-                Handled = handled;
-                KeyCode = keyCode;
-                Event = e;
-            }
-
-            public bool Handled { get; set; }
-
-            public Keycode KeyCode { get; }
-
-            public KeyEvent Event { get; }
-        }
-
         public class ScrollChangeEventArgs : EventArgs
         {
             public ScrollChangeEventArgs(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY)
@@ -534,7 +568,6 @@ namespace Android.Views
             public int OldScrollY { get; }
         }
 
-        public class LayoutChangeEventArgs : EventArgs { }
     }
 
     public enum Keycode
@@ -571,6 +604,7 @@ namespace Android.Views
             if (child.Parent is ViewGroup old) old.RemoveView(child);
             if (index < 0 || index > children.Count) children.Add(child); else children.Insert(index, child);
             child.Parent = this;
+            if (IsAttachedToWindow) child.DispatchAttachedToWindow();
         }
 
         public virtual void AddView(View child, LayoutParams layoutParams)
@@ -587,13 +621,26 @@ namespace Android.Views
 
         public virtual void RemoveView(View child)
         {
-            if (child != null && children.Remove(child)) child.Parent = null;
+            if (child == null || !children.Remove(child)) return;
+            child.Parent = null;
+            child.DispatchDetachedFromWindow();
         }
 
         public virtual void RemoveAllViews()
         {
-            foreach (var child in children) child.Parent = null;
-            children.Clear();
+            foreach (var child in children.ToArray()) RemoveView(child);
+        }
+
+        internal override void DispatchAttachedToWindow()
+        {
+            base.DispatchAttachedToWindow();
+            foreach (var child in children.ToArray()) child.DispatchAttachedToWindow();
+        }
+
+        internal override void DispatchDetachedFromWindow()
+        {
+            foreach (var child in children.ToArray()) child.DispatchDetachedFromWindow();
+            base.DispatchDetachedFromWindow();
         }
 
         internal override View FindInTree(int id)
@@ -671,6 +718,10 @@ namespace Android.Views
         }
 
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
+
+        /// <summary>The view class each view id has in the app's layouts, for FindViewById(id) without a
+        /// type. The host may fill it; an id not listed gives a plain view group.</summary>
+        public static IDictionary<int, Type> LayoutViewTypes { get; } = new Dictionary<int, Type>();
     }
 
     public interface IMenu
@@ -680,6 +731,8 @@ namespace Android.Views
         IMenuItem Add(int groupId, int itemId, int order, string title);
 
         void Clear();
+
+        void RemoveItem(int id);
 
         int Size();
 
@@ -697,9 +750,11 @@ namespace Android.Views
     {
         int ItemId { get; }
 
-        string TitleFormatted { get; }
+        Java.Lang.ICharSequence TitleFormatted { get; }
 
         IMenuItem SetTitle(string title);
+
+        IMenuItem SetTitle(Java.Lang.ICharSequence title);
 
         IMenuItem SetVisible(bool visible);
 
@@ -768,6 +823,8 @@ namespace Android.Views
 
         public void Clear() => items.Clear();
 
+        public void RemoveItem(int id) => items.RemoveAll(i => i.ItemId == id);
+
         public int Size() => items.Count;
 
         public IMenuItem GetItem(int index) => items[index];
@@ -780,12 +837,12 @@ namespace Android.Views
         public MenuItem(int itemId, string title)
         {
             ItemId = itemId;
-            TitleFormatted = title;
+            TitleFormatted = title == null ? null : new Java.Lang.String(title);
         }
 
         public int ItemId { get; }
 
-        public string TitleFormatted { get; private set; }
+        public Java.Lang.ICharSequence TitleFormatted { get; private set; }
 
         public bool IsVisible { get; private set; } = true;
 
@@ -801,7 +858,9 @@ namespace Android.Views
 
         public bool IsActionViewExpanded { get; private set; }
 
-        public IMenuItem SetTitle(string title) { TitleFormatted = title; return this; }
+        public IMenuItem SetTitle(string title) { TitleFormatted = title == null ? null : new Java.Lang.String(title); return this; }
+
+        public IMenuItem SetTitle(Java.Lang.ICharSequence title) { TitleFormatted = title; return this; }
 
         public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
 

@@ -106,8 +106,6 @@ namespace Android.Widget
 
         public InputTypes InputType { get; set; }
 
-        public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
-
         public int MaxLines { get; private set; }
 
         public IKeyListener KeyListener { get; set; }
@@ -121,6 +119,29 @@ namespace Android.Widget
         public event EventHandler<EditorActionEventArgs> EditorAction;
 
         public void SetText(string value, BufferType type) => Text = value;
+
+        public PaintFlags PaintFlags { get; set; }
+
+        public TextUtils.TruncateAt Ellipsize { get; set; }
+
+        private readonly Drawable[] compoundDrawables = new Drawable[4];
+
+        /// <summary>The start, top, end and bottom drawables (null where none is set).</summary>
+        public Drawable[] GetCompoundDrawables() => (Drawable[])compoundDrawables.Clone();
+
+        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom)
+        {
+            compoundDrawables[0] = left;
+            compoundDrawables[1] = top;
+            compoundDrawables[2] = right;
+            compoundDrawables[3] = bottom;
+        }
+
+        public IInputFilter[] GetFilters() => filters;
+
+        private IInputFilter[] filters = new IInputFilter[0];
+
+        public void SetFilters(IInputFilter[] filters) => this.filters = filters ?? new IInputFilter[0];
 
         public void SetTextColor(Color color) => CurrentTextColor = color;
 
@@ -166,6 +187,17 @@ namespace Android.Widget
         }
     }
 
+    public class CheckedTextView : TextView
+    {
+        public CheckedTextView(Context context) : base(context) { }
+
+        public CheckedTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        public bool Checked { get; set; }
+
+        public void Toggle() => Checked = !Checked;
+    }
+
     public class EditText : TextView
     {
         public EditText(Context context) : base(context) { }
@@ -189,6 +221,8 @@ namespace Android.Widget
         }
 
         public void SelectAll() => SetSelection(0, Text.Length);
+
+        public bool ShowSoftInputOnFocus { get; set; } = true;
     }
 
     public class AutoCompleteTextView : EditText
@@ -353,11 +387,20 @@ namespace Android.Widget
             ImageBitmap = null;
         }
 
+        public Android.Net.Uri ImageUri { get; private set; }
+
+        public void SetImageURI(Android.Net.Uri uri)
+        {
+            ImageUri = uri;
+            ImageResource = 0;
+            ImageBitmap = null;
+            Drawable = null;
+        }
+
         public void SetColorFilter(Color color) => ColorFilter = new PorterDuffColorFilter(color, PorterDuff.Mode.SrcAtop);
 
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
 
-        public void ClearColorFilter() => ColorFilter = null;
     }
 
     public class ImageButton : ImageView
@@ -459,6 +502,86 @@ namespace Android.Widget
             public LayoutParams(int width, int height) : base(width, height) { }
 
             public GravityFlags Gravity { get; set; }
+        }
+    }
+
+    /// <summary>Tabs over content views: the current tab's content is visible, the others gone.</summary>
+    public class TabHost : FrameLayout
+    {
+        private readonly List<TabSpec> tabs = new List<TabSpec>();
+        private int currentTab = -1;
+
+        public TabHost(Context context) : base(context) { }
+
+        public TabHost(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        public bool IsSetUp { get; private set; }
+
+        public int TabCount => tabs.Count;
+
+        public void Setup() => IsSetUp = true;
+
+        public TabSpec NewTabSpec(string tag) => new TabSpec(tag);
+
+        public void AddTab(TabSpec tabSpec)
+        {
+            if (!IsSetUp) throw new Java.Lang.IllegalStateException("Did you forget to call 'public void setup()'?");
+            tabs.Add(tabSpec);
+            if (currentTab < 0) CurrentTab = 0; else ShowCurrent();
+        }
+
+        /// <summary>Changing the tab shows its content and raises TabChanged.</summary>
+        public int CurrentTab
+        {
+            get => currentTab;
+            set
+            {
+                if (value < 0 || value >= tabs.Count || value == currentTab) return;
+                currentTab = value;
+                ShowCurrent();
+                TabChanged?.Invoke(this, new TabChangeEventArgs(tabs[value].Tag));
+            }
+        }
+
+        public string CurrentTabTag => currentTab >= 0 ? tabs[currentTab].Tag : null;
+
+        public event EventHandler<TabChangeEventArgs> TabChanged;
+
+        private void ShowCurrent()
+        {
+            for (var i = 0; i < tabs.Count; i++)
+                if (tabs[i].ContentId != 0)
+                    FindViewById<View>(tabs[i].ContentId).Visibility = i == currentTab ? ViewStates.Visible : ViewStates.Gone;
+        }
+
+        public class TabSpec : Java.Lang.Object
+        {
+            internal TabSpec(string tag) { Tag = tag; }
+
+            public string Tag { get; }
+
+            public int ContentId { get; private set; }
+
+            public View Indicator { get; private set; }
+
+            public TabSpec SetContent(int viewId)
+            {
+                ContentId = viewId;
+                return this;
+            }
+
+            public TabSpec SetIndicator(View view)
+            {
+                Indicator = view;
+                return this;
+            }
+        }
+
+        public class TabChangeEventArgs : EventArgs
+        {
+            public TabChangeEventArgs(string tabId) { TabId = tabId; }
+
+            public string TabId { get; }
         }
     }
 
@@ -580,13 +703,10 @@ namespace Android.Widget
 
         public abstract View GetView(int position, View convertView, ViewGroup parent);
 
-        public virtual bool HasStableIds => false;
-
         public event EventHandler DataSetChanged;
 
         public virtual void NotifyDataSetChanged() => DataSetChanged?.Invoke(this, EventArgs.Empty);
 
-        public virtual void NotifyDataSetInvalidated() => DataSetChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -648,11 +768,19 @@ namespace Android.Widget
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
 
-        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
-
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
         public virtual int SelectedItemPosition { get; private set; } = -1;
+
+        /// <summary>The position of the row holding the view, or -1.</summary>
+        public virtual int GetPositionForView(View view)
+        {
+            for (var v = view; v != null; v = v.Parent as View)
+                if (v.Parent == this)
+                    for (var i = 0; i < ChildCount; i++)
+                        if (GetChildAt(i) == v) return i;
+            return -1;
+        }
 
         public bool PerformItemClick(View view, int position, long id)
         {
@@ -676,28 +804,6 @@ namespace Android.Widget
                 Position = position;
                 Id = id;
             }
-
-            public AdapterView Parent { get; }
-
-            public View View { get; }
-
-            public int Position { get; }
-
-            public long Id { get; }
-        }
-
-        public class ItemLongClickEventArgs : EventArgs
-        {
-            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
-            {
-                Handled = handled;
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public bool Handled { get; set; }
 
             public AdapterView Parent { get; }
 
@@ -738,8 +844,6 @@ namespace Android.Widget
 
         public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
 
-        public event EventHandler<ScrollEventArgs> Scroll;
-
         /// <summary>The user scrolls the list and lets go.</summary>
         public void ChangeScrollState(ScrollState state) => ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, state));
 
@@ -756,24 +860,6 @@ namespace Android.Widget
             public ScrollState ScrollState { get; }
         }
 
-        public class ScrollEventArgs : EventArgs
-        {
-            public ScrollEventArgs(AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount)
-            {
-                View = view;
-                FirstVisibleItem = firstVisibleItem;
-                VisibleItemCount = visibleItemCount;
-                TotalItemCount = totalItemCount;
-            }
-
-            public AbsListView View { get; }
-
-            public int FirstVisibleItem { get; }
-
-            public int VisibleItemCount { get; }
-
-            public int TotalItemCount { get; }
-        }
     }
 
     public class ListView : AbsListView
@@ -785,6 +871,8 @@ namespace Android.Widget
         protected ListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual IListAdapter Adapter { get; set; }
+
+        public int DividerHeight { get; set; }
     }
 
     public class ExpandableListView : ListView
@@ -806,6 +894,20 @@ namespace Android.Widget
         public event EventHandler<GroupCollapseEventArgs> GroupCollapse;
 
         public event EventHandler<ChildClickEventArgs> ChildClick;
+
+        public int IndicatorStart { get; private set; }
+
+        public int IndicatorEnd { get; private set; }
+
+        public void SetIndicatorBoundsRelative(int start, int end)
+        {
+            IndicatorStart = start;
+            IndicatorEnd = end;
+        }
+
+        public int SelectedGroup { get; private set; } = -1;
+
+        public void SetSelectedGroup(int groupPosition) => SelectedGroup = groupPosition;
 
         public bool IsGroupExpanded(int groupPosition) => expanded.Contains(groupPosition);
 

@@ -25,7 +25,6 @@ namespace AndroidX.AppCompat.App
 
         public virtual bool OnSupportNavigateUp() => false;
 
-        public void InvalidateSupportOptionsMenu() => InvalidateOptionsMenu();
     }
 
     /// <summary>The action bar over a toolbar: its settings go to the toolbar.</summary>
@@ -41,33 +40,19 @@ namespace AndroidX.AppCompat.App
             set => Toolbar.Title = value;
         }
 
-        public bool DisplayHomeAsUpEnabled { get; private set; }
+        private bool displayHomeAsUpEnabled;
 
-        public int HomeAsUpIndicator { get; private set; }
+        private int homeAsUpIndicator;
 
-        public View CustomView { get; private set; }
+        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => displayHomeAsUpEnabled = showHomeAsUp;
 
-        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => DisplayHomeAsUpEnabled = showHomeAsUp;
+        public void SetDefaultDisplayHomeAsUpEnabled(bool enabled) => displayHomeAsUpEnabled = enabled;
 
-        public void SetDefaultDisplayHomeAsUpEnabled(bool enabled) => DisplayHomeAsUpEnabled = enabled;
-
-        public void SetHomeAsUpIndicator(int resId) => HomeAsUpIndicator = resId;
-
-        public void SetCustomView(View view, LayoutParams layoutParams) => CustomView = view;
-
-        public void SetDisplayShowCustomEnabled(bool enabled) { }
-
-        public void SetDisplayShowTitleEnabled(bool enabled) { }
-
-        public void Show() => Toolbar.Visibility = ViewStates.Visible;
-
-        public void Hide() => Toolbar.Visibility = ViewStates.Gone;
+        public void SetHomeAsUpIndicator(int resId) => homeAsUpIndicator = resId;
 
         public class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
-
-            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
 
             public GravityFlags Gravity { get; set; }
         }
@@ -78,7 +63,6 @@ namespace AndroidX.AppCompat.App
     {
         public const int ButtonPositive = -1;
         public const int ButtonNegative = -2;
-        public const int ButtonNeutral = -3;
 
         private readonly Dictionary<int, EventHandler<DialogClickEventArgs>> buttons = new Dictionary<int, EventHandler<DialogClickEventArgs>>();
         private EventHandler<DialogClickEventArgs> itemHandler;
@@ -93,9 +77,10 @@ namespace AndroidX.AppCompat.App
 
         public IReadOnlyList<string> Items { get; private set; }
 
-        public int CheckedItem { get; private set; } = -1;
+        private int checkedItem = -1;
+        private Android.Widget.IListAdapter listAdapter;
 
-        public IDictionary<int, string> ButtonTexts { get; } = new Dictionary<int, string>();
+        private readonly Dictionary<int, string> buttonTexts = new Dictionary<int, string>();
 
         public void SetTitle(string title) => Title = title;
 
@@ -107,6 +92,43 @@ namespace AndroidX.AppCompat.App
             SetContentView(view);
         }
 
+        private readonly Dictionary<int, Android.Widget.Button> buttonViews = new Dictionary<int, Android.Widget.Button>();
+
+        /// <summary>The button view for ButtonPositive etc.; pressing it works like Click(which).</summary>
+        public Android.Widget.Button GetButton(int whichButton)
+        {
+            if (!buttonViews.TryGetValue(whichButton, out var button))
+            {
+                button = new Android.Widget.Button(Context);
+                button.Text = buttonTexts.TryGetValue(whichButton, out var text) ? text : string.Empty;
+                button.Visibility = buttonTexts.ContainsKey(whichButton) ? ViewStates.Visible : ViewStates.Gone;
+                button.Click += (s, e) => Click(whichButton);
+                buttonViews[whichButton] = button;
+            }
+            return button;
+        }
+
+        /// <summary>The list of items (one text row per item once the dialog shows).</summary>
+        public Android.Widget.ListView ListView => listView ??= new Android.Widget.ListView(Context);
+
+        private Android.Widget.ListView listView;
+
+        /// <summary>Fills the list with one row per item (or per adapter position); a tap on a row picks it.</summary>
+        internal override void OnShown()
+        {
+            if (ListView.ChildCount > 0) return;
+            var count = listAdapter?.Count ?? Items?.Count ?? 0;
+            for (var i = 0; i < count; i++)
+            {
+                var index = i;
+                var row = listAdapter != null
+                    ? listAdapter.GetView(i, null, ListView)
+                    : new Android.Widget.TextView(Context) { Text = Items[i] };
+                row.Click += (s, e) => Click(index);
+                ListView.AddView(row);
+            }
+        }
+
         /// <summary>The user presses a button (ButtonPositive, ...) or picks the item at that index.</summary>
         public void Click(int which)
         {
@@ -116,7 +138,7 @@ namespace AndroidX.AppCompat.App
                 Dismiss();
                 return;
             }
-            CheckedItem = which;
+            checkedItem = which;
             itemHandler?.Invoke(this, new DialogClickEventArgs(which));
         }
 
@@ -130,6 +152,7 @@ namespace AndroidX.AppCompat.App
             private View view;
             private bool cancelable = true;
             private string[] items;
+            private Android.Widget.IListAdapter adapter;
             private int checkedItem = -1;
             private EventHandler<DialogClickEventArgs> itemHandler;
 
@@ -159,12 +182,6 @@ namespace AndroidX.AppCompat.App
                 return this;
             }
 
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                buttons[ButtonNeutral] = (text, handler);
-                return this;
-            }
-
             public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)
             {
                 this.items = items;
@@ -172,9 +189,9 @@ namespace AndroidX.AppCompat.App
                 return this;
             }
 
-            public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
+            public Builder SetSingleChoiceItems(Android.Widget.IListAdapter adapter, int checkedItem, EventHandler<DialogClickEventArgs> handler)
             {
-                this.items = items;
+                this.adapter = adapter;
                 this.checkedItem = checkedItem;
                 itemHandler = handler;
                 return this;
@@ -188,12 +205,13 @@ namespace AndroidX.AppCompat.App
                 if (view != null) dialog.SetView(view);
                 dialog.SetCancelable(cancelable);
                 dialog.Items = items;
-                dialog.CheckedItem = checkedItem;
+                dialog.listAdapter = adapter;
+                dialog.checkedItem = checkedItem;
                 dialog.itemHandler = itemHandler;
                 foreach (var pair in buttons)
                 {
                     dialog.buttons[pair.Key] = pair.Value.Handler;
-                    dialog.ButtonTexts[pair.Key] = pair.Value.Text;
+                    dialog.buttonTexts[pair.Key] = pair.Value.Text;
                 }
                 return dialog;
             }
@@ -222,9 +240,7 @@ namespace AndroidX.AppCompat.Widget
 
         public string Subtitle { get; set; }
 
-        public int NavigationIconResource { get; private set; }
-
-        public Drawable NavigationIcon { get; set; }
+        private int navigationIconResource;
 
         public IMenu Menu => menu ??= new Menu(Context);
 
@@ -232,7 +248,39 @@ namespace AndroidX.AppCompat.Widget
 
         public event EventHandler<NavigationClickEventArgs> NavigationClick;
 
-        public void SetNavigationIcon(int resId) => NavigationIconResource = resId;
+        public void SetNavigationIcon(int resId) => navigationIconResource = resId;
+
+        private int titleTextColor;
+
+        public void SetTitleTextColor(int color) => titleTextColor = color;
+
+        public void InflateMenu(int resId)
+        {
+            ((Menu)Menu).MenuResource = resId;
+        }
+
+        public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+
+        /// <summary>The user picks the toolbar menu item with this id.</summary>
+        public bool PerformMenuItemClick(int itemId)
+        {
+            var args = new MenuItemClickEventArgs(true, Menu.FindItem(itemId));
+            MenuItemClick?.Invoke(this, args);
+            return args.Handled;
+        }
+
+        public class MenuItemClickEventArgs : EventArgs
+        {
+            public MenuItemClickEventArgs(bool handled, IMenuItem item)
+            {
+                Handled = handled;
+                Item = item;
+            }
+
+            public bool Handled { get; set; }
+
+            public IMenuItem Item { get; }
+        }
 
         /// <summary>The user presses the navigation (back/close) button.</summary>
         public void PerformNavigationClick() => NavigationClick?.Invoke(this, new NavigationClickEventArgs(this));
@@ -255,13 +303,9 @@ namespace AndroidX.AppCompat.Widget
 
         public string Query { get; private set; } = string.Empty;
 
+        public int MaxWidth { get; set; }
+
         public string QueryHint { get; set; }
-
-        public bool Iconified { get; set; } = true;
-
-        public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
-
-        public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
 
         public void SetOnQueryTextListener(IOnQueryTextListener listener) => queryTextListener = listener;
 
@@ -270,10 +314,7 @@ namespace AndroidX.AppCompat.Widget
         {
             Query = query ?? string.Empty;
             queryTextListener?.OnQueryTextChange(Query);
-            QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(true, Query));
-            if (!submit) return;
-            queryTextListener?.OnQueryTextSubmit(Query);
-            QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(true, Query));
+            if (submit) queryTextListener?.OnQueryTextSubmit(Query);
         }
 
         public interface IOnQueryTextListener : IJavaObject
@@ -283,31 +324,6 @@ namespace AndroidX.AppCompat.Widget
             bool OnQueryTextSubmit(string query);
         }
 
-        public class QueryTextChangeEventArgs : EventArgs
-        {
-            public QueryTextChangeEventArgs(bool handled, string newText)
-            {
-                Handled = handled;
-                NewText = newText;
-            }
-
-            public bool Handled { get; set; }
-
-            public string NewText { get; }
-        }
-
-        public class QueryTextSubmitEventArgs : EventArgs
-        {
-            public QueryTextSubmitEventArgs(bool handled, string query)
-            {
-                Handled = handled;
-                Query = query;
-            }
-
-            public bool Handled { get; set; }
-
-            public string Query { get; }
-        }
     }
 }
 

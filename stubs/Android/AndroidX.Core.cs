@@ -31,6 +31,11 @@ namespace AndroidX.Core.Content
     }
 }
 
+namespace AndroidX.Core.Content.PM
+{
+    internal static class Placeholder { }
+}
+
 namespace AndroidX.Core.Content.Resources
 {
     public static class ResourcesCompat

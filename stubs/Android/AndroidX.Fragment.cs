@@ -47,7 +47,9 @@ namespace AndroidX.Fragment.App
 
         public bool IsResumed { get; private set; }
 
-        public bool HasOptionsMenu { get; private set; }
+        public bool HasOptionsMenu { get; set; }
+
+        public bool RetainInstance { get; set; }
 
         public Android.Content.Res.Resources Resources => (Activity ?? Android.App.Application.Context).Resources;
 
@@ -62,6 +64,10 @@ namespace AndroidX.Fragment.App
         public Fragment ParentFragment => ParentFragmentManager?.Parent;
 
         public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
+
+        public bool MenuVisible { get; private set; } = true;
+
+        public virtual void SetMenuVisibility(bool menuVisible) => MenuVisible = menuVisible;
 
         public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment not attached to an activity.");
 
@@ -137,6 +143,10 @@ namespace AndroidX.Fragment.App
 
     public class DialogFragment : Fragment
     {
+        public const int StyleNormal = 0;
+        public const int StyleNoTitle = 1;
+        public const int StyleNoFrame = 2;
+
         public DialogFragment() { }
 
         protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }

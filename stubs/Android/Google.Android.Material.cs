@@ -133,6 +133,12 @@ namespace Google.Android.Material.Navigation
 
         public event EventHandler<NavigationItemSelectedEventArgs> NavigationItemSelected;
 
+        public int ItemTextAppearance { get; private set; }
+
+        public void SetItemTextAppearance(int resId) => ItemTextAppearance = resId;
+
+        public void InflateMenu(int resId) => ((Menu)Menu).MenuResource = resId;
+
         /// <summary>The user picks the menu item with this id.</summary>
         public bool SelectItem(int itemId)
         {
@@ -231,6 +237,11 @@ namespace Google.Android.Material.TextField
         public string Error { get; set; }
 
         public bool ErrorEnabled { get; set; }
+
+        /// <summary>The text field inside the layout.</summary>
+        public EditText EditText => editText ??= new TextInputEditText(Context);
+
+        private EditText editText;
 
         public bool HintEnabled { get; set; } = true;
     }

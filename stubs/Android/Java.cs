@@ -32,6 +32,9 @@ namespace Java.Lang
 
         public IntPtr Handle => IntPtr.Zero;
 
+        /// <summary>The object's class, over its .NET type.</summary>
+        public Class Class => new Class(GetType());
+
         public object Value => value;
 
         public static Object From(object value) => value == null ? null : value as Object ?? new Object(value);
@@ -80,6 +83,31 @@ namespace Java.Lang
         public override int GetHashCode() => text.GetHashCode();
     }
 
+    public sealed class Class : Object
+    {
+        internal Class(Type type) { Type = type; }
+
+        internal Type Type { get; }
+
+        public string Name => Type.FullName;
+
+        /// <summary>The field of that name declared by the class (of any visibility).</summary>
+        public Java.Lang.Reflect.Field GetDeclaredField(string name)
+        {
+            var field = Type.GetField(name ?? string.Empty,
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static
+                | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic
+                | System.Reflection.BindingFlags.DeclaredOnly);
+            if (field == null) throw new NoSuchFieldException(name);
+            return new Java.Lang.Reflect.Field(field);
+        }
+    }
+
+    public class NoSuchFieldException : Exception
+    {
+        public NoSuchFieldException(string message) : base(message) { }
+    }
+
     public class Throwable : System.Exception
     {
         public Throwable() { }
@@ -117,7 +145,16 @@ namespace Java.Lang
 
 namespace Java.Lang.Reflect
 {
-    internal static class Placeholder { }
+    public sealed class Field : Java.Lang.Object
+    {
+        private readonly System.Reflection.FieldInfo field;
+
+        internal Field(System.Reflection.FieldInfo field) { this.field = field; }
+
+        public bool Accessible { get; set; }
+
+        public void SetBoolean(Java.Lang.Object obj, bool z) => field.SetValue(field.IsStatic ? null : obj, z);
+    }
 }
 
 namespace Java.Util
@@ -156,6 +193,12 @@ namespace Java.Util
                 var parts = culture.Name.Split('-');
                 return new Locale(parts[0], parts.Length > 1 ? parts[parts.Length - 1] : string.Empty);
             }
+        }
+
+        public static Locale ForLanguageTag(string languageTag)
+        {
+            var parts = (languageTag ?? string.Empty).Split('-');
+            return new Locale(parts[0], parts.Length > 1 ? parts[parts.Length - 1] : string.Empty);
         }
 
         public string ToLanguageTag() => string.IsNullOrEmpty(Country) ? Language : Language + "-" + Country;

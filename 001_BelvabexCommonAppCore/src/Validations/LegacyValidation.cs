@@ -194,7 +194,12 @@ namespace Belvabex.Common.App.Core.Validations
             var member = body as MemberExpression;
             while (member != null)
             {
-                names.Insert(0, member.Member.Name);
+                // The compiler's copy of this in a closure ("<>4__this") is not part of the path.
+                if (!member.Member.Name.StartsWith("<"))
+                {
+                    names.Insert(0, member.Member.Name);
+                }
+
                 if (member.Expression is MemberExpression parent)
                 {
                     member = parent;
@@ -205,8 +210,8 @@ namespace Belvabex.Common.App.Core.Validations
                 }
             }
 
-            // A captured variable is a field of the compiler's closure; its own name is the one
-            // to use, which the loop above already gives. Anything else keeps its text.
+            // A captured local variable is a field of the compiler's closure and keeps its own
+            // name as the first part. Anything other than a member chain keeps its text.
             return names.Count > 0 ? string.Join(".", names) : body.ToString();
         }
 

@@ -106,7 +106,7 @@ namespace Belvabex.Common.App.Core.ViewModels
                 IsFleetPolicyRequired = true;
                 // Standards load only after the vehicle exists and the fleet is known, since they
                 // are applied to this vehicle.
-                await LoadVehicleStandards(Vehicle, isCopyVehicle: false);
+                await LoadVehicleStandards(Vehicle, isCopy: false);
             }
             else
             {
@@ -136,7 +136,7 @@ namespace Belvabex.Common.App.Core.ViewModels
             await SetExistingVehicleLayout(vehicleToCopy);
             AssignExistingTireSizes();
 
-            await SetExistingMaintenancePolicy(vehicleToCopy, isCopyVehicle: true);
+            await SetExistingMaintenancePolicy(vehicleToCopy, asCopy: true);
         }
 
         protected async Task InitializeForDepot(int depotId)

@@ -1113,13 +1113,8 @@ namespace Belvabex.Common.App.Core.ViewModels
                             ResourceLoader.GetString("Search"),
                             null,
                             ResourceLoader.GetString("Search"),
-                            shouldShowSearchBar: false,
-                            shouldAllowMultipleSelections: false,
-                            shouldAllowGoingBack: false,
                             shouldShowHeaderActionButton: true,
-                            navigationResultHandler: null,
-                            headerActionButtonSelectedHandler: null,
-                            validateItemSelected: async () =>
+                            canReturnHeaderButton: async () =>
                             {
                                 // Choosing a policy needs a network connection; offline the choice
                                 // is refused with a message.
@@ -1262,12 +1257,7 @@ namespace Belvabex.Common.App.Core.ViewModels
                             ResourceLoader.GetString("Search"),
                             null,
                             ResourceLoader.GetString("Search"),
-                            shouldShowSearchBar: false,
-                            shouldAllowMultipleSelections: false,
-                            shouldAllowGoingBack: false,
-                            shouldShowHeaderActionButton: true,
-                            navigationResultHandler: null,
-                            headerActionButtonSelectedHandler: null);
+                            shouldShowHeaderActionButton: true);
 
             var selectedItem = await navigationService.Navigate<SingleSelectionViewModel, Selection.BaseSelectionArgs, Selection.BaseSelectionResult>(navArgs);
 

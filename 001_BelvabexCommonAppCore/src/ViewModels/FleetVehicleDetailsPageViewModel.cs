@@ -998,9 +998,7 @@ namespace Belvabex.Common.App.Core.ViewModels
                 selectableSizes,
                 currentSelection,
                 resourceLoader.GetString("SelectTireSize"),
-                searchHintText: resourceLoader.GetString("SearchTireSize"),
-                supportsSearch: true,
-                hideHeading: true);
+                searchPlaceholder: resourceLoader.GetString("SearchTireSize"));
 
             var selectedTireSize = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 

@@ -19,13 +19,13 @@ namespace Belvabex.ToolboxTouch.App.Core.Converters
             {
                 switch (value.Value)
                 {
-                    case PressureUnit.PSI:
+                    case PressureUnit.Psi:
                         result = "psi";
                         break;
                     case PressureUnit.Bar:
                         result = "bar";
                         break;
-                    case PressureUnit.KPA:
+                    case PressureUnit.Kpa:
                         result = "kPa";
                         break;
                 }

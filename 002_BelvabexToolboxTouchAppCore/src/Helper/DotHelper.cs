@@ -20,7 +20,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Helper
         /// <summary>
         /// If the DotString is valid, the week and year are returned as ints. If DotString is not valid, an error string is returned.
         /// </summary>
-        public (int? WeekDisplayString, int? YearDisplayString, string DotError) ParseDotStringAsDateParts(string dotString, bool IsRequired)
+        public (int? WeekPart, int? YearPart, string ErrorMessage) ParseDotStringAsDateParts(string dotString, bool IsRequired)
         {
             string weekDotString = null, yearDotString = null;
             if (!string.IsNullOrEmpty(dotString))

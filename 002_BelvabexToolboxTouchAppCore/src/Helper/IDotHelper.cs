@@ -5,7 +5,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Helper
     /// </summary>
     public interface IDotHelper
     {
-        (int? DotWeek, int? DotYear, string FourDigitDotAge) ParseDotStringAsDateParts(string dotString, bool IsRequired);
+        (int? WeekPart, int? YearPart, string ErrorMessage) ParseDotStringAsDateParts(string dotString, bool IsRequired);
         /// <summary>
         /// The required flags let an empty DOT pass when that DOT is optional.
         /// </summary>

@@ -30,7 +30,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods
         /// AxleCode. Returns null if nothing matches, and there is no fallback to a default
         /// standard despite the name.
         /// </summary>
-        internal static IVehicleStandard GetAxleSpecificOrDefaultStandard(IEnumerable<IVehicleStandard> standards, int? axleNumber)
+        internal static IVehicleStandard GetAxleSpecificOrDefaultStandard(this IEnumerable<IVehicleStandard> standards, int? axleNumber)
         {
             return standards.FirstOrDefault(s => s.AxleCode == axleNumber?.ToString());
         }

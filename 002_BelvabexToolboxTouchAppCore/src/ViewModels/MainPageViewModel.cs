@@ -21,7 +21,6 @@ using Belvabex.ToolboxTouch.Domain;
 using System.Collections.ObjectModel;
 using Belvabex.ToolboxTouch.App.Core.Models;
 using Belvabex.ToolboxTouch.App.Core.Helper;
-using Belvabex.ToolboxTouch.Domain.Extensions;
 using Belvabex.Common.App.Core.ModelExtensionMethods;
 using Module = Belvabex.ToolboxTouch.App.Core.Models.Module;
 

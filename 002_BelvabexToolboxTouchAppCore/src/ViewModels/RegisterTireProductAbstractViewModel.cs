@@ -5,7 +5,6 @@ using Belvabex.Common.App.Core.Messages;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods;
 using Belvabex.ToolboxTouch.Domain;
-using Belvabex.ToolboxTouch.Domain.Extensions;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;

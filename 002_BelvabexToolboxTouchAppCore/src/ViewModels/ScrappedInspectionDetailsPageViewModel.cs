@@ -18,7 +18,6 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels.Bluetooth;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.Domain.Enums;
-using Belvabex.ToolboxTouch.Domain.Extensions;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Platform;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
@@ -1483,7 +1482,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 SetProperty(ref dotAge, value);
 
-                var (week, year, validationError) = dotHelper.ParseDotStringAsDateParts(DotAge);
+                var (week, year, validationError) = dotHelper.ParseDotStringAsDateParts(DotAge, false);
 
                 CurrentDotWeek = week;
                 CurrentDotYear = year;
@@ -3225,10 +3224,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 menuItems,
                 menuItems.FirstOrDefault(item => item.Id == SelectedCasing?.Id),
                 ResourceLoader.GetString("Casing"),
-                searchTermPlaceholder: ResourceLoader.GetString("SearchForACasing"),
-                displayHeaderAction: SelectedCasing != null,
-                searchAutoFocused: true,
-                headerButtonActionTitle: ResourceLoader.GetString("Clear")).AddSelectableItemFor(
+                searchPlaceholder: ResourceLoader.GetString("SearchForACasing"),
+                shouldShowHeaderActionButton: SelectedCasing != null,
+                headerActionButtonText: ResourceLoader.GetString("Clear")).AddSelectableItemFor(
                 selectableObjectFactory.BuildPlaceholderSelectable("AddNewCasing"));
             var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(selectionArgs);
 
@@ -3292,10 +3290,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 menuItems,
                  menuItems.FirstOrDefault(item => item.Id == SelectedRetread?.Id),
                 ResourceLoader.GetString("Retread"),
-                searchTermPlaceholder: ResourceLoader.GetString("SearchForARetread"),
-                displayHeaderAction: SelectedRetread != null,
-                searchAutoFocused: true,
-                headerButtonActionTitle: ResourceLoader.GetString("Clear")).AddSelectableItemFor(
+                searchPlaceholder: ResourceLoader.GetString("SearchForARetread"),
+                shouldShowHeaderActionButton: SelectedRetread != null,
+                headerActionButtonText: ResourceLoader.GetString("Clear")).AddSelectableItemFor(
                 selectableObjectFactory.BuildPlaceholderSelectable("AddRetreadProduct"));
             var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(selectionArgs);
 

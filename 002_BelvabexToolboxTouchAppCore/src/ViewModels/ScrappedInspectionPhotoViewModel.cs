@@ -330,18 +330,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var arg = BaseMultiSelectionArgs.CreateMultiSelect
                           (items,
                               preSelectedItems,
-                              AssociatedConditionLableText,
-                                             label: null,
-                                             defaultText: string.Empty,
-                                             hasAutoSelectSingleResult: false,
-                                             isCreateEnabled: false,
-                                             isSearchable: false,
-                                             useCondensedLayout: true,
-                                             createText: null,
-                                             createNewViewModelType: null,
-                                             dependsOnValues: null,
-                                             defaultInitialValueToPassToDependantViewModels: null,
-                                             isSearchCanceled: false);
+                              AssociatedConditionLableText);
 
             var result = await navigationService.Navigate<BaseMultiSelectionViewModel, BaseMultiSelectionArgs, BaseMultiSelectionResult>(arg);
 

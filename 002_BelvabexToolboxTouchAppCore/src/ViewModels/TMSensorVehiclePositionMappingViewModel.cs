@@ -1,4 +1,3 @@
-using Belvabex.Common.App.Core.Extensions;
 using Belvabex.Common.App.Core.Messages;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.Common.App.Core.ViewModels.Selection;

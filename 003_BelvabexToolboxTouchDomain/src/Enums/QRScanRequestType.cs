@@ -1,18 +1,20 @@
 namespace Belvabex.ToolboxTouch.Domain.Enums
 {
     /// <summary>
-    /// What a QR or barcode scan was started for; decides how the scanned text is read.
+    /// What a QR or barcode scan was started for; decides how the scanned text is read
+    /// (QRScanResultModel reads a tracked tyre number or a Tirematics sensor id). The screens name
+    /// the tyre and sensor scans in several ways: those names are the same two kinds.
     /// </summary>
     public enum QRScanRequestType
     {
-        TireOnly,
+        ScanTrackedTireNumber,
+        ScanTirematicsSensor,
         TireScan,
         TireTread,
         TreadScan,
-        TrackerTire,
-        CreateTrackedTire,
-        ScanTrackedTireNumber,
-        SensorQrCode,
-        ScanTirematicsSensor
+        TireOnly = ScanTrackedTireNumber,
+        TrackerTire = ScanTrackedTireNumber,
+        CreateTrackedTire = ScanTrackedTireNumber,
+        SensorQrCode = ScanTirematicsSensor
     }
 }

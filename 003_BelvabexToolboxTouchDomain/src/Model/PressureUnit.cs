@@ -14,12 +14,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         Bar = 1,
 
         [Description(ResourceCode = "kPa")]
-        Kpa = 2,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        KPA,
-        KiloPascal,
-        PSI
+        Kpa = 2
     }
 }

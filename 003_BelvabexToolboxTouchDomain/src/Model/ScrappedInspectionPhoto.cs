@@ -29,6 +29,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         public string LastUpdateBy { get; set; }
         public DateTime LastUpdateDateTime { get; set; }
         [Ignore]
-        public List<ScrappedInspectionPhotoCondition> ScrappedInspectionPhotoConditions { get; set; }
+        public IReadOnlyCollection<ScrappedInspectionPhotoCondition> ScrappedInspectionPhotoConditions { get; set; }
     }
 }

@@ -37,6 +37,8 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         public double? StockRtd1 { get; set; }
         public double? StockRtd2 { get; set; }
         public double? LastInspectionAvgRTD { get; set; }
+        public double? ActualMileage { get; set; }
+        public double? ActualHours { get; set; }
         public DateTime? LastTouchDate { get; set; }
         [MaxLength(500)]
         public string ImagePath { get; set; }

@@ -20,7 +20,7 @@ namespace Belvabex.ToolboxTouch.Services.UnitConverter
                 case PressureUnit.Bar:
                     result = pressure.Bars;
                     break;
-                case PressureUnit.KiloPascal:
+                case PressureUnit.Kpa:
                     // Example: 2.5 bar gives 250 kPa.
                     result = pressure.Kilopascals;
                     break;
@@ -43,7 +43,7 @@ namespace Belvabex.ToolboxTouch.Services.UnitConverter
                 case PressureUnit.Bar:
                     result = pressure.Bars;
                     break;
-                case PressureUnit.KiloPascal:
+                case PressureUnit.Kpa:
                     result = pressure.Kilopascals;
                     break;
                 case PressureUnit.Psi:
@@ -64,7 +64,7 @@ namespace Belvabex.ToolboxTouch.Services.UnitConverter
                 case PressureUnit.Bar:
                     result = pressure.Bars;
                     break;
-                case PressureUnit.KiloPascal:
+                case PressureUnit.Kpa:
                     result = pressure.Kilopascals;
                     break;
                 case PressureUnit.Psi:

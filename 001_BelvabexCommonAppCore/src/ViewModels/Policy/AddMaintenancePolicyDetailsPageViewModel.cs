@@ -435,8 +435,8 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
         {
             IEnumerable<Selectable> selectables = fleetVehicleLayouts.Select(f => new Selectable { DisplayText = f.VehicleLayout.Chassis, Id = f.VehicleLayout.Id, ImagePlaceholder = f.VehicleLayout.ImagePath });
             BaseSelectionArgs args = BaseSelectionArgs.Create(
-                                            selectables: selectables,
-                                            defaultSelected: selectables.FirstOrDefault(s => s.Id == PolicyAdapter.FleetVehicleLayout?.VehicleLayout?.Id),
+                                            availableItems: selectables,
+                                            currentSelection: selectables.FirstOrDefault(s => s.Id == PolicyAdapter.FleetVehicleLayout?.VehicleLayout?.Id),
                                             title: resourceLoader.GetString(ResourceConstants.VehicleLayout));
 
             BaseSelectionResult result = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
@@ -490,7 +490,7 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
             BaseSelectionArgs args = BaseSelectionArgs.Create(
                                             selectables,
                                             title: this.resourceLoader.GetString(ResourceConstants.TireSizes),
-                                            defaultSelected: selectables.FirstOrDefault(s => s.Id == this.PolicyAdapter.FleetVehicleSizeGroupRef?.Id));
+                                            currentSelection: selectables.FirstOrDefault(s => s.Id == this.PolicyAdapter.FleetVehicleSizeGroupRef?.Id));
 
             BaseSelectionResult result = await this.navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
@@ -698,10 +698,10 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
         {
             DialogResult result = await this.dialogManager.ShowTextInputDialog(
                 title: this.PolicyNamePrompt,
-                message: this.PolicyNameValue,
-                confirm: this.resourceLoader.GetString(ResourceConstants.Save),
-                cancel: this.resourceLoader.GetString(ResourceConstants.Cancel),
-                characterLimit: MAX_TEXT_LENGTH);
+                existingText: this.PolicyNameValue,
+                confirmText: this.resourceLoader.GetString(ResourceConstants.Save),
+                cancelText: this.resourceLoader.GetString(ResourceConstants.Cancel),
+                maxInputLength: MAX_TEXT_LENGTH);
 
             // The name is only changed on Confirm. Its setter then runs validation on the whole
             // form.

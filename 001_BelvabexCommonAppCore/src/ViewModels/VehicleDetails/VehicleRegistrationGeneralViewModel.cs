@@ -133,7 +133,7 @@ namespace Belvabex.Common.App.Core.ViewModels.VehicleDetails
             {
                 // The add page's return value is ignored. The list is reloaded afterwards, and the
                 // earlier selection survives only if its Id is still present.
-                await navigationService.Navigate<FleetVehicleDetailsPageViewModel, FleetVehicleDetailsPageViewModelArgs, FleetVehicleDetailsPageViewModelReturnArgs>(new FleetVehicleDetailsPageViewModelArgs(vehicleRegistrationModel: null, fleetVehicleTypeId: vehicleRegistrationPageViewModel.Vehicle.FleetVehicleTypeId, shouldShowTypeAndSizeFields: true));
+                await navigationService.Navigate<FleetVehicleDetailsPageViewModel, FleetVehicleDetailsPageViewModelArgs, FleetVehicleDetailsPageViewModelReturnArgs>(new FleetVehicleDetailsPageViewModelArgs(fleet: null, fleetVehicleTypeId: vehicleRegistrationPageViewModel.Vehicle.FleetVehicleTypeId, isPreventEdit: false));
                 await PopulateFleetVehicleSizeGroups();
             }
             else
@@ -330,10 +330,10 @@ namespace Belvabex.Common.App.Core.ViewModels.VehicleDetails
                                                           selectedStructure,
                                                           resourceLoader.GetString("LAYOUT"),
                                                           resourceLoader.GetString("Type"),
-                                                          searchHint: resourceLoader.GetString("Search"),
-                                                          canAddNewItem: vehicleRegistrationPageViewModel.CanAddVehicleConfiguration,
+                                                          searchPlaceholder: resourceLoader.GetString("Search"),
+                                                          shouldShowHeaderActionButton: vehicleRegistrationPageViewModel.CanAddVehicleConfiguration,
                                                           headerActionButtonText: resourceLoader.GetString("AddVehicleConfiguration"),
-                                                          returnButtonAction: resourceLoader.GetString("AddVehicleConfiguration"));
+                                                          headerActionButton2Text: resourceLoader.GetString("AddVehicleConfiguration"));
         }
 
         private BaseDualSelectionArgs BuildMultiSelectParametersForVehicleType(IEnumerable<ISelectable> selectables, ISelectable selectedType)
@@ -359,10 +359,10 @@ namespace Belvabex.Common.App.Core.ViewModels.VehicleDetails
                                                           selectedType,
                                                           resourceLoader.GetString("Type"),
                                                           resourceLoader.GetString("LAYOUT"),
-                                                          searchHint: resourceLoader.GetString("Search"),
-                                                          canAddNewItem: vehicleRegistrationPageViewModel.CanAddVehicleConfiguration,
+                                                          searchPlaceholder: resourceLoader.GetString("Search"),
+                                                          shouldShowHeaderActionButton: vehicleRegistrationPageViewModel.CanAddVehicleConfiguration,
                                                           headerActionButtonText: resourceLoader.GetString("AddVehicleConfiguration"),
-                                                          returnButtonAction: resourceLoader.GetString("AddVehicleConfiguration"));
+                                                          headerActionButton2Text: resourceLoader.GetString("AddVehicleConfiguration"));
         }
     }
 }

@@ -11,7 +11,6 @@ using Belvabex.ToolboxTouch.App.Core.Services;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.UntrackedInspection;
 using Belvabex.ToolboxTouch.Domain.Constants;
 using Belvabex.ToolboxTouch.Domain.Data;
-using Belvabex.ToolboxTouch.Domain.Extensions;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Model;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;

@@ -26,7 +26,6 @@ using System.Runtime.CompilerServices;
 using Belvabex.ToolboxTouch.App.Core.Models;
 using Belvabex.Common.App.Core.Messages;
 
-using Belvabex.Common.App.Core.Extensions;
 using Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods;
 
 namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections {

@@ -1,4 +1,3 @@
-using Belvabex.Common.App.Core.Extensions;
 using Belvabex.Common.App.Core.Messages;
 using Belvabex.Common.App.Core.Utilities;
 using Belvabex.Common.App.Core.ViewModels;

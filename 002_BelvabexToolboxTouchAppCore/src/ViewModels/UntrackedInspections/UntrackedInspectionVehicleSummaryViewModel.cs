@@ -11,7 +11,6 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
     using MvvmCross.Commands;
     using MvvmCross.Navigation;
     using MvvmCross.ViewModels;
-    using ToolboxTouch.App.Core.Helpers;
     using ToolboxTouch.App.Core.Models.Conditions;
     using ToolboxTouch.App.Core.Models.UntrackedInspection;
     using ToolboxTouch.App.Core.ModelExtensionMethods;
@@ -23,7 +22,6 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
     using ToolboxTouch.Domain.Interfaces.Services;
     using ToolboxTouch.Domain.Interfaces.Services.Formatting;
     using ToolboxTouch.Domain.Model;
-    using ToolboxTouch.Domain.Model.Enumerations;
     using ToolboxTouch.Domain.Model.Interfaces;
 
     public class UntrackedInspectionVehicleSummaryViewModel : BaseViewModel, IMvxViewModel<UntrackedInspectionVehicleSummaryArgs, int>
@@ -91,7 +89,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
             this.vehicleInformation = new SelectableVehicleInformation(this.ResourceLoader);
             this.untrackedInspections = new UntrackedInspectionCollection { EditInspectionCommand = new MvxAsyncCommand(this.NavigateToInspectionViewForEdit) };
             // Add and edit are enabled only when the reading item allows them.
-            this.latestOdometerReading = new SelectableOdometerReading(this.ResourceLoader)
+            this.latestOdometerReading = new SelectableOdometerReading(this.ResourceLoader, null)
             {
                 AddNewOdometerReadingCommand = new MvxAsyncCommand(this.NavigateToAddNewOdometerReadingView, () => this.latestOdometerReading.CanCreateOdometer),
                 EditOdometerReadingCommand = new MvxAsyncCommand(this.NavigateToEditOdometerReadingView, () => this.latestOdometerReading.CanEditOdometer)

@@ -309,10 +309,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.ConvertToKnownTire
         {
             var items = FleetNewTires.Select(casing => selectableObjectFactory.Build(casing));
             var args = BaseSelectionArgs.Create(
-                items: items,
-                selectedItem: items.FirstOrDefault(item => item.Id == TrackedTire?.FleetNewTireId),
+                availableItems: items,
+                currentSelection: items.FirstOrDefault(item => item.Id == TrackedTire?.FleetNewTireId),
                 title: ResourceLoader.GetString("Casing"),
-                searchHint: ResourceLoader.GetString("SearchForACasing"));
+                searchPlaceholder: ResourceLoader.GetString("SearchForACasing"));
 
             var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
@@ -327,10 +327,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.ConvertToKnownTire
         {
             var items = FleetRetreads.Select(product => selectableObjectFactory.Build(product));
             var args = BaseSelectionArgs.Create(
-                items: items,
-                selectedItem: items.FirstOrDefault(item => item.Id == RetreadProduct?.Id),
+                availableItems: items,
+                currentSelection: items.FirstOrDefault(item => item.Id == RetreadProduct?.Id),
                 title: ResourceLoader.GetString("RetreadProduct"),
-                searchHint: ResourceLoader.GetString("SearchForARetread"));
+                searchPlaceholder: ResourceLoader.GetString("SearchForARetread"));
 
             var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 

@@ -173,7 +173,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection
         {
             // Sensor details may still be null here, since the constructor calls this before any
             // sensor data is set.
-            MountingPositionColors = colorManager.GetMountingPositionColors(trackedTireInspections, TirematicsData?.PositionDetails);
+            MountingPositionColors = colorManager.GetMountingPositionColors(trackedTireInspections, TirematicsData?.PositionDetails, null);
         }
 
         public void SetTirematicsData(TirematicsVehicleEntity tirematicsData)

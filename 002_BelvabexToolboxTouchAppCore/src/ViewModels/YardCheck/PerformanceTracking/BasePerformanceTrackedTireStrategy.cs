@@ -62,8 +62,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTrackin
 			var selectionArgs = BaseSelectionArgs.Create(selectableSizes,
 														 selectedNode,
 														 resourceLoader.GetString("SelectTireSize"),
-														 dismissible: true,
-														 searchString: resourceLoader.GetString("SearchTireSize"));
+														 searchPlaceholder: resourceLoader.GetString("SearchTireSize"));
 
 			selectionArgs.ShouldShowHeaderActionButton = true;
 			selectionArgs.HeaderActionButtonText = resourceLoader.GetString("AddTireSizes");
@@ -116,8 +115,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTrackin
 											(BaseSelectionArgs.Create(items,
 																	  selectedBrand,
 																	  resourceLoader.GetString("SelectBrand"),
-																	  dismissible: true,
-																	  searchString: resourceLoader.GetString("SearchForABrand")));
+																	  searchPlaceholder: resourceLoader.GetString("SearchForABrand")));
 			if (selectedTireBrand.SelectedItem != null)
 			{
 				var tempBrand = brands.FirstOrDefault(size => size.Id == selectedTireBrand.SelectedItem.Id);
@@ -154,8 +152,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTrackin
 											   (BaseSelectionArgs.Create(items,
                                                                          selectedPattern,
 																		 resourceLoader.GetString("SelectPattern"),
-																		 dismissible: true,
-																		 searchString: resourceLoader.GetString("SearchForAPattern")));
+																		 searchPlaceholder: resourceLoader.GetString("SearchForAPattern")));
 
 			if (patternResult.SelectedItem != null)
 			{

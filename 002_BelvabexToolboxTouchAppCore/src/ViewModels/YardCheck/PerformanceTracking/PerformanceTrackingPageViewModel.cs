@@ -2,7 +2,6 @@ using Belvabex.Common.App.Core.Utilities;
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTracking.Args;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTracking.Validators;
-using Belvabex.ToolboxTouch.Domain.Extensions;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services.Formatting;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services.UnitConverter;

@@ -1,4 +1,5 @@
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
+using FluentValidation;
 
 namespace Belvabex.Common.App.Core.ViewModels.Policy.Validators.Units
 {
