@@ -6,6 +6,8 @@ namespace Belvabex.Common.App.Core
     public enum VehicleLayoutButtonTextSize
     {
         Default,
-        Large
+        Large,
+        // Smaller than Default, for the compact layouts beside an inspection.
+        Small
     }
 }

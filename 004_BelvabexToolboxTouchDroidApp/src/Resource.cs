@@ -196,7 +196,7 @@ namespace Belvabex.ToolboxTouch.Droid.App
 		/// type, and two names that differ only in case are still separate resources with separate
 		/// values.
 		/// </summary>
-		public class Layout
+		public partial class Layout
 		{
 			
 			// aapt resource value: 0x7f0d0000
@@ -1184,7 +1184,7 @@ namespace Belvabex.ToolboxTouch.Droid.App
 		/// 2131623944, the value for navigation. The listing follows name order, which is why
 		/// nav_menu (entry 7) appears after navigation_drawer (entry 9).
 		/// </summary>
-		public class Menu
+		public partial class Menu
 		{
 			
 			// aapt resource value: 0x7f0e0000

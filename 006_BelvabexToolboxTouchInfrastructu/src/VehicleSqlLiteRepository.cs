@@ -1857,7 +1857,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
 			return await connection.Table<Vehicle>()
 				.Where(v => v.IsActive && !v.IsDeleted)
-				.Where(v => individualVehicleIds.Contains(v.Id)).ToListAsync();
+				// Enumerable.Contains written out: on an array, newer C# binds .Contains to the span
+				// overload, which SQLite-net cannot turn into SQL ("IN (...)").
+				.Where(v => Enumerable.Contains(individualVehicleIds, v.Id)).ToListAsync();
 		}
 
 		/// <summary>

@@ -315,6 +315,20 @@ namespace Android.Views
 
         public static int GenerateViewId() => ++nextGeneratedId;
 
+        public int ScrollX { get; private set; }
+
+        public int ScrollY { get; private set; }
+
+        /// <summary>Scrolls the content; a change raises ScrollChange.</summary>
+        public void ScrollTo(int x, int y)
+        {
+            if (x == ScrollX && y == ScrollY) return;
+            var args = new ScrollChangeEventArgs(this, x, y, ScrollX, ScrollY);
+            ScrollX = x;
+            ScrollY = y;
+            ScrollChange?.Invoke(this, args);
+        }
+
         /// <summary>The view with this id if it is of the asked type; else one of that type, created
         /// on first ask (a view group takes it in as a child) and handed out again after.</summary>
         public virtual T FindViewById<T>(int id) where T : View

@@ -598,11 +598,8 @@ namespace Android.Widget
 
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public int ScrollY { get; private set; }
+        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
 
-        public void ScrollTo(int x, int y) => ScrollY = y;
-
-        public bool FullScroll(FocusSearchDirection direction) => true;
     }
 
     public class GridLayout : ViewGroup
@@ -895,6 +892,14 @@ namespace Android.Widget
 
         public event EventHandler<ChildClickEventArgs> ChildClick;
 
+        /// <summary>The user taps a child row.</summary>
+        public bool PerformChildClick(View clickedView, int groupPosition, int childPosition, long id)
+        {
+            var args = new ChildClickEventArgs(false, this, clickedView, groupPosition, childPosition, id);
+            ChildClick?.Invoke(this, args);
+            return args.Handled;
+        }
+
         public int IndicatorStart { get; private set; }
 
         public int IndicatorEnd { get; private set; }
@@ -932,13 +937,6 @@ namespace Android.Widget
             public int GroupPosition { get; }
         }
 
-        public class GroupCollapseEventArgs : EventArgs
-        {
-            public GroupCollapseEventArgs(int groupPosition) { GroupPosition = groupPosition; }
-
-            public int GroupPosition { get; }
-        }
-
         public class ChildClickEventArgs : EventArgs
         {
             public ChildClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
@@ -963,6 +961,14 @@ namespace Android.Widget
 
             public long Id { get; }
         }
+
+        public class GroupCollapseEventArgs : EventArgs
+        {
+            public GroupCollapseEventArgs(int groupPosition) { GroupPosition = groupPosition; }
+
+            public int GroupPosition { get; }
+        }
+
     }
 
     public class Spinner : AdapterView

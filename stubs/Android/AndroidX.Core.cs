@@ -82,11 +82,7 @@ namespace AndroidX.Core.Widget
 
         protected NestedScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public int ScrollY { get; private set; }
-
-        public void ScrollTo(int x, int y) => ScrollY = y;
-
-        public void SmoothScrollTo(int x, int y) => ScrollY = y;
+        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
 
         protected virtual bool OnRequestFocusInDescendants(int direction, Rect previouslyFocusedRect) => false;
     }

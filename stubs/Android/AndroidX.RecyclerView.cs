@@ -43,8 +43,6 @@ namespace AndroidX.RecyclerView.Widget
 
         public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
 
-        public event EventHandler<ScrollChangeEventArgs> ScrollChange;
-
         /// <summary>The user scrolls; a change of state raises ScrollStateChanged.</summary>
         public void ChangeScrollState(int state)
         {

@@ -11,5 +11,8 @@ namespace MvvmCross
 
         [Obsolete("Use Mvx.IoCProvider.IoCConstruct<T>() instead")]
         public static T IoCConstruct<T>() where T : class => IoCProvider.IoCConstruct<T>();
+
+        [Obsolete("Use Mvx.IoCProvider.Resolve<T>() instead")]
+        public static T Resolve<T>() where T : class => IoCProvider.Resolve<T>();
     }
 }

@@ -20,12 +20,18 @@ namespace Belvabex.Common.App.Core.Utilities
         ContinueCancel,
         DiscardCancel,
         RefreshCancel,
+        // Scrap, Stock, Cancel
         ScrapStockCancel,
+        // CreateNew, AddToExisting, and Cancel when a Cancel label is given
         CreateNewAddExisting,
+        // UploadWithout (upload only), UploadWith (upload and send the report), Edit, Cancel
         UploadWithorWithoutStatus,
         MountCancel,
+        // InnerTire, OuterTire, Cancel
         DualWheelAxisTireSelection,
+        // Vehicle, InnerTire, OuterTire, Cancel
         DualWheelAxisTireSelectionWithVehicle,
+        // Vehicle, OuterTire, Cancel
         SingleWheelWithTireSelection,
         EditRemoveCancel,
         EditCancel,
@@ -33,8 +39,11 @@ namespace Belvabex.Common.App.Core.Utilities
         DeleteCancel,
         Dismiss,
         AddSensorCancel,
+        // InspectVehicle, Cancel
         TirematicsSensorMappingMoreOptions,
+        // SendImmediateActions, Cancel
         SendImmediateActionCancel,
+        // CreateNew (register a new vehicle), UploadWithout (upload only), UploadWith (upload and send immediate actions), Cancel
         UntrackedInspectionVehiclesMoreOptions,
         MoveCancel
     }
@@ -110,6 +119,7 @@ namespace Belvabex.Common.App.Core.Utilities
         /// <param name="confirmText">confirmation action text to display on the dialog</param>
         /// <param name="cancelText">cancellation action text to display on the dialog</param>
         /// <param name="maxInputLength">Maximum number of inputs string length. Set to null for no limits</param>
+        /// <returns>Confirm with the entered text in Input, or Cancel.</returns>
         Task<DialogResult> ShowTextInputDialog(string title, string existingText, string confirmText, string cancelText, int? maxInputLength=null);
         /// <summary>
         /// A null result means no date was chosen.

@@ -799,7 +799,7 @@ namespace Belvabex.Common.App.Core.ViewModels
 
             // Only the desktop platform gets selections through the messenger; other platforms
             // call OnSelectedMessage directly from GoSearchCommand.
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Desktop)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
             {
                 SubscribeSearchOptionSelectedMessage();
             }
@@ -2145,7 +2145,7 @@ namespace Belvabex.Common.App.Core.ViewModels
             // Makers are looked up as tractor or trailer makers, based on the vehicle type.
             if (fleetVehicleType.VehicleTypeName != null && vehicleTypeNew.IsTractor)
             {
-                this.Makers = await VehicleService.GetMakersByLayoutAsync(VehicleLayoutType.Tractor, fleetVehicleType.VehicleLayoutId, vehicleTypeNew.Id);
+                this.Makers = await VehicleService.GetMakersByLayoutAsync(VehicleLayoutType.PowerUnit, fleetVehicleType.VehicleLayoutId, vehicleTypeNew.Id);
             }
             else
             {

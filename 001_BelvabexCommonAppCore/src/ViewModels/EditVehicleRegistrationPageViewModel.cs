@@ -116,7 +116,7 @@ namespace Belvabex.Common.App.Core.ViewModels
 
             // On the iOS platform only, the axle layout is redrawn from the selected vehicle type
             // and the button backgrounds are reset with an empty list.
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.XamarinIos)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
             {
                 await this.VehicleLayoutViewModel.RedrawLayoutAsync(this.VehicleTypeNewSelectedObj.VehicleLayoutId, false);
                 this.VehicleLayoutViewModel.UpdateButtonsBackground(new List<KeyValuePair<string, string>>());

@@ -19,13 +19,13 @@ namespace Belvabex.ToolboxTouch.App.Core.Converters
             {
                 switch (value.Value)
                 {
-                    case TreadDepthUnit.MM:
+                    case TreadDepthUnit.Millimeters:
                         result = "mm";
                         break;
-                    case TreadDepthUnit.R32nds:
+                    case TreadDepthUnit.ThirtySeconds:
                         result = "32nds";
                         break;
-                    case TreadDepthUnit.Inch:
+                    case TreadDepthUnit.Inches:
                         result = "inch";
                         break;
                 }

@@ -4,7 +4,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Messages
 {
     public class PageDetailMessage : MvxMessage
     {
-        public PageDetailMessage(object sender, string header, string title, object parameter = null):base(sender)
+        public PageDetailMessage(object sender, string header, string title = null, object parameter = null):base(sender)
         {
             Header = header;
             Title = title;

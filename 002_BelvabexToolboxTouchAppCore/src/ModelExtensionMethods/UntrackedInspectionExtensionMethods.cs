@@ -72,7 +72,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods
 
         /// <summary>
         /// Maps each mounting position to one status, with critical taking precedence over warning.
-        /// Spare positions are NA and are not evaluated.
+        /// Spare positions are Spare and are not evaluated.
         /// </summary>
         public static Dictionary<string, InspectionStatus> GetInServiceTireInspectionStatusAsync(this UntrackedInspection self, VehicleConditionLookups vehicleConditionLookups, IEnumerable<VehicleLayoutMountingPosition> mountingPositions)
         {
@@ -85,7 +85,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods
 
                 if (untrackedInspectionDetail.IsSpareTireInspectionDetail())
                 {
-                    inspectionState = InspectionStatus.NA;
+                    inspectionState = InspectionStatus.Spare;
                 }
                 else
                 {
@@ -104,7 +104,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods
                     }
                     else
                     {
-                        inspectionState = InspectionStatus.NoConditions;
+                        inspectionState = InspectionStatus.CompleteWithNoCondition;
                     }
                 }
 
@@ -195,8 +195,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods
             {
                 case InspectionStatus.Critical: return "#CF3135";
                 case InspectionStatus.Warning: return "#FF8B03";
-                case InspectionStatus.NoConditions: return "#00801A";
-                case InspectionStatus.NA: return "#000000";
+                case InspectionStatus.CompleteWithNoCondition: return "#00801A";
+                case InspectionStatus.Spare: return "#000000";
                 default: throw new NotSupportedException();
             }
         }

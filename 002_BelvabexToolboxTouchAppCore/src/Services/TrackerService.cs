@@ -82,7 +82,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Services
             catch (Exception exception)
             {
                 analyticsService.TrackError(exception);
-                await dialogManager.ShowMessageAsync(resourceLoader.GetString("InternetConnetionRequired"));
+                await dialogManager.ShowMessageAsync(resourceLoader.GetString("InternetConnetionRequired"), null);
             }
             finally
             {

@@ -61,7 +61,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Utilities
             {
                 // Each entry may be null (for example an unknown damage id), so the checks below
                 // use c?. to skip nulls.
-                conditions.AddRange(new[]
+                conditions.AddRange(new InspectionCondition[]
                 {
                     inspection.ToValveCapCondition(), GetDamageById(inspection.LatestDamageId ?? 0)?.ToCondition(),
                     inspection.ToInaccessibleValveCondition()
@@ -71,7 +71,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Utilities
                 if (!mountingPosition.IsSpareTire)
                 {
                     var dualInspection = DualInspectionFor(mountingPosition, existingInspections);
-                    conditions.AddRange(new []{GetPressureCondition(mountingPosition.AxleNumber.Value, inspection, dualInspection),
+                    conditions.AddRange(new InspectionCondition[]{GetPressureCondition(mountingPosition.AxleNumber.Value, inspection, dualInspection),
                         GetTreadDepthCondition(mountingPosition.AxleNumber.Value, inspection, dualInspection)});
                 }
             }

@@ -182,7 +182,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         private async Task LoadUserRole()
         {
             // A user with no role id gets the default UserRole.
-            UserRole = accountService.CurrentUser.RoleId != null ? await accountService.GetRoleEnumFromRoleId((int)accountService.CurrentUser.RoleId) : default(UserRole);
+            UserRole = accountService.CurrentUser.RoleId != null ? await accountService.GetRoleEnumFromRoleId((Guid)accountService.CurrentUser.RoleId) : default(UserRole);
         }
         private async Task LoadCompanies()
         {
@@ -199,8 +199,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
         private async Task SetShareSurvyeAndLoadCompanies()
         {
-            // Casts RoleId to int with no null check, unlike LoadUserRole.
-            var shareYardCheckFeatures = await accountService.GetUserRoleFeatureByRoleIdAsync((int)accountService.CurrentUser.RoleId);
+            // Casts RoleId to Guid with no null check, unlike LoadUserRole.
+            var shareYardCheckFeatures = await accountService.GetUserRoleFeatureByRoleIdAsync((Guid)accountService.CurrentUser.RoleId);
             // The feature key is matched without regard to case. If the key is absent,
             // FirstOrDefault gives the default element, which is dereferenced here.
             IsAbleToShareSurvey = shareYardCheckFeatures.FirstOrDefault(a => a.Key.ToLower() == "FleetAudit.YardCheck.ShareWith".ToLower()).IsAllowed;
@@ -236,20 +236,20 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             if (existingYardCheck != null)
             {
                 var buttons = new Dictionary<DialogResponse, string> {
-                        {DialogResponse.Second, resourceLoader.GetString("CreateAnother")},
-                        {DialogResponse.Third, resourceLoader.GetString("UseExisting")},
+                        {DialogResponse.CreateNew, resourceLoader.GetString("CreateAnother")},
+                        {DialogResponse.AddToExisting, resourceLoader.GetString("UseExisting")},
                         {DialogResponse.Cancel, resourceLoader.GetString("Cancel")},
                     };
 
                 var yardCheckExistsDialogResult = await UserDialogs.ShowMessageAsync(
                 null, /* title */
                 resourceLoader.GetString("YardCheckExists"),
-                DialogButton.Cancel,
+                DialogButton.CreateNewAddExisting,
                 buttons
                 );
 
                 // "Use existing" closes with the existing check and saves nothing.
-                if (yardCheckExistsDialogResult.Response == DialogResponse.Third)
+                if (yardCheckExistsDialogResult.Response == DialogResponse.AddToExisting)
                 {
                     await navigationService.Close(this, existingYardCheck);
                     return;

@@ -112,15 +112,15 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             var dialogResponses = new Dictionary<DialogResponse, string>
             {
-                { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") },
-                { DialogResponse.Record_Inspection, ResourceLoader.GetString("Inspect") }
+                { DialogResponse.No, ResourceLoader.GetString("Cancel") },
+                { DialogResponse.Yes, ResourceLoader.GetString("Inspect") }
             };
 
             DialogResult result = await dialogManager.ShowMessageAsync(
                 message: ResourceLoader.GetString("EnterADifferentVehicle"),
                 title: ResourceLoader.GetString("VehicleAlreadyRegistered"),
-                buttons: DialogButton.OK,
-                responses: dialogResponses);
+                button: DialogButton.YesNo,
+                buttonLabels: dialogResponses);
 
             return result;
         }

@@ -18,9 +18,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         public virtual void ToggleVehicleLayoutRotation()
         {
             VehicleLayoutViewModel.LayoutDisplayOrientation =
-                VehicleLayoutViewModel.LayoutDisplayOrientation == VehicleLayoutDisplayOrientation.Vertical
+                VehicleLayoutViewModel.LayoutDisplayOrientation == VehicleLayoutDisplayOrientation.Portrait
                     ? GetCurrentHorizontalDisplayVehicleOrientation()
-                    : VehicleLayoutDisplayOrientation.Vertical;
+                    : VehicleLayoutDisplayOrientation.Portrait;
         }
 
         public virtual void ClearInputFocuses()

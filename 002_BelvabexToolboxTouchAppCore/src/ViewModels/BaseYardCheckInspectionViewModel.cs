@@ -161,7 +161,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
             // Text size and orientation are set before RedrawLayoutAsync so the first drawing uses
             // them.
-            VehicleLayoutViewModel.TextSize = VehicleLayoutButtonTextSize.Compressed;
+            VehicleLayoutViewModel.TextSize = VehicleLayoutButtonTextSize.Small;
             VehicleLayoutViewModel.LayoutDisplayOrientation = GetCurrentHorizontalDisplayVehicleOrientation();
             await VehicleLayoutViewModel.RedrawLayoutAsync(fleetVehicleType.VehicleLayoutId);
             VehicleLayoutViewModel.SetDefaults(new VehicleLayoutControlColorScheme

@@ -557,7 +557,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         }
                     }
 
-                    if (parameters.From == NavigationPageName.FleetEmailPage)
+                    if (parameters.From == NavigationPageName.TireMaintainanceIssueEmail)
                     {
                         IsFromEmailPage = true;
                     }
@@ -570,7 +570,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     if (!ObjectExtensions.IsNull(navigationParameter) && navigationParameter.ToString().ToLower().Contains("from"))
                     {
                         parameters = (PageNavigationParameter)navigationParameter.ToString();
-                        if (parameters.Parameters.ContainsKey("FleetContactId") && parameters.From == NavigationPageName.FleetEmailPage)
+                        if (parameters.Parameters.ContainsKey("FleetContactId") && parameters.From == NavigationPageName.TireMaintainanceIssueEmail)
                         {
                             FleetContactId = Convert.ToInt32(parameters.Parameters["FleetContactId"]);
                             IsFromEmailPage = true;
@@ -666,21 +666,21 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 var dialogResult = new Dictionary<DialogResponse, string>()
                 {
-                    {DialogResponse.OK, this["Discard"] },
+                    {DialogResponse.Ok, this["Discard"] },
                     {DialogResponse.Cancel, this["KeepEditing"]}
                 };
 
 
                 var response = await dialogManager.ShowMessageAsync(this["WarningFleetNotSave"]
         , FleetContact.FirstName + " " + FleetContact.LastName, DialogButton.OkCancel, dialogResult);
-                if (response.Response == DialogResponse.OK)
+                if (response.Response == DialogResponse.Ok)
                 {
                     unsubscribeSearchMessage();
 
                     if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Phone)
                     {
                         await navigationService.Close(this);
-                        var navigationName = IsFromEmailPage ? NavigationPageName.FleetEmailPage : NavigationPageName.FleetDetailsPage;
+                        var navigationName = IsFromEmailPage ? NavigationPageName.TireMaintainanceIssueEmail : NavigationPageName.FleetContactDetails;
                         _messenger?.Publish(new ValueAddorUpdatedMessage(navigationName));
                     }
                     else
@@ -699,7 +699,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Phone)
                     {
                         await navigationService.Close(this);
-                        var navigationName = IsFromEmailPage ? NavigationPageName.FleetEmailPage : NavigationPageName.FleetDetailsPage;
+                        var navigationName = IsFromEmailPage ? NavigationPageName.TireMaintainanceIssueEmail : NavigationPageName.FleetContactDetails;
                         _messenger?.Publish(new ValueAddorUpdatedMessage(navigationName));
                     }
                     else
@@ -720,7 +720,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Phone)
                 {
                     await navigationService.Close(this);
-                    var navigationName = IsFromEmailPage ? NavigationPageName.FleetEmailPage : NavigationPageName.FleetDetailsPage;
+                    var navigationName = IsFromEmailPage ? NavigationPageName.TireMaintainanceIssueEmail : NavigationPageName.FleetContactDetails;
                     _messenger?.Publish(new ValueAddorUpdatedMessage(navigationName));
                 }
                 else
@@ -831,7 +831,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                                 else
                                 {
                                     await navigationService.Close(this);
-                                    var navigationName = IsFromEmailPage ? NavigationPageName.FleetEmailPage : NavigationPageName.FleetDetailsPage;
+                                    var navigationName = IsFromEmailPage ? NavigationPageName.TireMaintainanceIssueEmail : NavigationPageName.FleetContactDetails;
                                     _messenger?.Publish(new ValueAddorUpdatedMessage(navigationName));
                                 }
                             }
@@ -851,7 +851,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                                         await navigationService.Navigate<MainPageViewModel, string>("Contacts");
                                     }
                                 }
-                                var navigationName = IsFromEmailPage ? NavigationPageName.FleetEmailPage : NavigationPageName.FleetDetailsPage;
+                                var navigationName = IsFromEmailPage ? NavigationPageName.TireMaintainanceIssueEmail : NavigationPageName.FleetContactDetails;
                                 _messenger?.Publish(new ValueAddorUpdatedMessage(navigationName));
                             }
                         }

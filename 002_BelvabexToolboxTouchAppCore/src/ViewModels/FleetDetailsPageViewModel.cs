@@ -205,7 +205,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             };
             SearchCommand = new MvxCommand<string>((param) => { GoSearchCommand(param); });
 
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.UWP)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
 			{
                 SubscribeSearchOptionSelectedMessage();
             }
@@ -331,7 +331,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 return;
             }
 
-			if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.UWP)
+			if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.Windows)
 			{
                 await mvxNavigationService.Navigate<SearchViewModel, List<SearchViewHelper>>(ItemSource);
             }

@@ -637,7 +637,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         /// </summary>
         public async void OnValAddUpdateMessage(ValueAddorUpdatedMessage valAddUpdateMessage)
         {
-            if (valAddUpdateMessage.BasePage == NavigationPageName.FleetConatctDetailFromFleet)
+            if (valAddUpdateMessage.BasePage == NavigationPageName.FleetContactDetails)
             {
                 await LoadContacts();
             }
@@ -933,7 +933,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 return;
             }
 
-            var registerVehicleArgs = new RegisterVehicleArgs(RegistrationType.AddFromFleet, Fleet.Id);
+            var registerVehicleArgs = new RegisterVehicleArgs(RegistrationType.AddNewForFleet, Fleet.Id);
 
             await this.navigationService.Navigate<AddVehicleRegistrationPageViewModel, RegisterVehicleArgs, Vehicle>(registerVehicleArgs);
             await LoadVehicles();
@@ -956,7 +956,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 // Editing is keyed by vehicle id and number. The two zero arguments are passed
                 // through as given.
-                var registerVehicleArgs = new RegisterVehicleArgs(RegistrationType.EditFromVehicle, 0, 0, selectedVehicle.Id, selectedVehicle.Number, false);
+                var registerVehicleArgs = new RegisterVehicleArgs(RegistrationType.ForEdit, 0, 0, selectedVehicle.Id, selectedVehicle.Number, false);
 
                 await this.navigationService.Navigate<EditVehicleRegistrationPageViewModel, RegisterVehicleArgs, Vehicle>(registerVehicleArgs);
                 await LoadVehicles();
@@ -1397,16 +1397,16 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 {
                     var dialogOption = new Dictionary<DialogResponse, string>()
                     {
-                        { DialogResponse.Sync, ResourceLoader.GetString("Sync") },
+                        { DialogResponse.Ok, ResourceLoader.GetString("Sync") },
                         { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") }
                     };
-                    var result = await _dialogManager.ShowMessageAsync(ResourceLoader.GetString("NoRecentSyncWarning"), ResourceLoader.GetString("RefreshData"), DialogButton.SyncCancel, dialogOption);
-                    if (result.Response == DialogResponse.Sync && !(await platformService.IsConnectedToNetwork()))
+                    var result = await _dialogManager.ShowMessageAsync(ResourceLoader.GetString("NoRecentSyncWarning"), ResourceLoader.GetString("RefreshData"), DialogButton.OkCancel, dialogOption);
+                    if (result.Response == DialogResponse.Ok && !(await platformService.IsConnectedToNetwork()))
                     {
                         await DisplayNoInternetConnectionDialog();
                         await DoGoBack();
                     }
-                    else if (result.Response == DialogResponse.Sync)
+                    else if (result.Response == DialogResponse.Ok)
                     {
                         // Pending local changes are uploaded through the sync page before
                         // downloading. The download itself checks again and refuses while changes

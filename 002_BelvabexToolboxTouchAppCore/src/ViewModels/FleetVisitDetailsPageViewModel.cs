@@ -216,7 +216,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         SelectedFleetVisitAssignedTo = _accountService.CurrentUser.FullName;
                         FleetVisit.AssignedToFullName = SelectedFleetVisitAssignedTo;
                         FleetVisit.AssignedTo = _accountService.CurrentUser.UserName;
-                        SelectedFleetVisitStatus = (FleetVisitStatus)FleetVisitStatus.Planned;
+                        SelectedFleetVisitStatus = (FleetVisitStatus)FleetVisitStatus.NotStarted;
 
                         // This is fetched separately from Fleets, so the fleet id passed in is
                         // used even when it is not in that list.
@@ -230,7 +230,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 {
                     FleetVisit = new FleetVisit();
                     FleetVisit.Id = await _fleetService.GetNextNewFleetVisitIdAsync();
-                    SelectedFleetVisitStatus = (FleetVisitStatus)FleetVisitStatus.Planned;
+                    SelectedFleetVisitStatus = (FleetVisitStatus)FleetVisitStatus.NotStarted;
                 }
             }
 
@@ -339,10 +339,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                             switch (selectedMessage.Helper.AdditionalKey)
                             {
                                 case "N":
-                                    SelectedFleetVisitStatus = FleetVisitStatus.Planned;
+                                    SelectedFleetVisitStatus = FleetVisitStatus.NotStarted;
                                     break;
                                 case "P":
-                                    SelectedFleetVisitStatus = FleetVisitStatus.InProgress;
+                                    SelectedFleetVisitStatus = FleetVisitStatus.Pending;
                                     break;
                                 case "C":
                                     SelectedFleetVisitStatus = FleetVisitStatus.Completed;
@@ -483,14 +483,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 var btns = new Dictionary<DialogResponse, string>()
                 {
-                    { DialogResponse.Action1, ResourceLoader.GetString("Discard")},
-                    { DialogResponse.OK, ResourceLoader.GetString("KeepEditing")}
+                    { DialogResponse.Discard, ResourceLoader.GetString("Discard")},
+                    { DialogResponse.Cancel, ResourceLoader.GetString("KeepEditing")}
                 };
 
-                var response = await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("WarningFleetNotSave"), this.FleetVisit.Name + " " + this.FleetVisit.Objective, DialogButton.OKCancel, btns);
-                // Action1 is the Discard button. Keep Editing leaves the page open without
+                var response = await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("WarningFleetNotSave"), this.FleetVisit.Name + " " + this.FleetVisit.Objective, DialogButton.DiscardCancel, btns);
+                // Discard closes the page. Keep Editing leaves the page open without
                 // changes.
-                if (response.Response == DialogResponse.Action1)
+                if (response.Response == DialogResponse.Discard)
                 {
                     // Closing returns a null result, so the caller receives no visit.
                     await navigationService.Close(this, (FleetVisit)null);

@@ -1014,16 +1014,16 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                     var responses = new Dictionary<DialogResponse, string>()
                     {
-                        { DialogResponse.Affirmative, btnUpload },
+                        { DialogResponse.Ok, btnUpload },
                         { DialogResponse.Cancel, btnCancel }
                     };
 
                     var result = await dialogManager?.ShowMessageAsync(
                         ResourceLoader.GetString("UpSyncRequiredBeforeLogout"),
-                        string.Empty, DialogButton.Affirmative, responses
+                        string.Empty, DialogButton.OkCancel, responses
                     );
 
-                    if (result.Response == DialogResponse.Affirmative)
+                    if (result.Response == DialogResponse.Ok)
                     {
                         await _sessionService.Set("LogOut", true);
                         await _navigationService.Navigate<SyncPageViewModel>();
@@ -1034,12 +1034,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     var btnCancel = ResourceLoader.GetString("OK");
                     var responses = new Dictionary<DialogResponse, string>()
                     {
-                        { DialogResponse.Affirmative, btnCancel }
+                        { DialogResponse.Ok, btnCancel }
                     };
 
                     await dialogManager?.ShowMessageAsync(
                     ResourceLoader.GetString("LogoutNotAvailableWhileOffline"),
-                    string.Empty, DialogButton.Neutral, responses);
+                    string.Empty, DialogButton.Ok, responses);
                 }
             }
         }
@@ -1088,7 +1088,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 }
 
                 // iPhone receives the full list; other platforms receive the first 50 fleets.
-                if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Iphone)
+                if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                 {
                     MasterFleets = this.Fleets.ToList();
                 }
@@ -1432,7 +1432,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         /// </summary>
         private async Task DoOpenFleetSearchMap()
         {
-            var status = await permissionService.CheckPermissionStatus(ToolboxPermission.LocationServices);
+            var status = await permissionService.CheckPermissionStatus(ToolboxPermission.LocationWhenInUse);
 
             if (status != ToolboxPermissionStatus.Granted)
             {
@@ -1441,7 +1441,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     await PromptAndOpenLocationPermissionSettings();
                 }
 
-                status = await permissionService.RequestPermission(ToolboxPermission.LocationServices);
+                status = await permissionService.RequestPermission(ToolboxPermission.LocationWhenInUse);
             }
 
             if (status == ToolboxPermissionStatus.Granted)
@@ -1464,9 +1464,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         private async Task PromptAndOpenLocationPermissionSettings()
         {
             var result = await PromptToOpenSettingsForLocationPermissions();
-            // Only Other2, labelled "Continue", opens settings; Cancel or any other response does
+            // Only Continue opens settings; Cancel or any other response does
             // nothing.
-            if (result.Response == DialogResponse.Other2)
+            if (result.Response == DialogResponse.Continue)
             {
                 _platformService.OpenPlatformSettingsPageForApp();
             }
@@ -1476,7 +1476,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             var responses = new Dictionary<DialogResponse, string>
             {
-                { DialogResponse.Other2, ResourceLoader.GetString("Continue") },
+                { DialogResponse.Continue, ResourceLoader.GetString("Continue") },
                 { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") },
             };
 
@@ -1485,8 +1485,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
             var result = await dialogManager.ShowMessageAsync(
                         actionPrompt, actionPromptTitle,
-                        DialogButton.Affirmative |
-                        DialogButton.Cancel,
+                        DialogButton.ContinueCancel,
                         responses);
 
             return result;
@@ -1504,7 +1503,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
             if (selectedLocation != null)
             {
-                if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Iphone)
+                if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                 {
                     await Task.Delay(250);
                 }
@@ -1519,7 +1518,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         /// <returns>The photofrom local.</returns>
         private async Task LoadPhotofromLocal()
         {
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Iphone)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
             {
                 return;
             }

@@ -241,17 +241,17 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                         var updateresult = new Dictionary<DialogResponse, string>()
                                 {
-                                   {DialogResponse.Response1,ResourceLoader.GetString("Update")}
+                                   {DialogResponse.Ok,ResourceLoader.GetString("Update")}
                                 };
 
-                        DialogButton button = DialogButton.OK;
+                        DialogButton button = DialogButton.Ok;
 
                         // A missing or "0" force-update flag adds Cancel; any other value leaves
                         // Update as the only choice.
                         if (forceupdateinfo == null || forceupdateinfo == "0")
                         {
-                            updateresult.Add(DialogResponse.Response2, ResourceLoader.GetString("Cancel"));
-                            button = DialogButton.OKCANCEL;
+                            updateresult.Add(DialogResponse.Cancel, ResourceLoader.GetString("Cancel"));
+                            button = DialogButton.OkCancel;
                         }
 
 
@@ -259,7 +259,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
 
 
-                        if (dialogresult.Response == DialogResponse.Response1)
+                        if (dialogresult.Response == DialogResponse.Ok)
                         {
 
                             await _platformService.OpenAppStore();
@@ -305,12 +305,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                                 _dialogManager.HideBusyIndicator();
                                 Dictionary<DialogResponse, string> d = new Dictionary<DialogResponse, string>()
                                 {
-                                    {DialogResponse.Response1,ResourceLoader.GetString("lblUpload")},
-                                    {DialogResponse.Response2, ResourceLoader.GetString("Cancel")}
+                                    {DialogResponse.Ok,ResourceLoader.GetString("lblUpload")},
+                                    {DialogResponse.Cancel, ResourceLoader.GetString("Cancel")}
                                 };
-                                var res = await _dialogManager.ShowMessageAsync(ResourceLoader.GetString("UpSyncRequired"), ResourceLoader.GetString("UnsyncDataTextBlock"), DialogButton.OKCANCEL, d);
+                                var res = await _dialogManager.ShowMessageAsync(ResourceLoader.GetString("UpSyncRequired"), ResourceLoader.GetString("UnsyncDataTextBlock"), DialogButton.OkCancel, d);
                                 IsLoading = false;
-                                if (res.Response == DialogResponse.Response1)
+                                if (res.Response == DialogResponse.Ok)
                                 {
                                     if (ApplicationHelper.SelectedPlatform == ApplicationPlatform.Android)
                                     {
@@ -327,10 +327,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                                     {
                                         Dictionary<DialogResponse, string> tmp = new Dictionary<DialogResponse, string>()
                                         {
-                                            {DialogResponse.Response1, ResourceLoader.GetString("OK")}
+                                            {DialogResponse.Ok, ResourceLoader.GetString("OK")}
                                         };
-                                        var reportError = await _dialogManager.ShowMessageAsync("", ResourceLoader.GetString("InternetConnetionRequired"), DialogButton.OK, tmp);
-                                        if (reportError.Response == DialogResponse.Response1)
+                                        var reportError = await _dialogManager.ShowMessageAsync("", ResourceLoader.GetString("InternetConnetionRequired"), DialogButton.Ok, tmp);
+                                        if (reportError.Response == DialogResponse.Ok)
                                         {
                                             DoHamburgerHomeNavigation();
                                         }
@@ -464,11 +464,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 analyticsService.TrackError(ex);
                 Dictionary<DialogResponse, string> tmp = new Dictionary<DialogResponse, string>()
                                 {
-                                    {DialogResponse.Response1, ResourceLoader.GetString("Reconnect")}
+                                    {DialogResponse.Ok, ResourceLoader.GetString("Reconnect")}
                                 };
-                var reportError = await _dialogManager.ShowMessageAsync(ResourceLoader.GetString("InternetConnetionRequired"), ResourceLoader.GetString("Error"), DialogButton.OK, tmp);
+                var reportError = await _dialogManager.ShowMessageAsync(ResourceLoader.GetString("InternetConnetionRequired"), ResourceLoader.GetString("Error"), DialogButton.Ok, tmp);
                 IsLoading = false;
-                if (reportError.Response == DialogResponse.Response1)
+                if (reportError.Response == DialogResponse.Ok)
                 {
                     IsReconnect = true;
 

@@ -584,7 +584,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         /// <summary>
         /// Critical conditions outrank warnings, and either outranks completeness, so a tire can be
-        /// Required even with readings missing. Null entries (no damage selected) are skipped by
+        /// Critical even with readings missing. Null entries (no damage selected) are skipped by
         /// the null-conditional checks.
         /// </summary>
         public InspectionStatus GetInspectionStatus()
@@ -592,15 +592,15 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var conditions = this.GetAllInspectionConditions();
 
             if (conditions.Any(c => c?.CriticalConditionCount > 0))
-                return InspectionStatus.Required;
+                return InspectionStatus.Critical;
 
             if (conditions.Any(c => c?.WarningConditionCount > 0))
-                return InspectionStatus.Recommended;
+                return InspectionStatus.Warning;
 
             if (GetIsValidPressure() && GetIsValidTreadDepth())
-                return InspectionStatus.Complete;
+                return InspectionStatus.CompleteWithNoCondition;
 
-            return InspectionStatus.NotStarted;
+            return InspectionStatus.NotInspectedOrIncomplete;
         }
 
         /// <summary>
@@ -690,7 +690,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var dialogResult = await dialogManager.ShowTextInputDialog(resourceLoader.GetString("Notes"), InspectionDetail.Comments, resourceLoader.GetString("Save"), resourceLoader.GetString("Cancel"), MAXIMUM_NOTE_LENGTH);
 
             // Only a confirmed dialog changes the notes. Cancel keeps the previous text.
-            if (dialogResult.Response == DialogResponse.OK)
+            if (dialogResult.Response == DialogResponse.Confirm)
             {
                 InspectionDetail.Comments = dialogResult.Input;
             }

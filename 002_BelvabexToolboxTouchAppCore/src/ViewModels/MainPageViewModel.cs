@@ -480,7 +480,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         // On iPad the profile opens straight away. On other platforms navigateto
                         // is first reduced to a known profile sub-tab, and anything else maps to
                         // "GENERAL".
-                        if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.IPad)
+                        if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                         {
                             await NavigateToProfile();
                         }
@@ -514,7 +514,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     case "Out Service":
                         // The out-of-service depots are loaded here only on iPad. The header
                         // message is sent on every platform.
-                        if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.IPad)
+                        if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                         {
                             await NavigateToDepotsPage(_fleetId, Domain.Enums.Module.OutService, isSameModule);
                         }
@@ -964,7 +964,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         var parameters = new PageNavigationParameter
                         {
                             From = Domain.Model.NavigationPageName.Home,
-                            To = Domain.Model.NavigationPageName.DepotVehiclePage,
+                            To = Domain.Model.NavigationPageName.Vehicles,
                             Parameters = new Dictionary<string, string>()
                             {
                                 {"DepotId", NavigationHelper.LastSelectedDepot.Id.ToString()},
@@ -988,7 +988,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                     // Out-of-service depots are loaded only on iPad, which matches Navigate. The
                     // view change below is still raised on every platform.
-                    if (module == Domain.Enums.Module.InService || (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.IPad && module == Domain.Enums.Module.OutService))
+                    if (module == Domain.Enums.Module.InService || (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS && module == Domain.Enums.Module.OutService))
                     {
                         await NavigateToDepotsPage(fleetId, module, true);
                     }
@@ -1070,7 +1070,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         PageTitleFull = _fleetModelObj.GetDisplayName();
                     }
         }
-                else if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.IPad)
+                else if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                 {
                     PageTitleFull = fleetObj.GetDisplayName();
                 }

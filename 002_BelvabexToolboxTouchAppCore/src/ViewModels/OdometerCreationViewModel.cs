@@ -357,19 +357,19 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                     switch (result)
                     {
-                        case OdometerReadingSaveStatus.EstimateOdometerReadingIsMore:
+                        case OdometerReadingSaveStatus.TrackerOdometerEstimatedOdometerValueMustBeSmallerThanNext:
                             await dialogManager.ShowMessageAsync(resourceLoader.GetString("TrackerOdometerEstimatedOdometerValueMustBeSmallerThanNext"), resourceLoader.GetString("Warning"));
                             break;
-                        case OdometerReadingSaveStatus.EstimateOdometerReadingIsLess:
+                        case OdometerReadingSaveStatus.TrackerOdometerEstimatedOdometerValueMustBeGreaterThanPrevious:
                             await dialogManager.ShowMessageAsync(resourceLoader.GetString("TrackerOdometerEstimatedOdometerValueMustBeGreaterThanPrevious"), resourceLoader.GetString("Warning"));
                             break;
-                        case OdometerReadingSaveStatus.OdometerValueIsLessThanPrevious:
+                        case OdometerReadingSaveStatus.TrackerOdometerOdometerValueMustBeGreaterThanPrevious:
                             await dialogManager.ShowMessageAsync(resourceLoader.GetString("TrackerOdometerOdometerValueMustBeGreaterThanPrevious"), resourceLoader.GetString("Warning"));
                             break;
-                        case OdometerReadingSaveStatus.EstimateOdometerReadingLimitExceeded:
+                        case OdometerReadingSaveStatus.TrackerEstimatedOdometerReadingLimitExceeded:
                             await dialogManager.ShowMessageAsync(resourceLoader.GetString("TrackerEstimatedOdometerReadingLimitExceeded"), resourceLoader.GetString("Warning"));
                             break;
-                        case OdometerReadingSaveStatus.OdometerReadingLimitExceeded:
+                        case OdometerReadingSaveStatus.TrackerOdometerReadingLimitExceeded:
                             await dialogManager.ShowMessageAsync(resourceLoader.GetString("TrackerOdometerReadingLimitExceeded"), resourceLoader.GetString("Warning"));
                             break;
                         default:

@@ -48,7 +48,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             // The layout always faces right here, whatever the current orientation would otherwise
             // be.
-            return VehicleLayoutDisplayOrientation.FacingRight;
+            return VehicleLayoutDisplayOrientation.LandscapeRight;
         }
 
         protected override void HandleViewModelCreationResults(IEnumerable<AxleViewModelCreationResult> results)

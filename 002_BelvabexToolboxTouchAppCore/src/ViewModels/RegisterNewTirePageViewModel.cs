@@ -42,7 +42,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels{
 
             // Only UWP delivers search-picker choices through the messenger, so only there is the
             // subscription made.
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.UWP)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
             {
                 SubscribeSearchOptionSelectedMessage();
             }
@@ -172,7 +172,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels{
                                     SelectedBrandName = string.Empty;
                                     SelectedPatternName = string.Empty;
                                     IsFirstLoad = false;
-                                    if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.UWP)
+                                    if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
                                     {
                                         // The short delay on UWP gives the picker time to close
                                         // before the dependent lists are replaced.
@@ -191,7 +191,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels{
                                     SelectedBrandName = searchViewHelper.Name;
                                     SelectedPatternName = string.Empty;
                                     IsFirstLoad = false;
-                                    if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.UWP)
+                                    if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
                                     {
                                         await Task.Delay(300);
                                     }
@@ -243,8 +243,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels{
         {
             var parameter = new PageNavigationParameter
             {
-                From = NavigationPageName.RegisterNewTirePageName,
-                To = NavigationPageName.RequestNewTirePageName
+                From = NavigationPageName.RegisterNewTire,
+                To = NavigationPageName.RequestNewTire
             };
             parameter.Parameters.Add("FleetId", SelectedFleet.ToString());
             if (_fleetNewTire != null)
@@ -340,18 +340,18 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels{
         private async Task DoGoBack()
         {
             // The confirmation dialog appears only when IsModifiedRecords finds a change. Only the
-            // Discard (Neutral) answer closes the page. Keep Editing, or dismissing the dialog,
+            // Discard answer closes the page. Keep Editing, or dismissing the dialog,
             // leaves the page open.
             if (await IsModifiedRecords(FleetNewTire))
             {
                 var responses = new Dictionary<DialogResponse, string>()
                     {
-                        { DialogResponse.Negative,  ResourceLoader.GetString("KeepEditing")},
-                        { DialogResponse.Neutral,  ResourceLoader.GetString("Discard")}
+                        { DialogResponse.Cancel,  ResourceLoader.GetString("KeepEditing")},
+                        { DialogResponse.Discard,  ResourceLoader.GetString("Discard")}
                     };
                 var response = await Common.App.Core.Utilities.Dialogs.UserDialogs.ShowMessageAsync(ResourceLoader.GetString("DiscardEditing"),
-                    "", DialogButton.YesNoDiscard, responses);
-                if (response.Response == DialogResponse.Neutral)
+                    "", DialogButton.DiscardCancel, responses);
+                if (response.Response == DialogResponse.Discard)
                 {
                     if (IsUsingUpdatedNavigation)
                     {
@@ -359,7 +359,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels{
                         // the caller that nothing was saved.
                         await navigationService.Close<FleetNewTire>(this, null);
                     }
-                    else if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.WPF)
+                    else if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
                     {
                         await navigationService.Close(this);
                     }
@@ -932,7 +932,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels{
                         {
                             await navigationService.Close(this, FleetNewTire);
                         }
-                        else if (NavigateFrom == "NAVIGATE_TO_OOSTAINSPECTION_FROM_REGISTER" && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.WPF)
+                        else if (NavigateFrom == "NAVIGATE_TO_OOSTAINSPECTION_FROM_REGISTER" && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
                         {
                             // The session ids kept for the request-product page are cleared before
                             // leaving for the inspection details page.
@@ -943,7 +943,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels{
                         }
                         else
                         {
-                            var registerTireMessage = new RegisterTireMessage(this, NavigationPageName.RegisterNewTirePageName.ToString(),
+                            var registerTireMessage = new RegisterTireMessage(this, NavigationPageName.RegisterNewTire.ToString(),
                                 true);
                             _messenger.Publish(registerTireMessage);
                             await navigationService.Close(this);
@@ -1074,7 +1074,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels{
                 FleetNewTireId = FleetNewTire.Id,
                 ScrappedInspectionGroup = registerNewTirePageArgs.ScrappedInspectionGroup
             };
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.WPF)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
             {
                 navigationService.Navigate<ScrappedInspectionDetailsPageViewModel, ScrappedInspectionDetailsPageArgs>(args);
             } else

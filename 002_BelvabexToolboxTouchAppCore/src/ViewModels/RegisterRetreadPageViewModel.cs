@@ -87,7 +87,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             this.FleetRetread = new FleetRetread();
 
             // only on windows
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.WinForms)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
             {
                 // Only the WinForms build receives search-option selections through the messenger,
                 // so only it subscribes here.
@@ -133,7 +133,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                             // On WinForms the pause lets the bound picker take the new selection
                             // before the dependent lists are reloaded.
-                            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.WinForms)
+                            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
                             {
                                 // Triggers the Binding + Delays for 300 milliseconds the execution of other logic
                                 await Task.Delay(300);
@@ -156,7 +156,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                             SelectedPatternName = string.Empty;
                             IsFirstLoad = false;
 
-                            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.WinForms)
+                            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
                             {
                                 // Triggers the Binding + Delays for 300 milliseconds the execution of other logic
                                 await Task.Delay(300);
@@ -225,8 +225,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         private PageNavigationParameter GetRequestProductPageParameters()
         {
             PageNavigationParameter pageNavigationParameter = new PageNavigationParameter();
-            pageNavigationParameter.From = NavigationPageName.RegisterTirePage;
-            pageNavigationParameter.To = NavigationPageName.RequestRetreadPage;
+            pageNavigationParameter.From = NavigationPageName.RegisterRetread;
+            pageNavigationParameter.To = NavigationPageName.RequestRetread;
             // The fleet id comes from SelectedFleet, not Fleet.Id, so a fleet object is not needed
             // at this point.
             pageNavigationParameter.Parameters.Add("FleetId", this.SelectedFleet.ToString());
@@ -343,10 +343,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 Dictionary<DialogResponse, string> actions = new Dictionary<DialogResponse, string>()
                 {
-                    { DialogResponse.KeepEdit, this.ResourceLoader.GetString("KeepEditing") },
+                    { DialogResponse.Cancel, this.ResourceLoader.GetString("KeepEditing") },
                     { DialogResponse.Discard, this.ResourceLoader.GetString("Discard") },
                 };
-                AlertDialogWithValue<DialogResponse> discardResult = await UserDialogs.ShowMessageAsync(this.ResourceLoader.GetString("DiscardEditing"), "", DialogButton.OKCancel, actions);
+                DialogResult discardResult = await UserDialogs.ShowMessageAsync(this.ResourceLoader.GetString("DiscardEditing"), "", DialogButton.DiscardCancel, actions);
 
                 if (discardResult.Response == DialogResponse.Discard)
                 {
@@ -1030,7 +1030,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                         // The remaining callers learn about the save through the messenger before
                         // the page closes.
-                        var message = new RegisterTireMessage(this, NavigationPageName.RegisterRetreadPage.ToString(), true);
+                        var message = new RegisterTireMessage(this, NavigationPageName.RegisterRetread.ToString(), true);
 
                         this._messenger.Publish<RegisterTireMessage>(message);
                         await navigationService.Close(this);

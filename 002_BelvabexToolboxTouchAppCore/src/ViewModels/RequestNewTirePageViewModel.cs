@@ -926,7 +926,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     // The loading overlay is cleared before the confirmation dialog opens, so the
                     // dialog is not covered.
                     IsLoading = false;
-                    await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("RequestProductDetailMessage"), "", buttons: buttons);
+                    await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("RequestProductDetailMessage"), "", DialogButton.Ok, buttons);
 
                     DoGoBack();
 

@@ -900,15 +900,15 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                             await sessionService.Set("NewRetreadId", RetreadProductPending.Id);
                         var dialogTextButtons = new Dictionary<DialogResponse, string>();
                         var okButton = ResourceLoader.GetString("OK");
-                        dialogTextButtons.Add(DialogResponse.Primary, okButton);
+                        dialogTextButtons.Add(DialogResponse.Ok, okButton);
 
                         // Loading is cleared before the dialog so the spinner is not shown behind
                         // it.
                         IsLoading = false;
 
                         await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("RequestProductDetailMessage"), "",
-                            actionButton: DialogButton.OK,
-                            customOkText: dialogTextButtons);
+                            button: DialogButton.Ok,
+                            buttonLabels: dialogTextButtons);
 
                         DoGoBack();
                     }

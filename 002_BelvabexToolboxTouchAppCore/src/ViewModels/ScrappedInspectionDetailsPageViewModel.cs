@@ -801,7 +801,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     { DialogResponse.Cancel, ResourceLoader.GetString("KeepEditing") },
                     { DialogResponse.Discard, ResourceLoader.GetString("Discard") }
                 };
-                var result = await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("DiscardEditing"), string.Empty, DialogButton.CancelDiscard, buttons);
+                var result = await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("DiscardEditing"), string.Empty, DialogButton.DiscardCancel, buttons);
                 isDiscarded = result.Response == DialogResponse.Discard;
             }
 

@@ -1625,12 +1625,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 var Dialogbuttons = new Dictionary<DialogResponse, string>();
                 var yesText = ResourceLoader.GetString("RefreshMasterDataTextBlock");
-                Dialogbuttons.Add(DialogResponse.Positive, yesText);
+                Dialogbuttons.Add(DialogResponse.Ok, yesText);
                 var noText = ResourceLoader.GetString("Cancel");
-                Dialogbuttons.Add(DialogResponse.Negative, noText);
+                Dialogbuttons.Add(DialogResponse.Cancel, noText);
 
-                var result = await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("ConfirmRefreshMasterData"), ResourceLoader.GetString("RefreshMasterDataTextBlock"), DialogButton.OKCancel, Dialogbuttons);
-                if (result.Response == DialogResponse.Positive)
+                var result = await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("ConfirmRefreshMasterData"), ResourceLoader.GetString("RefreshMasterDataTextBlock"), DialogButton.OkCancel, Dialogbuttons);
+                if (result.Response == DialogResponse.Ok)
                 {
                     await DoRefreshMasterAsync();
                     IsLoading = false;

@@ -651,14 +651,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
             var mountingPositionId = GetMountingPositionIdByCode(CurrentPositionCode);
             var args = BaseSelectionArgs.Create(
-                input: sensors,
+                availableItems: sensors,
                 currentSelection: preselectedSensor,
-                optionalTitle: string.Format(ResourceLoader.GetString("SetSensorForMP"), mountingPositionId),
+                subtitle: string.Format(ResourceLoader.GetString("SetSensorForMP"), mountingPositionId),
                 title: mountingPositionId,
                 searchPlaceholder: ResourceLoader.GetString("Searchormanuallyenter"),
-                isReadOnly: false,
-                canEditSelection: false,
-                allowSelectNullResult: true,
                 isAllowLandscapeMode: IsAllowLandscapeMode);
 
             BaseSelectionResult result = await navigationService
@@ -710,7 +707,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 };
 
             allSelectables.AddRange(selectableSensorOnVehicle);
-            allSelectables.Add(new Selectable { Id = 1, DisplayText = ResourceLoader.GetString("Sensor(s)").ToCultureUpper(deviceCultureInfo) });
+            allSelectables.Add(new Selectable { Id = 1, DisplayText = ResourceLoader.GetString("Sensor(s)").ToUpper(deviceCultureInfo) });
             allSelectables.AddRange(selectableBluetoothSensorsData);
             allSelectables.AddRange(selectableTirematicsSensors);
 
@@ -1019,7 +1016,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         private async Task<bool> SyncTirematicsData()
         {
             var isSyncSuccessful = false;
-            DialogResult desiredUserAction = DialogResult.ForResponse(DialogResponse.DialogNegativeButton2);
+            DialogResult desiredUserAction = DialogResult.ForResponse(DialogResponse.Cancel);
             // This repeats until a sync succeeds or the user picks Cancel. On success the response
             // keeps its initial Cancel value, which ends the loop.
             do
@@ -1033,13 +1030,13 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                     Dictionary<DialogResponse, string> messageOverrides = new Dictionary<DialogResponse, string>
                     {
-                        { DialogResponse.DialogPositiveButton1, ResourceLoader.GetString("Sync") },
-                        { DialogResponse.DialogNegativeButton2, ResourceLoader.GetString("Cancel") }
+                        { DialogResponse.Ok, ResourceLoader.GetString("Sync") },
+                        { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") }
                     };
-                    desiredUserAction = await dialogManager.ShowMessageAsync("SyncUpErrorAndRetry", "SyncIncomplete", DialogButton.Button1Button2, messageOverrides);
+                    desiredUserAction = await dialogManager.ShowMessageAsync("SyncUpErrorAndRetry", "SyncIncomplete", DialogButton.OkCancel, messageOverrides);
                 }
             }
-            while (desiredUserAction.Response != DialogResponse.DialogNegativeButton2);
+            while (desiredUserAction.Response != DialogResponse.Cancel);
             return isSyncSuccessful;
         }
 
@@ -1078,12 +1075,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             Dictionary<DialogResponse, string> messageOverrides = new Dictionary<DialogResponse, string>
             {
-                { DialogResponse.SpecialResponse1, InspectVehicle },
-                { DialogResponse.DialogNegativeButton2, ResourceLoader.GetString("Cancel") }
+                { DialogResponse.InspectVehicle, InspectVehicle },
+                { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") }
             };
-            DialogResult result = await dialogManager.ShowMessageAsync(null, null, DialogButton.Special, messageOverrides);
+            DialogResult result = await dialogManager.ShowMessageAsync(null, null, DialogButton.TirematicsSensorMappingMoreOptions, messageOverrides);
 
-            if (result.Response == DialogResponse.SpecialResponse1)
+            if (result.Response == DialogResponse.InspectVehicle)
             {
                 await InspectVehicleCommand.ExecuteAsync();
             }

@@ -126,13 +126,13 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         public string SearchTiresLabel => ResourceLoader.GetString("SearchTyres");
 
         /// <summary>
-        /// Depot Id 0 and TrackedTireStatus.Unknown both count as no criterion. A null
-        /// SelectedTireType differs from Unknown, so it counts as a criterion and would make the
+        /// Depot Id 0 and TrackedTireStatus.All both count as no criterion. A null
+        /// SelectedTireType differs from All, so it counts as a criterion and would make the
         /// status filter in RefreshTireListForCriteriaChange throw on .Value.
         /// </summary>
         private bool HasSearchCriteria => !string.IsNullOrEmpty(TireSearchText)
                                           || (SelectedDepot != null && selectedDepot.Id != 0)
-                                          || SelectedTireType != TrackedTireStatus.Unknown;
+                                          || SelectedTireType != TrackedTireStatus.All;
 
         public bool UseQrCode
         {
@@ -188,9 +188,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                 TireTypes = (await fleetService.GetTrackedTireStatusesByFleetIdAsync(fleetId)).ToArray();
 
-                // Setting Unknown refilters while allTrackedTires is still null; this is harmless
-                // only because Unknown is not a criterion and the search text is still empty.
-                SelectedTireType = TrackedTireStatus.Unknown;
+                // Setting All refilters while allTrackedTires is still null; this is harmless
+                // only because All is not a criterion and the search text is still empty.
+                SelectedTireType = TrackedTireStatus.All;
 
                 depots = await fleetService.GetDepotsAsync(fleetId);
 
@@ -220,8 +220,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 (SelectedDepot != null)
                     ? selectables?.FirstOrDefault(s => s.Id == SelectedDepot.Id)
                     : null,
-                title: ResourceLoader.GetString("Depots"),
-                showNoneOption: false);
+                title: ResourceLoader.GetString("Depots"));
 
             BaseSelectionResult selectedDepotResult = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(selectionArgs);
             if (selectedDepotResult != null)
@@ -258,12 +257,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 Dictionary<DialogResponse, string> buttonTexts = new Dictionary<DialogResponse, string>()
                 {
                     { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") },
-                    { DialogResponse.RegisterTire, ResourceLoader.GetString("RegisterTire") },
+                    { DialogResponse.Ok, ResourceLoader.GetString("RegisterTire") },
                 };
 
-                DialogResult TireNotRegisteredModalResult = await dialogManager.ShowMessageAsync(ResourceLoader.GetString("TireNotRegistered"), "", DialogButton.OKCancel, buttonTexts);
+                DialogResult TireNotRegisteredModalResult = await dialogManager.ShowMessageAsync(ResourceLoader.GetString("TireNotRegistered"), "", DialogButton.OkCancel, buttonTexts);
 
-                if (TireNotRegisteredModalResult.Response == DialogResponse.RegisterTire)
+                if (TireNotRegisteredModalResult.Response == DialogResponse.Ok)
                 {
                     Domain.Model.TrackedTire trackedTireRegisteredResult = await navigationService.Navigate<RegisterTrackedTireViewModel, RegisterTrackedTireArgs, Domain.Model.TrackedTire>(
                                                 new RegisterTrackedTireArgs(fleetId, SelectedDepot?.Id, TrackedTireNumber, false));
@@ -307,7 +306,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     tireSearchResults = tireSearchResults.Where(a => a.FleetDepotId == SelectedDepot.Id);
                 }
 
-                if (SelectedTireType != TrackedTireStatus.Unknown)
+                if (SelectedTireType != TrackedTireStatus.All)
                 {
                     // Compares the status as a byte, so the enum values must fit the stored byte
                     // codes.

@@ -185,7 +185,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         private async Task DoRegisterTireCommand()
         {
-            await navigationService.Navigate<RegisterTrackedTireViewModel, RegisterTrackedTireArgs>(new RegisterTrackedTireArgs(FleetId));
+            await navigationService.Navigate<RegisterTrackedTireViewModel, RegisterTrackedTireArgs>(new RegisterTrackedTireArgs(FleetId, null, null, false));
         }
 
         private async Task LoadTileVisibility()

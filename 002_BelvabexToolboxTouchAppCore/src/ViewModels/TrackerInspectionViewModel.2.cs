@@ -5,9 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Globalization;
 using Belvabex.Common.App.Core;
-using Belvabex.Common.App.Core.Extensions;
 using Belvabex.Common.App.Core.Messages;
-using Belvabex.Common.App.Core.SequenceUtilities;
 using Belvabex.Common.App.Core.Utilities;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.Command;
@@ -437,24 +435,6 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             HookMessageHandlers();
         }
 
-        /// <summary>
-        /// Runs only once per selection: an existing generic vehicle state is kept. The closest
-        /// odometer readings are reused when their total matches, otherwise a new state is created
-        /// for the selected wheel position index.
-        /// </summary>
-        async Task GetOrCreateOdometerForInspection()
-        {
-            if (SelectedGenericVehicleState == null)
-            {
-                var odometersForSelectedWheel = OdometersClosestToCurrentTime();
-                var stateCode = (await _vehicleService.GetLatestGenericVehicleState(FleetId, _individualVehicleId)).StateCode;
-                var genericVehicleState = GenericVehicleStateHelper.GetItemForExistingTotalOrCreateNew(odometersForSelectedWheel, stateCode, SelectedWheelPosition.WsdPositionCodeIndex);
-                SelectedOdometerReading = odometersForSelectedWheel?.FirstOrDefault();
-                genericVehicleState.OdometerReading = SelectedOdometerReading;
-                SelectedGenericVehicleState = genericVehicleState;
-            }
-        }
-
         public override void ViewDisappearing()
         {
             base.ViewDisappearing();
@@ -487,153 +467,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         #region Initialization
         /// <summary>
-        /// Loads the services in parallel and then builds the screen state. Any exception is logged
-        /// and rethrown. "throw ex" resets the stack trace to this method.
+        /// Loads the vehicle, its layout, the odometer reading for today and the first position;
+        /// LoadEverythingAsync reports any failure to analytics and leaves the screen open.
         /// </summary>
         public override async Task Initialize()
         {
-            try
-            {
-                List<ShopFleetViewModel> mutableShopsList;
+            await base.Initialize();
 
-                var activity = GetType().Name;
-                Action setActivityForDialogManager = async () =>
-                {
-                    await dialogManager.SetActiveViewModel(activity);
-                };
-
-                // TryAsync wraps an async lambda that was converted to an Action, so this await
-                // does not wait for SetActiveViewModel to finish.
-                await setActivityForDialogManager.TryAsync();
-
-                string incomingFleetId = null;
-                // Reading the account fleet can throw. The cached fleet is then cleared and a null
-                // fleet id is passed to the services below.
-                try
-                {
-                    incomingFleetId = _accountService.Fleet.FleetId;
-                }
-                catch (Exception ex)
-                {
-                    analyticsService.LogException(ex);
-                    _fleetService.UpdateCachedFleet(null);
-                }
-
-                blowoutPressure = await _masterService.GetBlowoutIfValid();
-
-                InvokeOnMainThread(() => RefreshOnScreenKeyboard());
-                var getInspectionSubmissionInfo = _inspectionService.GetInspectionSubmissionInfo();
-                var getSelectedMovementReasonType = _accountService.GetDefaultMovementReasonType();
-                var getIndividualVehicle = _vehicleService.GetIndividualVehicleForTrackerInspectionWhenIdIsNull(incomingFleetId, _individualVehicleId);
-                var getFleetModel = _vehicleService.GetFleetModel(incomingFleetId);
-                List<Task> tasks = new List<Task>
-                {
-                    getInspectionSubmissionInfo,
-                    getSelectedMovementReasonType,
-                    getIndividualVehicle,
-                    getFleetModel
-                };
-                // Shop loading is awaited together with the other tasks, so a fault in any of them
-                // lands here and triggers the safe-mode shop fallback. The other tasks are
-                // finished by this point and are checked for faults further down.
-                try
-                {
-                    var getSelectableShops = _vehicleService.GetSelectableShops();
-                    tasks.Add(getSelectableShops);
-                    await Task.WhenAll(tasks);
-                    mutableShopsList = getSelectableShops.Result;
-                }
-                catch (Exception ex)
-                {
-                    analyticsService.LogException(new Exception("TrackerInspectionViewModel Failed to populate SelectableShops. Falling back to the safe version. ", ex));
-                    try
-                    {
-                        var getFallbackSelectableShops = _vehicleService.GetSelectableShops_SafeMode();
-                        await getFallbackSelectableShops;
-                        mutableShopsList = getFallbackSelectableShops.Result;
-                    }
-                    catch (Exception exceptionDuringCatch)
-                    {
-                        analyticsService.LogException(new Exception("TrackerInspectionViewModel Crashed while trying to populate SelectableShops during the Fallback. ", exceptionDuringCatch));
-                        // If both shop loads fail, the list is left empty rather than null.
-                        mutableShopsList = new List<ShopFleetViewModel>();
-                    }
-                }
-                SelectableShops = mutableShopsList;
-                AssignShop();
-                // getIndividualVehicle.Result rethrows if that task faulted. The outer catch then
-                // handles it before the error dialog below is reached.
-                IndividualVehicle = getIndividualVehicle.Result;
-
-                var selectedIVSubmissionInfo = getInspectionSubmissionInfo.Result;
-                // With no submission info, all four id lists are set to null together.
-                IndividualVehicle.SubmissionInspectionIds = selectedIVSubmissionInfo != null ? selectedIVSubmissionInfo[SubmissionInfoType.Inspection] : null;
-                IndividualVehicle.SubmissionMovementIds = selectedIVSubmissionInfo != null ? selectedIVSubmissionInfo[SubmissionInfoType.Movement] : null;
-                IndividualVehicle.SubmissionRotationIds = selectedIVSubmissionInfo != null ? selectedIVSubmissionInfo[SubmissionInfoType.Rotation] : null;
-                IndividualVehicle.SubmissionTireDisposalIds = selectedIVSubmissionInfo != null ? selectedIVSubmissionInfo[SubmissionInfoType.TireDisposal] : null;
-                InitializeWheelPositions();
-                var vehicleConfiguration = _vehicleService.GetVehicleConfigModel(incomingFleetId, IndividualVehicle.VehicleConfigurationCode);
-                // Without a configuration, WheelPositions and InspectableWheelPositions keep
-                // whatever InitializeWheelPositions assigned.
-                if (vehicleConfiguration != null)
-                {
-                    WheelPositions = vehicleConfiguration.WheelPositions;
-                    InspectableWheelPositions = _maintenancePolicyService.GetInspectableWheelPositions(WheelPositions, vehicleConfiguration.WheelPositionLayout);
-                }
-                // Logs every task, including ones that succeeded, then offers an alert whose
-                // cancel action navigates back.
-                if (tasks.Any(t => t.IsFaulted))
-                {
-                    foreach (Task task in tasks)
-                    {
-                        var exception = new Exception($"TrackerInspectionViewModel: Initialize Error: {task.Exception}");
-                        analyticsService.LogException(exception);
-                    }
-                    var serviceLoadError = ResourceLoader.GetResourceFor("TrackerInspection.ServiceLoadError");
-                    await dialogManager.PresentCancellableAlert(serviceLoadError, () => DoGoBackCommand(), mostRecentActiveViewModelName: activity);
-                }
-
-                var vehicleLayoutData = await _vehicleService.GetVehicleLayoutProfileData(incomingFleetId, IndividualVehicle.VehicleConfigurationCode, _individualVehicleId);
-                VehicleLayoutViewModel.InitializeWheelPositions(InspectableWheelPositions, vehicleLayoutData.ToList(), (IndividualVehicleStatus?)IndividualVehicle.CurrentState);
-
-                var selectedMovementReasonType = getSelectedMovementReasonType.Result;
-                // Uses the account's default movement reason when there is one; otherwise it sets
-                // DefaultMovementReasonType to Rotation and uses that. The nested assignments are
-                // the actual values being used.
-                IndividualVehicle.SelectedMovementReasonType = selectedMovementReasonType != null ? IndividualVehicle.SelectedMovementReasonType = selectedMovementReasonType : IndividualVehicle.DefaultMovementReasonType = MovementReasonType.Rotation;
-                fleetModel = getFleetModel.Result;
-
-                currentFleet = _accountService.Fleet;
-
-                isObservingTireBlockSession = _fleetService.IsObservingTireBlockSession;
-
-                // FirstOrDefault followed by a member access throws when no inspectable positions
-                // exist; the outer catch logs it.
-                SetSelectedWheelPosition(InspectableWheelPositions.FirstOrDefault().WsdPositionLabel);
-                VehicleLayoutViewModel.IsMountingPositionAllowed = IsMountingPositionAllowed;
-
-                TireTemperatureProfiles = await _trackedTireService.GetTireTemperatureProfiles();
-
-                CurrentVehicleGraphicOrientation = VehicleLayoutData.GetOrientation(VehicleLayoutViewModel.InspectableWheelPositions.FirstOrDefault().IsLeftSide);
-
-                // The tirematics sensor view is initialized only when inspecting all positions,
-                // not when a single position was requested.
-                if (String.IsNullOrEmpty(requestedMountingPositionCodeNavigationArg))
-                {
-                    await TirematicsSensorGeneralViewModel.Initialize(fleetModel.TirematicsConfigured ?? false, _individualVehicleId);
-                }
-
-                UpdateNavigationCapabilities();
-
-                await CheckForInProgressInspections();
-
-                RaisePropertyChanged(nameof(ShowNullOdometerValueWarning));
-            }
-            catch (Exception ex)
-            {
-                analyticsService.LogException(new Exception("TrackerInspectionViewModel Crashed. ", ex));
-                throw ex;
-            }
+            await LoadEverythingAsync();
         }
 
         #endregion

@@ -20,7 +20,6 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels.Interfaces;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.Tracker;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection.Models;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Settings;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.ConvertToKnownTire;
 using Belvabex.ToolboxTouch.Domain.Attributes;
 using Belvabex.ToolboxTouch.Domain.Data;
@@ -28,7 +27,6 @@ using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Model;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
-using Belvabex.ToolboxTouch.Services.Interfaces;
 using MvvmCross.ViewModels;
 using Newtonsoft.Json;
 
@@ -90,11 +88,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                             string.IsNullOrWhiteSpace(SelectedSensorDataId) ? null : selectableObjectFactory.Build(new SensorData { SensorId = SelectedSensorDataId }),
                             string.Format(ResourceLoader.GetString(ResourceIdentifiers.SetSensorForMP), CurrentPosition),
                             GetMountingPositionDescriptionByCode(CurrentPositionCode),
-                            ResourceLoader.GetString(ResourceIdentifiers.Searchormanuallyenter),
-                            isCancelEnabled: false,
-                            isTitleEnabled: false,
-                            isFooterEnabled: false,
-                            isMultiSelect: true);
+                            ResourceLoader.GetString(ResourceIdentifiers.Searchormanuallyenter));
 
             var result = await navigationService.Navigate<TirematicsSensorSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
@@ -229,7 +223,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
             // PressureLock makes the dongle set the pressure at most once per inspection. Later
             // readings from the same sensor only refresh the sensor list.
-            if (TrackedTireInspection != null && SelectedSensorDataId == obj.sensorData.SensorId && !TrackedTireInspection.PressureLock)
+            if (TrackedTireInspection != null && SelectedSensorDataId == obj.sensorData.SensorId && TrackedTireInspection.PressureLock != true)
             {
                 // The lock is set before the pressure is applied, so a parse failure below still
                 // leaves the inspection locked.
@@ -249,7 +243,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             var buttons = new Dictionary<DialogResponse, string>
                 {
-                    { DialogResponse.Yes, ResourceLoader.GetString(ResourceIdentifiers.MoveToCurrentPosition) },
+                    { DialogResponse.Ok, ResourceLoader.GetString(ResourceIdentifiers.MoveToCurrentPosition) },
                     { DialogResponse.Cancel, ResourceLoader.GetString(ResourceIdentifiers.Cancel) }
                 };
             // Uses the scanned tire's existing position on this vehicle, not the current position,
@@ -268,14 +262,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var dialogResult = await dialogManager.ShowMessageAsync(
                 ResourceLoader.GetString(ResourceIdentifiers.MovingTirePositionWillSetPreviousToUnknown),
                 $"{ResourceLoader.GetString(ResourceIdentifiers.AtPosition)} {scannedTireLocalizedPosition}",
-                DialogButton.OKCancel,
+                DialogButton.OkCancel,
                 buttons);
 
-            if (dialogResult.Response == DialogResponse.Yes)
+            if (dialogResult.Response == DialogResponse.Ok)
             {
-                // Pending is the status given to what is demounted. On Yes the scanned tire
+                // PendingDecision is the status given to what is demounted. On Ok the scanned tire
                 // becomes the current position's tire.
-                await DemountAndReplaceWithUnknownTire(SelectedVehicle, scannedTrackedTire, TrackedTireStatus.Pending);
+                await DemountAndReplaceWithUnknownTire(SelectedVehicle, scannedTrackedTire, TrackedTireStatus.PendingDecision);
             }
         }
 
@@ -283,7 +277,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             var buttons = new Dictionary<DialogResponse, string>
                 {
-                    { DialogResponse.Yes, ResourceLoader.GetString(ResourceIdentifiers.MoveToCurrentVehicle) },
+                    { DialogResponse.Ok, ResourceLoader.GetString(ResourceIdentifiers.MoveToCurrentVehicle) },
                     { DialogResponse.Cancel, ResourceLoader.GetString(ResourceIdentifiers.Cancel) }
                 };
 
@@ -296,14 +290,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var dialogResult = await dialogManager.ShowMessageAsync(
                 ResourceLoader.GetString(ResourceIdentifiers.MovingTireVehicleWillSetPreviousToUnknown),
                 $"{ResourceLoader.GetString(ResourceIdentifiers.OnVehicle)} {scannedVehicle?.Number}",
-                DialogButton.OKCancel,
+                DialogButton.OkCancel,
                 buttons);
 
-            if (dialogResult.Response == DialogResponse.Yes)
+            if (dialogResult.Response == DialogResponse.Ok)
             {
                 // The demount is done against the tire's own vehicle, which may be null if no
                 // vehicle was found.
-                await DemountAndReplaceWithUnknownTire(scannedVehicle, scannedTrackedTire, TrackedTireStatus.Pending);
+                await DemountAndReplaceWithUnknownTire(scannedVehicle, scannedTrackedTire, TrackedTireStatus.PendingDecision);
             }
         }
 
@@ -381,17 +375,17 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     else
                     {
                         // The scanned tire did not match the selected/ mounted tire. Prompt the user if they'd like to proceed.
-                        var buttons = new Dictionary<DialogResponse, string>{{ DialogResponse.Yes, ResourceLoader.GetString(ResourceIdentifiers.ReplaceMounted) }, { DialogResponse.Cancel, ResourceLoader.GetString(ResourceIdentifiers.Cancel) }};
+                        var buttons = new Dictionary<DialogResponse, string>{{ DialogResponse.Ok, ResourceLoader.GetString(ResourceIdentifiers.ReplaceMounted) }, { DialogResponse.Cancel, ResourceLoader.GetString(ResourceIdentifiers.Cancel) }};
 
-                        if (DialogResponse.Yes == (await dialogManager.ShowMessageAsync(
+                        if (DialogResponse.Ok == (await dialogManager.ShowMessageAsync(
                                                 ResourceLoader.GetString(ResourceIdentifiers.SetMountedTireToPendingReplaceWithScannedTire),
                                                 ResourceLoader.GetString(ResourceIdentifiers.TireDoesNotMatch),
-                                                DialogButton.OKCancel,
+                                                DialogButton.OkCancel,
                                                 buttons)).Response)
                         {
-                            // The mounted tire goes to Pending before the scanned one is selected.
+                            // The mounted tire goes to PendingDecision before the scanned one is selected.
                             // A tire number not found in the system leads to registration.
-                            await DoDemountAndMoveToStatus(TrackedTireStatus.Pending);
+                            await DoDemountAndMoveToStatus(TrackedTireStatus.PendingDecision);
 
                             if (scannedTire != null)
                             {
@@ -511,7 +505,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 await dialogManager.ShowMessageAsync(
                         ResourceLoader.GetString(ResourceIdentifiers.RecordRTDOne),
                         ResourceLoader.GetString(ResourceIdentifiers.DepthOneRequired),
-                        DialogButton.OK,
+                        DialogButton.Ok,
                         buttons);
             }
             else
@@ -539,12 +533,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         private async Task PresentUnknownTireConversionDialog()
         {
-            var buttons = new Dictionary<DialogResponse, string>{{ DialogResponse.Accept, ResourceLoader.GetString(ResourceIdentifiers.DiscardTire) }, { DialogResponse.Save, ResourceLoader.GetString(ResourceIdentifiers.SetUniqueId) }, { DialogResponse.No, ResourceLoader.GetString(ResourceIdentifiers.Cancel) }};
+            var buttons = new Dictionary<DialogResponse, string>{{ DialogResponse.Discard, ResourceLoader.GetString(ResourceIdentifiers.DiscardTire) }, { DialogResponse.CreateUniqueId, ResourceLoader.GetString(ResourceIdentifiers.SetUniqueId) }, { DialogResponse.Cancel, ResourceLoader.GetString(ResourceIdentifiers.Cancel) }};
             // No title or message is given. The three buttons are discard, set unique id and
             // cancel.
-            var result = await dialogManager.ShowMessageAsync(null, null, DialogButton.DefinedTireId, buttons);
+            var result = await dialogManager.ShowMessageAsync(null, null, DialogButton.CreateUniqueIdDiscardCancel, buttons);
 
-            if (result.Response == DialogResponse.Save)
+            if (result.Response == DialogResponse.CreateUniqueId)
             {
                 var args = new ConvertToKnownTireArgs(_fleetId, SelectedTire);
                 var tire = await navigationService.Navigate<ConvertToKnownTireViewModel, ConvertToKnownTireArgs, TrackedTire>(args);
@@ -555,7 +549,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     await SetSelectedTire(tire);
                 }
             }
-            else if (result.Response == DialogResponse.Accept)
+            else if (result.Response == DialogResponse.Discard)
             {
                 // Discarding marks the tire Demounted. Cancel changes nothing.
                 IsDemount = true;

@@ -3,17 +3,13 @@ using Belvabex.Common.App.Core.Models;
 using Belvabex.Common.App.Core.Utilities;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.Common.App.Core.ViewModels.Interfaces;
-using Belvabex.ToolboxTouch.App.Core.Contracts.BusinessLayer;
-using Belvabex.ToolboxTouch.App.Core.Extensions;
 using Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods;
 using Belvabex.ToolboxTouch.App.Core.Models.Conditions;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Enums;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Interfaces;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.Tracker;
 using Belvabex.ToolboxTouch.Domain;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Exceptions;
-using Belvabex.ToolboxTouch.Domain.Extensions;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Model;
 using MvvmCross.Commands;
@@ -24,7 +20,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
-using static Belvabex.ToolboxTouch.App.Core.Utilities.MessageHandlerRegistry;
 namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 {
     /// <summary>
@@ -43,12 +38,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 		/// </summary>
 		private void ToggleDemountForKnownTire()
 		{
-			// Demounting a known tire marks it as removed for storage and retread, and toggling
-			// back restores it to in service, so the status always follows IsDemount.
+			// Demounting a known tire marks it as pending decision, and toggling
+			// back restores it to on vehicle, so the status always follows IsDemount.
 			IsDemount = !IsDemount;
 			SelectedTireStatus = IsDemount
-				? TrackedTireStatus.RemovedForStorageAndRetread
-				: TrackedTireStatus.InService;
+				? TrackedTireStatus.PendingDecision
+				: TrackedTireStatus.OnVehicle;
 		}
 		/// <summary>
 		/// Does the go back command.
@@ -170,10 +165,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 						{
 							LoadingText = "Saving";
 							// The status is stored as the enum's integer in text form; a position
-							// that is not demounted is always saved as in service.
+							// that is not demounted is always saved as on vehicle.
 							TrackedTireInspection.TrackedTireStatusId = ((int)(IsDemount
 								? SelectedTireStatus
-								: TrackedTireStatus.InService)).ToString();
+								: TrackedTireStatus.OnVehicle)).ToString();
 						}
 
 						// A mount GUID means the tire is already mounted, so only the inspection
@@ -245,7 +240,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 			};
 
 			var alertDialog = await dialogManager.ShowMessageAsync(ResourceLoader.GetString("TreadDepthReportingWarning"),
-				ResourceLoader.GetString("NoTreadDepth"), DialogButton.OK, buttonDictionary);
+				ResourceLoader.GetString("NoTreadDepth"), DialogButton.ContinueCancel, buttonDictionary);
 
 			if (alertDialog.Response == DialogResponse.Continue)
 			{
@@ -305,7 +300,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 		/// </summary>
 		private void DoToggleTireTemperature()
 		{
-			InspectionTemperature = InspectionTemperature == TireTemperature.Cold ? TireTemperature.Hot : TireTemperature.Cold;
+			InspectionTemperature = InspectionTemperature == TireTemperature.Cool ? TireTemperature.Hot : TireTemperature.Cool;
 		}
 		/// <summary>
 		/// Updates the tire status.
@@ -342,7 +337,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 		private async Task NavigateToRegisterNewTireFromSelectionView(string tireId)
 		{
 			var result = await navigationService.Navigate<RegisterTrackedTireViewModel, RegisterTrackedTireArgs, TrackedTire>(
-				new RegisterTrackedTireArgs(_fleetId, SelectedVehicle.DepotId, tireId, mountMode: false));
+				new RegisterTrackedTireArgs(_fleetId, SelectedVehicle.DepotId, tireId, false));
 			// A null result means registration was left without creating a tire, so the selection
 			// stays unchanged.
 			if (result != null)
@@ -424,18 +419,18 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 		/// <param name="startingSide">The starting side.</param>
 		/// <param name="tyreDirection">The tyre direction.</param>
 		/// <returns>System.String.</returns>
-		private string GetFirstMountingPositionCode(StartingSide startingSide = StartingSide.Front, TyreDirection tyreDirection = TyreDirection.Right)
+		private string GetFirstMountingPositionCode(StartingSide startingSide = StartingSide.Left, TyreDirection tyreDirection = TyreDirection.OuterFirst)
 		{
 			string MountingPositionCode = null;
 
-			if (startingSide == StartingSide.Front)
+			if (startingSide == StartingSide.Left)
 			{
-				if (tyreDirection == TyreDirection.Right)
+				if (tyreDirection == TyreDirection.OuterFirst)
 				{
 					// Front-right starts at the lowest-ordered outer tire of axle 1.
 					MountingPositionCode = VehicleLayoutMountingPositions.Where(v => v.AxleNumber == 1 && v.IsOuterTire == true).OrderBy(v => v.Order).FirstOrDefault()?.MountingPositionCode;
 				}
-				else if (tyreDirection == TyreDirection.Left)
+				else if (tyreDirection == TyreDirection.InnerFirst)
 				{
 					// Left prefers the inner tires of axle 1 and falls back to the outer ones when
 					// the axle has none, as on a single-tire axle.
@@ -447,15 +442,15 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 						MountingPositionCode = VehicleLayoutMountingPositions.Where(v => v.AxleNumber == 1 && v.IsOuterTire == true).OrderBy(v => v.Order).FirstOrDefault()?.MountingPositionCode;
 				}
 			}
-			else if (startingSide == StartingSide.Rear)
+			else if (startingSide == StartingSide.Right)
 			{
-				if (tyreDirection == TyreDirection.Right)
+				if (tyreDirection == TyreDirection.OuterFirst)
 				{
 					// Starting from the rear walks axle 1 in descending order, so the
 					// highest-ordered tire is taken.
 					MountingPositionCode = VehicleLayoutMountingPositions.Where(v => v.AxleNumber == 1 && v.IsOuterTire == true).OrderByDescending(v => v.Order).FirstOrDefault()?.MountingPositionCode;
 				}
-				else if (tyreDirection == TyreDirection.Left)
+				else if (tyreDirection == TyreDirection.InnerFirst)
 				{
 					var returnMountingPositionCode = VehicleLayoutMountingPositions.Where(v => v.AxleNumber == 1 && v.IsOuterTire != true).OrderByDescending(v => v.Order).FirstOrDefault()?.MountingPositionCode;
 
@@ -584,125 +579,48 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 		{
 			var currentMP = VehicleLayoutMountingPositions.FirstOrDefault(mp => mp.MountingPositionCode == CurrentPositionCode);
 			CurrentVehicleGraphicOrientation = currentMP.IsLeftAxle(VehicleLayoutMountingPositions)
-				? VehicleLayoutDisplayOrientation.Left
-				: VehicleLayoutDisplayOrientation.Right;
+				? VehicleLayoutDisplayOrientation.LandscapeLeft
+				: VehicleLayoutDisplayOrientation.LandscapeRight;
 		}
 		/// <summary>
-		/// Selects the mounting position.
+		/// Makes the position the current one: its neighbours, its inspection (or an empty one),
+		/// the sensor pressure, the notes and temperature, its conditions and the layout colours with
+		/// the position highlighted. An empty code selects nothing.
 		/// </summary>
-		/// <param name="mountingPosition">The mounting position.</param>
+		/// <param name="mountingPosition">The mounting position code.</param>
 		/// <returns>Task.</returns>
-		/// <exception cref="Belvabex.ToolboxTouch.Domain.Exceptions.InspectionException">you clicked on the same position, your changes were not save.</exception>
-		/// <exception cref="System.Exception"></exception>
 		private async Task SelectMountingPosition(string mountingPosition)
 		{
 			if (string.IsNullOrEmpty(mountingPosition))
 			{
-				_loggingService.Error(new ArgumentException("Parameter was null or empty.", nameof(mountingPosition)));
 				return;
 			}
 
-			// Skip all operations when we're already on the mounting position
-			if (CurrentPositionCode == mountingPosition)
+			CurrentPositionCode = mountingPosition;
+			CurrentPosition = GetMountingPositionDescriptionByCode(mountingPosition);
+			BindNextPostion(mountingPosition);
+			BindPreviousPosition(mountingPosition);
+
+			var existingInspections = await _inspectionService.GetTrackedTireInspectionsByIndividualVehicleIdAsync(_individualVehicleId);
+
+			await InitializeMountingPositionData(existingInspections);
+
+			InspectionTemperature = GetInitialTireTemperature();
+			NotesNewNoteContent = GetInitialNoteContent();
+
+			UpdatePressureConditionForMountingPosition(mountingPosition, existingInspections);
+			UpdateTreadDepthConditionsForMountingPosition(mountingPosition, existingInspections);
+			UpdateValveCapConditionsForMountingPosition();
+
+			VehicleLayoutViewModel.UpdateButtonsBackground(GetMountingPositionCodesWithSelection(existingInspections, mountingPosition));
+
+			// A landscape layout turns to the side of the new position.
+			if (CurrentVehicleGraphicOrientation != VehicleLayoutDisplayOrientation.Portrait)
 			{
-				_loggingService.Warn($"Attempt to select the same mounting position that activated view model on ({nameof(TrackerInspectionViewModel)})");
-
-				// Without a stored lock the default depends on whether the vehicle has a dual
-				// axle.
-				IsPressureEnabled = TrackedTireInspection.PressureLock != null
-					? TrackedTireInspection.PressureLock.Value
-					: TyrePressLockValueExtension.GetDefault(SelectedVehicle.IsFleaFlickerWithDualAxle()).IsLocked;
-
-				// A pressure of 0 is shown as an empty field rather than as zero.
-				FitmentPressure = PsiPressure != 0 ? PsiPressure : (double?)null;
-
-				await _platformService.ToastAsync(new ToastMessage()
-				{
-					Priority = ToastPriority.Low,
-					Message = Belvabex.ToolboxTouch.Domain.Enums.ApplicationResources.SelectedSamePosition,
-					Duration = ToastDuration.Medium
-				});
-
-				throw new InspectionException("you clicked on the same position, your changes were not save.");
+				SetLandscapeOrientationForMountingPosition();
 			}
 
-			// Every increment is matched by the decrement in finally, whatever path leaves the
-			// try.
-			IncWorkingCount();
-			IsLoading = true;
-			try
-			{
-				var fleetMountedTires = await _repository.FleetSearchForTrackedTiresAsync(_fleetId);
-
-				var mountedInspection = TrackedTireInspection;
-
-				var coldTirePressure = IsFitmentInspection ? FitmentCold : LastInspectionCold ?? FitmentCold;
-
-				// The position is set up only when the mandatory pressure rule is off or a
-				// positive cold pressure exists; fitment inspections use fitment cold pressure,
-				// others the last inspection's, falling back to fitment.
-				if (_computerTyreTypeSelection.NoShowMandatoryPressureRule || coldTirePressure.HasValue && coldTirePressure > 0)
-				{
-					// An existing lock is kept; only an unlocked inspection gets its lock
-					// recomputed from the cold pressure.
-					if (mountedInspection != null && !mountedInspection.PressureLock.GetValueOrDefault())
-					{
-						var TirePressLockValue = new TyrePressLockValue
-						{
-							TyrePosition = coldTirePressure
-						};
-						mountedInspection.PressureLock = TirePressLockValue.IsLocked;
-					}
-
-					_platformService.CancelAllToast();
-
-					var existingInspections =
-						await _repository.FleetSearchForTrackedTireInspectionsAsync(_fleetId).ToListAsync();
-
-					SetupMountingPosition(mountingPosition, mountedInspection, existingInspections);
-
-					// The watermark and dual tire properties depend on the position just set up,
-					// so bindings are refreshed only after SetupMountingPosition.
-					await this.RaisePropertyChanged(nameof(Watermark_OriginalTread));
-					await this.RaisePropertyChanged(nameof(Watermark_RTD1));
-					await this.RaisePropertyChanged(nameof(Watermark_RTD2));
-					await this.RaisePropertyChanged(nameof(Watermark_PairedNormalRTD));
-					await this.RaisePropertyChanged(nameof(Watermark_PairedRTD1));
-					await this.RaisePropertyChanged(nameof(Watermark_PairedRTD2));
-					await this.RaisePropertyChanged(nameof(DualTireModeNormalRTD));
-					await this.RaisePropertyChanged(nameof(DualTireModeRTD1));
-					await this.RaisePropertyChanged(nameof(DualTireModeRTD2));
-					await this.RaisePropertyChanged(nameof(InspectionContainsMountedTrackedTire));
-					await this.RaisePropertyChanged(nameof(IsValidPressure));
-				}
-				else
-				{
-					// Without a usable cold pressure the pressure is reset from TPMS, navigation
-					// is retried, and the thrown InspectionException is caught below and only
-					// logged.
-					await ResetPressureFromTPMS();
-					await ConfirmPositionNavigation(mountingPosition);
-					await SendLoadingMessage(false);
-					throw new InspectionException();
-				}
-			}
-			catch (InspectionException ex)
-			{
-				_loggingService.Debug($"MountingPosition Argument is null, this is ok this exception was raised from Task repository.FleetSearchForTrackedTireInspectionsAsync");
-			}
-			catch (Exception ex)
-			{
-				// Reset Mounting position back to the set position.
-				CurrentPositionCode = VehicleLayoutMountingPositions.ElementAt(0).MountingPositionCode;
-				LocalizeCurrentPosition();
-				FleetMountingPositions = null;
-				await SendLoadingMessage(false);
-				_loggingService.Exception($"Mounting Position Code did not match any in the sequenceList or the except handled by the method SendLoadingMessage. MountingPosition {mountingPosition}. Exception Message: {ex.Message}", ex);
-			}
-			finally
-			{
-				DecWorkingCount();
-			}
+			IsMountingPositionDirty = false;
 		}
 		/// <summary>
 		/// Gets the initial note content.
@@ -720,7 +638,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 		{
 			// A stored temperature of 1 means hot; everything else, and any new inspection, starts
 			// cold.
-			return IsEditMode && TrackedTireInspection?.TireTemperature == 1 ? TireTemperature.Hot : TireTemperature.Cold;
+			return IsEditMode && TrackedTireInspection?.TireTemperature == 1 ? TireTemperature.Hot : TireTemperature.Cool;
 		}
 		/// <summary>
 		/// Initializes the mounting position data.
@@ -747,7 +665,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
 			// Tirematics pressure is applied after loading so it works on the freshly loaded
 			// position.
-			await AugmentPressureFromTirematics();
+			await SetSensorDataIdOnLastTrackedTireInspectionAsync();
 
 			await this.RaisePropertyChanged(nameof(IsCurrentTireUnknown));
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Belvabex.ToolboxTouch.Domain.Extension;
 using System.Threading.Tasks;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.Tracker;
@@ -13,7 +12,6 @@ using System.Text;
 using Belvabex.ToolboxTouch.App.Core.Utilities;
 using Belvabex.ToolboxTouch.Domain.Validation;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
-using Belvabex.ToolboxTouch.App.Core.Utilities.GraphicsManagers.Services;
 using Belvabex.Common.App.Core.ModelExtensionMethods;
 using Belvabex.ToolboxTouch.App.Core.Models.Conditions;
 using Belvabex.Common.App.Core.ViewModels.Interfaces;
@@ -244,7 +242,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     var currentMP = VehicleLayoutMountingPositions.FirstOrDefault(x => x.MountingPositionCode == mountingPositionCode);
 
                     //Read in 0: Anti-clockwise, 1: Clockwise
-                    if (user.ReadDirection == ReadDirection.Clockwise)
+                    if ((ReadDirection)user.ReadDirection == ReadDirection.Clockwise)
                     {
                         if (user.TyreDirection == 0)
                         {
@@ -255,7 +253,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                             nextMounitngCode = currentMP.NextMountingPositionCodeClockwiseOuter;
                         }
                     }
-                    else if (user.ReadDirection == ReadDirection.Anticlockwise)
+                    else if ((ReadDirection)user.ReadDirection == ReadDirection.Anticlockwise)
                     {
                         if (user.TyreDirection == 0)
                         {
@@ -296,7 +294,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 var currentMP = VehicleLayoutMountingPositions.FirstOrDefault(x => x.MountingPositionCode == mountingPositionCode);
 
                 //Read 0: Anti-clockwise, 1: Clockwise
-                if (user.ReadDirection == ReadDirection.Clockwise)
+                if ((ReadDirection)user.ReadDirection == ReadDirection.Clockwise)
                 {
                     if (user.TyreDirection == 0)
                     {
@@ -307,7 +305,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         previousMountingPosition = currentMP.PrevMountingPositionCodeClockwiseOuter;
                     }
                 }
-                else if(user.ReadDirection == ReadDirection.Anticlockwise)
+                else if((ReadDirection)user.ReadDirection == ReadDirection.Anticlockwise)
                 {
                     if (user.TyreDirection == 0)
                     {

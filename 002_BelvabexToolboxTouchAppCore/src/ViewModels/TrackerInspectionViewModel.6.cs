@@ -3,14 +3,12 @@ using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.Common.App.Core.ViewModels.Interfaces;
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.Common.App.Core.ViewModels.Selection.Models;
-using Belvabex.ToolboxTouch.App.Core.Utilities.Tolerances;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Interfaces;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.Tracker;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection.Models;
 using Belvabex.ToolboxTouch.Domain.Attributes;
 using Belvabex.ToolboxTouch.Domain.Data;
 using Belvabex.ToolboxTouch.Domain.Enums;
-using Belvabex.ToolboxTouch.Domain.Extensions;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
 using Belvabex.ToolboxTouch.Domain.Model.Interfaces;
@@ -42,20 +40,20 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                                    .OrderBy(x => SortAttribute.GetSortOrder(x.StatusEnum))
                                    .ThenByDescending(x => x.TrackedTire.CreatedDateTime)
                                    .ThenByDescending(x => x.TrackedTire.TireNumber)
-                                   .Select(x => new SelectableTrackedTire(x.TrackedTire, resourceKeys[x.StatusEnum]))
+                                   .Select(x => new SelectableTrackedTire(x.TrackedTire) { AdditionalText = resourceKeys[x.StatusEnum] })
                                    .ToList();
 
             // When no tire is selected, the lookup compares against Id 0, so nothing is
             // preselected unless a listed tire has Id 0.
             var selectedTireId = selectableTires.FirstOrDefault(t => t.Id == (SelectedTire?.Id).GetValueOrDefault());
-            var args = BaseSelectionArgs.Create(items: selectableTires,
-                                                selectedItem: selectedTireId,
-                                                searchPlaceholderText: ResourceLoader.GetString("TireDatabase"),
-                                                shouldDisplayHeaderWhenResultsExist: false,
-                                                shouldOnlyAllowOneLineInSearchBar: true,
-                                                shouldDisplayObfuscatedTireNumber: true,
-                                                headerButtonActionTitle: ResourceLoader.GetString("RegisterTire"),
-                                                footerButtonActionTitle: ResourceLoader.GetString("UnknownTire"));
+            var args = BaseSelectionArgs.Create(availableItems: selectableTires,
+                                                currentSelection: selectedTireId,
+                                                title: null,
+                                                searchPlaceholder: ResourceLoader.GetString("TireDatabase"),
+                                                shouldShowHeaderActionButton: true,
+                                                shouldShowFooterActionButton: true,
+                                                headerActionButtonText: ResourceLoader.GetString("RegisterTire"),
+                                                footerActionButtonText: ResourceLoader.GetString("UnknownTire"));
             // Loading is cleared before navigating, because the selection view stays open until
             // the inspector answers.
             IsLoading = false;
@@ -88,7 +86,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 {
                     await PromptToMoveScannedTireOnCurrentVehicleToCurrentPosition(inspection, selectedTrackedTire);
                 }
-                else if (selectedTrackedTire.Status == (int)TrackedTireStatus.Mounted)
+                else if (selectedTrackedTire.Status == (int)TrackedTireStatus.OnVehicle)
                 {
                     var individualVehicle = await _vehicleService.GetVehicleBasedOnTrackedTireNumber(selectedTrackedTire.Id);
                     await PromptToMoveScannedTireOnOtherVehicleToCurrentPosition(selectedTrackedTire, individualVehicle);
@@ -214,7 +212,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 }
                 else
                 {
-                    await DoDemountAndMoveToStatus(TrackedTireStatus.Pending);
+                    await DoDemountAndMoveToStatus(TrackedTireStatus.PendingDecision);
                 }
             }
             else
@@ -251,7 +249,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             // The baseline is the last inspection's value, or the fitment value when there is no
             // last inspection. Inspector input is compared against that.
             var isInaccessibleValveDirty = InaccessibleValve != (TrackedTireInspection?.LastInspectionInaccessibleValve ?? TrackedTireInspection?.FitmentInaccessibleValve);
-            var isTireTemperatureDirty = InspectionTemperature != TireTemperature.NotCool;
+            var isTireTemperatureDirty = InspectionTemperature != TireTemperature.Cool;
             // A position is never dirty while loading, or while it has neither a selected tire
             // with a non-zero id nor a mounted tire.
             IsMountingPositionDirty = !IsLoading
@@ -345,7 +343,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         public void ToggleVehicleLayoutRotation()
         {
-            if (VehicleLayoutViewModel.LayoutDisplayOrientation == VehicleLayoutDisplayOrientation.Landscape)
+            if (VehicleLayoutViewModel.LayoutDisplayOrientation != VehicleLayoutDisplayOrientation.Portrait)
             {
                 SetPortraitOrientation();
             }

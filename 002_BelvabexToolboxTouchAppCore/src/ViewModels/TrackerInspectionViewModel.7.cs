@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Belvabex.Common.App.Core.Extensions;
-using Belvabex.Common.App.Core.Forms;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.Common.App.Core.ViewModels.Interfaces;
-using Belvabex.Common.App.Core.ViewModels.Navigation;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Model;
@@ -15,13 +12,9 @@ using MvvmCross.Navigation.EventArguments;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.Plugin.Visibility;
 using MvvmCross.ViewModels;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Graphics;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Images;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Messages;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.Tracker;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Interfaces;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.ListItems;
 using Xamarin.Essentials;
 
 namespace Belvabex.ToolboxTouch.App.Core.ViewModels
@@ -56,7 +49,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         .Navigate<OdometerCreationViewModel, OdometerNavigationArgs, OdometerReading>(OdometerNavigationArgs
                         .ForCreate(_individualVehicleId));
 
-                    if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Ios)
+                    if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                     {
                         // On iOS, waits a second after the odometer screen returns before the
                         // inspection continues.
@@ -93,8 +86,6 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         private async Task LoadEverythingAsync()
         {
-            await EnsureDialogManagerReady();
-
             try
             {
                 IsLoading = true;
@@ -109,7 +100,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                 var tireStatuses = await _fleetService.GetTrackedTireStatusesByFleetIdAsync(_fleetId);
                 // These two statuses are excluded from the statuses offered during inspection.
-                TireStatuses = tireStatuses.Where(t => t != TrackedTireStatus.UnknownType38 && t != TrackedTireStatus.UnknownType48).ToList();
+                TireStatuses = tireStatuses.Where(t => t != (TrackedTireStatus)38 && t != (TrackedTireStatus)48).ToList();
 
                 DamageGroups = await _masterService.GetDamageGroupsAsync(null);
 
@@ -137,7 +128,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                 // Odometer handling runs before sensor download and position selection; it may
                 // close this screen when no reading is given.
-                await GetOrCreateOdometerForInspection();
+                await EvaluateOdometerReadingsAsync();
                 await tirematicsDownloader.DownloadTirematicsSensorData();
 
                 await TirematicsSensorGeneralViewModel.LoadInstockTirematicsSensors(_fleetId);

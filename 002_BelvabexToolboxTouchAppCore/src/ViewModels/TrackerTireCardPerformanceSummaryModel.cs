@@ -69,7 +69,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 // Thirty-seconds units are shown as a fraction, for example "12/32", while other
                 // units get a space, for example "12 mm". Without a country, both unit strings
                 // stay null.
-                if (country.UOMTreadDepthEnum == TreadDepthUnit.ThirtySecondsOfAnInch)
+                if (country.UOMTreadDepthEnum == TreadDepthUnit.ThirtySeconds)
                 {
                     TreadUnitOfMeasure = "/" + TreadUnitOfMeasure;
                 }

@@ -420,9 +420,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
             if (SelectedVehicle.IsTirematicsEquipped)
             {
-                var choices = new Dictionary<DialogResponse, string> { { DialogResponse.Positive, ResourceLoader.GetString("Continue") }, { DialogResponse.Neutral, ResourceLoader.GetString("Cancel") } };
+                var choices = new Dictionary<DialogResponse, string> { { DialogResponse.Yes, ResourceLoader.GetString("Continue") }, { DialogResponse.No, ResourceLoader.GetString("Cancel") } };
                 var response = await dialogManager.ShowMessageAsync(ResourceLoader.GetString("PressureSensorsWillNotBeMovedWithTires"), ResourceLoader.GetString("SensorsStayAtPosition"), DialogButton.YesNo, choices);
-                shouldRotatetireOfTirematicsVehicle = (response.Response == DialogResponse.Positive);
+                shouldRotatetireOfTirematicsVehicle = (response.Response == DialogResponse.Yes);
             }
             if (shouldRotatetireOfTirematicsVehicle)
             {
@@ -741,13 +741,13 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             // The country preference is stored as a byte and cast to the unit enum. Only the US
             // value selects USDescription; null or any other value falls back to Description.
-            TmcApi.Enums.UnitOfMeasure? preferredMountingPositionDesc = (TmcApi.Enums.UnitOfMeasure?)_preferredMountingPositionDesc;
+            PreferredMountingPosDesc? preferredMountingPositionDesc = (PreferredMountingPosDesc?)_preferredMountingPositionDesc;
 
             switch (preferredMountingPositionDesc)
             {
                 default:
                     return vehicleLayoutMountingPosition?.Description;
-                case TmcApi.Enums.UnitOfMeasure.US:
+                case PreferredMountingPosDesc.UsDescription:
                     return vehicleLayoutMountingPosition?.USDescription;
             }
         }

@@ -757,7 +757,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         /// </summary>
         private async Task NavigateToRegisterNewVehicle()
         {
-            RegisterVehicleArgs args = new RegisterVehicleArgs(RegistrationType.Register, 0, _selectedDepot.Id, 0, this.VehicleSearchText);
+            RegisterVehicleArgs args = new RegisterVehicleArgs(RegistrationType.ForDepot, 0, _selectedDepot.Id, 0, this.VehicleSearchText);
 
             await this.navigationService.Navigate<AddVehicleRegistrationPageViewModel, RegisterVehicleArgs, Vehicle>(args).ContinueWith(
                     async (vehicleResult) => { await this.NavigateToItem(vehicleResult.Result); }, TaskContinuationOptions.ExecuteSynchronously);
@@ -770,7 +770,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             if (_selectedDepot != null)
             {
                 IsNavigateTo = true;
-                RegisterVehicleArgs args = new RegisterVehicleArgs(RegistrationType.Register, 0, _selectedDepot.Id);
+                RegisterVehicleArgs args = new RegisterVehicleArgs(RegistrationType.ForDepot, 0, _selectedDepot.Id);
 
                 // The list is reloaded after the registration page returns so a new vehicle
                 // appears.
@@ -788,7 +788,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var vehicle = await _vehicleService.GetVehicleAsync(SelectedItem.Id);
 
             IsNavigateTo = true;
-            RegisterVehicleArgs args = new RegisterVehicleArgs(RegistrationType.Edit, 0, 0, vehicle.Id, vehicle.Name);
+            RegisterVehicleArgs args = new RegisterVehicleArgs(RegistrationType.ForEdit, 0, 0, vehicle.Id, vehicle.Name);
             await this.navigationService.Navigate<EditVehicleRegistrationPageViewModel, RegisterVehicleArgs>(args);
         }
 

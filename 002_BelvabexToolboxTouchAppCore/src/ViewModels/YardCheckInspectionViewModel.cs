@@ -300,9 +300,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         public override void ToggleVehicleLayoutRotation()
         {
             VehicleLayoutViewModel.LayoutDisplayOrientation =
-                VehicleLayoutViewModel.LayoutDisplayOrientation == VehicleLayoutDisplayOrientation.Vertical
+                VehicleLayoutViewModel.LayoutDisplayOrientation == VehicleLayoutDisplayOrientation.Portrait
                     ? GetCurrentHorizontalDisplayVehicleOrientation()
-                    : VehicleLayoutDisplayOrientation.Vertical;
+                    : VehicleLayoutDisplayOrientation.Portrait;
         }
 
         public override void ClearInputFocuses()
@@ -384,7 +384,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     selectedInspection.Comment, resourceLoader.GetString("Save"), resourceLoader.GetString("Cancel"),
                     MAXIMUM_NOTE_LENGTH);
 
-                if (input.Response == DialogResponse.Positive)
+                if (input.Response == DialogResponse.Confirm)
                 {
                     selectedInspection.Comment = input.Input;
                 }
@@ -465,14 +465,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             if (InspectionHasChanged)
             {
                 var dictionary = new Dictionary<DialogResponse, string>();
-                dictionary.Add(DialogResponse.Negative, resourceLoader.GetString("Cancel"));
-                dictionary.Add(DialogResponse.Positive, resourceLoader.GetString("Confirm"));
+                dictionary.Add(DialogResponse.Cancel, resourceLoader.GetString("Cancel"));
+                dictionary.Add(DialogResponse.Confirm, resourceLoader.GetString("Confirm"));
                 var message = !performanceTrackingHasChanged
                     ? resourceLoader.GetString("ConfirmCancelInspectionMessage")
                     : resourceLoader.GetString("ConfirmCancelPerformanceTrackingInspectionMessage");
                 var isOkToGoBack = await dialogManager.ShowMessageAsync(message, resourceLoader.GetString("CancelInspectionMessage"),
-                    DialogButton.PositiveNegative, dictionary);
-                if (isOkToGoBack.Response == DialogResponse.Positive)
+                    DialogButton.ConfirmCancel, dictionary);
+                if (isOkToGoBack.Response == DialogResponse.Confirm)
                 {
                     await navigationService.Close(this);
                 }
@@ -491,10 +491,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             if (RightAxleItems.Contains(CurrentAxle))
             {
-                return VehicleLayoutDisplayOrientation.HorizontalRight;
+                return VehicleLayoutDisplayOrientation.LandscapeRight;
             }
 
-            return VehicleLayoutDisplayOrientation.HorizontalLeft;
+            return VehicleLayoutDisplayOrientation.LandscapeLeft;
         }
 
         /// <summary>
@@ -887,7 +887,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 {DialogResponse.Cancel, resourceLoader.GetString("Cancel")}
             };
             var result =
-                await UserDialogs.ShowMessageAsync(resourceLoader.GetString("SelectPhotoAddEdit"), null, DialogButton.ThreeOption,
+                await UserDialogs.ShowMessageAsync(resourceLoader.GetString("SelectPhotoAddEdit"), null, DialogButton.DualWheelAxisTireSelection,
                     dictionary); 
             return result;
         }
@@ -904,7 +904,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     {DialogResponse.Cancel, resourceLoader.GetString("Cancel")}
                 };
                 var result = await UserDialogs.ShowMessageAsync(resourceLoader.GetString("SelectVehicleOrWheelPosition"), null,
-                    DialogButton.FourOption, dictionary);
+                    DialogButton.DualWheelAxisTireSelectionWithVehicle, dictionary);
                 return result;
             }
 
@@ -915,7 +915,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 {DialogResponse.Cancel, resourceLoader.GetString("Cancel")}
             };
             var threeOptionVehicleAndOuterResult = await UserDialogs.ShowMessageAsync(resourceLoader.GetString("SelectVehicleOrWheelPosition"), null,
-                DialogButton.ThreeOptionVehicle, dictionaryForVehicleAndOuterOption);
+                DialogButton.SingleWheelWithTireSelection, dictionaryForVehicleAndOuterOption);
 
             return threeOptionVehicleAndOuterResult;
         }

@@ -1610,11 +1610,7 @@ namespace Belvabex.ToolboxTouch.Domain.Data
         public enum VehicleLayoutType
         {
             PowerUnit = 1,
-            Trailer = 2,
-
-            // Names used by callers elsewhere in the app; they come after the values above and have no
-            // description or sort order of their own.
-            Tractor
+            Trailer = 2
         }
 
         public static class ViewChangePageArg

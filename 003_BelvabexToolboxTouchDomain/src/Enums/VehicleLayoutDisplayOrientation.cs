@@ -11,16 +11,9 @@ namespace Belvabex.ToolboxTouch.Domain.Enums
 
         // Names used by callers elsewhere in the app; they come after the values above and have no
         // description or sort order of their own.
-        Diagram,
-        FacingRight,
-        HorizontalLeft,
-        HorizontalRight,
         Landscape,
         LandscapeDown,
         LandscapeUp,
-        Left,
-        Right,
-        Square,
-        Vertical
+        Square
     }
 }

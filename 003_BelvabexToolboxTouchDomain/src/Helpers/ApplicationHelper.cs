@@ -33,24 +33,15 @@ namespace Belvabex.ToolboxTouch.Domain.Helpers
 
             // Names used by callers elsewhere in the app; they come after the values above and have no
             // description or sort order of their own.
-            Desktop,
             Field_mobile,
             FsFileReader,
-            IPad,
-            Ios,
-            Iphone,
             LastDriveLastUpdated,
             Other,
             Phone,
             Tab,
             Tablet,
             TouchMobile,
-            UWP,
-            WPF,
-            WinForms,
-            Xamarin,
-            XamarinIos,
-            iPhone
+            Xamarin
         }
 
         /// <summary>

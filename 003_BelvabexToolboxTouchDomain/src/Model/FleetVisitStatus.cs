@@ -18,7 +18,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
 
         // Names used by callers elsewhere in the app; they come after the values above and have no
         // description or sort order of their own.
-        InProgress,
-        Planned
+        InProgress
     }
 }

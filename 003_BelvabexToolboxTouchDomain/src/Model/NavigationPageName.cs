@@ -96,19 +96,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
 
         CountSurveyInspection,
 
-        CountSurveyHome,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        DepotVehiclePage,
-        FleetConatctDetailFromFleet,
-        FleetDetailsPage,
-        FleetEmailPage,
-        RegisterNewTirePageName,
-        RegisterRetreadPage,
-        RegisterTirePage,
-        RequestNewTirePageName,
-        RequestRetreadPage,
-        TireMaintenanceIssueReport
+        CountSurveyHome
     }
 }

@@ -11,6 +11,18 @@ namespace Belvabex.ToolboxTouch.Domain.Model
     /// </summary>
     public class NewTireProductpending : ValidatableBindableBase, IHasId, IIsUpdated
     {
+        public NewTireProductpending()
+        {
+        }
+
+        /// <summary>
+        /// A new request under the id handed out for it, so photos and the session can refer to it before it is saved.
+        /// </summary>
+        public NewTireProductpending(int id)
+        {
+            Id = id;
+        }
+
         [PrimaryKey]
         public int Id { get; set; }
         public int SizeId { get; set; }

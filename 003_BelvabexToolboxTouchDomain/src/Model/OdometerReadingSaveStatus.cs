@@ -20,11 +20,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         AboveLastReading,
         AboveNextReading,
         BelowLastReading,
-        EstimateBelowLastReading,
-        EstimateOdometerReadingIsLess,
-        EstimateOdometerReadingIsMore,
-        EstimateOdometerReadingLimitExceeded,
-        OdometerReadingLimitExceeded,
-        OdometerValueIsLessThanPrevious
+        EstimateBelowLastReading
     }
 }

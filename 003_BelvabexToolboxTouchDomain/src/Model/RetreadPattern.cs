@@ -16,6 +16,10 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         [MaxLength(100)]
         public string Name { get; set; }
         public int RetreadBrandId { get; set; }
+        public bool IsUsedByPS { get; set; }
+
+        public bool IsUsedByTB { get; set; }
+
         public bool IsUsedByToolbox { get; set; }
         public bool IsDeleted { get; set; }
     }

@@ -11,6 +11,18 @@ namespace Belvabex.ToolboxTouch.Domain.Model
     /// </summary>
     public class RetreadProductPending : ValidatableBindableBase, IHasId, IIsUpdated
     {
+        public RetreadProductPending()
+        {
+        }
+
+        /// <summary>
+        /// A new request under the id handed out for it, so photos and the session can refer to it before it is saved.
+        /// </summary>
+        public RetreadProductPending(int id)
+        {
+            Id = id;
+        }
+
         [PrimaryKey]
         public int Id { get; set; }
         public int SizeId { get; set; }

@@ -28,14 +28,14 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         public int? ScannerCodeId { get; set; }
         public bool AllowUnreadableId { get; set; }
         public int FleetNewTireId { get; set; }
-        public int FleetRetreadId { get; set; }
-        public bool IsRetread { get; set; }
+        public int? FleetRetreadId { get; set; }
+        public bool? IsRetread { get; set; }
         public bool? IsRegrooved { get; set; }
         public bool? IsRetreadable { get; set; }
         [MaxLength(50)]
         public string Casing { get; set; }
-        public int DamageId { get; set; }
-        public int OriginalDamageId { get; set; }
+        public int? DamageId { get; set; }
+        public int? OriginalDamageId { get; set; }
         [MaxLength(200)]
         public string Condition { get; set; }
         public int? Life { get; set; }

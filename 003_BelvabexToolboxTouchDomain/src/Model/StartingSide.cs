@@ -7,13 +7,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
     {
         Left = 0,
 
-        Right = 1,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        Front,
-        InboardSide,
-        OutboardSide,
-        Rear
+        Right = 1
     }
 }

@@ -11,11 +11,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
 		Cool,
 
 		[Description(ResourceCode = "Hot")]
-		Hot,
-
-		// Names used by callers elsewhere in the app; they come after the values above and have no
-		// description or sort order of their own.
-		Cold,
-		NotCool
+		Hot
 }
 }

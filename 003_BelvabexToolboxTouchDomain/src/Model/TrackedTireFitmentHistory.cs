@@ -32,7 +32,7 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         public bool? FitmentIsExtValve { get; set; }
         public bool? FitmentIsExtValveReplace { get; set; }
         public bool? FitmentIsReplace { get; set; }
-        public int LastInspectionOdometerReadingId { get; set; }
+        public int? LastInspectionOdometerReadingId { get; set; }
         public double? LastInspectionRtd1 { get; set; }
         public double? LastInspectionRtd2 { get; set; }
         public double? LastInspectionPressure { get; set; }

@@ -52,17 +52,10 @@ namespace Belvabex.ToolboxTouch.Domain.Model
 		// description or sort order of their own.
 		Active,
 		Demounted,
-		InService,
-		Mounted,
 		NotOnVehicle,
-		Pending,
 		PendingRemoval,
-		RemovedForStorageAndRetread,
 		RepairedNotReturned,
 		RepairedReturned,
-		Stocked,
-		Unknown,
-		UnknownType38,
-		UnknownType48
+		Stocked
 }
 }

@@ -21,10 +21,7 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         DecimalInches,
         Inch,
         Inches32nd,
-        MM,
         Millimeter,
-        Mm,
-        R32nds,
-        ThirtySecondsOfAnInch
+        Mm
     }
 }

@@ -7,13 +7,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
     {
         InnerFirst = 0,
 
-        OuterFirst = 1,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        Clockwise,
-        CounterClockwise,
-        Left,
-        Right
+        OuterFirst = 1
     }
 }

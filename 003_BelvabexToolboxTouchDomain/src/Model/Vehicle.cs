@@ -192,6 +192,12 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         [Ignore]
         public String ModelName { get; set; }
 
+        /// <summary>
+        /// The text a vehicle shows in a list: its number.
+        /// </summary>
+        [Ignore]
+        public string MainText => Number;
+
         [Ignore]
         public string VehicleLayoutName
         {

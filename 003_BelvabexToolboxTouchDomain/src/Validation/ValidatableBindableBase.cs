@@ -21,7 +21,8 @@ namespace Belvabex.ToolboxTouch.Domain.Validation
             _bindableValidator.ErrorsChanged += OnErrorsChanged;
         }
 
-        [SQLite.Ignore, JsonIgnore]
+        // A column of the tables: the master queries select it.
+        [JsonIgnore]
         public bool IsValidationEnabled
         {
             get => _bindableValidator.IsValidationEnabled;

@@ -14,7 +14,6 @@ using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Droid.App.Adapters;
 using Belvabex.ToolboxTouch.Droid.App.Converters;
 using Belvabex.ToolboxTouch.Droid.App.ExtensionMethods;
-using Belvabex.ToolboxTouch.Droid.App.Fragments.SideMenu;
 using Belvabex.ToolboxTouch.Droid.App.Helper;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding;

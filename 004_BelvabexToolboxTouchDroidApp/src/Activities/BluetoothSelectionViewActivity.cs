@@ -10,6 +10,7 @@ using Belvabex.ToolboxTouch.Droid.App.BroadcastReceivers;
 using Belvabex.ToolboxTouch.Droid.App.Helper;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.ViewModels;
+using MvvmCross.Binding.BindingContext;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Activities
 {

@@ -13,15 +13,14 @@ using AndroidX.AppCompat.Widget;
 using Belvabex.Common.App.Core;
 using Belvabex.ToolboxTouch.Droid.App.Helper;
 using Belvabex.Common.App.Core.ViewModels;
-using Belvabex.Common.App.Core.ViewModels.Fleet;
 using Belvabex.ToolboxTouch.Droid.App.ExtensionMethods;
-using Belvabex.ToolboxTouch.Droid.App.Listeners;
 using Belvabex.ToolboxTouch.Droid.App.Views;
 using Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.Views;
+using MvvmCross.Platforms.Android.Binding;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Activities
 {

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
-using Belvabex.Common.App.Core.Services.Utilities;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Java.IO;

@@ -9,7 +9,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
-using Belvabex.Common.App.Core.CrossCutting;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Domain;
 using Belvabex.ToolboxTouch.Domain.Helpers;

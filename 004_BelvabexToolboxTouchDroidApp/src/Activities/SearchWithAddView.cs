@@ -28,12 +28,12 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
     /// box collapsing, which is the way out of the screen.
     /// </summary>
     public class SearchWithAddView : MvxActivity<SearchWithAddViewModel>,
-                                     SearchView.IOnQueryTextListener,
+                                     AndroidX.AppCompat.Widget.SearchView.IOnQueryTextListener,
                                      IMenuItemOnActionExpandListener
     {
         private const int Menu_FleetOption = 1;
 
-        private SearchView searchActionView;
+        private AndroidX.AppCompat.Widget.SearchView searchActionView;
         private ListView list;
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
 
         private void SetupSearchActionView(IMenuItem searchMenuItem)
         {
-            this.searchActionView = (SearchView)searchMenuItem.ActionView;
+            this.searchActionView = (AndroidX.AppCompat.Widget.SearchView)searchMenuItem.ActionView;
             this.searchActionView.SetOnQueryTextListener(this);
             // Without this cap removed, the SearchView would not stretch across the whole toolbar.
             this.searchActionView.MaxWidth = Int32.MaxValue;

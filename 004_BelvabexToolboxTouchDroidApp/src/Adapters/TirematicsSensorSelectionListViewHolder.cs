@@ -5,6 +5,7 @@ using Belvabex.ToolboxTouch.Droid.App.Converters;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.DroidX.RecyclerView;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
+using MvvmCross.Platforms.Android.Binding;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Adapters
 {

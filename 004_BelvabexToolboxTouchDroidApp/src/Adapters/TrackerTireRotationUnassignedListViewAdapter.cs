@@ -3,10 +3,8 @@ using Android.Views;
 using Android.Widget;
 using Belvabex.ToolboxTouch.Domain.Model;
 using Belvabex.ToolboxTouch.Droid.App.Adapters.Base;
-using Belvabex.Common.App.Core.Helpers;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
-using Belvabex.ToolboxTouch.Droid.App.Resources;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Adapters
 {

@@ -9,6 +9,7 @@ using Belvabex.ToolboxTouch.Droid.App.Converters;
 using MvvmCross;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
+using MvvmCross.Platforms.Android.Binding;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Adapters
 {

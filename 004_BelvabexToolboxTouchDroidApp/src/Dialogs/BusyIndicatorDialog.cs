@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using AndroidX.AppCompat.App;
 using Android.Widget;
-using Belvabex.ToolboxTouch.Common;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Dialogs

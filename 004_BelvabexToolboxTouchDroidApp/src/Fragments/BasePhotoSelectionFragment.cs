@@ -9,6 +9,7 @@ using Belvabex.ToolboxTouch.Droid.App.Adapters;
 using Belvabex.ToolboxTouch.Droid.App.Converters;
 using Belvabex.ToolboxTouch.Droid.App.ExtensionMethods;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
+using MvvmCross.Binding.BindingContext;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Fragments
 {

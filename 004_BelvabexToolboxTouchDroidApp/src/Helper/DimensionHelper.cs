@@ -98,7 +98,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Helper
             return ScaleRawPixelValueToDevice(ConvertDevicePixelsToPixels(pixel));
         }
 
-        public static SpannableString GetMenuItemTitle(string buttonText, bool isEnabled)
+        public static SpannableString GetMenuItemTitle(string buttonText, bool isEnabled = true)
         {
             var buttonTextControl = new SpannableString(buttonText);
             var buttonTextSize = ScaleDevicePixelsToPixelsForDevice(20);

@@ -28,12 +28,10 @@ using Xamarin.Essentials;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Utilities;
 using Belvabex.ToolboxTouch.Domain.Helpers;
-using Belvabex.ToolboxTouch.Domain.Models.Diagnostics;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Platform;
 using Belvabex.ToolboxTouch.Infrastructure.SqlLite;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using Belvabex.ToolboxTouch.Domain.Helpers.Analytics;
 using Environment = System.Environment;
 using Android.Media;
 using System.Linq;
@@ -47,7 +45,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Services
     /// Android implementation of platform services: device info, sounds, files, the store and
     /// settings links.
     /// </summary>
-    public class AndroidPlatformService : IPlatformService
+    public partial class AndroidPlatformService : IPlatformService
     {
         readonly IMvxAndroidCurrentTopActivity topActivity;
         /// <summary>

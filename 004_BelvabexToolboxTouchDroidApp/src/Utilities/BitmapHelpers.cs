@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 
-using Belvabex.ToolboxTouch.App.Core.Managers;
 
 using AWidget = Android.Widget;
 

@@ -528,15 +528,33 @@ namespace MvvmCross.Converters
     public class MvxValueConverterRegistry : IMvxValueConverterLookup, IMvxValueConverterRegistry
     {
         private readonly Dictionary<string, IMvxValueConverter> _converters = new Dictionary<string, IMvxValueConverter>(StringComparer.Ordinal);
+        private readonly Dictionary<string, Type> _converterTypes = new Dictionary<string, Type>(StringComparer.Ordinal);
 
+        /// <summary>The converter registered under the name; one found by Fill is created on first use.</summary>
         public IMvxValueConverter Find(string converterName)
-            => converterName != null && _converters.TryGetValue(converterName, out var converter) ? converter : null;
+        {
+            if (converterName == null)
+                return null;
+            if (_converters.TryGetValue(converterName, out var converter))
+                return converter;
+            if (!_converterTypes.TryGetValue(converterName, out var type))
+                return null;
+            converter = (IMvxValueConverter)Activator.CreateInstance(type);
+            _converters[converterName] = converter;
+            return converter;
+        }
 
-        public void AddOrOverwrite(string name, IMvxValueConverter converter) => _converters[name] = converter;
+        public void AddOrOverwrite(string name, IMvxValueConverter converter)
+        {
+            _converterTypes.Remove(name);
+            _converters[name] = converter;
+        }
 
         /// <summary>
         /// Registers every public, non-abstract converter with a parameterless constructor found in the
-        /// assemblies, under its class name less a "ValueConverter" or "Converter" suffix.
+        /// assemblies, under its class name less a "ValueConverter" or "Converter" suffix (and, for
+        /// MvvmCross's own "Mvx..." converters, also without the prefix, unless the app has that name).
+        /// Later assemblies win over earlier ones.
         /// </summary>
         public void Fill(IEnumerable<System.Reflection.Assembly> assemblies)
         {
@@ -561,21 +579,19 @@ namespace MvvmCross.Converters
                         name = name.Substring(0, name.Length - "ValueConverter".Length);
                     else if (name.EndsWith("Converter", StringComparison.Ordinal))
                         name = name.Substring(0, name.Length - "Converter".Length);
-                    if (name.StartsWith("Mvx", StringComparison.Ordinal) && _converters.ContainsKey(name.Substring(3)))
-                        continue;
-                    try
-                    {
-                        var converter = (IMvxValueConverter)Activator.CreateInstance(type);
-                        AddOrOverwrite(name, converter);
-                        if (name.StartsWith("Mvx", StringComparison.Ordinal))
-                            AddOrOverwrite(name.Substring(3), converter);
-                    }
-                    catch (Exception)
-                    {
-                        // A converter whose constructor needs services not registered yet is skipped.
-                    }
+                    Register(name, type);
+                    if (name.StartsWith("Mvx", StringComparison.Ordinal) && !IsKnown(name.Substring(3)))
+                        Register(name.Substring(3), type);
                 }
             }
+        }
+
+        private bool IsKnown(string name) => _converters.ContainsKey(name) || _converterTypes.ContainsKey(name);
+
+        private void Register(string name, Type type)
+        {
+            _converters.Remove(name);
+            _converterTypes[name] = type;
         }
     }
 

@@ -1,5 +1,6 @@
-// Stand-in for MvvmCross's binding enumerable helpers (MvvmCross.Binding.Extensions): counting,
-// indexing and finding items of a non-generic IEnumerable, as the list adapters do.
+// Stand-in for MvvmCross's binding enumerable helpers (MvvmCross.Binding.Extensions), part of what
+// MvvmCross's Android platform brings: counting, indexing and finding the items of a non-generic
+// IEnumerable, as the list and recycler adapters do.
 using System.Collections;
 
 namespace MvvmCross.Binding.Extensions

@@ -151,6 +151,48 @@ namespace MvvmCross.Binding.Bindings.Target
         }
     }
 
+    /// <summary>A property with a "&lt;Name&gt;Changed" event: two-way by default, the event sends the new value back.</summary>
+    public class MvxWithEventPropertyInfoTargetBinding : MvxPropertyInfoTargetBinding
+    {
+        private readonly EventInfo _changedEvent;
+        private Delegate _handler;
+
+        public MvxWithEventPropertyInfoTargetBinding(object target, PropertyInfo targetPropertyInfo, EventInfo changedEvent)
+            : base(target, targetPropertyInfo)
+        {
+            _changedEvent = changedEvent;
+        }
+
+        public override MvxBindingMode DefaultMode => MvxBindingMode.TwoWay;
+
+        public override void SubscribeToEvents()
+        {
+            if (_handler != null || Target == null)
+                return;
+            var parameters = _changedEvent.EventHandlerType.GetMethod("Invoke").GetParameters();
+            if (parameters.Length != 2)
+                return;
+            var method = typeof(MvxWithEventPropertyInfoTargetBinding).GetMethod(nameof(OnChanged), BindingFlags.Instance | BindingFlags.NonPublic)
+                .MakeGenericMethod(parameters[1].ParameterType);
+            _handler = Delegate.CreateDelegate(_changedEvent.EventHandlerType, this, method);
+            _changedEvent.AddEventHandler(Target, _handler);
+        }
+
+        private void OnChanged<TArgs>(object sender, TArgs args)
+        {
+            var target = Target;
+            if (target != null)
+                FireValueChanged(TargetPropertyInfo.GetValue(target));
+        }
+
+        protected override void Dispose(bool isDisposing)
+        {
+            if (isDisposing && _handler != null && Target != null)
+                _changedEvent.RemoveEventHandler(Target, _handler);
+            base.Dispose(isDisposing);
+        }
+    }
+
     public class MvxPropertyInfoTargetBinding<T> : MvxPropertyInfoTargetBinding where T : class
     {
         public MvxPropertyInfoTargetBinding(object target, PropertyInfo targetPropertyInfo)
@@ -351,7 +393,7 @@ namespace MvvmCross.Binding.Bindings.Target.Construction
     /// The registry of target binding factories. A binding for (target, name) comes from the factory
     /// registered for the target's type (or a base type or interface) and that name; failing that, a
     /// public event of that name binds a command, and a public property of that name binds by
-    /// reflection.
+    /// reflection (two-way when the target has a "&lt;Name&gt;Changed" event).
     /// </summary>
     public class MvxTargetBindingFactoryRegistry : IMvxTargetBindingFactoryRegistry
     {
@@ -398,7 +440,12 @@ namespace MvvmCross.Binding.Bindings.Target.Construction
                 .OrderBy(p => p.DeclaringType == target.GetType() ? 0 : 1)
                 .FirstOrDefault();
             if (property != null)
-                return new MvxPropertyInfoTargetBinding(target, property);
+            {
+                var changed = target.GetType().GetEvent(targetName + "Changed", BindingFlags.Public | BindingFlags.Instance);
+                return changed != null
+                    ? new MvxWithEventPropertyInfoTargetBinding(target, property, changed)
+                    : new MvxPropertyInfoTargetBinding(target, property);
+            }
             return null;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for MvvmCross's weak subscriptions (MvvmCross.WeakSubscription and its Android part,
+// Stand-in for MvvmCross's weak subscriptions, as MvvmCross's Android platform uses them (MvvmCross.WeakSubscription and its Android part,
 // MvvmCross.Platforms.Android.WeakSubscription): an event subscription that does not keep the
 // subscriber alive and is ended by Dispose.
 using System;

@@ -5,13 +5,13 @@
 using System;
 using System.Collections;
 using System.Collections.Specialized;
-using System.Linq;
 using System.Windows.Input;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using MvvmCross.Binding.BindingContext;
+using MvvmCross.Binding.Extensions;
 using MvvmCross.DroidX.RecyclerView.ItemTemplates;
 using MvvmCross.DroidX.RecyclerView.Model;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
@@ -82,11 +82,6 @@ namespace MvvmCross.DroidX.RecyclerView
             itemView.LongClick += OnItemViewLongClick;
         }
 
-        protected MvxRecyclerViewHolder(IntPtr handle, JniHandleOwnership ownership)
-            : base(handle, ownership)
-        {
-        }
-
         public IMvxBindingContext BindingContext { get; set; }
 
         public object DataContext
@@ -147,11 +142,6 @@ namespace MvvmCross.DroidX.RecyclerView
             BindingContext = bindingContext ?? new MvxAndroidBindingContext(global::Android.App.Application.Context, null);
         }
 
-        protected MvxRecyclerAdapter(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         protected IMvxAndroidBindingContext BindingContext { get; }
 
         public ICommand ItemClick { get; set; }
@@ -189,17 +179,9 @@ namespace MvvmCross.DroidX.RecyclerView
             }
         }
 
-        public override int ItemCount
-            => _itemsSource == null ? 0 : _itemsSource is ICollection collection ? collection.Count : _itemsSource.Cast<object>().Count();
+        public override int ItemCount => _itemsSource.Count();
 
-        public virtual object GetItem(int viewPosition)
-        {
-            if (_itemsSource == null || viewPosition < 0)
-                return null;
-            if (_itemsSource is IList list)
-                return viewPosition < list.Count ? list[viewPosition] : null;
-            return _itemsSource.Cast<object>().ElementAtOrDefault(viewPosition);
-        }
+        public virtual object GetItem(int viewPosition) => _itemsSource.ElementAt(viewPosition);
 
         public override int GetItemViewType(int position)
             => ItemTemplateSelector?.GetItemViewType(GetItem(position)) ?? 0;
@@ -256,11 +238,6 @@ namespace MvvmCross.DroidX.RecyclerView
                 SetLayoutManager(new AndroidX.RecyclerView.Widget.LinearLayoutManager(context));
             ItemTemplateSelector = new MvxDefaultTemplateSelector();
             Adapter = adapter;
-        }
-
-        protected MvxRecyclerView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
         }
 
         private IMvxTemplateSelector _itemTemplateSelector;

@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Linq;
 using System.Windows.Input;
 using Android.Content;
 using Android.Runtime;
@@ -14,6 +13,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using MvvmCross.Binding.BindingContext;
+using MvvmCross.Binding.Extensions;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 
 namespace MvvmCross.Platforms.Android.Binding.Views
@@ -75,11 +75,6 @@ namespace MvvmCross.Platforms.Android.Binding.Views
             BindingContext = bindingContext ?? new MvxAndroidBindingContext(context, null);
         }
 
-        protected MvxAdapter(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         protected Context Context { get; }
 
         protected IMvxAndroidBindingContext BindingContext { get; }
@@ -107,30 +102,11 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         protected virtual void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
             => NotifyDataSetChanged();
 
-        public override int Count => _itemsSource == null ? 0 : _itemsSource is ICollection collection ? collection.Count : _itemsSource.Cast<object>().Count();
+        public override int Count => _itemsSource.Count();
 
-        public virtual object GetRawItem(int position)
-        {
-            if (_itemsSource == null || position < 0)
-                return null;
-            if (_itemsSource is IList list)
-                return position < list.Count ? list[position] : null;
-            return _itemsSource.Cast<object>().ElementAtOrDefault(position);
-        }
+        public virtual object GetRawItem(int position) => _itemsSource.ElementAt(position);
 
-        public virtual int GetPosition(object value)
-        {
-            if (_itemsSource == null)
-                return -1;
-            var index = 0;
-            foreach (var item in _itemsSource)
-            {
-                if (Equals(item, value))
-                    return index;
-                index++;
-            }
-            return -1;
-        }
+        public virtual int GetPosition(object value) => _itemsSource.GetPosition(value);
 
         public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.From(GetRawItem(position));
 
@@ -198,12 +174,12 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         public virtual int GroupCount => Count;
 
         public virtual int GetChildrenCount(int groupPosition)
-            => (GetRawGroup(groupPosition) as IEnumerable)?.Cast<object>().Count() ?? 0;
+            => (GetRawGroup(groupPosition) as IEnumerable).Count();
 
         public virtual object GetRawGroup(int groupPosition) => GetRawItem(groupPosition);
 
         public virtual object GetRawItem(int groupPosition, int childPosition)
-            => (GetRawGroup(groupPosition) as IEnumerable)?.Cast<object>().ElementAtOrDefault(childPosition);
+            => (GetRawGroup(groupPosition) as IEnumerable).ElementAt(childPosition);
 
         public virtual Java.Lang.Object GetGroup(int groupPosition) => Java.Lang.Object.From(GetRawGroup(groupPosition));
 
@@ -222,7 +198,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
             => GetBindableView(convertView, GetRawItem(groupPosition, childPosition), parent, ItemTemplateId);
     }
 
-    /// <summary>A ListView whose rows come from an MvxAdapter; ItemClick / ItemLongClick are commands run with the row's item.</summary>
+    /// <summary>A ListView whose rows come from an MvxAdapter; ItemClick is a command run with the row's item.</summary>
     public class MvxListView : ListView
     {
         public MvxListView(Context context, IAttributeSet attrs)
@@ -235,12 +211,6 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         {
             Adapter = adapter;
             base.ItemClick += (sender, args) => ExecuteCommandOnItem(ItemClick, args.Position);
-            base.ItemLongClick += (sender, args) => ExecuteCommandOnItem(ItemLongClick, args.Position);
-        }
-
-        protected MvxListView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
         }
 
         public new IMvxAdapter Adapter
@@ -285,8 +255,6 @@ namespace MvvmCross.Platforms.Android.Binding.Views
 
         public new ICommand ItemClick { get; set; }
 
-        public new ICommand ItemLongClick { get; set; }
-
         protected virtual void ExecuteCommandOnItem(ICommand command, int position)
         {
             var item = Adapter?.GetRawItem(position);
@@ -309,10 +277,8 @@ namespace MvvmCross.Platforms.Android.Binding.Views
             SetAdapter(adapter);
         }
 
-        protected MvxExpandableListView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
+        /// <summary>The command for a clicked child item (the stand-in ExpandableListView raises no child clicks).</summary>
+        public new ICommand ItemClick { get; set; }
 
         public MvxExpandableListAdapter ThatAdapter { get; private set; }
 

@@ -183,11 +183,6 @@ namespace MvvmCross.Platforms.Android.Views
         {
         }
 
-        protected MvxAndroidApplication(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         public TMvxAndroidSetup Setup { get; private set; }
 
         public override void OnCreate()

@@ -37,12 +37,6 @@ namespace MvvmCross.Platforms.Android.Views
             BindingContext = new MvxAndroidBindingContext(this, this);
         }
 
-        protected MvxActivity(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-            BindingContext = new MvxAndroidBindingContext(this, this);
-        }
-
         public IMvxAndroidBindingContext BindingContext { get; set; }
 
         IMvxBindingContext IMvxBindingContextOwner.BindingContext
@@ -70,6 +64,9 @@ namespace MvvmCross.Platforms.Android.Views
                 OnViewModelSet();
             }
         }
+
+        /// <summary>The fragments this activity hosts.</summary>
+        public System.Collections.Generic.IList<AndroidX.Fragment.App.Fragment> Fragments => SupportFragmentManager.Fragments;
 
         /// <summary>The view model the presenter hands over; it becomes ViewModel in OnCreate.</summary>
         internal void SetPendingViewModel(IMvxViewModel viewModel) => _pendingViewModel = viewModel;
@@ -131,11 +128,6 @@ namespace MvvmCross.Platforms.Android.Views
         {
         }
 
-        protected MvxActivity(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         public new TViewModel ViewModel
         {
             get => (TViewModel)base.ViewModel;
@@ -152,12 +144,6 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
     public class MvxFragment : AndroidX.Fragment.App.Fragment, IMvxAndroidView
     {
         public MvxFragment()
-        {
-            BindingContext = new MvxAndroidBindingContext(null, this);
-        }
-
-        protected MvxFragment(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
             BindingContext = new MvxAndroidBindingContext(null, this);
         }
@@ -246,11 +232,6 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
     public class MvxFragment<TViewModel> : MvxFragment where TViewModel : class, IMvxViewModel
     {
         public MvxFragment()
-        {
-        }
-
-        protected MvxFragment(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
         }
 

@@ -128,19 +128,16 @@ namespace MvvmCross.Navigation
         public async Task<bool> Close(IMvxViewModel viewModel, CancellationToken cancellationToken = default)
         {
             if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
-            var closed = await CloseView(viewModel).ConfigureAwait(false);
-            if (closed)
-                CompletePendingResult(viewModel, null);
-            return closed;
+            // The result is handed over before the view goes, whose destruction cancels what is still pending.
+            CompletePendingResult(viewModel, null);
+            return await CloseView(viewModel).ConfigureAwait(false);
         }
 
         public async Task<bool> Close<TResult>(IMvxViewModelResult<TResult> viewModel, TResult result, CancellationToken cancellationToken = default)
         {
             if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
-            var closed = await CloseView(viewModel).ConfigureAwait(false);
-            if (closed)
-                CompletePendingResult(viewModel, result);
-            return closed;
+            CompletePendingResult(viewModel, result);
+            return await CloseView(viewModel).ConfigureAwait(false);
         }
 
         private void CompletePendingResult(IMvxViewModel viewModel, object result)

@@ -253,7 +253,7 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
         private async Task SetupVehicleLayoutViewModel()
         {
             await VehicleLayoutViewModel.RedrawLayoutAsync(PolicyAdapter.FleetVehicleLayout.VehicleLayout.Id);
-            VehicleLayoutViewModel.LayoutDisplayOrientation = VehicleLayoutDisplayOrientation.Vertical;
+            VehicleLayoutViewModel.LayoutDisplayOrientation = VehicleLayoutDisplayOrientation.Portrait;
             VehicleLayoutViewModel.SetDefaults(new VehicleLayoutControlColorScheme
             {
                 DefaultTextColor = "#808080",

@@ -211,7 +211,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Bluetooth
                 return;
 
             var dialogResult = await DisplayProbeReconnectDialog();
-            if (dialogResult.Response == DialogResponse.Reconnect)
+            if (dialogResult.Response == DialogResponse.Ok)
                 await ShowBluetoothDevices();
         }
         #endregion
@@ -344,15 +344,15 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Bluetooth
         #region Dialogs
 
         /// <summary>
-        /// The dialog response is compared with DialogResponse.Reconnect to decide whether to show
+        /// The dialog response is compared with DialogResponse.Ok to decide whether to show
         /// the device list again.
         /// </summary>
         private async Task<DialogResult> DisplayProbeReconnectDialog()
         {
             Dictionary<DialogResponse, string> reconnectButtons = new Dictionary<DialogResponse, string>
             {
-                { DialogResponse.Reconnect, resourceLoader.GetString("Reconnect") },
-                { DialogResponse.Continue, resourceLoader.GetString("Continue") }
+                { DialogResponse.Ok, resourceLoader.GetString("Reconnect") },
+                { DialogResponse.Cancel, resourceLoader.GetString("Continue") }
             };
 
             return await dialogManager.ShowMessageAsync(resourceLoader.GetString("BluetoothDisconnectedMessage"),
@@ -402,10 +402,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Bluetooth
                 case TreadDepthUnit.Millimeters:
                     convertedTreadDepthValue = treadDepthUnitConverterService.ConvertFromMilliMeter(treadDepthValueFromProbe, this.userTreadDepthUnit.Value);
                     break;
-                case TreadDepthUnit.Inches32nd:
+                case TreadDepthUnit.ThirtySeconds:
                     convertedTreadDepthValue = treadDepthUnitConverterService.ConvertFromInches32(treadDepthValueFromProbe, this.userTreadDepthUnit.Value);
                     break;
-                case TreadDepthUnit.DecimalInches:
+                case TreadDepthUnit.Inches:
                     convertedTreadDepthValue = treadDepthUnitConverterService.ConvertFromDecimalInches(treadDepthValueFromProbe, this.userTreadDepthUnit.Value);
                     break;
             }

@@ -337,7 +337,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Report
         private async void OnValAddUpdateMessage(ValueAddorUpdatedMessage valAddUpdateMessage)
         {
             // Only reacts to contact changes that started from this report screen.
-            if (valAddUpdateMessage.BasePage == NavigationPageName.TireMaintenanceIssueReport)
+            if (valAddUpdateMessage.BasePage == NavigationPageName.TireMaintainanceIssueEmail)
             {
                 Contacts = await fleetService.GetFleetContactsAsync(selectedFleetId);
                 // A new contact is the first reloaded contact whose Id was not already listed. For
@@ -613,7 +613,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Report
         {
             PageNavigationParameter navigationParameter = new PageNavigationParameter
             {
-                From = NavigationPageName.TireMaintenanceIssueReport,
+                From = NavigationPageName.TireMaintainanceIssueEmail,
                 To = NavigationPageName.FleetContactDetails
             };
 
@@ -663,7 +663,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Report
 
                 PageNavigationParameter navigationParameter = new PageNavigationParameter
                 {
-                    From = NavigationPageName.TireMaintenanceIssueReport,
+                    From = NavigationPageName.TireMaintainanceIssueEmail,
                     To = NavigationPageName.FleetContactDetails
                 };
 

@@ -201,7 +201,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Report
         {
             // The busy indicator is hidden only after the send returns normally. An exception from
             // generation or sending leaves it showing.
-            this.dialogManager.ShowBusyIndicator(this.resourceLoader.GetString("GeneratingReport"), this.resourceLoader.GetString("PleaseWait"));
+            this.dialogManager.ShowBusyIndicator(this.resourceLoader.GetString("GeneratingReport"), this.resourceLoader.GetString("PleaseWait"), true);
 
             var yardCheckReportRequest = await this.GenerateYardCheckReportParameter();
             this.isReportSendSuccessful = await this.reportGenerator.SendYardCheckReport(yardCheckReportRequest);
@@ -301,17 +301,17 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Report
 
         private async Task<DialogResult> PresentNoImmediateActionsDialog()
         {
-            // The only button offered is a dismiss, under the Cancel response.
+            // The only button offered is a dismiss.
             var buttons = new Dictionary<DialogResponse, string>
             {
-                { DialogResponse.Cancel, this.resourceLoader.GetString("Dismiss") }
+                { DialogResponse.Dismiss, this.resourceLoader.GetString("Dismiss") }
             };
 
             return await this.dialogManager
                 .ShowMessageAsync(
                     this.resourceLoader.GetString("NoImmediateActionsMessage"),
                     this.resourceLoader.GetString("NoImmediateActionsTitle"),
-                    DialogButton.Cancel,
+                    DialogButton.Dismiss,
                     buttons);
         }
     }

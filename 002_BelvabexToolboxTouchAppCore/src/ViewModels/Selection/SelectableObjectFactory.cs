@@ -93,7 +93,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Selection
                     return new SelectableTraCode(traCode);
                 case Vehicle vehicle:
                     return new SelectableVehicle(vehicle);
-                case ScrappedInspection.Condition condition:
+                case Belvabex.ToolboxTouch.App.Core.Models.ScrappedInspection.Condition condition:
                     return new SelectableCondition(condition);
                 // Unsupported kinds fail loudly, and the message names the runtime type so the
                 // missing case can be found.

@@ -253,7 +253,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Selection
         {
             // On iPhone, scanning goes through the external Scannect app, and its result comes
             // back later through ScannectConnectMessage rather than as a return value.
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iPhone)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
             {
                 try
                 {

@@ -124,7 +124,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics
             return mapItem;
         }
 
-        public async Task<(string, string)> GetSensorMappedVehiclePositionInfo(string sensorId) => await tirematicsService.GetSensorMappedVehiclePositionInfo(sensorId);
+        public async Task<(string vehicleNumber, string mountingPositionId)> GetSensorMappedVehiclePositionInfo(string sensorId) => await tirematicsService.GetSensorMappedVehiclePositionInfo(sensorId);
 
         private async Task<TirematicsSensor> GetActiveTirematicsSensor(string sensorId, int fleetId)
         {
@@ -169,7 +169,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics
 
         private async Task ApplyRemoveSensorSelection(TirematicsSensor tirematicsSensor, string mountingPositionCode, int individualVehicleId)
         {
-            tirematicsSensor.Status = (int)TirematicsSensorStatus.Removed;
+            tirematicsSensor.Status = (int)TirematicsSensorStatus.InStock;
             tirematicsSensor.Connectivity = false;
             tirematicsSensor.IsUpdated = true;
             TirematicsSensorPositionMapping activeTMP = await vehicleService.GetTirematicsSensorPositionMappingAsync(mountingPositionCode, individualVehicleId);
@@ -191,7 +191,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics
         /// </summary>
         private async Task ApplyAddSensorSelection(TirematicsSensor tirematicsSensor, string mountingPositionCode, int individualVehicleId)
         {
-            tirematicsSensor.Status = (int)TirematicsSensorStatus.Used;
+            tirematicsSensor.Status = (int)TirematicsSensorStatus.Installed;
             tirematicsSensor.Connectivity = true;
             tirematicsSensor.IsUpdated = true;
 
@@ -231,7 +231,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics
                 // overwritten as Used below, because both references point to the same record.
                 if (oldtirematicsSensor != null)
                 {
-                    oldtirematicsSensor.Status = (int)TirematicsSensorStatus.Removed;
+                    oldtirematicsSensor.Status = (int)TirematicsSensorStatus.InStock;
                     oldtirematicsSensor.Connectivity = false;
                     oldtirematicsSensor.IsUpdated = true;
                     await tirematicsService.UpdateTirematicsSensor(oldtirematicsSensor);
@@ -277,7 +277,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics
                 TirematicsSolutionDeviceId = tirematicsSolutionDevice.Id,
                 SensorId = selectedSensorId,
                 Connectivity = false,
-                Status = (int)TirematicsSensorStatus.Used,
+                Status = (int)TirematicsSensorStatus.Installed,
                 IsUpdated = true,
                 IsDeleted = false,
             };
@@ -302,7 +302,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics
             else if (tirematicsSolutions.Any())
             {
                 var buttonLables = new Dictionary<DialogResponse, string>();
-                buttonLables.Add(DialogResponse.Custom2, resourceLoader.GetString("AddSensor"));
+                buttonLables.Add(DialogResponse.AddSensor, resourceLoader.GetString("AddSensor"));
                 buttonLables.Add(DialogResponse.Cancel, resourceLoader.GetString("Cancel"));
 
                 var singleChoiceItems = tirematicsSolutions.Select(t => new SingleChoiceDialogItem
@@ -317,10 +317,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics
 
                 //  await Task.Delay(500) is needed because switching tab then openning popup immedietley didn't revert correct preselected item in singleChoiceItems
                 await Task.Delay(500);
-                var dialogResult = await dialogManager.ShowSingleChoiceItemsDialogAsync(resourceLoader.GetString("PleaseChooseSensorType"), singleChoiceItems, DialogButton.Ok | DialogButton.Cancel, buttonLables);
+                var dialogResult = await dialogManager.ShowSingleChoiceItemsDialogAsync(resourceLoader.GetString("PleaseChooseSensorType"), singleChoiceItems, DialogButton.AddSensorCancel, buttonLables);
                 // Only the custom "AddSensor" button counts as confirming. Cancel and OK both
                 // leave the result null.
-                if (dialogResult.Response == DialogResponse.Custom2 && dialogResult.ChoicedItem != null)
+                if (dialogResult.Response == DialogResponse.AddSensor && dialogResult.ChoicedItem != null)
                     selectedTirematicsSolution = tirematicsSolutions.FirstOrDefault(s => s.Id == dialogResult.ChoicedItem.Id);
             }
 

@@ -81,7 +81,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 			// Only the large layout receives the spare-tracking flag.
 			await LargeVehicleLayoutViewModel.RedrawLayoutAsync(vehicleLayoutId, IsVehicleAllowSpareTracking);
 			await SmallVehicleLayoutViewModel.RedrawLayoutAsync(vehicleLayoutId);
-			SmallVehicleLayoutViewModel.LayoutDisplayOrientation = VehicleLayoutDisplayOrientation.Landscape;
+			SmallVehicleLayoutViewModel.LayoutDisplayOrientation = VehicleLayoutDisplayOrientation.LandscapeLeft;
 			SmallVehicleLayoutViewModel.TextSize = VehicleLayoutButtonTextSize.Small;
 			Common.App.Core.Models.VehicleLayoutControlColorScheme colors = new Common.App.Core.Models.VehicleLayoutControlColorScheme
 			{

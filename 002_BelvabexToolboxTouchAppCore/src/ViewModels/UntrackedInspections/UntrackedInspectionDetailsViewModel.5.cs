@@ -261,7 +261,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
                         SetSelectedSuggestedServices();
 
                         //Close the details if we update mulitiple mountingpositions
-                        if (tempSelectedMPs.Count > 1 && _messenger != null && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.UWP)
+                        if (tempSelectedMPs.Count > 1 && _messenger != null && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
                         {
                             this.IsShowInspectionDetailsEdit = false;
                         }

@@ -19,16 +19,16 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
     public partial class UntrackedInspectionDetailsViewModel : BaseViewModel, IMvxViewModel<UntrackedInspectionDetailsArgs>
     {
         /// <summary>
-        /// Picks the axle-1 position where an inspection starts. Clockwise takes an outer tyre,
-        /// counter-clockwise prefers an inner tyre and falls back to an outer one; inboard walks
-        /// Order ascending, outboard descending. Returns null when axle 1 has no positions.
+        /// Picks the axle-1 position where an inspection starts. OuterFirst takes an outer tyre,
+        /// InnerFirst prefers an inner tyre and falls back to an outer one; the left side walks
+        /// Order ascending, the right side descending. Returns null when axle 1 has no positions.
         /// </summary>
-        private string GetFirstMountingPositionCode(StartingSide startingSide = StartingSide.InboardSide, TyreDirection tyreDirection = TyreDirection.Clockwise)
+        private string GetFirstMountingPositionCode(StartingSide startingSide = StartingSide.Left, TyreDirection tyreDirection = TyreDirection.OuterFirst)
         {
             string firstMountingPositionCode = null;
-            if (startingSide == StartingSide.InboardSide)
+            if (startingSide == StartingSide.Left)
             {
-                if (tyreDirection == TyreDirection.Clockwise)
+                if (tyreDirection == TyreDirection.OuterFirst)
                 {
                     // IsOuterTire null counts as inner here, because GetValueOrDefault gives
                     // false.
@@ -37,9 +37,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
                             .OrderBy(v => v.Order)
                             .FirstOrDefault()?.MountingPositionCode;
                 }
-                else if (tyreDirection == TyreDirection.CounterClockwise)
+                else if (tyreDirection == TyreDirection.InnerFirst)
                 {
-                    // Inner tyres come first on a counter-clockwise walk; a single-tyre axle has
+                    // Inner tyres come first with InnerFirst; a single-tyre axle has
                     // none, so the outer lookup below covers that case.
                     var firstClockWiseCode = VehicleLayoutMountingPositions
                         .Where(v => v.AxleNumber == 1 && !v.IsOuterTire.GetValueOrDefault())
@@ -58,19 +58,19 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
                     }
                 }
             }
-            else if (startingSide == StartingSide.OutboardSide)
+            else if (startingSide == StartingSide.Right)
             {
-                if (tyreDirection == TyreDirection.Clockwise)
+                if (tyreDirection == TyreDirection.OuterFirst)
                 {
 
-                    // Descending Order makes the outboard start the highest-ordered outer tyre on
+                    // Descending Order makes the right side start the highest-ordered outer tyre on
                     // axle 1.
                     firstMountingPositionCode = VehicleLayoutMountingPositions
                             .Where(v => v.AxleNumber == 1 && v.IsOuterTire.GetValueOrDefault()).OrderByDescending(v => v.Order)
                             .FirstOrDefault()?.MountingPositionCode;
 
                 }
-                else if (tyreDirection == TyreDirection.CounterClockwise)
+                else if (tyreDirection == TyreDirection.InnerFirst)
                 {
                     var firstClockWiseCode = VehicleLayoutMountingPositions
                         .Where(v => v.AxleNumber == 1 && !v.IsOuterTire.GetValueOrDefault())
@@ -90,7 +90,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
             }
 
             // Catch-all for any StartingSide or TyreDirection value not handled above: default to
-            // the inboard, clockwise choice.
+            // the left-side, outer-first choice.
             if (string.IsNullOrWhiteSpace(firstMountingPositionCode))
             {
                 firstMountingPositionCode = VehicleLayoutMountingPositions

@@ -108,7 +108,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections {
         private async Task HandleModifyNotesCommand() {
 
             var result = await UserDialogs.ShowInputDialogAsync(this.ResourceLoader.GetString(@"Notes"), UntrackedInspectionDetail.Comments, this.ResourceLoader.GetString(@"Save"), this.ResourceLoader.GetString(@"Cancel"), MAXIMUM_NOTE_LENGTH);
-            if (result.Response == DialogResponse.Ok) {
+            if (result.Response == DialogResponse.Confirm) {
                 UntrackedInspectionDetail.Comments = result.Input;
                 HasComment = UntrackedInspectionDetailExtensionMethods.HasComment(UntrackedInspectionDetail);
             }

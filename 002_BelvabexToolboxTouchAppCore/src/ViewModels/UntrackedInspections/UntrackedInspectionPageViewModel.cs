@@ -68,7 +68,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
         }
 
         public bool IsTemperatureHot => InspectionTemperature == TireTemperature.Hot;
-        public bool IsTemperatureCool => InspectionTemperature == TireTemperature.Cold;
+        public bool IsTemperatureCool => InspectionTemperature == TireTemperature.Cool;
 
         public string Comment
         {
@@ -168,7 +168,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
             InspectionDateTime = untrackedInspection.InspectionDateTime;
             InspectionTemperature =
-                untrackedInspection.Temperature ? TireTemperature.Hot : TireTemperature.Cold;
+                untrackedInspection.Temperature ? TireTemperature.Hot : TireTemperature.Cool;
             Comment = untrackedInspection.Comment;
         }
 
@@ -185,7 +185,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
             selectedVehicle = await vehicleService.GetVehicleAsync(untrackedInspection.IndividualVehicleId);
             InspectionTemperature =
-                untrackedInspection.Temperature ? TireTemperature.Hot : TireTemperature.Cold;
+                untrackedInspection.Temperature ? TireTemperature.Hot : TireTemperature.Cool;
             Comment = untrackedInspection.Comment;
 
             // Time of day is dropped so the picker and duplicate checks compare whole days.
@@ -284,9 +284,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
         private void HandleToggleTireTemperature()
         {
-            InspectionTemperature = InspectionTemperature == TireTemperature.Cold
+            InspectionTemperature = InspectionTemperature == TireTemperature.Cool
                 ? TireTemperature.Hot
-                : TireTemperature.Cold;
+                : TireTemperature.Cool;
         }
 
         private async Task NavigateToInspectionDetailsPage(
@@ -316,9 +316,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
             if (discardInspection)
             {
-                // Affirmative is the "KeepEditing" button, so discardInspection here really means
+                // Cancel is the "KeepEditing" button, so discardInspection here really means
                 // stay on the page; choosing Discard closes it.
-                discardInspection = await ShowInspectionNotSaveDialog() == DialogResponse.Affirmative;
+                discardInspection = await ShowInspectionNotSaveDialog() == DialogResponse.Cancel;
             }
 
             if (discardInspection)
@@ -333,14 +333,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
         {
             var buttonDefinitions = new Dictionary<DialogResponse, string>
             {
-                {DialogResponse.Affirmative, ResourceLoader.GetString("KeepEditing")},
-                {DialogResponse.Negative, ResourceLoader.GetString("Discard")}
+                {DialogResponse.Cancel, ResourceLoader.GetString("KeepEditing")},
+                {DialogResponse.Discard, ResourceLoader.GetString("Discard")}
             };
 
             var response = await UserDialogs.ShowMessageAsync(
                 ResourceLoader.GetString("WarningInspectionNotSave"),
                 string.Empty,
-                DialogButton.Affirmative | DialogButton.Negative,
+                DialogButton.DiscardCancel,
                 buttonDefinitions);
 
             return response.Response;

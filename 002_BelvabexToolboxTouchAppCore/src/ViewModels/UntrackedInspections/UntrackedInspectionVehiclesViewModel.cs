@@ -240,13 +240,13 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
             var dialogResult = await PresentDialogWithMoreOptions();
             switch (dialogResult.Response)
             {
-                case DialogResponse.RegisterNewVehicle:
+                case DialogResponse.CreateNew:
                     await HandleRegisterNewVehicleOptionSelection();
                     break;
-                case DialogResponse.UploadOnly:
+                case DialogResponse.UploadWithout:
                     await HandleUploadOnlyOptionSelection();
                     break;
-                case DialogResponse.SyncAndGenerateReport:
+                case DialogResponse.UploadWith:
                     await HandleUploadAndSendReportOptionSelection();
                     break;
                 case DialogResponse.Cancel:
@@ -260,16 +260,16 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
         private async Task<DialogResult> PresentDialogWithMoreOptions()
         {
-            return await dialogManager.ShowMessageAsync(null, ResourceLoader.GetString("ChooseYourAction"), DialogButton.Cancel, GetMoreOptionsDialogButtonLabels());
+            return await dialogManager.ShowMessageAsync(null, ResourceLoader.GetString("ChooseYourAction"), DialogButton.UntrackedInspectionVehiclesMoreOptions, GetMoreOptionsDialogButtonLabels());
         }
 
         private Dictionary<DialogResponse, string> GetMoreOptionsDialogButtonLabels()
         {
             return new Dictionary<DialogResponse, string>
             {
-                { DialogResponse.RegisterNewVehicle, ResourceLoader.GetString("RegisterNewVehicle") },
-                { DialogResponse.UploadOnly, ResourceLoader.GetString("UploadOnly") },
-                { DialogResponse.SyncAndGenerateReport, ResourceLoader.GetString("UploadandSendImmediateActions") },
+                { DialogResponse.CreateNew, ResourceLoader.GetString("RegisterNewVehicle") },
+                { DialogResponse.UploadWithout, ResourceLoader.GetString("UploadOnly") },
+                { DialogResponse.UploadWith, ResourceLoader.GetString("UploadandSendImmediateActions") },
                 { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") }
             };
         }
@@ -304,7 +304,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
             }
 
             // The current search text is passed to registration so it can prefill the new vehicle.
-            var registrationParameters = new RegisterVehicleArgs(RegistrationType.VehicleRegistration, 0, selectedDepotId, 0, VehiclesSearchText, false, null);
+            var registrationParameters = new RegisterVehicleArgs(RegistrationType.ForDepot, 0, selectedDepotId, 0, VehiclesSearchText, false, null);
 
             var newVehicle = await navigationService.Navigate<AddVehicleRegistrationPageViewModel, RegisterVehicleArgs, Vehicle>(registrationParameters);
 
@@ -471,7 +471,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
         {
             var layoutVm = new VehicleLayoutUserControlViewModel(masterService, mvxMessenger, accountService)
             {
-                LayoutDisplayOrientation = VehicleLayoutDisplayOrientation.Vertical,
+                LayoutDisplayOrientation = VehicleLayoutDisplayOrientation.Portrait,
                 TextSize = VehicleLayoutButtonTextSize.Small,
                 ShowAxleNumber = false,
                 ShowWheelText = false,

@@ -50,8 +50,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.VehicleLayouts
            // is false so taps here do not broadcast messenger messages to other screens.
            var viewModel = new VehicleLayoutUserControlViewModel(masterService, messengerService, accountService)
             {
-                LayoutDisplayOrientation = Domain.Enums.VehicleLayoutDisplayOrientation.Diagram,
-                TextSize = VehicleLayoutButtonTextSize.Normal,
+                LayoutDisplayOrientation = Domain.Enums.VehicleLayoutDisplayOrientation.Portrait,
+                TextSize = VehicleLayoutButtonTextSize.Default,
                 ShowAxleNumber = false,
                 ShowWheelText = false,
                 CanPublishMvxMessage = false

@@ -12,7 +12,6 @@ namespace Belvabex.ToolboxTouch.Domain.Enums.Permissions
 
         // Names used by callers elsewhere in the app; they come after the values above and have no
         // description or sort order of their own.
-        LocationServices,
         TrackingLocation
     }
 }

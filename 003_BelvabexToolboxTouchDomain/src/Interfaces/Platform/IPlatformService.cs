@@ -22,7 +22,7 @@ namespace Belvabex.ToolboxTouch.Domain.Interfaces.Platform
         /// <summary>
         /// repeat sets how many times the sound plays.
         /// </summary>
-        Task PlaySound(string filePath, int repeat);
+        Task PlaySound(string filePath, int repeat = 1);
         Task<bool> UpdateLocalDatabase();
         Task<string> GetAppStoreAppVersion();
         Task OpenAppStore();

@@ -15,9 +15,6 @@ namespace Belvabex.ToolboxTouch.Domain.PerformanceTracking.Model
         HoursNotInRange,
         MileageAndHoursNotInRange,
         MileageNotInRange,
-        OdometerAndHoursLowerThanPrevious,
-        OdometerHoursLowerThanPrevious,
-        OdometerLowerThanPrevious,
         Valid
     }
 }

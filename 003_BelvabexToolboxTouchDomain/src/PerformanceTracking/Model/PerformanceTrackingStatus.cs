@@ -20,15 +20,9 @@ namespace Belvabex.ToolboxTouch.Domain.PerformanceTracking.Model
         CalculationNotStarted,
         CalculationPending,
         CalculationStaleData,
-        FitmentRegistered,
-        InProgressEditMode,
-        MarkedForStart,
-        MarkedForStop,
-        None,
         NotPerformanceTracked,
         PerformanceTrackedAndInspected,
         PerformanceTrackedAndNotInspected,
-        Started,
         Tracked
     }
 }

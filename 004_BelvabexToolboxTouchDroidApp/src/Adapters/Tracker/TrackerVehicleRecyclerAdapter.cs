@@ -1,6 +1,5 @@
 using Android.Views;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection;
-using Belvabex.ToolboxTouch.Droid.App.Adapters.Tracker.TrackerInspections;
 using MvvmCross.DroidX.RecyclerView;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using System;

@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Widget;
 using Belvabex.Common.App.Core;
 using Belvabex.Common.App.Core.Colors;
-using Belvabex.Common.App.Core.Converters;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.Converters;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection;
@@ -16,6 +15,7 @@ using MvvmCross.Binding.BindingContext;
 using MvvmCross.DroidX.RecyclerView;
 using MvvmCross.Platforms.Android.Binding;
 using MvvmCross.Plugin.Color.Platforms.Android.Binding;
+using MvvmCross.Platforms.Android.Binding.BindingContext;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Adapters.Tracker
 {  

@@ -8,9 +8,7 @@ using Belvabex.Common.App.Core;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Droid.App.Adapters;
 using Belvabex.ToolboxTouch.Droid.App.Controls;
-using Belvabex.ToolboxTouch.Droid.App.Controls.ViewHolders;
 using Belvabex.ToolboxTouch.Droid.App.Views;
-using Belvabex.ToolboxTouch.Droid.App.Common;
 using Belvabex.ToolboxTouch.Droid.App.Converters;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
@@ -21,7 +19,6 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.ViewModels;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
 using Java.Util;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Engineer;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 {

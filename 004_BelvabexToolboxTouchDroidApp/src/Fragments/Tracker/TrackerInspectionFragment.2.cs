@@ -10,7 +10,6 @@ using Belvabex.ToolboxTouch.Droid.App.Converters;
 using Belvabex.ToolboxTouch.Droid.App.Helper;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
 using Belvabex.ToolboxTouch.Droid.App.Views;
-using Belvabex.ToolboxTouch.Domain.Utility;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding;
 using MvvmCross.Platforms.Android.Presenters.Attributes;

@@ -3,10 +3,8 @@ using Android.Content.Res;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Belvabex.Common.App.Core.Logging.Interfaces;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Droid.App.Activities;
-using Belvabex.ToolboxTouch.Droid.App.Constants;
 using Belvabex.ToolboxTouch.Droid.App.Converters;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
 using Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout;
@@ -20,18 +18,14 @@ using System.Linq.Expressions;
 using Android.Content.PM;
 using AndroidX.RecyclerView.Widget;
 using Belvabex.ToolboxTouch.Droid.App.Helper;
-using Belvabex.ToolboxTouch.Droid.App.Models;
 using Belvabex.Common.App.Core.ViewModels;
 using Math = System.Math;
-using Belvabex.ToolboxTouch.Droid.App.LifeCycleAware;
 using AndroidX.Lifecycle;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 {
     public partial class TrackerInspectionFragment : BaseFragment<TrackerInspectionViewModel>, IHandleBackNavigation
     {
-        private VehicleLayoutGridView vehicleLayout;
-
         /// <summary>
         /// Builds the wheel layout graphic and binds it against the spare tire label, which
         /// replaces it when a spare is inspected.

@@ -6,16 +6,11 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Belvabex.Common.App.Core;
-using Belvabex.Common.App.Core.Data;
-using Belvabex.ToolboxTouch.App.Core.Constants;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
-using Belvabex.ToolboxTouch.Domain.Models;
 using Belvabex.ToolboxTouch.Droid.App.Activities;
 using Belvabex.ToolboxTouch.Droid.App.Adapters;
 using Belvabex.ToolboxTouch.Droid.App.Converters;
-using Belvabex.ToolboxTouch.Droid.App.Delegates;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
-using Belvabex.ToolboxTouch.Droid.App.Resources;
 using Belvabex.ToolboxTouch.Droid.App.Views;
 using Google.Android.Material.Snackbar;
 using MvvmCross.Base;
@@ -27,7 +22,6 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using Xamarin.Essentials;
 using static Android.Views.View;
-using static Belvabex.ToolboxTouch.App.Core.Constants.ScanConstants;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 {

@@ -12,7 +12,6 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 	using Belvabex.ToolboxTouch.Droid.App.ExtensionMethods;
 	using Belvabex.ToolboxTouch.Droid.App.Helper;
 	using Belvabex.ToolboxTouch.Droid.App.Interfaces;
-	using Belvabex.ToolboxTouch.Droid.App.TypefaceSpans;
 	using MvvmCross.Binding.BindingContext;
 	using MvvmCross.Platforms.Android.Presenters.Attributes;
 	using MvvmCross.Platforms.Android.Views.Fragments;
@@ -21,6 +20,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 	using Android.OS;
 	using Android.Views;
 	using MvvmCross.Commands;
+	using MvvmCross.Platforms.Android.Binding;
 	
 	/// <summary>
 	/// Full-screen dialog that cannot be dismissed by back or an outside tap; back and the done

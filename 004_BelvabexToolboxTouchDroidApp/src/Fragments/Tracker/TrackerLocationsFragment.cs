@@ -28,7 +28,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
         {
             base.OnViewCreated(view, savedInstanceState);
 
-            RequestMenuCreationFromParent()
+            this.RequestMenuCreationFromParent()
                 .TrySetAppCompatToolBar(view)
                 .TrySetSupportActionBarHomeBackArrow();
 

@@ -9,9 +9,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 	using AndroidX.AppCompat.Widget;
 	using AndroidX.Core.Content;
 	using Belvabex.ToolboxTouch.App.Core.ViewModels;
-	using Belvabex.ToolboxTouch.Domain.Models;
 	using Belvabex.ToolboxTouch.Droid.App.Adapters;
-	using Belvabex.ToolboxTouch.Droid.App.Attributes;
 	using Belvabex.ToolboxTouch.Droid.App.ExtensionMethods;
 	using Belvabex.ToolboxTouch.Droid.App.Interfaces;
 	using MvvmCross.Binding.BindingContext;
@@ -39,7 +37,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 		{
 			base.OnViewCreated(view, savedInstanceState);
 
-			RequestMenuCreationFromParent()
+			this.RequestMenuCreationFromParent()
 					.TrySetAppCompatToolBar(view)
 					.TrySetSupportActionBarHomeBackArrow();
 

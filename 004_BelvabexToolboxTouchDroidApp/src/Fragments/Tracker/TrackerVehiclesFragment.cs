@@ -11,7 +11,6 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection;
 using Belvabex.ToolboxTouch.Droid.App.Bindings;
 using Belvabex.ToolboxTouch.Droid.App.Converters;
 using Belvabex.ToolboxTouch.Droid.App.ExtensionMethods;
-using Belvabex.ToolboxTouch.Droid.App.Fragments.Scanner;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
 using Belvabex.ToolboxTouch.Droid.App.Views;
 using MvvmCross.Binding.BindingContext;

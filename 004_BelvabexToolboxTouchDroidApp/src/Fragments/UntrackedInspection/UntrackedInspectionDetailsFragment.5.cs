@@ -3,7 +3,6 @@ using Android.Widget;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
-using Belvabex.ToolboxTouch.Droid.App.Fragments.Inspection;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding;

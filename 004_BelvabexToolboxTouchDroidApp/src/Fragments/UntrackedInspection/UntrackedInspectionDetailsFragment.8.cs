@@ -2,7 +2,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.ConstraintLayout.Widget;
 using AndroidX.ViewPager.Widget;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
-using Belvabex.ToolboxTouch.Domain.Entities;
 using Belvabex.ToolboxTouch.Droid.App.Converters;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
 using MvvmCross.Binding.BindingContext;

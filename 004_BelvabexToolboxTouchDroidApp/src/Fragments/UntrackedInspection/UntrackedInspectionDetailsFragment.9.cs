@@ -9,18 +9,10 @@ using Android.Widget;
 using AndroidX.AppCompat.App;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager2.Adapter;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Inspection.InspectionFirstStep;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
-using Belvabex.ToolboxTouch.Droid.App.Activities.Inspection;
-using Belvabex.ToolboxTouch.Droid.App.Activities.Inspection.InspectionFirstStep;
-using Belvabex.ToolboxTouch.Droid.App.Adapters.InspectionFirstStep;
-using Belvabex.ToolboxTouch.Droid.App.Adapters.InspectionFirstStep.NextRequiredInspectionPosition;
 using Belvabex.ToolboxTouch.Droid.App.Converters;
-using Belvabex.ToolboxTouch.Droid.App.Fragments.Inspection.InspectionFirstStep;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
-using Belvabex.ToolboxTouch.Droid.App.Renderers;
 using Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout;
-using Belvabex.ToolboxTouch.Droid.Presenter;
 using MvvmCross.Converters;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Commands;
@@ -31,7 +23,6 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.ViewModels;
 using System;
-using static Belvabex.ToolboxTouch.Droid.App.Adapters.InspectionFirstStep.NextRequiredInspectionPosition.InspectionPositionViewHolder;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Fragments.UntrackedInspection
 {

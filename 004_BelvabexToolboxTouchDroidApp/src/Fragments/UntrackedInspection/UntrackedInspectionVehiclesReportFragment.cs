@@ -1,7 +1,6 @@
 using Android.Views;
 using Android.Widget;
 using Belvabex.ToolboxTouch.App.Core.Converters;
-using Belvabex.ToolboxTouch.App.Core.ViewModels.Report;
 using Belvabex.ToolboxTouch.Droid.App.ExtensionMethods;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
 using Belvabex.ToolboxTouch.Domain.Model;
@@ -39,7 +38,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.UntrackedInspection
         {
             base.OnViewCreated(view, savedInstanceState);
 
-            RequestMenuCreationFromParent()
+            this.RequestMenuCreationFromParent()
                 .TrySetActionBarWithFontAwesomeHomeIcon(ViewModel.BackArrowIcon);
 
             SetBindings(view);

@@ -12,6 +12,7 @@ using Belvabex.ToolboxTouch.Droid.App.Interfaces;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
+using MvvmCross.Platforms.Android.Binding;
 
 namespace Belvabex.ToolboxTouch.Droid.App.Fragments.YardCheck
 {
@@ -40,7 +41,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.YardCheck
 
             // The menu must be requested from the parent before the toolbar is set, or
             // OnCreateOptionsMenu is not called and the save item never appears.
-            this.TrySetSupportActionBarHomeBackArrow(this.TrySetAppCompatToolBar(this.RequestMenuCreationFromParent(), view));
+            this.RequestMenuCreationFromParent().TrySetAppCompatToolBar(view).TrySetSupportActionBarHomeBackArrow();
             // The toolbar's back arrow cancels through the view model rather than popping the
             // fragment directly, so both paths leave the same way as the hardware back key.
             view.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar).NavigationClick += HandleNavigationClick;

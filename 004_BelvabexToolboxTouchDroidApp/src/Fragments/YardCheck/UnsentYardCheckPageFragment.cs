@@ -35,7 +35,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.YardCheck
             base.OnViewCreated(view, savedInstanceState);
 
             //TOOLBAR SETTINGS.
-            this.TrySetSupportActionBarHomeBackArrow(this.TrySetAppCompatToolBar(this.RequestMenuCreationFromParent(), view));
+            this.RequestMenuCreationFromParent().TrySetAppCompatToolBar(view).TrySetSupportActionBarHomeBackArrow();
 
             // Item template and adapter are set before bindings so the list uses this adapter and
             // item layout from the first bind.

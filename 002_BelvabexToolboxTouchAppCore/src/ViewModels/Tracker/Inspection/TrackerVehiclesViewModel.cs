@@ -529,7 +529,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection
         private async Task PresentVehicleAlreadyRegisteredMessage(Vehicle vehicle)
         {
             DialogResult result = await VehicleAlreadyRegisteredMessage();
-            if (result.Response == DialogResponse.Navigate)
+            if (result.Response == DialogResponse.Yes)
             {
                 await NavigateToVehicleInspection(vehicle, false);
             }
@@ -541,7 +541,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection
 
         private async Task NavigateToRegisterNewVehicle()
         {
-            var navArgs = new RegisterVehicleArgs(RegistrationType.New, currentFleet.Id, selectedDepotId, 0, VehiclesSearchText);
+            var navArgs = new RegisterVehicleArgs(RegistrationType.ForDepot, currentFleet.Id, selectedDepotId, 0, VehiclesSearchText);
             Vehicle newVehicle = await navigationService.Navigate<AddVehicleRegistrationPageViewModel, RegisterVehicleArgs, Vehicle>(navArgs);
             if (newVehicle != null)
             {
@@ -558,7 +558,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection
                 { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") }
             };
             var result = await dialogManager.ShowMessageAsync(ResourceLoader.GetString("VehicleCannotBeInspectedWithoutAPolicy"),
-                                                              ResourceLoader.GetString("VehicleNeedsPolicy"), DialogButton.Cancel, messageDictionary);
+                                                              ResourceLoader.GetString("VehicleNeedsPolicy"), DialogButton.OkCancel, messageDictionary);
             if (result.Response != DialogResponse.Ok)
             {
                 return;
@@ -573,7 +573,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection
             }
 
             Vehicle editVehicle = await navigationService.Navigate<EditVehicleRegistrationPageViewModel, RegisterVehicleArgs, Vehicle>(
-                new RegisterVehicleArgs(RegistrationType.Edit, currentFleet.Id, selectedDepotId, vehicle.Id, vehicle.Number));
+                new RegisterVehicleArgs(RegistrationType.ForEdit, currentFleet.Id, selectedDepotId, vehicle.Id, vehicle.Number));
             if (editVehicle != null)
             {
                 await NavigateToVehicleInspection(editVehicle, true);

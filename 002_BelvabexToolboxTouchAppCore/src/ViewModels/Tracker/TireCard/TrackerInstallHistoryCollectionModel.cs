@@ -73,7 +73,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.TireCard
                 // Type 99 is shown as Fitment.
                 if (inspection.InspectionType == 99)
                 {
-                    inspection.InspectionTypeName = ResourceLoader.GetString(nameof(InspectionType.Fitment));
+                    inspection.InspectionTypeName = ResourceLoader.GetString("Fitment");
                 }
                 else
                 {

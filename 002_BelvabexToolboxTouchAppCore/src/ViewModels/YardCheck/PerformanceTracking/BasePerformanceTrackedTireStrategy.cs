@@ -169,7 +169,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTrackin
 		/// </summary>
 		public void SetPrepopulatedSize(Size size) => selectedSize = selectedSize = size.Id == 0 ? null : size;
 
-		public virtual void ResetSelections() => selectedSize = selectedBrand = selectedPattern = null;
+		public virtual void ResetSelections() { selectedSize = null; selectedBrand = selectedPattern = null; }
 
 		public string GetSizeName() => selectedSize?.Name;
 

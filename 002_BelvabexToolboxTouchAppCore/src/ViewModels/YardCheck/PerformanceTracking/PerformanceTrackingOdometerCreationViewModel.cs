@@ -269,17 +269,17 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTrackin
                         break;
                     // Any other result shows a warning and keeps the page open so the user can
                     // correct the values.
-                    case PerformanceTrackingOdometerSaveEligibility.OdometerHoursLowerThanPrevious:
+                    case PerformanceTrackingOdometerSaveEligibility.HoursMustBeGreaterThanPrevious:
                         await dialogManager.ShowMessageAsync(
                             resourceLoader.GetString("OdometerHoursMustBeGreaterThanPrevious"),
                             resourceLoader.GetString("Warning"));
                         break;
-                    case PerformanceTrackingOdometerSaveEligibility.OdometerLowerThanPrevious:
+                    case PerformanceTrackingOdometerSaveEligibility.MileageMustBeGreaterThanPrevious:
                         await dialogManager.ShowMessageAsync(
                             resourceLoader.GetString("TrackerOdometerOdometerValueMustBeGreaterThanPrevious"),
                             resourceLoader.GetString("Warning"));
                         break;
-                    case PerformanceTrackingOdometerSaveEligibility.OdometerAndHoursLowerThanPrevious:
+                    case PerformanceTrackingOdometerSaveEligibility.MileageAndHoursMustBeGreaterThanPrevious:
                         await dialogManager.ShowMessageAsync(
                             resourceLoader.GetString("OdometerReadingAndHoursValueMustBeGreaterThanPrevious"),
                             resourceLoader.GetString("Warning"));

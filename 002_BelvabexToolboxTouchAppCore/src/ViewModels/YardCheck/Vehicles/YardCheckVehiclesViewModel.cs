@@ -29,7 +29,6 @@ using Belvabex.ToolboxTouch.Domain.Interfaces.Services.PerformanceTracking;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Xamarin.Essentials;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Report;
-using Direction = Belvabex.ToolboxTouch.App.Core.ViewModels.Report.ReportActions.Actions;
 
 // ReSharper disable once CheckNamespace
 namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
@@ -245,7 +244,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
 
             // Only the upload choices need a connection. SendImmediateActions from a locked group
             // skips this check.
-            if (desiredUserAction.Response == DialogResponse.ActionButtonTwo || desiredUserAction.Response == DialogResponse.ActionButtonThree)
+            if (desiredUserAction.Response == DialogResponse.UploadWithout || desiredUserAction.Response == DialogResponse.UploadWith)
             {
                 if (!isConnected)
                 {
@@ -263,7 +262,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
             // that BuildVehicleList can reload the group by that id after the sync.
             await HandleSessionData();
 
-            if (desiredUserAction.Response == DialogResponse.ActionButtonThree || desiredUserAction.Response == DialogResponse.SendImmediateActions)
+            if (desiredUserAction.Response == DialogResponse.UploadWith || desiredUserAction.Response == DialogResponse.SendImmediateActions)
             {
                 await SendYardCheckReport();
             }
@@ -353,7 +352,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
             return await dialogManager.ShowMessageAsync(
                 message: null,
                 title: GetMoreOptionsDialogTitle(),
-                messageBoxButtons: GetMoreOptionsMessageDialogButton(),
+                button: GetMoreOptionsMessageDialogButton(),
                 buttonLabels: GetMoreOptionsDialogButtonLabels());
         }
 
@@ -392,8 +391,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
         {
             return new Dictionary<DialogResponse, string>
                         {
-                            { DialogResponse.ActionButtonTwo, ResourceLoader.GetString("UploadOnly") },
-                            { DialogResponse.ActionButtonThree, ResourceLoader.GetString("UploadAndSendReport") },
+                            { DialogResponse.UploadWithout, ResourceLoader.GetString("UploadOnly") },
+                            { DialogResponse.UploadWith, ResourceLoader.GetString("UploadAndSendReport") },
                             { DialogResponse.Edit, ResourceLoader.GetString("Edit") },
                             { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") }
                         };
@@ -403,11 +402,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
         {
             if (IsLockedInspectionGroup)
             {
-                return Belvabex.Common.App.Core.Utilities.DialogButton.SendImmediateActions;
+                return Belvabex.Common.App.Core.Utilities.DialogButton.SendImmediateActionCancel;
             }
             else
             {
-                return Belvabex.Common.App.Core.Utilities.DialogButton.FourButtons;
+                return Belvabex.Common.App.Core.Utilities.DialogButton.UploadWithorWithoutStatus;
             }
         }
 
@@ -533,8 +532,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
             var inspectionsToCopy = GetInspectionsToCopy(allVehicles);
 
             var args = BaseSelectionArgs.Create(
-                selectableItems: inspectionsToCopy.Select(v => selectableObjectFactory.Build(v)),
-                selectedItem: null,
+                availableItems: inspectionsToCopy.Select(v => selectableObjectFactory.Build(v)),
+                currentSelection: null,
                 title: ResourceLoader.GetString("Vehicles"));
 
             var selectVehicleResult = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
@@ -564,7 +563,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
         {
             // A vehicleId of 0 means register a new vehicle. Any other value registers a copy of
             // that vehicle, and the flag passed reflects the same test.
-            RegisterVehicleArgs navigationArgs = new RegisterVehicleArgs(vehicleId == 0 ? RegistrationType.RegisterNewVehicle : RegistrationType.RegisterExistingVehicle, 0, selectedDepotId, vehicleId, VehiclesSearchText, (vehicleId != 0), selectedInspectionGroup.Id);
+            RegisterVehicleArgs navigationArgs = new RegisterVehicleArgs(vehicleId == 0 ? RegistrationType.ForDepot : RegistrationType.Copy, 0, selectedDepotId, vehicleId, VehiclesSearchText, (vehicleId != 0), selectedInspectionGroup.Id);
             // The continuation runs after the registration page returns. A null result, meaning
             // cancelled, is ignored downstream.
             await navigationService.Navigate<AddVehicleRegistrationPageViewModel, RegisterVehicleArgs, Vehicle>(navigationArgs)
@@ -578,13 +577,13 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
         {
             var dialogButtonLabels = new Dictionary<DialogResponse, string>
             {
-                { DialogResponse.ActionButtonOne, ResourceLoader.GetString("ApplyPolicy") },
+                { DialogResponse.Ok, ResourceLoader.GetString("ApplyPolicy") },
                 { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") }
             };
-            var result = await dialogManager.ShowMessageAsync(ResourceLoader.GetString("VehicleCannotBeInspectedWithoutAPolicy"), ResourceLoader.GetString("VehicleNeedsPolicy"), DialogButton.OneButton, buttonLabels: dialogButtonLabels);
+            var result = await dialogManager.ShowMessageAsync(ResourceLoader.GetString("VehicleCannotBeInspectedWithoutAPolicy"), ResourceLoader.GetString("VehicleNeedsPolicy"), DialogButton.OkCancel, buttonLabels: dialogButtonLabels);
 
             // Any response other than Apply Policy, including Cancel, leaves without editing.
-            if (result.Response != DialogResponse.ActionButtonOne)
+            if (result.Response != DialogResponse.Ok)
             {
                 return;
             }
@@ -595,7 +594,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
                 return;
             }
 
-            var navigationArgs = new RegisterVehicleArgs(RegistrationType.EditVehicle, selectedFleetId, selectedDepotId, vehicle.Id, vehicle.Number, false);
+            var navigationArgs = new RegisterVehicleArgs(RegistrationType.ForEdit, selectedFleetId, selectedDepotId, vehicle.Id, vehicle.Number, false);
             await navigationService.Navigate<EditVehicleRegistrationPageViewModel, RegisterVehicleArgs, Vehicle>(navigationArgs)
                 .ContinueWith(async vehicleResult =>
                 {
@@ -614,7 +613,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
             // thread. Any platform other than UWP or iOS throws.
             switch (ApplicationHelper.SelectedPlatform)
             {
-                case ApplicationHelper.ApplicationPlatform.UWP:
+                case ApplicationHelper.ApplicationPlatform.Windows:
                     await NavigateToYardCheckInspectionForVehicle(vehicle);
                     break;
                 case ApplicationHelper.ApplicationPlatform.iOS:

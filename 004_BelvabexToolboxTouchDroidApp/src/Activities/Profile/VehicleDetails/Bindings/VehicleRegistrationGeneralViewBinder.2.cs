@@ -4,10 +4,7 @@ using Belvabex.Common.App.Core.Utilities;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.Utilities;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
-using Belvabex.ToolboxTouch.Droid.App.Activities.DevicePairing;
-using Belvabex.ToolboxTouch.Droid.App.Activities.TMPTutorial;
 using Belvabex.ToolboxTouch.Droid.App.Converters;
-using Belvabex.ToolboxTouch.Droid.App.ViewPager;
 using Belvabex.ToolboxTouch.Droid.App.Views;
 using MvvmCross.Binding.BindingContext;
 

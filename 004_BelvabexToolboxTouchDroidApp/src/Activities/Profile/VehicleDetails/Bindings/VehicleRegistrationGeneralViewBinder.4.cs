@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Widget;
-using Belvabex.ToolboxTouch.Droid.App.Extensions;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Droid.App.Views;
 using MvvmCross.Binding.BindingContext;

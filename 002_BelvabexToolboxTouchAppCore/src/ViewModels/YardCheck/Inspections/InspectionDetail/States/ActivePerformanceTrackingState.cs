@@ -67,7 +67,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Inspections.Inspec
         /// </summary>
         private void StopCurrentTrackedTire()
         {
-	        inspection.PerformanceTrackingStatus = PerformanceTrackingStatus.MarkedForStop;
+	        inspection.PerformanceTrackingStatus = PerformanceTrackingStatus.Stopped;
 	        inspection.TireToStopTracking = inspection.PerformanceTrackingData.TrackingTire;
 	        inspection.PerformanceTrackingData = null;
 	        inspection.PerformanceTrackingLastInspectionRTD = null;

@@ -84,10 +84,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Inspections.Inspec
         {
             if (IsCompletePerformanceTrackRegistration(performanceTrackingTire))
             {
-                return PerformanceTrackingStatus.FitmentRegistered;
+                return PerformanceTrackingStatus.StartedRegistrationComplete;
             }
 
-            return PerformanceTrackingStatus.InProgressEditMode;
+            return PerformanceTrackingStatus.StartedRegistration;
         }
 
         /// <summary>

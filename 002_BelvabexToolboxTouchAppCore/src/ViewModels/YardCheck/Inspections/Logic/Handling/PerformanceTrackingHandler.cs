@@ -105,7 +105,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Inspections.Logic.
 
         async Task<DialogResult> GetPerformanceTrackOptInDialogResult() =>
             await dialogManager.ShowMessageAsync(resourceLoader.GetString("ActiveTrackedWheelPosition"), "",
-                DialogButton.CancelAndOk, new Dictionary<DialogResponse, string>
+                DialogButton.OkCancel, new Dictionary<DialogResponse, string>
                 {
                     { Cancel, resourceLoader.GetString("Skip") },
                     { Ok, resourceLoader.GetString("Update") }
@@ -134,17 +134,17 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Inspections.Logic.
 
             // Tracking data is created before the tire is assigned, so PerformanceTrackingData is
             // not null at that point.
-            if (result.Status != PerformanceTrackingStatus.None)
+            if (result.Status != PerformanceTrackingStatus.NotStarted)
             {
                 await cellViewModel.InitializePerformanceTrackingData();
                 cellViewModel.PerformanceTrackingData.TrackingTire = result.Tire;
             }
 
-            // Statuses other than None, Started and MarkedForStart leave the current state as it
+            // Statuses other than NotStarted and the two StartedFitment ones leave the current state as it
             // is.
-            if (result.Status == PerformanceTrackingStatus.None)
+            if (result.Status == PerformanceTrackingStatus.NotStarted)
                 cellViewModel.SetNotRegisteredPerformanceTrackingState();
-            else if (result.Status == PerformanceTrackingStatus.Started || result.Status == PerformanceTrackingStatus.MarkedForStart)
+            else if (result.Status == PerformanceTrackingStatus.StartedFitmentComplete || result.Status == PerformanceTrackingStatus.StartedFitmentIncomplete)
                 cellViewModel.SetActivePerformanceTrackingState();
         }
     }

@@ -73,10 +73,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Inspections.Logic.
 
             // A stopped detail links to TireToStopTracking, because its PerformanceTrackingData
             // was cleared. Every other tracked detail links to its current tracking tire.
-            var saveArgs = InspectionDetails.Where(i => i.PerformanceTrackingStatus != PerformanceTrackingStatus.None).Select(detail =>
-                new PerformanceTrackingInspectionSaveArgs(detail.PerformanceTrackingStatus == PerformanceTrackingStatus.MarkedForStop ? detail.TireToStopTracking.Id : detail.PerformanceTrackingData.TrackingTire.Id, 
+            var saveArgs = InspectionDetails.Where(i => i.PerformanceTrackingStatus != PerformanceTrackingStatus.NotStarted).Select(detail =>
+                new PerformanceTrackingInspectionSaveArgs(detail.PerformanceTrackingStatus == PerformanceTrackingStatus.Stopped ? detail.TireToStopTracking.Id : detail.PerformanceTrackingData.TrackingTire.Id, 
                                                      detail.CurrentOdometer.Id, detail.InspectionDetail.Id, 
-                                                     detail.PerformanceTrackingStatus == PerformanceTrackingStatus.MarkedForStop));
+                                                     detail.PerformanceTrackingStatus == PerformanceTrackingStatus.Stopped));
 
             return await performanceTrackingService.SavePerformanceTrackingInspections(saveArgs);
         }
