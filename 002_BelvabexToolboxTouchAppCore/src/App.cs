@@ -29,7 +29,7 @@ namespace Belvabex.ToolboxTouch.App.Core
 	/// </summary>
 	public class App : MvxApplication
 	{
-		static readonly string[] RegisteredSuffixes = { "Service", "Repository", "Loader", "Factory", "Helper", "Provider", "Populator" };
+		static readonly string[] RegisteredSuffixes = { "Service", "Repository", "Loader", "Factory", "Helper", "Provider", "Populator", "Generator" };
 
 		public override void Initialize()
 		{

@@ -775,7 +775,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 var buttonLabels = new Dictionary<DialogResponse, string>
                 {
-                    {DialogResponse.Yes, ResourceLoader.GetString("OK")}
+                    {DialogResponse.Ok, ResourceLoader.GetString("OK")}
                 };
                 var dialogResult = await dialogManager.ShowMessageAsync(ResourceLoader.GetString("LogoutNotAvailableWhileOffline"), string.Empty,
                     DialogButton.Ok, buttonLabels);

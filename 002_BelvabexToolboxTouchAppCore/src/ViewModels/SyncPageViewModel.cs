@@ -218,10 +218,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             var upSyncLog = await upSyncService.GetUpSyncLogByProcessing();
             UpSyncModel upSyncModel;
+            var isResumed = false;
 
             if (upSyncLog != null && File.Exists(GetUpSyncFilePath(upSyncLog)))
             {
                 upSyncModel = JsonConvert.DeserializeObject<UpSyncModel>(File.ReadAllText(GetUpSyncFilePath(upSyncLog)));
+                isResumed = true;
             }
             else
             {
@@ -294,7 +296,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             upSyncLog.Status = UpSyncLogStatus.Processed.ToString();
             await upSyncService.UpdateUpSyncLog(upSyncLog);
             DeleteUpSyncFile(upSyncLog);
-            return true;
+
+            // Changes made after the resumed upload was built are still pending: they go next.
+            return isResumed ? await UploadPendingData() : true;
         }
 
         private async Task<UpSyncModel> BuildUpSyncModel()

@@ -190,11 +190,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             var values = new Dictionary<DialogResponse, string>
             {
-                { DialogResponse.Remove, IsMounted ? ResourceLoader.GetString("MoveToPending") : ResourceLoader.GetString("Clear")},
+                { DialogResponse.Ok, IsMounted ? ResourceLoader.GetString("MoveToPending") : ResourceLoader.GetString("Clear")},
                 { DialogResponse.Cancel, ResourceLoader.GetString("Cancel")}
             };
             var response = await dialogManager.ShowMessageAsync(null, null, DialogButton.OkCancel, values);
-            if (response.Response == DialogResponse.Remove)
+            if (response.Response == DialogResponse.Ok)
             {
                 await DeselectCurrentInspectionTire();
             }
@@ -202,7 +202,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         private async Task DeselectCurrentInspectionTire()
         {
-            // An unknown tire goes to PendingRemoval and a known tire goes to Pending. This
+            // An unknown tire goes to PendingRemoval and a known tire goes to PendingDecision. This
             // applies to demounting and also to clearing an unknown tire that was never mounted.
             if (IsMounted)
             {

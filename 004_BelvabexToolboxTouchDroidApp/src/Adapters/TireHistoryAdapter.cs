@@ -20,12 +20,11 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
         }
 
         /// <summary>
-        /// The base bindings are applied first, then the event date, miles, tread depth and hours
-        /// lines are bound to the row's view model.
+        /// The event date, miles, tread depth and hours
+        /// lines are bound to the row's view model (the base adapter has no bindings of its own).
         /// </summary>
         public override void SetupBindings(MvxFluentBindingDescriptionSet<IMvxBindingContextOwner, TirePerformanceHistoryListItemViewModel> bindingSet, View view)
         {
-            base.SetupBindings(bindingSet, view);
             bindingSet.Bind(view.FindViewById<InputLineItem_TextView_Stacked>(Resource.Id.ivLineEvent)).For(c => c.Label).To(vm => vm.DateLabel);
             // The date passes through DateFormatConverter, while tread depth and odometer values
             // are bound as the view model supplies them.

@@ -153,7 +153,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
             var buttonDictionary = new Dictionary<DialogResponse, string>
             {
                 {DialogResponse.Yes, resourceLoader.GetString("Delete") },
-                {DialogResponse.Cancel, resourceLoader.GetString("Cancel") }
+                {DialogResponse.No, resourceLoader.GetString("Cancel") }
             };
             var response = await dialogManager.ShowMessageAsync(resourceLoader.GetString("VehicleWillDelete"), resourceLoader.GetString("DeleteVehicleAppBarButton"), DialogButton.YesNo, buttonDictionary);
 

@@ -34,7 +34,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Inspections.Logic.
         {
             var messageButtons = new Dictionary<DialogResponse, string>
             {
-                {DialogResponse.Yes, resourceLoader.GetString("DiscardEditing") }
+                {DialogResponse.Ok, resourceLoader.GetString("DiscardEditing") }
             };
             // The message format fills in a list of the wheel positions that failed.
             await dialogManager.ShowMessageAsync(string.Format(InvalidTreadMessage, ValidationMessageFormattedWheels), string.Empty,
