@@ -146,14 +146,14 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         {
             try
             {
-                // The three Failed branches together keep every Failed row whose Status is not
-                // Completed. The first two branches add nothing beyond the third.
+                // The three TestInstruction branches together keep every TestInstruction row that
+                // is not Rejected, including one with no Status (SQL's != skips nulls).
                 var localTestInstructions = await SqlConnection.Table<TestInstruction>()
-                                .Where(x => (x.Stage == (int)TestInstructionStage.Failed && x.Status == (int)TestInstructionStatus.Failed)
-                                            || (x.Stage == (int)TestInstructionStage.Failed && x.Status == null) 
-                                            || (x.Stage == (int)TestInstructionStage.Failed && x.Status != (int)TestInstructionStatus.Completed)
-                                            || x.Stage == (int)TestInstructionStage.Closed || x.Stage == (int)TestInstructionStage.Cancelled
-                                            || x.Stage == (int)TestInstructionStage.Completed) //To get available test instructions
+                                .Where(x => (x.Stage == (int)TestInstructionStage.TestInstruction && x.Status == (int)TestInstructionStatus.Approved)
+                                            || (x.Stage == (int)TestInstructionStage.TestInstruction && x.Status == null) 
+                                            || (x.Stage == (int)TestInstructionStage.TestInstruction && x.Status != (int)TestInstructionStatus.Rejected)
+                                            || x.Stage == (int)TestInstructionStage.Mounting || x.Stage == (int)TestInstructionStage.Inspection
+                                            || x.Stage == (int)TestInstructionStage.FinalInspection) //To get available test instructions
                                 .OrderBy(a => a.Title).ToListAsync();
                 var testInstructionAssignedToes = await SqlConnection.Table<TestInstructionAssignedTo>().ToListAsync();
                 // An inner join on TestInstructionId, so an instruction with no assignment is

@@ -83,11 +83,11 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 if (estimatedReading != null)
                 {
                     // Example: estimate 15000 and reading 5000 gives 10000. With one day allowed
-                    // (2400), this returns AboveEstimateValue.
+                    // (2400), this returns TrackerEstimatedOdometerReadingLimitExceeded.
                     var deltaOdometer = estimatedReading - reading;
                     if (deltaOdometer > deltaMax)
                     {
-                        return OdometerReadingSaveStatus.AboveEstimateValue;
+                        return OdometerReadingSaveStatus.TrackerEstimatedOdometerReadingLimitExceeded;
                     }
                     
                 }
@@ -95,11 +95,11 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 {
                     
                     // Example: previous 10000 and new 19000 over 3 days gives 9000, which is above
-                    // 7200, so the result is AboveLastReading.
+                    // 7200, so the result is TrackerOdometerReadingLimitExceeded.
                     var deltaOdometer = reading - previousReading;
                     if (deltaOdometer > deltaMax)
                     {
-                        return OdometerReadingSaveStatus.AboveLastReading;
+                        return OdometerReadingSaveStatus.TrackerOdometerReadingLimitExceeded;
                     }
                    
                 }
@@ -132,11 +132,11 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             // the previous reading, because the new meter value restarts lower.
             if (odometerReading.IsReplaced == true)
             {
-                validationResult = ValidateOdometerValue(previousOdometer?.Odometer, nextOdometer?.Odometer, nextOdometer?.IsReplaced, odometerReading.EstimatedOldReading, OdometerReadingSaveStatus.EstimateBelowLastReading, validationResult);
+                validationResult = ValidateOdometerValue(previousOdometer?.Odometer, nextOdometer?.Odometer, nextOdometer?.IsReplaced, odometerReading.EstimatedOldReading, OdometerReadingSaveStatus.TrackerOdometerEstimatedOdometerValueMustBeGreaterThanPrevious, validationResult);
             }
             else
             {
-                validationResult = ValidateOdometerValue(previousOdometer?.Odometer, nextOdometer?.Odometer, nextOdometer?.IsReplaced, odometerReading.Odometer, OdometerReadingSaveStatus.BelowLastReading, validationResult);
+                validationResult = ValidateOdometerValue(previousOdometer?.Odometer, nextOdometer?.Odometer, nextOdometer?.IsReplaced, odometerReading.Odometer, OdometerReadingSaveStatus.TrackerOdometerOdometerValueMustBeGreaterThanPrevious, validationResult);
             }
 
             if (savedOdometer != null)
@@ -148,23 +148,23 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                     // case the hour-meter error replaces it.
                     if (savedOdometer.IsVehicleTrackedByHours)
                     {
-                        validationResult = ValidateOdometerValue(previousOdometer?.OdometerByHours, nextOdometer?.OdometerByHours, nextOdometer?.isReplacedByHours, odometerReading.EstimatedOldReadingByHours, OdometerReadingSaveStatus.EstimateBelowLastReading, validationResult);
+                        validationResult = ValidateOdometerValue(previousOdometer?.OdometerByHours, nextOdometer?.OdometerByHours, nextOdometer?.isReplacedByHours, odometerReading.EstimatedOldReadingByHours, OdometerReadingSaveStatus.TrackerOdometerEstimatedOdometerValueMustBeGreaterThanPrevious, validationResult);
                     }
                 }
                 else if (odometerReading.IsVehicleTrackedByHours)
                 {
-                    validationResult = ValidateOdometerValue(previousOdometer?.OdometerByHours, nextOdometer?.OdometerByHours, nextOdometer?.isReplacedByHours, odometerReading.OdometerByHours, OdometerReadingSaveStatus.BelowLastReading, validationResult);
+                    validationResult = ValidateOdometerValue(previousOdometer?.OdometerByHours, nextOdometer?.OdometerByHours, nextOdometer?.isReplacedByHours, odometerReading.OdometerByHours, OdometerReadingSaveStatus.TrackerOdometerOdometerValueMustBeGreaterThanPrevious, validationResult);
                 }
             }
             else if (odometerReading.IsVehicleTrackedByHours)
             {
                 if (odometerReading.isReplacedByHours == true)
                 {
-                    validationResult = ValidateOdometerValue(previousOdometer?.OdometerByHours, nextOdometer?.OdometerByHours, nextOdometer?.isReplacedByHours, odometerReading.EstimatedOldReadingByHours, OdometerReadingSaveStatus.EstimateBelowLastReading, validationResult);
+                    validationResult = ValidateOdometerValue(previousOdometer?.OdometerByHours, nextOdometer?.OdometerByHours, nextOdometer?.isReplacedByHours, odometerReading.EstimatedOldReadingByHours, OdometerReadingSaveStatus.TrackerOdometerEstimatedOdometerValueMustBeGreaterThanPrevious, validationResult);
                 }
                 else
                 {
-                    validationResult = ValidateOdometerValue(previousOdometer?.OdometerByHours, nextOdometer?.OdometerByHours, nextOdometer?.isReplacedByHours, odometerReading.OdometerByHours, OdometerReadingSaveStatus.BelowLastReading, validationResult);
+                    validationResult = ValidateOdometerValue(previousOdometer?.OdometerByHours, nextOdometer?.OdometerByHours, nextOdometer?.isReplacedByHours, odometerReading.OdometerByHours, OdometerReadingSaveStatus.TrackerOdometerOdometerValueMustBeGreaterThanPrevious, validationResult);
                 }
             }
 
@@ -186,7 +186,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             // so it cannot serve as an upper bound.
             if (isNextReplaced != true && nextReading < reading)
             {
-                return OdometerReadingSaveStatus.AboveNextReading;
+                return OdometerReadingSaveStatus.TrackerOdometerEstimatedOdometerValueMustBeSmallerThanNext;
             }
 
             return currentStatus;
@@ -571,7 +571,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                     // the inspection again, for the new state.
                     await UpdateFitmentHistoryIdForTrackedTireMovementHistory(inspection.Id, fitmentHistory.Id, DateTime.UtcNow);
                     await UpdateFitmentHistoryIdForTrackedTireRimInspectionMapping(inspection.Id, fitmentHistory.Id, DateTime.UtcNow);
-                    await CreateAndSaveTrackedTireMovementHistoryAsync(inspection.TrackedTireId, TrackedTireMovementActivityStatus.Unchanged, 
+                    await CreateAndSaveTrackedTireMovementHistoryAsync(inspection.TrackedTireId, TrackedTireMovementActivityStatus.Inspection, 
                                                                        DateTime.UtcNow, inspection.Id, null,default, inspection.LastUpdateBy);
                     await CreateAndSaveTrackedTireRimInspectionMappingAsync(inspection.Id, null, inspection.MountGUID, inspection.LastUpdateBy);
                 }
@@ -718,7 +718,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             await UpdateFitmentHistoryIdForSuggestedServices(demountHistory.MountGUID, demountHistory.Id, inspection.LastUpdateDateTime);
             await UpdateFitmentHistoryIdForInspectionPhotos(demountHistory.MountGUID, demountHistory.Id, inspection.LastUpdateDateTime);
             await UpdateFitmentHistoryIdForTrackedTireMovementHistory(inspection.Id, demountHistory.Id, DateTime.UtcNow);
-            // One link id ties together the Removed movement and the movement to the new location,
+            // One link id ties together the Demount movement and the movement to the new location,
             // so the two rows can be read as a single move.
             Guid linkId = Guid.NewGuid();
             // If the status text does not parse, newTireLocation keeps the enum's default value
@@ -726,7 +726,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             Enum.TryParse(inspection.TrackedTireStatusId, out TrackedTireMovementActivityStatus newTireLocation);
             
             await CreateAndSaveTrackedTireMovementHistoryAsync(demountHistory.TrackedTireId, 
-                                                               TrackedTireMovementActivityStatus.Removed, DateTime.UtcNow,null, demountHistory.Id,linkId, currentUser);
+                                                               TrackedTireMovementActivityStatus.Demount, DateTime.UtcNow,null, demountHistory.Id,linkId, currentUser);
             await CreateAndSaveTrackedTireMovementHistoryAsync(demountHistory.TrackedTireId, 
                                                                newTireLocation, DateTime.UtcNow,null, null,linkId, currentUser);
             await CreateAndSaveTrackedTireRimInspectionMappingAsync(null, demountHistory.Id, demountHistory.MountGUID, currentUser);
@@ -909,7 +909,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
                             }
                             // A rotation is recorded as its own activity, not as a plain mount.
-                            var activity = inspection.IsRotation? TrackedTireMovementActivityStatus.Rotation : TrackedTireMovementActivityStatus.OnVehicle;
+                            var activity = inspection.IsRotation? TrackedTireMovementActivityStatus.Rotate : TrackedTireMovementActivityStatus.OnVehicle;
                             await CreateAndSaveTrackedTireMovementHistoryAsync(inspection.TrackedTireId, activity, DateTime.UtcNow, inspection.Id, default, default, inspection.LastUpdateBy);
                             await CreateAndSaveTrackedTireRimInspectionMappingAsync(inspection.Id, default, inspection.MountGUID, inspection.LastUpdateBy);
                         }

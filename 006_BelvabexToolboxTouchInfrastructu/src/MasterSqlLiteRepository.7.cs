@@ -192,13 +192,13 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 {
                     // On Android only the ToolboxTouch number is set; any other application leaves
                     // the row unchanged, but it is still written back.
-                    if (application == ApplicationHelper.Applications.ToolboxTouch)
+                    if (application == ApplicationHelper.Applications.Toolbox)
                         versionDetails.AndroidVersionNumber = version;
 
                 }
                 else if (platform == ApplicationHelper.ApplicationPlatform.iOS)
                 {
-                    if (application == ApplicationHelper.Applications.ToolboxTouch)
+                    if (application == ApplicationHelper.Applications.Toolbox)
                         versionDetails.IOSVersionNumber = version;
                     else
                         versionDetails.TTMSIOSVersionNumber = version;

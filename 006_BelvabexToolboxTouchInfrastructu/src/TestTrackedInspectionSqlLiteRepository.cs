@@ -599,13 +599,13 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
         /// <summary>
         /// Only tracked tires of the instruction and fleet whose Status, read as TrackedTireStatus,
-        /// is Active.
+        /// is OnVehicle.
         /// </summary>
         public async Task<List<ViewTestTrackedTire>> GetViewTestTrackedTiresByTestInstructionId(int testInstructionId, int fleetId)
         {
             var connection = await VerifyTableAndGetConnection<ViewTestTrackedTire>();
             return await connection.Table<ViewTestTrackedTire>().Where(a => a.TestInstructionId == testInstructionId && a.FleetId == fleetId
-                                                                            && ((TrackedTireStatus)a.Status) == TrackedTireStatus.Active).ToListAsync();
+                                                                            && ((TrackedTireStatus)a.Status) == TrackedTireStatus.OnVehicle).ToListAsync();
         }
 
         /// <summary>

@@ -465,7 +465,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         private async Task DownloadNewTireProductCompanyItemsAsync()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_PRODUCT_COMPANY_ITEM));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTireProductCompanyItem));
 
             var NewTireProductCompanyItemsLst = await masterRepository.DownloadNewTireProductCompanyItemsAsync(lastDate);
             // An empty or null delta leaves both the table and the last-download date untouched.
@@ -491,7 +491,7 @@ namespace Belvabex.ToolboxTouch.Services
                 await masterSqlLiteRepository.SaveNewTireProductCompanyItemsAsync(newTireProductCompanyItemData.ToList(), lastDate);
                 // The date is advanced only after the save has completed. A failure before this
                 // point means the next run asks for the same delta again.
-                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_PRODUCT_COMPANY_ITEM), null);
+                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTireProductCompanyItem), null);
             }
         }
 
@@ -501,11 +501,11 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadUsersByCompany()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.USER));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.CompanyUsers));
             // Needs CurrentUser to be set, because CompanyId is read from it.
             var usersByCompany = await masterRepository.DownloadUsersByCompany(lastDate, accountService.CurrentUser.CompanyId);
             await masterSqlLiteRepository.SaveUsersByCompany(usersByCompany, lastDate);
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.USER), null);
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.CompanyUsers), null);
         }
 
         /// <summary>
@@ -531,7 +531,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadVehicleManufacturers()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.VEHICLE_MAKER));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.VehicleManufacturer));
             var hasIncrementalSyncRecord = !string.IsNullOrWhiteSpace(lastDate);
             List<Maker> makers;
 
@@ -548,7 +548,7 @@ namespace Belvabex.ToolboxTouch.Services
             // this is a first full load.
             await masterSqlLiteRepository.SaveVehicleManufacturers(makers, !hasIncrementalSyncRecord);
             // A null argument is passed as the new last-download value for this table.
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.VEHICLE_MAKER), null);
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.VehicleManufacturer), null);
         }
 
         public async Task DownloadVehicleManufacturerCategories()
@@ -582,7 +582,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadAllResourceDataByLastDownload()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RESOURCE_DATA));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.ResourceData));
             var resourceDatas = await masterRepository.DownloadAllResourceDataByLastDownload(lastDate);
 
             // When nothing changed, the last-download date is not advanced.
@@ -590,7 +590,7 @@ namespace Belvabex.ToolboxTouch.Services
             {
                 await resourceSqlLiteRepository.InsertOrReplaceAllAsync(resourceDatas);
 
-                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RESOURCE_DATA), null);
+                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.ResourceData), null);
             }
         }
 
@@ -607,7 +607,7 @@ namespace Belvabex.ToolboxTouch.Services
             }
             else
             {
-                lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RESOURCE_DATA));
+                lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.ResourceData));
             }
             // Trim is applied to the code sent to the server and used for local lookups.
             // RefreshResourceData below receives the untrimmed code.
@@ -650,7 +650,7 @@ namespace Belvabex.ToolboxTouch.Services
                     // the new rows.
                     await resourceLoader.RefreshResourceData(accountService.CurrentUser.LanguageCode);
 
-                    await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RESOURCE_DATA), null);
+                    await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.ResourceData), null);
                 }
                 catch (Exception ex)
                 {
@@ -676,18 +676,18 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         private async Task DownLoadRetreadPatternGroupPatternByCompany()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RETREAD_PATTERN_GROUP_PATTERN_BY_COMPANY));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RetreadPatternGroupPattern));
             var RetreadPatternGroupPatterns = await masterRepository.DownLoadRetreadPatternGroupPatternByCompany(lastDate, accountService.CurrentUser.CompanyId);
             await masterSqlLiteRepository.SaveRetreadPatternGroupPatternByCompany(RetreadPatternGroupPatterns, lastDate);
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RETREAD_PATTERN_GROUP_PATTERN_BY_COMPANY), null);
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RetreadPatternGroupPattern), null);
         }
 
         private async Task DownLoadRetreadPatternGroupsByCompany()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RETREAD_PATTERN_GROUP_BY_COMPANY));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RetreadPatternGroup));
             var RetreadPatternGroups = await masterRepository.DownLoadRetreadPatternGroupsByCompany(lastDate, accountService.CurrentUser.CompanyId);
             await masterSqlLiteRepository.SaveRetreadPatternGroupsByCompany(RetreadPatternGroups, lastDate);
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RETREAD_PATTERN_GROUP_BY_COMPANY), null);
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RetreadPatternGroup), null);
         }
 
         /// <summary>
@@ -696,7 +696,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadRetreadPatternsAsync()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RETREAD_PATTERN));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RetreadPattern));
             var retreadPatternLst = await masterRepository.DownloadRetreadPatternsAsync(lastDate);
 
             // An empty delta skips both the rewrite and the date update.
@@ -714,7 +714,7 @@ namespace Belvabex.ToolboxTouch.Services
                 var retreadPatternData = retreadPatterns.Union(retreadPatternLst);
                 await masterSqlLiteRepository.DeleteRetreadPattern();
                 await masterSqlLiteRepository.SaveRetreadPatternsAsync(retreadPatternData.ToList(), lastDate);
-                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RETREAD_PATTERN), null);
+                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RetreadPattern), null);
             }
         }
 
@@ -850,7 +850,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         private async Task DownloadDamageCategories()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.DAMAGE_CATEGORY));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.DamageCategory));
             var hasIncrementalSyncRecord = !string.IsNullOrWhiteSpace(lastDate);
             List<DamageCategory> categories;
 
@@ -864,7 +864,7 @@ namespace Belvabex.ToolboxTouch.Services
             }
 
             await masterSqlLiteRepository.SaveDamageCategories(categories, !hasIncrementalSyncRecord);
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.DAMAGE_CATEGORY), null);
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.DamageCategory), null);
         }
 
         /// <summary>
@@ -926,7 +926,7 @@ namespace Belvabex.ToolboxTouch.Services
         public async Task DownloadNewTireBrandsAsync()
         {
             var lastDate = string.Empty;
-            lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_BRAND));
+            lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTireBrand));
             var newTireBrandLst = await masterRepository.DownloadNewTireBrandsAsync(lastDate);
 
             if (newTireBrandLst != null && newTireBrandLst.Count > 0)
@@ -943,7 +943,7 @@ namespace Belvabex.ToolboxTouch.Services
                 await masterSqlLiteRepository.DeleteNewTireBrand();
                 await masterSqlLiteRepository.SaveNewTireBrandsAsync(NewTireData.ToList(), lastDate);
 
-                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_BRAND), null);
+                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTireBrand), null);
             }
         }
 
@@ -952,7 +952,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadNewTirePatternsAsync()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_PATTERN));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTirePattern));
             var newTirePatternsLst = await masterRepository.DownloadNewTirePatternsAsync(lastDate);
 
             if (newTirePatternsLst != null && newTirePatternsLst.Count > 0)
@@ -969,7 +969,7 @@ namespace Belvabex.ToolboxTouch.Services
                 await masterSqlLiteRepository.DeleteNewTirePattern();
                 await masterSqlLiteRepository.SaveNewTirePatternsAsync(newTirePatternData.ToList(), lastDate);
 
-                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_PATTERN), null);
+                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTirePattern), null);
             }
         }
 
@@ -979,18 +979,18 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         private async Task DownloadNewTirePatternsCategoryAsync()
         {
-            var lastDate = await GetLastDate(Constants.TableName.NEW_TIRE_PATTERN_CATEGORY);
+            var lastDate = await GetLastDate(Constants.TableName.NewTirePatternCategory);
             var newTirePatternsCategories = await masterRepository.DownloadNewTirePatternsCategoryAsync(lastDate);
             await masterSqlLiteRepository.SaveNewTirePatternsCategoryAsync(newTirePatternsCategories, lastDate);
-            await UpdateLastDate(Constants.TableName.NEW_TIRE_PATTERN_CATEGORY);
+            await UpdateLastDate(Constants.TableName.NewTirePatternCategory);
         }
 
         private async Task DownloadRetreadPatternsCategoryAsync()
         {
-            var lastDate = await GetLastDate(Constants.TableName.RETREAD_PATTERN_CATEGORY);
+            var lastDate = await GetLastDate(Constants.TableName.RetreadPatternCategory);
             var retreadPatternsCategories = await masterRepository.DownloadRetreadPatternsCategoryAsync(lastDate);
             await masterSqlLiteRepository.SaveRetreadPatternsCategoryAsync(retreadPatternsCategories, lastDate);
-            await UpdateLastDate(Constants.TableName.RETREAD_PATTERN_CATEGORY);
+            await UpdateLastDate(Constants.TableName.RetreadPatternCategory);
         }
 
         /// <summary>
@@ -998,7 +998,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadNewTireProductsAsync()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_PRODUCT));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTireProduct));
             var newTireProducts = await masterRepository.DownloadNewTireProductsAsync(lastDate);
 
             if (newTireProducts != null && newTireProducts.Count > 0)
@@ -1014,7 +1014,7 @@ namespace Belvabex.ToolboxTouch.Services
                 var newTireProductData = newTireProductsFromDB.Union(newTireProducts);
                 await masterSqlLiteRepository.DeleteNewTireProduct();
                 await masterSqlLiteRepository.SaveNewTireProductsAsync(newTireProductData.ToList(), lastDate);
-                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_PRODUCT), null);
+                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTireProduct), null);
             }
         }
 
@@ -1023,18 +1023,18 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         private async Task DownLoadNewTirePatternGroupsByCompany()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_PATTERN_GROUP_BY_COMPANY));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTirePatternGroup));
             var newTirePatternGroups = await masterRepository.DownLoadNewTirePatternGroupsByCompany(lastDate, accountService.CurrentUser.CompanyId);
             await masterSqlLiteRepository.SaveNewTirePatternGroupsByCompany(newTirePatternGroups, lastDate);
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_PATTERN_GROUP_BY_COMPANY), null);
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTirePatternGroup), null);
         }
 
         private async Task DownLoadNewTirePatternGroupPatternsByCompany()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_PATTERN_GROUP_PATTERN_BY_COMPANY));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTirePatternGroupPattern));
             var newTirePatternGroupPatterns = await masterRepository.DownLoadNewTirePatternGroupPatternsByCompany(lastDate, accountService.CurrentUser.CompanyId);
             await masterSqlLiteRepository.SaveNewTirePatternGroupPatternsByCompany(newTirePatternGroupPatterns, lastDate);
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NEW_TIRE_PATTERN_GROUP_PATTERN_BY_COMPANY), null);
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.NewTirePatternGroupPattern), null);
         }
 
         /// <summary>
@@ -1042,7 +1042,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadRetreadBrandsAsync()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RETREAD_BRAND));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RetreadBrand));
 
             var retreadBrands = await masterRepository.DownloadRetreadBrandsAsync(lastDate);
 
@@ -1062,7 +1062,7 @@ namespace Belvabex.ToolboxTouch.Services
                 await masterSqlLiteRepository.DeleteRetreadBrand();
                 await masterSqlLiteRepository.SaveRetreadBrandsAsync(retreadBrandsData.ToList(), lastDate);
 
-                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RETREAD_BRAND), null);
+                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RetreadBrand), null);
             }
         }
 
@@ -1072,7 +1072,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadRetreadProductsAsync()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RETREAD_PRODUCT));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RetreadProduct));
             var retreadProducts = await masterRepository.DownloadRetreadProductsAsync(lastDate);
             if (retreadProducts != null && retreadProducts.Count > 0)
             {
@@ -1087,7 +1087,7 @@ namespace Belvabex.ToolboxTouch.Services
                 var retreadProductData = retreadProductsFromDb.Union(retreadProducts);
                 await masterSqlLiteRepository.DeleteRetreadProduct();
                 await masterSqlLiteRepository.SaveRetreadProductsAsync(retreadProductData.ToList(), lastDate);
-                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RETREAD_PRODUCT), null);
+                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.RetreadProduct), null);
             }
         }
 
@@ -1252,7 +1252,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadCompanies()
         {
-            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.COMPANY));
+            var lastDate = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.Company));
             var companies = await masterRepository.DownloadCompanies(lastDate, accountService.CurrentUser.CompanyId);
 
             if (companies != null && companies.Count > 0)
@@ -1280,7 +1280,7 @@ namespace Belvabex.ToolboxTouch.Services
                 // goes to the repository with the list.
                 await masterSqlLiteRepository.SaveCompanies(masterData.ToList(), lastDate);
 
-                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.COMPANY), null);
+                await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.Company), null);
             }
         }
 

@@ -42,7 +42,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadTirematicsSolutionsAsync()
         {
-            string lastDownloadIndicator = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.TirematicsSolutionRpc));
+            string lastDownloadIndicator = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.TirematicsSolution));
 
             bool hasIncrementalSyncRecord = !string.IsNullOrWhiteSpace(lastDownloadIndicator);
 
@@ -62,7 +62,7 @@ namespace Belvabex.ToolboxTouch.Services
             await tirematicsSqlLiteRepository.SaveTirematicsSolutionsAsync(tirematicsSolutions, !hasIncrementalSyncRecord);
             // The marker moves only after the save has finished. If the download or save throws,
             // the old marker stays and the next run asks for the same range again.
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.TirematicsSolutionRpc), null);
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.TirematicsSolution), null);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadTirematicsSolutionDevicesAsync()
         {
-            string lastDownloadIndicator = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.TirematicsSolutionDeviceRpc));
+            string lastDownloadIndicator = await incrementalSyncSqlLiteRepository.GetLastDownloadByTableName(Constants.GetTableName(Constants.TableName.TirematicsSolutionDevice));
             bool hasIncrementalSyncRecord = !string.IsNullOrWhiteSpace(lastDownloadIndicator);
 
             List<TirematicsSolutionDevice> tirematicsSolutionDevices;
@@ -86,7 +86,7 @@ namespace Belvabex.ToolboxTouch.Services
             }
 
             await tirematicsSqlLiteRepository.SaveTirematicsSolutionDevicesAsync(tirematicsSolutionDevices, !hasIncrementalSyncRecord);
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.TirematicsSolutionDeviceRpc), null);
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByTableName(Constants.GetTableName(Constants.TableName.TirematicsSolutionDevice), null);
         }
 
         public async Task DownloadFleetDepotSolutionsByUserFavourite()
@@ -106,7 +106,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadTirematicsSensorsByFleetId(int fleetId)
         {
-            var lastDownloadIndicator = await incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TirematicsSensors));
+            var lastDownloadIndicator = await incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TirematicsSensor));
 
             // A blank stored marker becomes null, so the HTTP call receives null rather than an
             // empty or whitespace string when the fleet has no previous sync.
@@ -119,7 +119,7 @@ namespace Belvabex.ToolboxTouch.Services
             await tirematicsSqlLiteRepository.SaveTirematicsSensorsAsync(response);
             // The marker is updated only after the sensors are saved, so a failed run is repeated
             // from the previous marker.
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TirematicsSensors));
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TirematicsSensor));
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Belvabex.ToolboxTouch.Services
         /// </summary>
         public async Task DownloadFleetDepotSolutionsByFleetId(int fleetId)
         {
-            var lastDownloadIndicator = await incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TirematicsFleetDepotSolutions));
+            var lastDownloadIndicator = await incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.FleetDepotSolution));
 
             if (string.IsNullOrWhiteSpace(lastDownloadIndicator))
             {
@@ -137,7 +137,7 @@ namespace Belvabex.ToolboxTouch.Services
 
             var response = await tirematicsHttpRepository.DownloadFleetDepotSolutionsByFleetId(fleetId, lastDownloadIndicator);
             await tirematicsSqlLiteRepository.SaveFleetDepotSolutionsAsync(response);
-            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TirematicsFleetDepotSolutions));
+            await incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.FleetDepotSolution));
         }
 
         public async Task<List<TirematicsSensor>> GetInStockTirematicsSensors(int fleetId)

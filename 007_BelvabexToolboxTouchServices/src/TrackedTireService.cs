@@ -72,7 +72,7 @@ namespace Belvabex.ToolboxTouch.Services
             // the stamp stays.
             if (await this.platformService.IsConnectedToNetwork())
             {
-                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE));
+                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTire));
                 var trackedTires = await this.httpRepository.GetAllTrackedTiresbyFleetId(fleetId, lastDate);
                 if (string.IsNullOrEmpty(lastDate) && trackedTires.Any())
                 {
@@ -116,7 +116,7 @@ namespace Belvabex.ToolboxTouch.Services
                         }
                     }
                 }
-                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE));
+                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTire));
             }
         }
 
@@ -131,7 +131,7 @@ namespace Belvabex.ToolboxTouch.Services
             {
                 // Same stamp rules as the tire download, but server rows are applied without
                 // skipping rows that have local edits.
-                var lastDownload = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_INSPECTION));
+                var lastDownload = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireInspection));
                 var trackedTireInspections = await this.httpRepository.GetAllTrackedTireInspections(fleetId, lastDownload);
                 if (trackedTireInspections.Any())
                 {
@@ -144,7 +144,7 @@ namespace Belvabex.ToolboxTouch.Services
                         await this.sqlLiteRepository.InsertOrUpdateTrackedTireInspection(trackedTireInspections);
                     }
                 }
-                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId( fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_INSPECTION));
+                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId( fleetId, Constants.GetTableName(Constants.TableName.TrackedTireInspection));
             }
         }
 
@@ -153,7 +153,7 @@ namespace Belvabex.ToolboxTouch.Services
             if (await this.platformService.IsConnectedToNetwork())
             {
                 // Same stamp rules as the inspection download.
-                var lastDownload = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_INSPECTION_PHOTO));
+                var lastDownload = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireInspectionPhoto));
                 var trackedTireInspectionPhotos = await this.httpRepository.GetAllTrackedTireInspectionPhotos(fleetId, lastDownload);
                 if (trackedTireInspectionPhotos.Any())
                 {
@@ -167,7 +167,7 @@ namespace Belvabex.ToolboxTouch.Services
                     }
                 }
                 await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId,
-                    Constants.GetTableName(Constants.TableName.TRACKED_TIRE_INSPECTION_PHOTO));
+                    Constants.GetTableName(Constants.TableName.TrackedTireInspectionPhoto));
             }
         }
 
@@ -176,7 +176,7 @@ namespace Belvabex.ToolboxTouch.Services
             if (await this.platformService.IsConnectedToNetwork())
             {
                 // Same stamp rules as the inspection download.
-                var lastDownload = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_INSPECTION_SUGGESTED_SERVICE));
+                var lastDownload = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireInspectionSuggestedService));
                 var trackedTireInspectionSuggestedServices = await this.httpRepository.GetAllTrackedTireInspectionSuggestedServices(fleetId, lastDownload);
                 if (trackedTireInspectionSuggestedServices.Any())
                 {
@@ -190,7 +190,7 @@ namespace Belvabex.ToolboxTouch.Services
                     }
                 }
                 await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId,
-                    Constants.GetTableName(Constants.TableName.TRACKED_TIRE_INSPECTION_SUGGESTED_SERVICE));
+                    Constants.GetTableName(Constants.TableName.TrackedTireInspectionSuggestedService));
             }
         }
 
@@ -227,7 +227,7 @@ namespace Belvabex.ToolboxTouch.Services
             {
                 // Same stamp rules as the tire download. In incremental mode, server rows with
                 // unsynced local edits are skipped and the rest saved one by one.
-                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_RETREAD_HISTORY));
+                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireRetreadHistory));
 
                 var trackedTireRetreadHistory = await this.httpRepository.GetAllTrackedTireRetreadHistorysbyFleetId(fleetId, lastDate);
                 if (string.IsNullOrEmpty(lastDate) && trackedTireRetreadHistory.Any())
@@ -245,7 +245,7 @@ namespace Belvabex.ToolboxTouch.Services
                         await this.sqlLiteRepository.SaveTrackedTireRetreadHistoryLocallyAsync(_trackedTireRetreadHistory);
                     }
                 }
-                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_RETREAD_HISTORY));
+                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireRetreadHistory));
             }
         }
 
@@ -259,7 +259,7 @@ namespace Belvabex.ToolboxTouch.Services
             if (await this.platformService.IsConnectedToNetwork())
             {
                 // Same stamp and local-edit rules as the retread history download.
-                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_FITMENT_HISTORY));
+                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireFitmentHistory));
 
                 var trackedTireFitmentHistory = await this.httpRepository.GetAllTrackedTireFitmentHistorysbyFleetId(fleetId, lastDate);
                 if (string.IsNullOrEmpty(lastDate) && trackedTireFitmentHistory.Any())
@@ -277,7 +277,7 @@ namespace Belvabex.ToolboxTouch.Services
                         await this.sqlLiteRepository.SaveTrackedTireFitmentHistoryLocallyAsync(_trackedTireFitmentHistory);
                     }
                 }
-                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_FITMENT_HISTORY));
+                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireFitmentHistory));
             }
         }
 
@@ -314,7 +314,7 @@ namespace Belvabex.ToolboxTouch.Services
             if (await this.platformService.IsConnectedToNetwork())
             {
                 // Same stamp and local-edit rules as the retread history download.
-                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_OTHER_COST));
+                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireOtherCost));
 
                 var trackedTireOtherCost = await this.httpRepository.GetAllTrackedTireOtherCostsbyFleetId(fleetId, lastDate);
 
@@ -333,7 +333,7 @@ namespace Belvabex.ToolboxTouch.Services
                         await this.sqlLiteRepository.SaveTrackedTireOtherCostLocallyAsync(_trackedTireOtherCost);
                     }
                 }
-                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_OTHER_COST));
+                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireOtherCost));
             }
         }
 
@@ -347,7 +347,7 @@ namespace Belvabex.ToolboxTouch.Services
             if (await this.platformService.IsConnectedToNetwork())
             {
                 // Same stamp and local-edit rules as the retread history download.
-                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_ODOMETER_READING));
+                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.OdometerReading));
 
                 var odometerReading = await this.httpRepository.GetAllOdometerReadingsByFleetId(fleetId, lastDate);
                 if (string.IsNullOrEmpty(lastDate) && odometerReading.Any())
@@ -365,7 +365,7 @@ namespace Belvabex.ToolboxTouch.Services
                         await this.sqlLiteRepository.SaveOdoMeterReadingLocallyAsync(_odometerReading);
                     }
                 }
-                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_ODOMETER_READING));
+                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.OdometerReading));
             }
         }
 
@@ -375,7 +375,7 @@ namespace Belvabex.ToolboxTouch.Services
             {
                 // Same stamp and local-edit rules as the retread history download; reads and
                 // writes go through the inspection service.
-                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_MOVEMENT_HISTORY));
+                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireMovementHistory));
 
                 var trackedTireMovementHistory = await this.httpRepository.GetAllTrackedTireMovementHistoryByFleetId(fleetId, lastDate);
                 if (string.IsNullOrEmpty(lastDate) && trackedTireMovementHistory.Any())
@@ -393,7 +393,7 @@ namespace Belvabex.ToolboxTouch.Services
                         await this.inspectionService.SaveTrackedTireMovementHistoryLocallyAsync(_trackedTireMovementHistory);
                     }
                 }
-                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_MOVEMENT_HISTORY));
+                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireMovementHistory));
             }
         }
 
@@ -403,7 +403,7 @@ namespace Belvabex.ToolboxTouch.Services
             {
                 // Same stamp and local-edit rules as the retread history download; reads and
                 // writes go through the inspection service.
-                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_RIM_INSPECTION_MAPPING));
+                var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireRimInspectionMapping));
 
                 var trackedTireRimInspectionMapping = await this.httpRepository.GetAllTrackedTireRimInspectionMappingByFleetId(fleetId, lastDate);
                 if (string.IsNullOrEmpty(lastDate) && trackedTireRimInspectionMapping.Any())
@@ -421,7 +421,7 @@ namespace Belvabex.ToolboxTouch.Services
                         await this.inspectionService.SaveTrackedTireRimInspectionMappingLocallyAsync(_trackedTireRimInspectionMapping);
                     }
                 }
-                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TRACKED_TIRE_RIM_INSPECTION_MAPPING));
+                await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.TrackedTireRimInspectionMapping));
             }
         }
 
@@ -1454,7 +1454,7 @@ namespace Belvabex.ToolboxTouch.Services
         public async Task RefreshDownloadedTrackedTireModelAsync()
         {            
             // Every fleet that has a tracked tire download stamp is refreshed, one after another.
-            foreach (var item in await this.incrementalSyncSqlLiteRepository.GetAllTrackedTireFleetId(Constants.GetTableName(Constants.TableName.TRACKED_TIRE)))
+            foreach (var item in await this.incrementalSyncSqlLiteRepository.GetAllTrackedTireFleetId(Constants.GetTableName(Constants.TableName.TrackedTire)))
             {
                 await this.RefreshTrackedTireModelAsync(item);
             }            
@@ -1773,7 +1773,7 @@ namespace Belvabex.ToolboxTouch.Services
                                 var unSyncPhoto = new UnSyncPhoto()
                                 {
                                     IsUpdated = true,
-                                    TableName = Constants.TableName.TRACKED_TIRE,
+                                    TableName = Constants.TableName.TrackedTire,
                                     RecordId = inspectionResponse.TrackerInspectionResultModel.Id.ToString(),
                                     ImagePath = syncedData.ImagePath,
                                     CreateDateTime = DateTime.UtcNow
@@ -1803,7 +1803,7 @@ namespace Belvabex.ToolboxTouch.Services
                                                 var unSyncPhoto = new UnSyncPhoto()
                                                 {
                                                     IsUpdated = true,
-                                                    TableName = Constants.TableName.TRACKED_TIRE_INSPECTION_PHOTO,
+                                                    TableName = Constants.TableName.TrackedTireInspectionPhoto,
                                                     RecordId = _result.TrackedTireInspectionPhoto.Id.ToString(),
                                                     ImagePath = _trackedTireInspectionPhoto.PhotoPath,
                                                     CreateDateTime = DateTime.UtcNow

@@ -48,7 +48,7 @@ namespace Belvabex.ToolboxTouch.Services
                     bool shouldRemoved = false;
                     switch (unSyncPhoto.TableName)
                     {
-                        case Constants.TableName.UntrackedInspectionPhoto:
+                        case Constants.TableName.UntrackedInspectionDetails:
                             shouldRemoved = await untrackedInspectionService.UploadInspectionDetailPhotoAsync(unSyncPhoto.RecordId, unSyncPhoto.ImagePath);
                             break;
                         case Constants.TableName.ScrappedInspectionPhoto:
@@ -65,7 +65,7 @@ namespace Belvabex.ToolboxTouch.Services
                                 shouldRemoved = true;
                             }
                             break;
-                        case Constants.TableName.TrackedTirePhoto:
+                        case Constants.TableName.TrackedTire:
                             // A RecordId that cannot be parsed is dropped without any upload
                             // attempt.
                             if (int.TryParse(unSyncPhoto.RecordId, out int trackedTireId))

@@ -658,7 +658,7 @@ namespace Belvabex.ToolboxTouch.Services
 
                 if (isConnectedToNetwork)
                 {
-                    var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.UntrackedInspectionDetailSuggestedServices));
+                    var lastDate = await this.incrementalSyncSqlLiteRepository.GetLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.UntrackedInspectionDetailsSuggestionService));
 
                     IReadOnlyCollection<UntrackedInspectionDetailSuggestedServices> untrackedInspectionDetailSuggestedServices = null;
 
@@ -669,7 +669,7 @@ namespace Belvabex.ToolboxTouch.Services
                         await this.untrackedInspectionSqlLiteRepository.InsertOrUpdateUntrackedInspectionDetailSuggestionServices(untrackedInspectionDetailSuggestedServices.ToList(), lastDate);
                     }
 
-                    await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.UntrackedInspectionDetailSuggestedServices));
+                    await this.incrementalSyncSqlLiteRepository.UpdateLastDownloadByFleetId(fleetId, Constants.GetTableName(Constants.TableName.UntrackedInspectionDetailsSuggestionService));
                 }
             }
         }
@@ -904,7 +904,7 @@ namespace Belvabex.ToolboxTouch.Services
                                 var unsyncPhoto = new UnSyncPhoto
                                 {
                                     IsUpdated = true,
-                                    TableName = Constants.TableName.UntrackedInspectionDetail,
+                                    TableName = Constants.TableName.UntrackedInspectionDetails,
                                     RecordId = inspectionDetail.UniqueId,
                                     ImagePath = inspectionDetail.ImagePath,
                                     CreateDateTime = DateTime.UtcNow

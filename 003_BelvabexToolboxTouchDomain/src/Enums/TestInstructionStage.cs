@@ -10,12 +10,5 @@ namespace Belvabex.ToolboxTouch.Domain.Enums
         Inspection = 4,
         FinalInspection = 5,
         EndOfTest = 6,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        Cancelled,
-        Closed,
-        Completed,
-        Failed
     }
 }

@@ -7,11 +7,6 @@ namespace Belvabex.ToolboxTouch.Domain.Enums
     {
         Pending = 1,
         Approved = 2,
-        Rejected = 3,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        Completed,
-        Failed
+        Rejected = 3
     }
 }

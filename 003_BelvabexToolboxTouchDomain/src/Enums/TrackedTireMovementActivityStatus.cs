@@ -21,13 +21,6 @@ namespace Belvabex.ToolboxTouch.Domain.Enums
         Rotate = 25,
         Retread = 31,
         Repair =34,
-        Regroove = 35,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        Removed,
-        Rotation,
-        TireStocked,
-        Unchanged
+        Regroove = 35
     }
 }

@@ -66,7 +66,6 @@ namespace Belvabex.ToolboxTouch.Domain.Helpers
 
             // Names used by callers elsewhere in the app; they come after the values above and have no
             // description or sort order of their own.
-            ToolboxTouch,
             YardCheck
         }
     }

@@ -14,10 +14,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         Pending = 2,
 
         [Description(ResourceCode = "Completed", Code = "C")]
-        Completed = 3,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        InProgress
+        Completed = 3
     }
 }

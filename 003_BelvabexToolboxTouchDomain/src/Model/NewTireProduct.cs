@@ -14,5 +14,14 @@ namespace Belvabex.ToolboxTouch.Domain.Model
 
         [MaxLength(200)]
         public string ConcatenatedPatternName { get; set; }
+
+        // Columns the pattern queries select (MasterSqlLiteRepository.4.cs).
+        public string RubberCompound { get; set; }
+        public byte StarRating { get; set; }
+        public int PlyRating { get; set; }
+        public int LoadIndexSingle { get; set; }
+        public int LoadIndexDual { get; set; }
+        public string SpeedSymbol { get; set; }
+        public int TRACodeId { get; set; }
     }
 }

@@ -12,14 +12,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         TrackerEstimatedOdometerReadingLimitExceeded,
         TrackerOdometerReadingLimitExceeded,
         InternetConnection,
-        OdometerReadingUsed,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        AboveEstimateValue,
-        AboveLastReading,
-        AboveNextReading,
-        BelowLastReading,
-        EstimateBelowLastReading
+        OdometerReadingUsed
     }
 }

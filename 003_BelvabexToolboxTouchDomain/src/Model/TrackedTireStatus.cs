@@ -50,12 +50,11 @@ namespace Belvabex.ToolboxTouch.Domain.Model
 
 		// Names used by callers elsewhere in the app; they come after the values above and have no
 		// description or sort order of their own.
-		Active,
 		Demounted,
 		NotOnVehicle,
 		PendingRemoval,
-		RepairedNotReturned,
-		RepairedReturned,
-		Stocked
-}
+		// Set by a rotation on the inspection it closes, so that the save takes the tyre off before
+		// it is mounted at its new position.
+		RepairedReturned
+	}
 }

@@ -14,14 +14,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         ThirtySeconds = 1,
 
         [Description(ResourceCode = "in")]
-        Inches = 2,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        DecimalInches,
-        Inch,
-        Inches32nd,
-        Millimeter,
-        Mm
+        Inches = 2
     }
 }

@@ -49,7 +49,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite.PerformanceTracking
             {
                 return new PerformanceTrackingStatusResult
                 {
-                    Status = Domain.PerformanceTracking.Model.PerformanceTrackingStatus.NotPerformanceTracked
+                    Status = Domain.PerformanceTracking.Model.PerformanceTrackingStatus.NotStarted
                 };
             }
 
@@ -74,8 +74,8 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite.PerformanceTracking
             {
                 Tire = tire,
                 Status = tire.FitmentTreadDepth is not null && hasBeenInspected
-                         ? Domain.PerformanceTracking.Model.PerformanceTrackingStatus.PerformanceTrackedAndInspected
-                         : Domain.PerformanceTracking.Model.PerformanceTrackingStatus.PerformanceTrackedAndNotInspected
+                         ? Domain.PerformanceTracking.Model.PerformanceTrackingStatus.StartedFitmentComplete
+                         : Domain.PerformanceTracking.Model.PerformanceTrackingStatus.StartedFitmentIncomplete
             };
         }
 

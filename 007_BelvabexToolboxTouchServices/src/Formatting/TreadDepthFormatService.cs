@@ -23,7 +23,7 @@ namespace Belvabex.ToolboxTouch.Services.Formatting
             this.resourceLoader = resourceLoader;
 
             // Falls back to inches when no user is signed in, unlike the pressure service.
-            this.PreferenceTreadDepthUnit = this.accountService.CurrentUser?.TreadDepthEnum ?? TreadDepthUnit.Inch;
+            this.PreferenceTreadDepthUnit = this.accountService.CurrentUser?.TreadDepthEnum ?? TreadDepthUnit.Inches;
         }
 
         public void SetTreadDepthUnit(TreadDepthUnit treadDepthUnit)
@@ -52,9 +52,9 @@ namespace Belvabex.ToolboxTouch.Services.Formatting
                 {
                     case TreadDepthUnit.ThirtySeconds:
                         return 256;
-                    case TreadDepthUnit.Millimeter:
+                    case TreadDepthUnit.Millimeters:
                         return 8;
-                    case TreadDepthUnit.Inch:
+                    case TreadDepthUnit.Inches:
                     default:
                         return 200;
                 }
@@ -177,9 +177,9 @@ namespace Belvabex.ToolboxTouch.Services.Formatting
                 {
                     case TreadDepthUnit.ThirtySeconds:
                         return 256;
-                    case TreadDepthUnit.Millimeter:
+                    case TreadDepthUnit.Millimeters:
                         return 8;
-                    case TreadDepthUnit.Inch:
+                    case TreadDepthUnit.Inches:
                         return 200;
                     default:
                         return 200;
@@ -199,8 +199,8 @@ namespace Belvabex.ToolboxTouch.Services.Formatting
             {
                 case TreadDepthUnit.ThirtySeconds:
                     return this.RoundDown(treadDepth, 0);
-                case TreadDepthUnit.Inch:
-                case TreadDepthUnit.Millimeter:
+                case TreadDepthUnit.Inches:
+                case TreadDepthUnit.Millimeters:
                     return this.RoundDown(treadDepth, 1);
                 default:
                     return this.RoundDown(treadDepth, 1);
@@ -311,8 +311,8 @@ namespace Belvabex.ToolboxTouch.Services.Formatting
                         return null;
                     }
                     return value.Value.ToString("N0", culture);
-                case TreadDepthUnit.Inch:
-                case TreadDepthUnit.Millimeter:
+                case TreadDepthUnit.Inches:
+                case TreadDepthUnit.Millimeters:
                     if (value == null)
                     {
                         return null;

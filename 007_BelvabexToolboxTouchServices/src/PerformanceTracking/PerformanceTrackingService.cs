@@ -36,9 +36,9 @@ namespace Belvabex.ToolboxTouch.Services.PerformanceTracking
         {
             var performanceTrackingStatus = await performanceTrackingSqliteRepository.GetPerformanceTrackingStatus(vehicleId, mountingPositionCode);
 
-            // A missing status or one that is not Tracked is passed back as is, without the
+            // A missing status or NotStarted (no tracked tire) is passed back as is, without the
             // history lookup below.
-            if (performanceTrackingStatus == null || performanceTrackingStatus.Status != PerformanceTrackingStatus.Tracked)
+            if (performanceTrackingStatus == null || performanceTrackingStatus.Status == PerformanceTrackingStatus.NotStarted)
             {
                 return performanceTrackingStatus;
             }
@@ -74,17 +74,17 @@ namespace Belvabex.ToolboxTouch.Services.PerformanceTracking
             // be reported as mileage only.
             if (!isValidHours && !isValidMileage)
             {
-                return PerformanceTrackingOdometerSaveEligibility.MileageAndHoursNotInRange;
+                return PerformanceTrackingOdometerSaveEligibility.MileageAndHoursMustBeGreaterThanPrevious;
             }
             if (!isValidMileage)
             {
-                return PerformanceTrackingOdometerSaveEligibility.MileageNotInRange; 
+                return PerformanceTrackingOdometerSaveEligibility.MileageMustBeGreaterThanPrevious; 
             }
             if (!isValidHours)
             {
-                return PerformanceTrackingOdometerSaveEligibility.HoursNotInRange;
+                return PerformanceTrackingOdometerSaveEligibility.HoursMustBeGreaterThanPrevious;
             }
-            return PerformanceTrackingOdometerSaveEligibility.Valid;
+            return PerformanceTrackingOdometerSaveEligibility.Eligible;
         }
 
         public Task<PerformanceTrackingOdometerReading> GetOdometerForTodayOrDefault(int vehicleId)

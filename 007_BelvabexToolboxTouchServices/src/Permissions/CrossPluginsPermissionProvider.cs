@@ -74,11 +74,11 @@ namespace Belvabex.ToolboxTouch.Services.Permissions
         {
             switch (permission)
             {
-                case ToolboxPermission.TrackingLocation:
+                case ToolboxPermission.LocationWhenInUse:
                     return Permission.Location;
 
                 default:
-                    // TrackingLocation is the only app permission with a plugin mapping; any other
+                    // LocationWhenInUse is the only app permission with a plugin mapping; any other
                     // value throws here, before any plugin call.
                     throw new NotImplementedException($"Missing ToolboxPermission for {permission}");
             }

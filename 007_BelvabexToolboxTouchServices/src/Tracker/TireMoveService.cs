@@ -84,7 +84,7 @@ namespace Belvabex.ToolboxTouch.Services.Tracker
                 FitmentOdometerReadingId = existingInspection.FitmentOdometerReadingId,
                 FitmentDamageId = existingInspection.LatestDamageId,
                 TrackedTireId = tireToMountId,
-                TrackedTireStatusId = ((int)TrackedTireStatus.RepairedNotReturned).ToString(),
+                TrackedTireStatusId = ((int)TrackedTireStatus.OnVehicle).ToString(),
                 FitmentComment = null,
                 LastInspectionComment = null,
                 //not modified
@@ -170,7 +170,7 @@ namespace Belvabex.ToolboxTouch.Services.Tracker
                         FitmentIsExtValveReplace = hasCurrentInspection ? currentTireToUpdate.LastInspectionIsExtValveReplace.GetValueOrDefault() : currentTireToUpdate.FitmentIsExtValveReplace,
                         FitmentIsReplace = hasCurrentInspection ? currentTireToUpdate.LastInspectionIsReplace.GetValueOrDefault() : currentTireToUpdate.FitmentIsReplace,
                         LastInspectionDate = odometerReading.DateTime,
-                        TrackedTireStatusId = ((int)TrackedTireStatus.RepairedNotReturned).ToString(),
+                        TrackedTireStatusId = ((int)TrackedTireStatus.OnVehicle).ToString(),
                         IsRotation = true
                     };
 

@@ -42,13 +42,13 @@ namespace Belvabex.ToolboxTouch.Services.Tracker
                 unknownTire.FleetNewTireId = unknownFleetNewTire.Id;
                 unknownTire.FleetDepotId = vehicle.DepotId.Value;
                 unknownTire.StockDateTime = DateTime.UtcNow;
-                unknownTire.Status = (byte)TrackedTireStatus.Stocked;
+                unknownTire.Status = (byte)TrackedTireStatus.InStock;
                 unknownTire.IsUnknownTire = true;
                 unknownTire.InitialStockDateTime = DateTime.UtcNow;
                 if (await trackedTireService.SaveTrackedTireAsync(unknownTire))
                 {
                     // A stock history entry is written only after the tire itself saved.
-                    await inspectionService.CreateAndSaveTrackedTireMovementHistoryAsync(unknownTire.Id, TrackedTireMovementActivityStatus.TireStocked, DateTime.UtcNow, null);
+                    await inspectionService.CreateAndSaveTrackedTireMovementHistoryAsync(unknownTire.Id, TrackedTireMovementActivityStatus.InStock, DateTime.UtcNow, null);
                     return unknownTire;
                 }
             }
@@ -149,7 +149,7 @@ namespace Belvabex.ToolboxTouch.Services.Tracker
                 IndividualVehicleId = individualVehicleId,
                 MountingPositionCode = mountingPositionCode,
                 TrackedTireId = trackedTireId,
-                TrackedTireStatusId = ((int)TrackedTireStatus.RepairedNotReturned).ToString(),
+                TrackedTireStatusId = ((int)TrackedTireStatus.OnVehicle).ToString(),
             };
         }
     }

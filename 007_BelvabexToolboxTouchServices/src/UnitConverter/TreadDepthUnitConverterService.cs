@@ -16,13 +16,13 @@ namespace Belvabex.ToolboxTouch.Services.UnitConverter
             double? result = null;
             switch (targetUnit)
             {
-                case TreadDepthUnit.Mm:
+                case TreadDepthUnit.Millimeters:
                     result = treadDepth;
                     break;
-                case TreadDepthUnit.Inches32nd:
+                case TreadDepthUnit.ThirtySeconds:
                     result = ConverMilliMeterToInches32(treadDepth);
                     break;
-                case TreadDepthUnit.DecimalInches:
+                case TreadDepthUnit.Inches:
                     result = ConverMilliMeterToDecimalInches(treadDepth);
                     break;
                 default:
@@ -41,13 +41,13 @@ namespace Belvabex.ToolboxTouch.Services.UnitConverter
             double? result = null;
             switch (targetUnit)
             {
-                case TreadDepthUnit.Mm:
+                case TreadDepthUnit.Millimeters:
                     result = ConverDecimalInchesToMilliMeter(treadDepth);
                     break;
-                case TreadDepthUnit.Inches32nd:
+                case TreadDepthUnit.ThirtySeconds:
                     result = ConverDecimalInchesToInches32(treadDepth);
                     break;
-                case TreadDepthUnit.DecimalInches:
+                case TreadDepthUnit.Inches:
                     result = treadDepth;
                     break;
                 default:
@@ -66,13 +66,13 @@ namespace Belvabex.ToolboxTouch.Services.UnitConverter
             double? result = null;
             switch (targetUnit)
             {
-                case TreadDepthUnit.Mm:
+                case TreadDepthUnit.Millimeters:
                     result = ConverInches32ToMilliMeter(treadDepth);
                     break;
-                case TreadDepthUnit.Inches32nd:
+                case TreadDepthUnit.ThirtySeconds:
                     result = treadDepth;
                     break;
-                case TreadDepthUnit.DecimalInches:
+                case TreadDepthUnit.Inches:
                     result = ConverInches32ToDecimalInches(treadDepth);
                     break;
                 default:

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -25,16 +26,19 @@ namespace Belvabex.ToolboxTouch.Tests.Common
     /// (AddPolicyDetailValidationRunner with the unit validators). The resource loader hands back
     /// the key, so a message reads as its resource key plus the bounds.
     /// </summary>
-    public class PolicyPageValidationTests
+    public class PolicyPageValidationTests : IDisposable
     {
         private const int FleetId = 12;
         private const int LayoutId = 7;
+        private readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
         public PolicyPageValidationTests()
         {
             // The messages print their bounds with the current culture.
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         }
+
+        public void Dispose() => CultureInfo.CurrentCulture = culture;
 
         /// <summary>
         /// Warning limit 0 to 20 %, critical limit 0 to 50 % and not below the warning limit; each

@@ -23,7 +23,7 @@ namespace Belvabex.ToolboxTouch.Tests.Domain
         [InlineData(SuggestedServices.Demount, "Replace")]
         [InlineData(PressureUnit.Kpa, "kPa")]
         [InlineData(TrackedTireStatus.All, "SelectCategory")]
-        [InlineData(FleetVisitStatus.InProgress, "InProgress")]
+        [InlineData(FleetVisitStatus.Pending, "Pending")]
         public void DescriptionCache_GivesTheResourceCode(object value, string expected)
         {
             Assert.Equal(expected, DescriptionCache.Get((Enum)value));

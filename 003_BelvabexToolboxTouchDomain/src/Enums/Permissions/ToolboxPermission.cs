@@ -8,10 +8,6 @@ namespace Belvabex.ToolboxTouch.Domain.Enums.Permissions
         //
         // Summary:
         //     Permits an app to use location services while the app is in the foreground.
-        LocationWhenInUse = 0,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        TrackingLocation
+        LocationWhenInUse = 0
     }
 }

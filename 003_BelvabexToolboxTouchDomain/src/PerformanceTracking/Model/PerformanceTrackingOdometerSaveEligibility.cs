@@ -8,13 +8,6 @@ namespace Belvabex.ToolboxTouch.Domain.PerformanceTracking.Model
         Eligible = 0,
         HoursMustBeGreaterThanPrevious,
         MileageMustBeGreaterThanPrevious,
-        MileageAndHoursMustBeGreaterThanPrevious,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        HoursNotInRange,
-        MileageAndHoursNotInRange,
-        MileageNotInRange,
-        Valid
+        MileageAndHoursMustBeGreaterThanPrevious
     }
 }

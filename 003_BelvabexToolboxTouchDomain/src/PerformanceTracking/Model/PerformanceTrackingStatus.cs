@@ -19,10 +19,6 @@ namespace Belvabex.ToolboxTouch.Domain.PerformanceTracking.Model
         CalculationInProgress,
         CalculationNotStarted,
         CalculationPending,
-        CalculationStaleData,
-        NotPerformanceTracked,
-        PerformanceTrackedAndInspected,
-        PerformanceTrackedAndNotInspected,
-        Tracked
+        CalculationStaleData
     }
 }
