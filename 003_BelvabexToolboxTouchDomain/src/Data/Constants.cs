@@ -128,46 +128,8 @@ namespace Belvabex.ToolboxTouch.Domain.Data
             TrackedTireRimInspectionMapping,
             ScannerCode,
             FleetPermissionSetting,
-
-            // Names used by callers elsewhere in the app; they come after the values above and have no
-            // description or sort order of their own.
-            COMPANY,
-            DAMAGE_CATEGORY,
-            NEW_TIRE_BRAND,
-            NEW_TIRE_PATTERN,
-            NEW_TIRE_PATTERN_CATEGORY,
-            NEW_TIRE_PATTERN_GROUP_BY_COMPANY,
-            NEW_TIRE_PATTERN_GROUP_PATTERN_BY_COMPANY,
-            NEW_TIRE_PRODUCT,
-            NEW_TIRE_PRODUCT_COMPANY_ITEM,
-            RESOURCE_DATA,
-            RETREAD_BRAND,
-            RETREAD_PATTERN,
-            RETREAD_PATTERN_CATEGORY,
-            RETREAD_PATTERN_GROUP_BY_COMPANY,
-            RETREAD_PATTERN_GROUP_PATTERN_BY_COMPANY,
-            RETREAD_PRODUCT,
-            TRACKED_TIRE,
-            TRACKED_TIRE_FITMENT_HISTORY,
-            TRACKED_TIRE_INSPECTION,
-            TRACKED_TIRE_INSPECTION_PHOTO,
-            TRACKED_TIRE_INSPECTION_SUGGESTED_SERVICE,
-            TRACKED_TIRE_MOVEMENT_HISTORY,
-            TRACKED_TIRE_ODOMETER_READING,
-            TRACKED_TIRE_OTHER_COST,
-            TRACKED_TIRE_RETREAD_HISTORY,
-            TRACKED_TIRE_RIM_INSPECTION_MAPPING,
-            TirematicsFleetDepotSolutions,
-            TirematicsSensors,
-            TirematicsSolutionDeviceRpc,
-            TirematicsSolutionRpc,
-            TrackedTirePhoto,
-            Tread,
-            USER,
-            UntrackedInspectionDetail,
-            UntrackedInspectionDetailSuggestedServices,
-            UntrackedInspectionPhoto,
-            VEHICLE_MAKER
+            // Named by the down-sync for the treads of a fleet; it has no table name of its own.
+            Tread
         };
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace Belvabex.ToolboxTouch.Services.Formatting
         }
 
         /// <summary>
-        /// Caps per unit: 256 for thirty-seconds, 8 for millimeters, 200 for inches and anything
+        /// Caps per unit: 256 for thirty-seconds, 8 for inches (256/32), 200 for millimeters and anything
         /// else.
         /// </summary>
         public int MaxValue
@@ -52,9 +52,9 @@ namespace Belvabex.ToolboxTouch.Services.Formatting
                 {
                     case TreadDepthUnit.ThirtySeconds:
                         return 256;
-                    case TreadDepthUnit.Millimeters:
-                        return 8;
                     case TreadDepthUnit.Inches:
+                        return 8;
+                    case TreadDepthUnit.Millimeters:
                     default:
                         return 200;
                 }
@@ -177,9 +177,9 @@ namespace Belvabex.ToolboxTouch.Services.Formatting
                 {
                     case TreadDepthUnit.ThirtySeconds:
                         return 256;
-                    case TreadDepthUnit.Millimeters:
-                        return 8;
                     case TreadDepthUnit.Inches:
+                        return 8;
+                    case TreadDepthUnit.Millimeters:
                         return 200;
                     default:
                         return 200;

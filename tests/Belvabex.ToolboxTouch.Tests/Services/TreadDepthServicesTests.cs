@@ -24,7 +24,7 @@ namespace Belvabex.ToolboxTouch.Tests.Services
         [InlineData(TreadDepthUnit.ThirtySeconds, 300, 256, "256")]
         [InlineData(TreadDepthUnit.ThirtySeconds, -2, 0, "0")]
         [InlineData(TreadDepthUnit.Millimeters, 5.67, 5.6, "5.6")]
-        [InlineData(TreadDepthUnit.Millimeters, 7.99, 7.9, "7.9")]
+        [InlineData(TreadDepthUnit.Millimeters, 12.57, 12.5, "12.5")]
         [InlineData(TreadDepthUnit.Millimeters, -0.5, 0, "0.0")]
         public void TreadDepthFormat_KeepsDepthInRangeAndCutsToTheUnitsPrecision(TreadDepthUnit userUnit, double typed, double kept, string text)
         {
