@@ -64,6 +64,7 @@ using Newtonsoft.Json;
 
 using Refractored.Controls;
 
+using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 using Env = System.Environment;
 using DomainApplicationContext = Belvabex.ToolboxTouch.Domain.Utilities.ApplicationContext;
 using Microsoft.AppCenter.Analytics;

@@ -37,8 +37,6 @@ namespace Belvabex.ToolboxTouch.Droid.App.Client
 				client.BaseAddress = baseAddress;
 			}
 
-			client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-
 			if (!forLogin)
 			{
 				var token = GetSessionToken();

@@ -38,8 +38,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Gestures
 			if (e1 == null || e2 == null)
 				return false;
 
-			var distanceX = e2.GetX() - e1.GetX();
-			var distanceY = e2.GetY() - e1.GetY();
+			var distanceX = e2.X - e1.X;
+			var distanceY = e2.Y - e1.Y;
 			if (Math.Abs(distanceX) <= Math.Abs(distanceY)
 				|| Math.Abs(distanceX) < SwipeDistanceThreshold
 				|| Math.Abs(velocityX) < SwipeVelocityThreshold)

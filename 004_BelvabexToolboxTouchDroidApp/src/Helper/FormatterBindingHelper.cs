@@ -15,7 +15,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Helper
         /// Handlers are added each time and never removed, so binding the same EditText twice runs
         /// both handlers.
         /// </summary>
-        internal static void BindMaxValueFormatter(EditText editText, double maxValue)
+        internal static void BindMaxValueFormatter(this EditText editText, double maxValue)
         {
             editText.FocusChange += (sender, eventArgs) =>
             {
@@ -72,7 +72,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Helper
         /// The interpolation turns a null currencyValue into an empty string before it reaches
         /// CurrencyFormatter.
         /// </summary>
-        internal static void BindCurrencyFormatter(EditText editText, string currencyValue, double? maxValue = null)
+        internal static void BindCurrencyFormatter(this EditText editText, string currencyValue, double? maxValue = null)
         {
             editText.FocusChange += (sender, eventArgs) =>
             {

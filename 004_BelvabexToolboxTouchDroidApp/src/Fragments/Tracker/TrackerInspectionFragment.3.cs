@@ -34,7 +34,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
         {
             var vehicleLayoutSection = view.FindViewById<LinearLayout>(Resource.Id.vehicle_layout);
 
-            vehicleLayout = new LandscapeVehicleLayoutGridView(ViewModel.VehicleLayoutViewModel, this.Context);
+            vehicleLayout = new LandscapeVehicleLayoutGridView((Belvabex.Common.App.Core.ViewModels.VehicleLayoutUserControlViewModel)ViewModel.VehicleLayoutViewModel, this.Context);
 
             int defaultVehicleHeight = DimensionHelper.ScaleDevicePixelsToPixelsForDevice(150);
             int screenHeightQuaterSize = Convert.ToInt32(Android.App.Application.Context.Resources.DisplayMetrics.HeightPixels * 0.2);

@@ -254,7 +254,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
             // below the first.
             if (layout.ChildCount == 0)
             {
-                var vehicleLayout = new PortraitVehicleLayoutGridView(ViewModel.VehicleLayoutUserControlViewModel, Context);
+                var vehicleLayout = new PortraitVehicleLayoutGridView((Belvabex.Common.App.Core.ViewModels.VehicleLayoutUserControlViewModel)ViewModel.VehicleLayoutUserControlViewModel, Context);
                 // The minimum height is taken from the raw display width in pixels, so the diagram
                 // is at least as tall as the screen is wide, e.g. 1080 px wide gives a 1080 px
                 // tall grid.

@@ -240,8 +240,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.UntrackedInspection
         {
             var vehicleLayout = view.FindViewById<LinearLayout>(Resource.Id.mp_linear_layout);
             var detailVehicleLayour = view.FindViewById<LinearLayout>(Resource.Id.details_linear_layout);
-            mpVehicleLayout = new PortraitVehicleLayoutGridView(ViewModel.LargeVehicleLayoutViewModel, Context);
-            detailVehicleLayout = new LandscapeVehicleLayoutGridView(ViewModel.SmallVehicleLayoutViewModel, Context);
+            mpVehicleLayout = new PortraitVehicleLayoutGridView((Belvabex.Common.App.Core.ViewModels.VehicleLayoutUserControlViewModel)ViewModel.LargeVehicleLayoutViewModel, Context);
+            detailVehicleLayout = new LandscapeVehicleLayoutGridView((Belvabex.Common.App.Core.ViewModels.VehicleLayoutUserControlViewModel)ViewModel.SmallVehicleLayoutViewModel, Context);
 
             vehicleLayout.AddView(mpVehicleLayout);
             detailVehicleLayour.AddView(detailVehicleLayout);

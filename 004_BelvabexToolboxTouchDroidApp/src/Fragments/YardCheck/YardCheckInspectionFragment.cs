@@ -166,7 +166,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.YardCheck
 
             // This is created after SetupBindings and before HookHandlers, because HookHandlers
             // subscribes to its Click.
-            vehicleLayout = new LandscapeVehicleLayoutGridView(ViewModel.VehicleLayoutViewModel, Context);
+            vehicleLayout = new LandscapeVehicleLayoutGridView((Belvabex.Common.App.Core.ViewModels.VehicleLayoutUserControlViewModel)ViewModel.VehicleLayoutViewModel, Context);
 
             layout.AddView(vehicleLayout);
         }
