@@ -473,7 +473,12 @@ namespace Android.App
             content?.DispatchAttachedToWindow();
             OnShown();
             ShowEvent?.Invoke(this, EventArgs.Empty);
+            AnyShown?.Invoke(this, this);
         }
+
+        /// <summary>Raised for every dialog the app shows, so that the user at the device (a host or a
+        /// test) can read it and press its buttons.</summary>
+        public static event EventHandler<Dialog> AnyShown;
 
         internal virtual void OnShown() { }
 

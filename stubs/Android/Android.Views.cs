@@ -780,6 +780,8 @@ namespace Android.Views
 
         IMenuItem SetActionView(View view);
 
+        IMenuItem SetActionView(int resId);
+
         IMenuItem SetChecked(bool isChecked);
 
         bool IsVisible { get; }
@@ -886,6 +888,8 @@ namespace Android.Views
 
         public IMenuItem SetActionView(View view) { ActionView = view; return this; }
 
+        public IMenuItem SetActionView(int resId) { ActionView = new View(null); return this; }
+
         public IMenuItem SetChecked(bool isChecked) { IsChecked = isChecked; return this; }
 
         public bool ExpandActionView()
@@ -985,5 +989,51 @@ namespace Android.Views.Animations
     public static class AnimationUtils
     {
         public static Animation LoadAnimation(Context context, int id) => new Animation();
+    }
+}
+
+namespace Android.Views
+{
+    /// <summary>Stand-in for Android's gesture detector: a down then an up is handed to the listener as a
+    /// fling, with the distance moved as its velocity (the stand-in's events carry no time).</summary>
+    public class GestureDetector : Java.Lang.Object
+    {
+        private readonly IOnGestureListener listener;
+        private MotionEvent down;
+
+        public GestureDetector(Android.Content.Context context, IOnGestureListener listener)
+        {
+            this.listener = listener;
+        }
+
+        public bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.Action == MotionEventActions.Down)
+            {
+                down = e;
+                return listener.OnDown(e);
+            }
+            if (e.Action == MotionEventActions.Up && down != null)
+            {
+                var start = down;
+                down = null;
+                return listener.OnFling(start, e, e.X - start.X, e.Y - start.Y);
+            }
+            return false;
+        }
+
+        public interface IOnGestureListener : Android.Runtime.IJavaObject
+        {
+            bool OnDown(MotionEvent e);
+
+            bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
+        }
+
+        public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener
+        {
+            public virtual bool OnDown(MotionEvent e) => false;
+
+            public virtual bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY) => false;
+        }
     }
 }

@@ -50,6 +50,8 @@ namespace AndroidX.AppCompat.App
 
         public void SetHomeAsUpIndicator(int resId) => homeAsUpIndicator = resId;
 
+        public void SetHomeAsUpIndicator(Android.Graphics.Drawables.Drawable indicator) => homeAsUpIndicator = 0;
+
         public class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }

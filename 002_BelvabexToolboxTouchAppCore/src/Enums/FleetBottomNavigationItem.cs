@@ -9,6 +9,9 @@ namespace Belvabex.ToolboxTouch.App.Core.Enums
         INSTA = 2,
         OOSTA = 3,
         TRACKER = 4,
-        YARDCHECK = 5
+        YARDCHECK = 5,
+        // Not bottom-bar tabs: the position before any tab was chosen, and the fleets (carriers) page.
+        Report = 6,
+        Carriers = 7
     }
 }

@@ -42,6 +42,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         public string NotPresentLabel => this.resourceLoader.GetString("NotPresent");
         public string ResolvedLabel => this.resourceLoader.GetString("Resolved");
         public string UnconfirmedLabel => this.resourceLoader.GetString("Unconfirmed");
+        // Content descriptions of the three result buttons (read out by accessibility services): their labels.
+        public string CDNotPresentLabel => this.NotPresentLabel;
+        public string CDResolvedLabel => this.ResolvedLabel;
+        public string CDUnconfirmedLabel => this.UnconfirmedLabel;
 
         public IMvxCommand NotPresentPredictiveTaskCommand { get; private set; }
         public IMvxCommand ResolvePredictiveTaskCommand { get; private set; }

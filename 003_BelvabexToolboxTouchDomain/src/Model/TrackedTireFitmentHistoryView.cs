@@ -18,5 +18,6 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         public string MountingPositionDescription { get; set; }
         public string USMountingPositionDescription { get; set; }
         public string DisplayMountingPositionDescription { get; set; }
+        public string VehicleNumber { get; set; }
     }
 }

@@ -368,7 +368,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
             // The error key is ChassisTypeName, but the value shown is ChassisName.
             set.Bind(txtNumberOfAxles)
                 .For(c => c.Error)
-                .To(vm => vm.Errors[nameof(FleetVehicleDetailsPageViewModel.ChassisTypeName)]);
+                .To(vm => vm.Errors[nameof(FleetVehicleDetailsPageViewModel.FleetVehicleType.ChassisTypeName)]);
 
             set.Bind(txtNumberOfAxles)
                 .For(c => c.Hint)
@@ -482,11 +482,11 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
         private void SetVehicleLayoutControl(object sender, FleetVehicleDetailsPageViewModel.ImageRequestType e)
         {
             // The layout graphic is always detached first, so a request for any type other than
-            // Layout leaves the container empty; detaching before re-adding also prevents adding a
+            // ClearAndReloadGraphic leaves the container empty; detaching before re-adding also prevents adding a
             // view that already has a parent.
             vehicleContainer.RemoveView(vehicleLayout);
 
-            if(e == FleetVehicleDetailsPageViewModel.ImageRequestType.Layout)
+            if(e == FleetVehicleDetailsPageViewModel.ImageRequestType.ClearAndReloadGraphic)
             {
                 vehicleContainer.AddView(vehicleLayout);
                 // The container height is given in dp; for example 250 dp comes out as 500 px on a

@@ -175,27 +175,27 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
             switch (ViewModel.TabTitles.Single(t => t.Value == pageModule).Key)
             {
                 case "Profile":
-                    Statics.menuOrder = FleetBottomNavigationItem.Profile;
+                    Statics.menuOrder = FleetBottomNavigationItem.PROFILE;
                     NavigationHelper.LastSelectedDepot = null;
                     ViewModel.Navigate("Profile");
                     break;
                 case "In Service":
-                    Statics.menuOrder = FleetBottomNavigationItem.InService;
+                    Statics.menuOrder = FleetBottomNavigationItem.INSTA;
                     NavigationHelper.LastSelectedDepot = null;
                     ViewModel.Navigate("In Service");
                     break;
                 case "Out Service":
-                    Statics.menuOrder = FleetBottomNavigationItem.OutService;
+                    Statics.menuOrder = FleetBottomNavigationItem.OOSTA;
                     NavigationHelper.LastSelectedDepot = null;
                     ViewModel.Navigate("Out Service");
                     break;
                 case "Tracker":
-                    Statics.menuOrder = FleetBottomNavigationItem.Tracker;
+                    Statics.menuOrder = FleetBottomNavigationItem.TRACKER;
                     NavigationHelper.LastSelectedDepot = null;
                     ViewModel.Navigate("Tracker");
                     break;
                 case "Yard Check":
-                    Statics.menuOrder = FleetBottomNavigationItem.YardCheck;
+                    Statics.menuOrder = FleetBottomNavigationItem.YARDCHECK;
                     NavigationHelper.LastSelectedDepot = null;
                     ViewModel.Navigate("Yard Check");
                     break;
@@ -225,19 +225,19 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
             // A menuOrder whose tab was removed leaves the selection unchanged.
             switch (Statics.menuOrder)
             {
-                case FleetBottomNavigationItem.Profile:
+                case FleetBottomNavigationItem.PROFILE:
                     SelectMenuItem(Resource.Id.bottomNav_profile);
                     break;
-                case FleetBottomNavigationItem.InService:
+                case FleetBottomNavigationItem.INSTA:
                     SelectMenuItem(Resource.Id.bottomNav_inservice);
                     break;
-                case FleetBottomNavigationItem.OutService:
+                case FleetBottomNavigationItem.OOSTA:
                     SelectMenuItem(Resource.Id.bottomNav_outservice);
                     break;
-                case FleetBottomNavigationItem.Tracker:
+                case FleetBottomNavigationItem.TRACKER:
                     SelectMenuItem(Resource.Id.bottomNav_tracker);
                     break;
-                case FleetBottomNavigationItem.YardCheck:
+                case FleetBottomNavigationItem.YARDCHECK:
                     SelectMenuItem(Resource.Id.bottomNav_yardcheck);
                     break;
             }
@@ -250,31 +250,31 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
                 Fragment fragment = null;
                 switch (Statics.menuOrder)
                 {
-                    case FleetBottomNavigationItem.Profile:
+                    case FleetBottomNavigationItem.PROFILE:
                         if (ViewModel.GeneralViewModel != null)
                         {
                             fragment = new FleetViewPageView(ViewModel.GeneralViewModel);
                         }
                         break;
-                    case FleetBottomNavigationItem.InService:
+                    case FleetBottomNavigationItem.INSTA:
                         if (ViewModel.InserviceViewModel != null)
                         {
                             fragment = new DepotsPageView(ViewModel.InserviceViewModel);
                         }
                         break;
-                    case FleetBottomNavigationItem.OutService:
+                    case FleetBottomNavigationItem.OOSTA:
                         if (ViewModel.ScrappedInspectionLocationsViewModel != null)
                         {
                             fragment = new ScrappedInspectionLocationsFragment(ViewModel.ScrappedInspectionLocationsViewModel);
                         }
                         break;
-                    case FleetBottomNavigationItem.Tracker:
+                    case FleetBottomNavigationItem.TRACKER:
                         if (ViewModel.TrackerHomeViewModel != null)
                         {
                             fragment = new TrackerHomeFragment(ViewModel.TrackerHomeViewModel);
                         }
                         break;
-                    case FleetBottomNavigationItem.YardCheck:
+                    case FleetBottomNavigationItem.YARDCHECK:
                         if (ViewModel.YardCheckLocationsViewModel != null)
                         {
                             fragment = new YardCheckLocationsFragment(ViewModel.YardCheckLocationsViewModel);

@@ -373,12 +373,12 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
                     if (selectedItem.Key.Equals("TO", System.StringComparison.OrdinalIgnoreCase) && string.IsNullOrWhiteSpace(selectedItem.AdditionalKey))
                     {
                         Dictionary<DialogResponse, string> buttonText = new Dictionary<DialogResponse, string>();
-                        buttonText.Add(DialogResponse.Action, vm["AddEmailAddress"]);
+                        buttonText.Add(DialogResponse.Confirm, vm["AddEmailAddress"]);
                         buttonText.Add(DialogResponse.Cancel, vm["Cancel"]);
 
-                        DialogResult result = await UserDialogs.ShowMessageAsync(vm["ContactDoesnotHaveEmailAddress"], string.Empty, DialogButton.ActionCancel, buttonText);
+                        DialogResult result = await UserDialogs.ShowMessageAsync(vm["ContactDoesnotHaveEmailAddress"], string.Empty, DialogButton.ConfirmCancel, buttonText);
 
-                        if (result.Response == DialogResponse.Action)
+                        if (result.Response == DialogResponse.Confirm)
                         {
                             // Every entry that shares the item's Id is marked "EDITCONTACT". A
                             // null Id matches entries whose Id equals the default value.

@@ -50,7 +50,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
         private bool hideBusyIndicatorRequested;
 
         /// <summary>
-        /// Position of the row coloured red in the Refresh option list.
+        /// Position of the row coloured red in the Edit/Remove/Cancel option list (Remove).
         /// </summary>
         private const int REMOVE_BUTTON_DIALOG_INDEX = 1;
 
@@ -319,11 +319,11 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
 
                     break;
 
-                case DialogButton.Confirm:
+                case DialogButton.OkCancel:
                     {
-                        dialog.SetPositiveButton(GetLabelText(buttonLabels, DialogResponse.Confirm, "Confirm"), (a, b) =>
+                        dialog.SetPositiveButton(GetLabelText(buttonLabels, DialogResponse.Ok, "OK"), (a, b) =>
                         {
-                            dialogResult.Response = DialogResponse.Confirm;
+                            dialogResult.Response = DialogResponse.Ok;
                             tcs.TrySetResult(dialogResult);
                         });
                         dialog.SetNegativeButton(GetLabelText(buttonLabels, DialogResponse.Cancel, "Cancel"), (a, b) =>
@@ -337,9 +337,9 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
 
                 case DialogButton.ConfirmCancel:
                     {
-                        dialog.SetPositiveButton(GetLabelText(buttonLabels, DialogResponse.Ok, "OK"), (a, b) =>
+                        dialog.SetPositiveButton(GetLabelText(buttonLabels, DialogResponse.Confirm, "Confirm"), (a, b) =>
                         {
-                            dialogResult.Response = DialogResponse.Ok;
+                            dialogResult.Response = DialogResponse.Confirm;
                             tcs.TrySetResult(dialogResult);
                         });
                         dialog.SetNegativeButton(GetLabelText(buttonLabels, DialogResponse.Cancel, "Cancel"), (a, b) =>
@@ -406,62 +406,34 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
                             dialogResult.Response = DialogResponse.Delete;
                             tcs.TrySetResult(dialogResult);
                         });
-                        // Unlike the other pairs, the negative button here reports NoResponse and
-                        // takes its label from the NoResponse key.
-                        dialog.SetNegativeButton(GetLabelText(buttonLabels, DialogResponse.NoResponse, "Cancel"), (a, b) =>
+                        dialog.SetNegativeButton(GetLabelText(buttonLabels, DialogResponse.Cancel, "Cancel"), (a, b) =>
                         {
-                            dialogResult.Response = DialogResponse.NoResponse;
+                            dialogResult.Response = DialogResponse.Cancel;
                             tcs.TrySetResult(dialogResult);
                         });
                     }
                     break;
-                case DialogButton.ShowOption:
-                    {
-                        // This removes the entry from the caller's own dictionary, so the caller
-                        // sees the change after the call returns. Discard is never offered as an
-                        // option here.
-                        if (buttonLabels.ContainsKey(DialogResponse.Discard))
-                        {
-                            buttonLabels.Remove(DialogResponse.Discard);
-                        }
-                        AssembleDialogFromLabels(buttonLabels, tcs, dialog);
-                    }
-                    break;
-                case DialogButton.Delete:
-                case DialogButton.Refresh:
-                case DialogButton.Discard:
-                case DialogButton.Move:
-                case DialogButton.ForceSync:
-                case DialogButton.CreateStandardTest:
-                case DialogButton.RefreshDI:
-                case DialogButton.ForceClose:
-                case DialogButton.ShowMenuOption:
+                // Sets of more than two buttons are drawn as a list of the caller's labels; the
+                // tapped row reports its response.
+                case DialogButton.CreateNewAddExisting:
+                case DialogButton.CreateUniqueIdDiscardCancel:
+                case DialogButton.DualWheelAxisTireSelection:
+                case DialogButton.DualWheelAxisTireSelectionWithVehicle:
+                case DialogButton.SingleWheelWithTireSelection:
+                case DialogButton.EditRemoveCancel:
+                case DialogButton.TirematicsSensorMappingMoreOptions:
+                case DialogButton.SendImmediateActionCancel:
+                case DialogButton.UntrackedInspectionVehiclesMoreOptions:
+                case DialogButton.UploadWithorWithoutStatus:
                     {
                         AssembleDialogFromLabels(buttonLabels, tcs, dialog);
                     }
                     break;
-                case DialogButton.ShowPairedPlcDevice:
-                    {
-                        throw new System.NotImplementedException($"Missing Implementation for {DialogButton.ShowPairedPlcDevice} ");
-                    }
-                case DialogButton.ConfirmationConnected:
-                    {
-                        throw new System.NotImplementedException($"Missing Implementation for {DialogButton.ConfirmationConnected} ");
-                    }
-                case DialogButton.ConfirmationCreationFailed:
-                    {
-                        throw new System.NotImplementedException($"Missing Implementation for {DialogButton.ConfirmationCreationFailed} ");
-                    }
-                case DialogButton.RetryEditCancel:
-                    {
-                        throw new System.NotImplementedException($"Missing Implementation for {DialogButton.RetryEditCancel} ");
-                    }
                 case DialogButton.ContinueCancel:
                     {
-                        // The label is looked up under Ok, but the result reported is OkContinue.
-                        dialog.SetPositiveButton(GetLabelText(buttonLabels, DialogResponse.Ok, "Continue"), (_, __) =>
+                        dialog.SetPositiveButton(GetLabelText(buttonLabels, DialogResponse.Continue, "Continue"), (_, __) =>
                         {
-                            dialogResult.Response = DialogResponse.OkContinue;
+                            dialogResult.Response = DialogResponse.Continue;
                             tcs.TrySetResult(dialogResult);
                         });
                         dialog.SetNegativeButton(GetLabelText(buttonLabels, DialogResponse.Cancel, "Cancel"), (a, b) =>
@@ -497,7 +469,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
             activity?.RunOnUiThread(() =>
             {
                 var dialogshow = dialog.Create();
-                if (dialogButton.Equals(DialogButton.DeleteCancel) || dialogButton.Equals(DialogButton.Refresh))
+                if (dialogButton.Equals(DialogButton.DeleteCancel) || dialogButton.Equals(DialogButton.EditRemoveCancel))
                 {
                     // Buttons and list rows exist only once the dialog is shown, so the styling is
                     // applied in ShowEvent rather than before Show.
@@ -512,7 +484,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
                                 }
                                 break;
 
-                            case DialogButton.Refresh:
+                            case DialogButton.EditRemoveCancel:
                                 {
                                     // Colours the second list row (index 1) of the option list,
                                     // not a button. This relies on the caller's label order
@@ -742,7 +714,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
                     choicedItem = adapter[eventArg.Which];
                     adapter.NotifyDataSetChanged();
                 });
-            if (button == DialogButton.AdditionSchedule)
+            if (button == DialogButton.AddSensorCancel)
             {
                 dialog.SetPositiveButton(GetLabelText(buttonLabels, DialogResponse.AddSensor, "AddSensor"),
                     (a, b) =>
@@ -759,7 +731,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
             }
             else
             {
-                // Thrown before anything is shown. Only AdditionSchedule is supported.
+                // Thrown before anything is shown. Only AddSensorCancel is supported.
                 throw new NotImplementedException();
             }
 

@@ -76,14 +76,14 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
             {
                 DismissKeyboard(NoteText.WindowToken);
                 // A cancelled result has no Input.
-                taskCompletionSource.TrySetResult(new DialogResult { Response = DialogResponse.Canceled });
+                taskCompletionSource.TrySetResult(new DialogResult { Response = DialogResponse.Cancel });
             });
 
             builder.SetPositiveButton(SaveText, (sender, e) =>
             {
                 DismissKeyboard(NoteText.WindowToken);
                 // Input is the text at the moment Save is tapped, and it may be empty.
-                taskCompletionSource.TrySetResult(new DialogResult { Response = DialogResponse.Positive, Input = NoteText.Text });
+                taskCompletionSource.TrySetResult(new DialogResult { Response = DialogResponse.Confirm, Input = NoteText.Text });
             });
 
             // Focus is requested before the dialog is created, so the keyboard is asked for as it

@@ -68,7 +68,7 @@ namespace Belvabex.ToolboxTouch.Tests.AppCore
         [InlineData("worn at last inspection", "2LO:orange 1L:green")]
         [InlineData("dual pressure gap", "2LO:orange 2LI:orange")]
         [InlineData("critical damage, unknown damage", "1L:red 1R:green")]
-        [InlineData("valve inaccessible at fitment", "1L:red")]
+        [InlineData("valve inaccessible, cap missing at fitment", "1L:red")]
         [InlineData("spare without cap", "SP:orange")]
         [InlineData("sensor warning on an uninspected tyre", "2RO:orange")]
         [InlineData("critical task on an uninspected tyre", "2RI:red")]
@@ -99,8 +99,8 @@ namespace Belvabex.ToolboxTouch.Tests.AppCore
                     inspections.Add(Fitted("1L", 100, i => i.LatestDamageId = 7));
                     inspections.Add(Fitted("1R", 100, i => i.LatestDamageId = 99));
                     break;
-                case "valve inaccessible at fitment":
-                    inspections.Add(Fitted("1L", 100, i => i.FitmentInaccessibleValve = true));
+                case "valve inaccessible, cap missing at fitment":
+                    inspections.Add(Fitted("1L", 100, i => { i.FitmentInaccessibleValve = true; i.FitmentIsCapPresent = false; }));
                     break;
                 case "spare without cap":
                     inspections.Add(Fitted("SP", 120, i => i.FitmentIsCapPresent = false));

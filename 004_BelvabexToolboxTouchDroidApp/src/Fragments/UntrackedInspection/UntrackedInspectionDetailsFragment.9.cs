@@ -58,7 +58,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.UntrackedInspection
             bindingSet.Bind(txtPrevious)
                 .For(v => v.Text)
                 .To(vm => vm.PreviousPosition)
-                .WithConversion<Belvabex.ToolboxTouch.App.Core.Converters.StringFormatConverter>("< {0}");
+                .WithConversion<Belvabex.ToolboxTouch.Droid.App.Converters.StringFormatConverter>("< {0}");
 
             // Previous and next follow the same flag, so both arrows appear together or not at
             // all.
@@ -86,7 +86,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.UntrackedInspection
             bindingSet.Bind(txtNext)
                 .For(v => v.Text)
                 .To(vm => vm.NextPosition)
-                .WithConversion<Belvabex.ToolboxTouch.App.Core.Converters.StringFormatConverter>("{0} >");
+                .WithConversion<Belvabex.ToolboxTouch.Droid.App.Converters.StringFormatConverter>("{0} >");
 
             bindingSet.Bind(txtNext)
                 .For(v => v.Visibility)

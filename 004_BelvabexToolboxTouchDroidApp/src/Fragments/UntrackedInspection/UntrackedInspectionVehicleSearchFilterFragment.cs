@@ -59,7 +59,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.UntrackedInspection
             bindingSet.Bind(view.FindViewById<CheckedTextView>(Resource.Id.sortBySeverityCheckedText)).For(control => control.BindClick()).To(vm => vm.SortBySelectionCommand).CommandParameter(UntrackedInspectionVehicleSearchSortOrder.Severity);
             bindingSet.Bind(view.FindViewById<CheckedTextView>(Resource.Id.lastInspectionCheckedText)).For(control => control.Text).To(vm => vm.LastInspection);
             bindingSet.Bind(view.FindViewById<CheckedTextView>(Resource.Id.lastInspectionCheckedText)).For(control => control.Checked).To(vm => vm.IsSortByDaysSeenLastInspection).OneWay();
-            bindingSet.Bind(view.FindViewById<CheckedTextView>(Resource.Id.lastInspectionCheckedText)).For(control => control.BindClick()).To(vm => vm.SortBySelectionCommand).CommandParameter(UntrackedInspectionVehicleSearchSortOrder.DaysSeen);
+            bindingSet.Bind(view.FindViewById<CheckedTextView>(Resource.Id.lastInspectionCheckedText)).For(control => control.BindClick()).To(vm => vm.SortBySelectionCommand).CommandParameter(UntrackedInspectionVehicleSearchSortOrder.DaysSeenLastInspection);
             bindingSet.Bind(view.FindViewById<TextView>(Resource.Id.showTextView)).To(vm => vm.OnlyShow);
             bindingSet.Bind(view.FindViewById<TextView>(Resource.Id.whenTextView)).To(vm => vm.VehicleLastSeenOver);
             bindingSet.Bind(view.FindViewById<EditText>(Resource.Id.daysEditTextView)).To(vm => vm.Days);

@@ -1,6 +1,7 @@
 using Android.Views;
 using Android.Widget;
 using Belvabex.ToolboxTouch.App.Core.Converters;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.Report;
 using Belvabex.ToolboxTouch.Droid.App.ExtensionMethods;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
 using Belvabex.ToolboxTouch.Domain.Model;

@@ -1,6 +1,7 @@
 using Android.OS;
 using Android.Views;
 using AndroidX.AppCompat.Widget;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.Report;
 using Belvabex.ToolboxTouch.Droid.App.Adapters;
 using Belvabex.ToolboxTouch.Droid.App.ExtensionMethods;
 using Belvabex.ToolboxTouch.Droid.App.Interfaces;
