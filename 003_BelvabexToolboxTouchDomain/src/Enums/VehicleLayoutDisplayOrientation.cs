@@ -7,13 +7,6 @@ namespace Belvabex.ToolboxTouch.Domain.Enums
     {
         Portrait = 0,
         LandscapeLeft = 1,
-        LandscapeRight = 2,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        Landscape,
-        LandscapeDown,
-        LandscapeUp,
-        Square
+        LandscapeRight = 2
     }
 }

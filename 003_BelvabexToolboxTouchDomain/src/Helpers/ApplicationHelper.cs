@@ -15,14 +15,7 @@ namespace Belvabex.ToolboxTouch.Domain.Helpers
         public enum ApplicationTheme
         {
             Light = 0,
-            Dark = 1,
-
-            // Names used by callers elsewhere in the app; they come after the values above and have no
-            // description or sort order of their own.
-            Agricultural,
-            Default,
-            HeavyIndustry,
-            light
+            Dark = 1
         }
 
         public enum ApplicationPlatform

@@ -33,7 +33,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
 
             // The theme has to be set before SetContentView so that the inflated layout picks up
             // its styles.
-            if (ApplicationHelper.SelectedTheme == ApplicationHelper.ApplicationTheme.light)
+            if (ApplicationHelper.SelectedTheme == ApplicationHelper.ApplicationTheme.Light)
             {
                 SetTheme(Resource.Style.AppThemeLight_Pickerow);
 

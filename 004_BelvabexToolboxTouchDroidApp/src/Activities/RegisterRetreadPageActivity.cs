@@ -33,9 +33,9 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
         {
             base.OnCreate(savedInstanceState);
             // The theme has to be set before SetContentView so that the inflated layout picks up
-            // the themed styles. Any value other than Agricultural falls back to the Earthmover
-            // style.
-            if (ApplicationHelper.SelectedTheme == ApplicationHelper.ApplicationTheme.Agricultural)
+            // the themed styles. The light setting takes the Agricultural style; any other value falls
+            // back to the Earthmover style.
+            if (ApplicationHelper.SelectedTheme == ApplicationHelper.ApplicationTheme.Light)
             {
                 SetTheme(Resource.Style.RegisterRetreadPageActivity_Agricultural);
             }

@@ -56,7 +56,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
 
             // The theme is chosen after base.OnCreate but before SetContentView, so the inflated
             // layout picks up the branded light or dark style.
-            if (ApplicationHelper.SelectedTheme == ApplicationHelper.ApplicationTheme.Default)
+            if (ApplicationHelper.SelectedTheme == ApplicationHelper.ApplicationTheme.Light)
                 SetTheme(Resource.Style.AppTheme_Brand_Default);
             else
                 SetTheme(Resource.Style.AppTheme_Brand_Dark);

@@ -348,12 +348,12 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
         {
             return new Dictionary<PerformanceTrackingStatus, int>
             {
-                {PerformanceTrackingStatus.CalculationNotStarted, Resource.Drawable.icon_tireless_gray},
-                {PerformanceTrackingStatus.CalculationFailed, Resource.Drawable.icon_tireless_gray},
-                {PerformanceTrackingStatus.CalculationInProgress, Resource.Drawable.icon_tireless_yellow},
-                {PerformanceTrackingStatus.CalculationComplete, Resource.Drawable.icon_tireless_green},
-                {PerformanceTrackingStatus.CalculationPending, Resource.Drawable.icon_tireless_yellow},
-                {PerformanceTrackingStatus.CalculationStaleData, Resource.Drawable.icon_tireless_green}
+                {PerformanceTrackingStatus.NotStarted, Resource.Drawable.icon_tireless_gray},
+                {PerformanceTrackingStatus.Stopped, Resource.Drawable.icon_tireless_gray},
+                {PerformanceTrackingStatus.StartedRegistration, Resource.Drawable.icon_tireless_yellow},
+                {PerformanceTrackingStatus.StartedRegistrationComplete, Resource.Drawable.icon_tireless_green},
+                {PerformanceTrackingStatus.StartedFitmentIncomplete, Resource.Drawable.icon_tireless_yellow},
+                {PerformanceTrackingStatus.StartedFitmentComplete, Resource.Drawable.icon_tireless_green}
             };
         }
     }

@@ -50,17 +50,21 @@ namespace Belvabex.ToolboxTouch.Droid.App.Client
 		}
 
 		/// <summary>
-		/// The device token of the signed-in user, or null when nobody is signed in.
+		/// The device token of the signed-in user, or null when nobody is signed in. The login puts the
+		/// user in the session ("AccountService_UserInfo") before its first authorised call, and the
+		/// authentication ticket only after it.
 		/// </summary>
 		string GetSessionToken()
 		{
-			var key = Constants.SessionKey.PrimaryUserAuthenticationTicket;
-			if (!sessionService.ContainsKey<User>(key))
+			foreach (var key in new[] { Constants.SessionKey.PrimaryUserAuthenticationTicket, "AccountService_UserInfo" })
 			{
-				return null;
+				if (sessionService.ContainsKey<User>(key))
+				{
+					return sessionService.Get<User>(key).Result?.DeviceToken;
+				}
 			}
 
-			return sessionService.Get<User>(key).Result?.DeviceToken;
+			return null;
 		}
 	}
 }

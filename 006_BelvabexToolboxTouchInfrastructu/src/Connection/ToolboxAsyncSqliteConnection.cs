@@ -18,7 +18,10 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite.Connection
 
         public ToolboxAsyncSqliteConnection(ISqliteConnectionArgs args)
         {
-            connection = new SQLiteAsyncConnection(args.GetDatabaseFilePath());
+            // Opened without FullMutex, so that sqlite-net takes its own lock around every call:
+            // the parallel downloads then never interleave their transactions on this connection.
+            connection = new SQLiteAsyncConnection(args.GetDatabaseFilePath(),
+                SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.SharedCache);
         }
 
         public Task CreateTableAsync<T>() where T : class, new()

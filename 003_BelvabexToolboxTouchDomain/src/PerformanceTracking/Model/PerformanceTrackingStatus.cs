@@ -10,15 +10,6 @@ namespace Belvabex.ToolboxTouch.Domain.PerformanceTracking.Model
         StartedRegistration = 2,
         StartedRegistrationComplete = 3,
         StartedFitmentIncomplete = 4,
-        StartedFitmentComplete = 5,
-
-        // Names used by callers elsewhere in the app; they come after the values above and have no
-        // description or sort order of their own.
-        CalculationComplete,
-        CalculationFailed,
-        CalculationInProgress,
-        CalculationNotStarted,
-        CalculationPending,
-        CalculationStaleData
+        StartedFitmentComplete = 5
     }
 }

@@ -70,12 +70,12 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities.YardCheck
             return base.OnOptionsItemSelected(item);
         }
         /// <summary>
-        /// HeavyIndustry selects the dark theme. Every other setting falls back to Light_Tablet,
+        /// The dark setting selects the dark (HeavyIndustry) theme. Every other setting falls back to Light_Tablet,
         /// which replaces the Light theme named on the activity attribute.
         /// </summary>
         private void StyleView()
         {
-            if (ApplicationHelper.SelectedTheme == ApplicationHelper.ApplicationTheme.HeavyIndustry)
+            if (ApplicationHelper.SelectedTheme == ApplicationHelper.ApplicationTheme.Dark)
             {
                 SetTheme(Resource.Style.Dark_HeavyIndustry);
             }

@@ -9,16 +9,16 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
 {
     /// <summary>
     /// Landscape grid: each vehicle YAxis becomes a grid column and each XAxis a grid row, so the
-    /// vehicle runs across the screen; LandscapeUp and LandscapeDown mirror each other.
+    /// vehicle runs across the screen; LandscapeLeft and LandscapeRight mirror each other.
     /// </summary>
     public class LandscapeVehicleLayoutGridView : VehicleLayoutGridView
     {
         public LandscapeVehicleLayoutGridView(VehicleLayoutUserControlViewModel viewModel, Context context) : base(viewModel, context)
         { }
 
-        protected bool IsLandScapeLeft => ViewModel.LayoutDisplayOrientation == VehicleLayoutDisplayOrientation.LandscapeUp;
+        protected bool IsLandScapeLeft => ViewModel.LayoutDisplayOrientation == VehicleLayoutDisplayOrientation.LandscapeLeft;
 
-        protected bool IsLandScapeRight => ViewModel.LayoutDisplayOrientation == VehicleLayoutDisplayOrientation.LandscapeDown;
+        protected bool IsLandScapeRight => ViewModel.LayoutDisplayOrientation == VehicleLayoutDisplayOrientation.LandscapeRight;
 
         /// <summary>
         /// Row count is the largest XAxis over all wheel positions plus one. With no wheel
@@ -42,11 +42,11 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
         /// </summary>
         protected override int SpineAxleNumber => (RowCount + 1) / 2;
 
-        protected override bool ShouldRenderLayout => ViewModel.LayoutDisplayOrientation != VehicleLayoutDisplayOrientation.Square;
+        protected override bool ShouldRenderLayout => ViewModel.LayoutDisplayOrientation != VehicleLayoutDisplayOrientation.Portrait;
 
         /// <summary>
-        /// The arrow must be added before the wheel items in LandscapeUp and after them in
-        /// LandscapeDown, so that it lands in the first or the last column.
+        /// The arrow must be added before the wheel items in LandscapeLeft and after them in
+        /// LandscapeRight, so that it lands in the first or the last column.
         /// </summary>
         protected override void DrawVehicleLayout()
         {
@@ -80,7 +80,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
                 return gridXAxis;
             }
 
-            // LandscapeDown mirrors rows; for example, with 5 rows, row 0 maps to 4.
+            // LandscapeRight mirrors rows; for example, with 5 rows, row 0 maps to 4.
             return RowCount - 1 - gridXAxis;
         } 
 
@@ -90,7 +90,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
             {
                 return gridYAxis - 1;
             }
-            // Both branches shift by one to skip the arrow column; LandscapeDown also mirrors, so
+            // Both branches shift by one to skip the arrow column; LandscapeRight also mirrors, so
             // with 5 columns, column 0 maps to 2.
             return (ColumnCount - 1) - gridYAxis - 1;
         }
@@ -103,8 +103,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
             var rowSpec = GetSpec(gridYAxis);
             int axleX = GetXCoordinateForLandscapeX(gridXAxis);
             int axleY = GetYCoordinateForLandscapeY(gridYAxis);
-            // The label check uses the coordinate before the LandscapeUp shift below, so the label
-            // row is row 0 there and the last row in LandscapeDown.
+            // The label check uses the coordinate before the LandscapeLeft shift below, so the label
+            // row is row 0 there and the last row in LandscapeRight.
             if (IsAxleLabelRow(axleX))
             {
                 LandscapeAxleLabelItem landscapeAxleLabelItem = GetAxleLabelGridItem(axleY, rowSpec, columnSpec);
@@ -115,7 +115,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
 
             if (IsLandScapeLeft)
             {
-                // In LandscapeUp row 0 holds labels, so wheel rows start one lower.
+                // In LandscapeLeft row 0 holds labels, so wheel rows start one lower.
                 axleX -= 1;
             }
 
@@ -165,7 +165,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
                 return new LandscapeSpineAxleWithWheelPositions(Context);
             }
 
-            // Column -1 comes from the LandscapeUp shift of the arrow column and gets an empty
+            // Column -1 comes from the LandscapeLeft shift of the arrow column and gets an empty
             // placeholder.
             if (IsArrowColumn(gridYAxis) || gridYAxis == -1)
             {
@@ -225,8 +225,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
             {
                 return new LandscapeInnerGridWheelPosition(position, Context);
             }
-            // Outer wheels on the low-X side of the spine get the left style in LandscapeUp and
-            // the right style in LandscapeDown; the high side is the reverse.
+            // Outer wheels on the low-X side of the spine get the left style in LandscapeLeft and
+            // the right style in LandscapeRight; the high side is the reverse.
             if (position.XAxis < SpineAxleNumber)
             {
                 return IsLandScapeLeft ? new LandscapeLeftOuterGridWheelPosition(position, Context) : new LandscapeRightOuterGridWheelPosition(position, Context);

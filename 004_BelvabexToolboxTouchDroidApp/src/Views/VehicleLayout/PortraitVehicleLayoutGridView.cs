@@ -30,9 +30,9 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
         /// </summary>
         protected override int SpineAxleNumber => (ColumnCount - 1) / 2;
         /// <summary>
-        /// The portrait grid redraws only when orientation changes to Landscape.
+        /// The portrait grid redraws only when orientation changes to Portrait.
         /// </summary>
-        protected override bool ShouldRenderLayout => ViewModel.LayoutDisplayOrientation == Domain.Enums.VehicleLayoutDisplayOrientation.Landscape;
+        protected override bool ShouldRenderLayout => ViewModel.LayoutDisplayOrientation == Domain.Enums.VehicleLayoutDisplayOrientation.Portrait;
         /// <summary>
         /// When a spare is shown it takes the last row, so the rear axle sits one row higher.
         /// </summary>

@@ -65,12 +65,12 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout.GridItems
         {
             // Only the two landscape orientations draw anything; any other orientation leaves the
             // cell blank.
-            if(displayOrientation == VehicleLayoutDisplayOrientation.LandscapeUp)
+            if(displayOrientation == VehicleLayoutDisplayOrientation.LandscapeLeft)
             {
                 DrawLeftArrow(canvas, paint);
                 return;
             }
-            if (displayOrientation == VehicleLayoutDisplayOrientation.LandscapeDown)
+            if (displayOrientation == VehicleLayoutDisplayOrientation.LandscapeRight)
             {
                 DrawRightArrow(canvas, paint);
                 return;

@@ -1,0 +1,58 @@
+using System.Linq;
+using System.Threading.Tasks;
+
+using Belvabex.ToolboxTouch.App.Core.ViewModels;
+using Belvabex.ToolboxTouch.Droid.App.Activities;
+
+using MvvmCross;
+using MvvmCross.ViewModels;
+using MvvmCross.Views;
+
+using Xunit;
+
+namespace Belvabex.ToolboxTouch.Tests.Program
+{
+    /// <summary>
+    /// The start, as the device runs it: the application class runs Setup and the App, the launcher starts
+    /// the App on its first screen: login on a new install, home once a signed-in user is stored.
+    /// </summary>
+    [Collection(ProgramCollection.Name)]
+    public class StartTests
+    {
+        readonly ProgramFixture program;
+
+        public StartTests(ProgramFixture program) => this.program = program;
+
+        [Fact]
+        public async Task NewInstallOpensLogin_StoredUserOpensHome()
+        {
+            Assert.IsType<LoginPageViewModel>(program.FirstScreenOnNewInstall.ViewModel);
+            Assert.Equal("Activity", program.FirstScreenOnNewInstall.Kind);
+            Assert.Same(program.FirstScreenOnNewInstall.ViewModel, ((LoginPageActivity)program.FirstScreenOnNewInstall.View).ViewModel);
+
+            await program.SignInAsync();
+            var reopened = await program.OpenAppAsync();
+
+            Assert.IsType<HomePageViewModel>(reopened.ViewModel);
+        }
+
+        /// <summary>Every screen (a view model with a view) can be built from what Setup and the App register.</summary>
+        [Fact]
+        public async Task EveryScreenCanBeBuiltFromTheRegistrations()
+        {
+            await program.SignInAsync();
+            var views = Mvx.IoCProvider.Resolve<IMvxViewsContainer>();
+            var screens = new[] { typeof(LoginPageViewModel).Assembly, typeof(Belvabex.Common.App.Core.ViewModels.BaseViewModel).Assembly }
+                .SelectMany(a => a.GetTypes())
+                .Where(t => typeof(IMvxViewModel).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract && !t.IsGenericTypeDefinition && views.GetViewType(t) != null)
+                .ToList();
+            Assert.Contains(typeof(HomePageViewModel), screens);
+            var failures = screens.Select(t =>
+            {
+                try { Mvx.IoCProvider.IoCConstruct(t); return null; }
+                catch (System.Exception e) { return t.Name + ": " + (e.InnerException ?? e).Message; }
+            }).Where(f => f != null).ToList();
+            Assert.Empty(failures);
+        }
+    }
+}
