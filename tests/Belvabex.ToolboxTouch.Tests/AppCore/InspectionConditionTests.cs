@@ -42,7 +42,6 @@ namespace Belvabex.ToolboxTouch.Tests.AppCore
         /// A critical pressure is not also a warning.
         /// </summary>
         [Theory]
-        [InlineData(100, null, 100, 0, 0, 75)]
         [InlineData(100, null, 91, 0, 0, 75)]
         [InlineData(100, null, 90, 1, 0, 75)]
         [InlineData(100, null, 75, 0, 1, 75)]

@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+using Belvabex.ToolboxTouch.App.Core.ViewModels;
+using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
+using Belvabex.ToolboxTouch.Domain.Model;
+
+using MvvmCross;
+using MvvmCross.Commands;
+using MvvmCross.ViewModels;
+
+using Server;
+
+using Xunit;
+
+namespace Belvabex.ToolboxTouch.Tests.Program
+{
+    /// <summary>
+    /// The account and its data (J1, J2, J15): a refused login, what the first download left in SQLite, a user
+    /// setting saved on the settings screen, and logging out and back in from the fleet list.
+    /// </summary>
+    [Collection(ProgramCollection.Name)]
+    public class AccountAndDataTests
+    {
+        readonly ProgramFixture program;
+
+        public AccountAndDataTests(ProgramFixture program) => this.program = program;
+
+        static T Resolve<T>() where T : class => Mvx.IoCProvider.Resolve<T>();
+
+        /// <summary>Waits for a screen of TViewModel that was not shown before <paramref name="before"/> was taken.</summary>
+        async Task<TViewModel> NewScreenAsync<TViewModel>(IReadOnlyList<IMvxViewModel> before, int seconds = 60) where TViewModel : class, IMvxViewModel
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (DateTime.UtcNow < until)
+            {
+                var shown = program.Presenter.Shown.Select(s => s.ViewModel).OfType<TViewModel>()
+                    .LastOrDefault(vm => !before.Contains(vm));
+                if (shown != null) return shown;
+                await Task.Delay(50);
+            }
+            throw new TimeoutException($"no new {typeof(TViewModel).Name}; shown: {string.Join(", ", program.Presenter.Shown)}; dialogs: {string.Join(" | ", program.Dialogs.Select(d => d.Title + ": " + d.Message))}");
+        }
+
+        IReadOnlyList<IMvxViewModel> Snapshot() => program.Presenter.Shown.Select(s => s.ViewModel).ToList();
+
+        static async Task UntilAsync(Func<bool> done, int seconds = 30)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done() && DateTime.UtcNow < until) await Task.Delay(50);
+            Assert.True(done(), "timed out");
+        }
+
+        /// <summary>J1: a wrong password is refused by the server; the login screen says so and stays.</summary>
+        [Fact]
+        public async Task WrongPassword_ShowsLoginFailed_StaysOnLogin_KeepsStoredUser()
+        {
+            await program.SignInAsync();
+            var accounts = Resolve<IAccountService>();
+            var storedBefore = await accounts.GetLocalDBUserAsync();
+            var serverTokenBefore = DataStore.Text(program.Server.Store.Find("User", "UserName", ProgramFixture.UserName)["DeviceToken"]);
+            var login = Mvx.IoCProvider.IoCConstruct<LoginPageViewModel>();
+            var shownBefore = program.Presenter.Shown.Count;
+            var dialogsBefore = program.Dialogs.Count;
+
+            login.UserName = ProgramFixture.UserName;
+            login.Password = "wrong";
+            await login.LoginCommand.ExecuteAsync();
+
+            var dialog = Assert.Single(program.Dialogs.Skip(dialogsBefore));
+            Assert.Equal("Login Failed", dialog.Title);
+            // The server's refusal (null), not the offline or unreachable message.
+            Assert.Equal(Resolve<IResourceLoader>().GetString("ErrorInvalidLogin", "Error Invalid Login"), dialog.Message);
+            Assert.Equal(shownBefore, program.Presenter.Shown.Count);
+            var storedAfter = await accounts.GetLocalDBUserAsync();
+            Assert.Equal(storedBefore.UserId, storedAfter.UserId);
+            Assert.Equal(storedBefore.DeviceToken, storedAfter.DeviceToken);
+            Assert.Equal(serverTokenBefore, DataStore.Text(program.Server.Store.Find("User", "UserName", ProgramFixture.UserName)["DeviceToken"]));
+        }
+
+        /// <summary>J2: the first master and fleet download put the seeded fleet, depot, vehicles, master lists and texts in SQLite.</summary>
+        [Fact]
+        public async Task FirstDownload_PutsFleetDepotVehiclesMastersAndTextsInSqlite()
+        {
+            await program.SignInAsync();
+
+            var fleet = Assert.Single((await Resolve<IFleetService>().GetFleetsAsync()), f => f.Name == "Demo Fleet");
+            Assert.Contains(await Resolve<IFleetService>().GetDepotsAsync(fleet.Id), d => d.Name == "Main Depot");
+            var numbers = (await Resolve<IVehicleService>().GetVehiclesByFleet(fleet.Id)).Select(v => v.Number).ToList();
+            Assert.Contains("TRK-001", numbers);
+            Assert.Contains("TRK-002", numbers);
+            Assert.Contains(await Resolve<IMasterService>().GetDamagesAsync(), d => d.Code == "CUT");
+            Assert.Contains(await Resolve<IMasterService>().GetAllSizeCatogoryAsync(), c => c.SizeId == 1);
+            Assert.Equal("Tracker", Resolve<IResourceLoader>().GetString("NavTracker"));
+        }
+
+        /// <summary>J15: a setting switched on the settings screen is saved in SQLite and on the server.</summary>
+        [Fact]
+        public async Task SettingsSwitch_SavesUserLocallyAndOnServer()
+        {
+            await program.SignInAsync();
+            var fleets = await program.ScreenAsync<FleetsPageViewModel>();
+            var before = Snapshot();
+            fleets.HamburgerSettingNavigation.Execute();
+            var settings = await NewScreenAsync<SettingsPageViewModel>(before);
+            await UntilAsync(() => settings.InitializeTask?.IsCompleted == true && settings.SelectedThemeString != null);
+            var original = settings.UseQRCode;
+            try
+            {
+                settings.UseQRCode = !original;
+                await UntilAsync(() => !settings.SaveCommand.IsRunning);
+
+                Assert.Equal(!original, (await Resolve<IAccountService>().GetLocalDBUserAsync()).UseQRCode);
+                Assert.Equal(!original, (bool)program.Server.Store.Find("User", "UserName", ProgramFixture.UserName)["UseQRCode"]);
+            }
+            finally
+            {
+                settings.UseQRCode = original;
+                await UntilAsync(() => !settings.SaveCommand.IsRunning);
+                settings.GoBackCommand.Execute();
+            }
+            Assert.Equal(original, (await Resolve<IAccountService>().GetLocalDBUserAsync()).UseQRCode);
+        }
+
+        /// <summary>J1: logout from the fleet list empties the session and shows login; logging in there opens the fleets again.</summary>
+        [Fact]
+        public async Task LogoutFromFleets_ShowsLogin_ThenLoginReturnsToFleets()
+        {
+            await program.SignInAsync();
+            var fleets = await program.ScreenAsync<FleetsPageViewModel>();
+            var session = Resolve<ISessionService>();
+            var before = Snapshot();
+
+            await ((IMvxAsyncCommand)fleets.HamburgerLogoutCommand).ExecuteAsync();
+            var login = await NewScreenAsync<LoginPageViewModel>(before);
+
+            Assert.False(session.ContainsKey<User>("AuthenticationCookie"));
+            Assert.False(session.ContainsKey<User>("ToolboxTouch"));
+            await UntilAsync(() => login.InitializeTask?.IsCompleted == true);
+            Assert.True(login.IsReturningUser);
+            Assert.Equal(ProgramFixture.UserName, login.UserName);
+
+            before = Snapshot();
+            login.Password = ProgramFixture.Password;
+            await login.LoginCommand.ExecuteAsync();
+            await NewScreenAsync<FleetsPageViewModel>(before);
+            Assert.True(session.ContainsKey<User>("AuthenticationCookie"));
+            Assert.Equal(ProgramFixture.UserName, Resolve<IAccountService>().CurrentUser.UserName);
+        }
+    }
+}
