@@ -10,6 +10,7 @@ using Android.Content;
 
 using Belvabex.ToolboxTouch.Droid.App;
 using Belvabex.ToolboxTouch.Droid.App.Activities;
+using Belvabex.ToolboxTouch.Infrastructure.SqlLite;
 
 using MvvmCross;
 using MvvmCross.IoC;
@@ -28,8 +29,10 @@ namespace Android.Host
             var personal = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("HOME") ?? ".", "Documents");
             System.IO.Directory.CreateDirectory(personal);
 
-            // A new process on a device: nothing of an earlier start stays in memory.
+            // A new process on a device: nothing of an earlier start stays in memory (the IoC container,
+            // the open database connection).
             MvxIoCProvider.ClearAllSingletons();
+            await DataBaseHelperClass.ResetLocalDatabaseConnection();
 
             var application = new MainApplication();
             Application.Context = application;

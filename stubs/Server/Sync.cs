@@ -69,6 +69,7 @@ namespace Server
                 var replies = p[2] == "-" ? null : ListAt(response, p[2]);
                 foreach (var item in items.OfType<JsonObject>().ToList())
                 {
+                    Settle(item);
                     JsonObject reply = new JsonObject { ["IsSuccess"] = true, ["IsDuplicate"] = false, ["Message"] = null };
                     JsonNode saved;
                     int local;
@@ -101,6 +102,18 @@ namespace Server
                 }
             }
             return response;
+        }
+
+        /// <summary>"IsUpdated" marks a record as pending on the device: the server's copy of it is not.</summary>
+        private static void Settle(JsonNode node)
+        {
+            if (node is JsonObject o)
+            {
+                if (o.ContainsKey("IsUpdated")) o["IsUpdated"] = false;
+                foreach (var pair in o.ToList()) Settle(pair.Value);
+            }
+            else if (node is JsonArray a)
+                foreach (var item in a) Settle(item);
         }
 
         private static JsonObject TrackerResult(JsonNode saved)

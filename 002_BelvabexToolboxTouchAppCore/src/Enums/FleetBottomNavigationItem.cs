@@ -10,8 +10,9 @@ namespace Belvabex.ToolboxTouch.App.Core.Enums
         OOSTA = 3,
         TRACKER = 4,
         YARDCHECK = 5,
-        // Not bottom-bar tabs: the position before any tab was chosen, and the fleets (carriers) page.
-        Report = 6,
-        Carriers = 7
+        // Positions set before a fleet's page opens (the app's start, the fleets (carriers) list):
+        // the fleet's page then opens on Profile, as MainPageViewModel starts a fresh entry there.
+        Report = PROFILE,
+        Carriers = PROFILE
     }
 }

@@ -307,7 +307,15 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var upSyncModel = new UpSyncModel
             {
                 CreatedDeviceID = deviceId,
-                DeviceId = deviceId
+                DeviceId = deviceId,
+                // The services add to these sections; only the fleet service makes its own.
+                VehicleSyncModel = new VehicleSyncModel(),
+                INSTASyncModel = new INSTASyncModel(),
+                OOSTASyncModel = new OOSTASyncModel(),
+                TMSensorSyncModel = new TMSensorSyncModel(),
+                TrackerSyncModel = new TrackerSyncModel(),
+                TOdometerReadingSyncModel = new TOdometerReadingSyncModel { TestOdometerReadings = new List<TestOdometerReading>() },
+                TTrackedTireInspectionSyncModel = new TTrackedTireInspectionSyncModel()
             };
 
             await fleetService.SetUpdatedFleetsandFleetData(upSyncModel);

@@ -60,17 +60,18 @@ namespace Belvabex.ToolboxTouch.Droid.App.Bindings
 		}
 	}
 
-	/// <summary>"BindBitmap" on the round profile image: shows the bitmap.</summary>
-	public class CircleImageViewBitmapTargetBinding : MvxAndroidTargetBinding<CircleImageView, Bitmap>
+	/// <summary>"BindBitmap" on the round profile image: the path of the user's photo (as the view
+	/// models give it); an empty path or a missing file clears the image.</summary>
+	public class CircleImageViewBitmapTargetBinding : MvxAndroidTargetBinding<CircleImageView, string>
 	{
 		public CircleImageViewBitmapTargetBinding(CircleImageView target)
 			: base(target)
 		{
 		}
 
-		protected override void SetValue(Bitmap value)
+		protected override void SetValue(string value)
 		{
-			Target.SetImageBitmap(value);
+			Target.SetImageBitmap(string.IsNullOrWhiteSpace(value) || !File.Exists(value) ? null : BitmapFactory.DecodeFile(value));
 		}
 	}
 

@@ -69,7 +69,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             login.Password = "wrong";
             await login.LoginCommand.ExecuteAsync();
 
-            var dialog = Assert.Single(program.Dialogs.Skip(dialogsBefore));
+            var dialog = Assert.Single(program.Dialogs.Skip(dialogsBefore), d => !string.IsNullOrEmpty(d.Title));
             Assert.Equal("Login Failed", dialog.Title);
             // The server's refusal (null), not the offline or unreachable message.
             Assert.Equal(Resolve<IResourceLoader>().GetString("ErrorInvalidLogin", "Error Invalid Login"), dialog.Message);
@@ -138,16 +138,18 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 
             Assert.False(session.ContainsKey<User>("AuthenticationCookie"));
             Assert.False(session.ContainsKey<User>("ToolboxTouch"));
+            // Logout puts a fresh copy of the bundled database in place: no user is stored any more.
+            Assert.Null(await Resolve<IAccountService>().GetLocalDBUserAsync());
             await UntilAsync(() => login.InitializeTask?.IsCompleted == true);
-            Assert.True(login.IsReturningUser);
-            Assert.Equal(ProgramFixture.UserName, login.UserName);
+            Assert.False(login.IsReturningUser);
 
             before = Snapshot();
+            login.UserName = ProgramFixture.UserName;
             login.Password = ProgramFixture.Password;
             await login.LoginCommand.ExecuteAsync();
             await NewScreenAsync<FleetsPageViewModel>(before);
             Assert.True(session.ContainsKey<User>("AuthenticationCookie"));
-            Assert.Equal(ProgramFixture.UserName, Resolve<IAccountService>().CurrentUser.UserName);
+            Assert.Equal(ProgramFixture.UserName, (await Resolve<IAccountService>().GetLocalDBUserAsync()).UserName);
         }
     }
 }

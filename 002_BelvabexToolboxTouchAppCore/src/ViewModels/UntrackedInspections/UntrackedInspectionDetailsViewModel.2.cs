@@ -969,11 +969,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
         public bool ShowPressureBtn
         {
-            get { return IsTireMaticsEquippedVehicle.Value && IsMultipleMountingPositionSelected; }
+            get { return IsTireMaticsEquippedVehicle == true && IsMultipleMountingPositionSelected; }
         }
         public bool ShowPressureRefresh
         {
-            get { return IsTireMaticsEquippedVehicle.Value && IsShowPressureRefresh && IsMultipleMountingPositionSelected; }
+            get { return IsTireMaticsEquippedVehicle == true && IsShowPressureRefresh && IsMultipleMountingPositionSelected; }
         }
 
         public bool ShowExtValve

@@ -1,0 +1,186 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+
+using Belvabex.Common.App.Core.Messages;
+using Belvabex.Common.App.Core.ViewModels;
+using Belvabex.Common.App.Core.ViewModels.Selection;
+using Belvabex.ToolboxTouch.Domain.Model;
+using Belvabex.ToolboxTouch.App.Core.ViewModels;
+using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
+
+using MvvmCross;
+using MvvmCross.Plugin.Messenger;
+
+using Xunit;
+
+namespace Belvabex.ToolboxTouch.Tests.Program
+{
+    /// <summary>
+    /// The fleet jobs as the user does them: pick the seeded fleet on the fleet list, edit its profile, register a
+    /// vehicle and a new tyre for it; the result is read from the screen, the server's store and the SQLite file.
+    /// </summary>
+    [Collection(ProgramCollection.Name)]
+    public class FleetVehicleTyreTests
+    {
+        const string DemoFleet = "Demo Fleet";
+
+        readonly ProgramFixture program;
+
+        public FleetVehicleTyreTests(ProgramFixture program) => this.program = program;
+
+        /// <summary>
+        /// On the fleet list, shows all fleets and taps the Demo Fleet (the list's navigation command, as the
+        /// screen does); returns the fleet's main screen once it has come up.
+        /// </summary>
+        async Task<MainPageViewModel> OpenDemoFleetAsync()
+        {
+            await program.SignInAsync();
+            var fleets = await program.ScreenAsync<FleetsPageViewModel>();
+            var before = program.Presenter.Shown.Count;
+            await fleets.AllFleetButtonCommand.ExecuteAsync();
+            var item = fleets.FleetItems.FirstOrDefault(i => i.FleetModel.Name == DemoFleet);
+            Assert.NotNull(item);
+            await fleets.FleetNavigationCommand.ExecuteAsync(item);
+            var main = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<MainPageViewModel>().LastOrDefault();
+            Assert.NotNull(main);
+            return main;
+        }
+
+        /// <summary>
+        /// On the fleet's Profile tab, selects the sub-tab (as its tab strip does) and presses the toolbar's
+        /// add/edit button (MainPage.AddCommand, as MainPageActivity does); returns the screen that opens.
+        /// </summary>
+        async Task<TViewModel> PressAddOnProfileTabAsync<TViewModel>(MainPageViewModel main, string tab) where TViewModel : class, MvvmCross.ViewModels.IMvxViewModel
+        {
+            await WaitForAsync(() => main.GeneralViewModel.Fleet != null && !main.GeneralViewModel.IsLoading);
+            var before = program.Presenter.Shown.Count;
+            main.GeneralViewModel.SelectedTab = tab;
+            await WaitForAsync(() => main.SelectedHeader == tab);
+            await main.AddCommand.ExecuteAsync();
+            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is TViewModel));
+            return program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<TViewModel>().Last();
+        }
+
+        static async Task WaitForAsync(Func<bool> condition, int seconds = 20)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > until) throw new TimeoutException("condition not met");
+                await Task.Delay(50);
+            }
+        }
+
+        [Fact]
+        public async Task PickFleet_OpensItsMainScreenWithTheRolesTabs()
+        {
+            var main = await OpenDemoFleetAsync();
+
+            // The seeded role allows every module; Profile opens first, on the fleet chosen.
+            await WaitForAsync(() => main.ModuleInfo != null && main.GeneralViewModel.Fleet != null);
+            Assert.Equal(new[] { "Profile", "In Service", "Out Service", "Tracker", "Yard Check" }, main.ModuleInfo.Select(m => m.ModuleName));
+            Assert.Equal("Profile", main.ModuleInfo.Single(m => m.ColorName == "#d54642").ModuleName);
+            Assert.Equal(DemoFleet, main.GeneralViewModel.Fleet.Name);
+            Assert.Equal("DEMO", main.PageTitleFull);
+        }
+
+        [Fact]
+        public async Task FleetProfile_EditedFleetDataIsOnServerAndInSqlite()
+        {
+            var main = await OpenDemoFleetAsync();
+            var details = await PressAddOnProfileTabAsync<FleetDetailsPageViewModel>(main, "GENERAL");
+            await WaitForAsync(() => details.Fleet?.Id == 1 && !details.IsLoading);
+            var demand = 1000 + new Random().Next(100000);
+
+            details.Fleet.NewTireYearlyDemand = demand;
+            await details.SaveFleetCommand.ExecuteAsync();
+
+            Assert.Equal(demand, (double)global::Server.DataStore.Num(program.Server.Store.Find("Fleet", "Id", "1")["NewTireYearlyDemand"]));
+            var stored = await Mvx.IoCProvider.Resolve<IFleetSqlLiteRepository>().GetFleetByIdAsync(1);
+            Assert.Equal(demand, stored.NewTireYearlyDemand);
+            Assert.False(stored.IsUpdated);
+        }
+    
+        /// <summary>
+        /// Taps a search field of the register-tyre screen (SearchCommand), picks the entry in the search list
+        /// (DoSelectValue, as SearchView does), and hands the choice to the screen the way Android must:
+        /// RegisterNewTirePageViewModel only subscribes to the search message on Windows, so its view delivers it.
+        /// </summary>
+        async Task PickAsync(RegisterNewTirePageViewModel page, string field, string value)
+        {
+            var before = program.Presenter.Shown.Count;
+            page.SearchCommand.Execute(field);
+            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is SearchViewModel));
+            var search = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<SearchViewModel>().Last();
+            var item = search.CollectionList?.SingleOrDefault(i => i.Value == value);
+            Assert.True(item != null, field + ": " + string.Join("|", search.CollectionList?.Select(i => i.Value) ?? new string[0]));
+            await search.DoSelectValue(item);
+            page.OnSelectedMessage(new SearchOptionSelectedMessage(search, item));
+        }
+
+        [Fact]
+        public async Task RegisterNewTire_FromSeededSizeBrandPattern_IsOnServerAndInSqlite()
+        {
+            var main = await OpenDemoFleetAsync();
+            var page = await PressAddOnProfileTabAsync<RegisterNewTirePageViewModel>(main, "NEWTYRES");
+            await WaitForAsync(() => page.Size != null && !page.IsLoading);
+
+            await PickAsync(page, "SIZE", "295/80R22.5");
+            await WaitForAsync(() => page.Brand != null && !page.IsLoading);
+            await PickAsync(page, "BRAND", "Roadmaster");
+            await WaitForAsync(() => page.Pattern != null && !page.IsLoading);
+            await PickAsync(page, "PATTERN", "RM-300 *3 16PR (152/148) L");
+            await WaitForAsync(() => page.Product?.Id == 2);
+            page.SaveNewTireCommand.Execute();
+
+            await WaitForAsync(() => program.Server.Store.Find("FleetNewTire", "NewTireProductId", "2") != null);
+            var onServer = program.Server.Store.Find("FleetNewTire", "NewTireProductId", "2");
+            Assert.Equal("1", onServer["FleetId"].ToJsonString());
+            var serverId = (int)global::Server.DataStore.Num(onServer["Id"]);
+            FleetNewTire stored = null;
+            await WaitForAsync(() => (stored = Mvx.IoCProvider.Resolve<IFleetSqlLiteRepository>().GetFleetNewTireByNewTireProductIdAsync(2, 1).Result)?.Id == serverId);
+            Assert.Equal("295/80R22.5 RM RM-300 *3 16PR (152/148) L", stored.ProductName);
+        }
+    
+        // Blocked by two stand-in faults (see the report): the vehicle screen's binding vm.Errors[vm.TrackByMileage]
+        // throws in stubs/MvvmCross.Android SourcePath (crashing the test host), and the stubs/MvvmCross navigation
+        // hands a picker's result back when SingleSelectionViewModel closes itself during Prepare.
+        [Fact(Skip = "stand-in faults in stubs/MvvmCross(.Android) block the vehicle wizard")]
+        public async Task RegisterVehicle_OnDemoFleet_IsOnServerAndInSqlite()
+        {
+            var main = await OpenDemoFleetAsync();
+            var page = await PressAddOnProfileTabAsync<AddVehicleRegistrationPageViewModel>(main, "VEHICLES");
+            await WaitForAsync(() => page.Vehicle != null && page.InitializeTask.Task.IsCompleted);
+            var number = "TRK-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+            page.Vehicle.Number = number;
+            // Location: the depot picker (a single-selection list).
+            var before = program.Presenter.Shown.Count;
+            page.SearchCommand.Execute("Depot");
+            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is SingleSelectionViewModel));
+            var depots = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<SingleSelectionViewModel>().Last();
+            await depots.ItemSelectedCommand.ExecuteAsync(depots.FilteredItems.Single(i => i.DisplayText == "MAIN"));
+            await WaitForAsync(() => page.SelectedDepot?.Id == 1);
+            // Type, then layout: the two-column picker.
+            before = program.Presenter.Shown.Count;
+            page.VehicleDetailsGeneralViewModel.ShowVehicleTypeCommand.Execute();
+            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is BaseDualSelectionViewModel));
+            var types = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<BaseDualSelectionViewModel>().Last();
+            await types.ItemSelectedCommand.ExecuteAsync(types.FilteredItems.Single(i => i.DisplayText == "Tractor"));
+            await types.ItemSelectedCommand.ExecuteAsync(types.FilteredItems.Single(i => i.DisplayText == "Tractor"));
+            await WaitForAsync(() => page.Vehicle.FleetVehicleTypeId == 1 && !page.IsLoading);
+            // Next: the policy page, where the fleet's only policy applies itself; Next again saves.
+            await page.MoveNextCommand.ExecuteAsync();
+            Assert.Equal(1, page.Vehicle.FleetVehicleDefaultId);
+            await page.MoveNextCommand.ExecuteAsync();
+
+            var onServer = program.Server.Store.Find("Vehicle", "Number", number);
+            Assert.NotNull(onServer);
+            Assert.Equal("1", onServer["DepotId"].ToJsonString());
+            var stored = await Mvx.IoCProvider.Resolve<IVehicleSqlLiteRepository>().GetVehicleByDepotAndNumberAsync(1, number);
+            Assert.Equal((int)global::Server.DataStore.Num(onServer["Id"]), stored.Id);
+            Assert.Equal(1, stored.FleetVehicleTypeId);
+        }
+    }
+}

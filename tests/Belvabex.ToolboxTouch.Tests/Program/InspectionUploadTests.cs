@@ -1,0 +1,161 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+
+using Belvabex.Common.App.Core.ViewModels.Selection;
+using Belvabex.ToolboxTouch.App.Core.ViewModels;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
+using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
+
+using MvvmCross;
+using MvvmCross.Commands;
+
+using Server;
+
+using Xunit;
+
+namespace Belvabex.ToolboxTouch.Tests.Program
+{
+    /// <summary>
+    /// Inspections as the user makes them at a depot of the Demo Fleet: in service (and its upload), out of
+    /// service (scrapped tyres), yard checks and Tirematics sensor mappings.
+    /// </summary>
+    [Collection(ProgramCollection.Name)]
+    public class InspectionUploadTests
+    {
+        readonly ProgramFixture program;
+
+        readonly Xunit.Abstractions.ITestOutputHelper output;
+        public InspectionUploadTests(ProgramFixture program, Xunit.Abstractions.ITestOutputHelper output)
+        {
+            this.program = program; this.output = output;
+            AppDomain.CurrentDomain.FirstChanceException += (s, e) => { lock (diag) diag.Add(e.Exception.GetType().Name + ": " + e.Exception.Message + " @ " + new System.Diagnostics.StackTrace(1, false).ToString().Split('\n').Where(l => l.Contains("Belvabex") || l.Contains("Server")).Take(4).Aggregate("", (a, b) => a + " | " + b.Trim())); };
+        }
+        static readonly System.Collections.Generic.List<string> diag = new();
+        void Dump() { lock (diag) foreach (var d in diag) output.WriteLine("DIAG " + d); foreach (var d in program.Dialogs) output.WriteLine("DIALOG " + d.Title + ": " + d.Message); output.WriteLine("SHOWN " + string.Join(", ", program.Presenter.Shown)); }
+
+        static async Task Until(Func<bool> done, string what, int seconds = 30)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done())
+            {
+                if (DateTime.UtcNow > until) throw new TimeoutException(what);
+                await Task.Delay(50);
+            }
+        }
+
+        /// <summary>The Demo Fleet's depot list, as the In Service tab of the fleet's main page builds it.</summary>
+        async Task<DepotsPageViewModel> InServiceDepotsAsync()
+        {
+            await program.SignInAsync();
+            var fleets = await program.ScreenAsync<FleetsPageViewModel>();
+            var fleet = fleets.Fleets.Single(f => f.Name == "Demo Fleet");
+            var depots = Mvx.IoCProvider.IoCConstruct<DepotsPageViewModel>();
+            depots.Prepare(DepotNavigationArgs.ForUntrachedInspection(fleet.Id));
+            await depots.Initialize();
+            return depots;
+        }
+
+        [Fact]
+        public async Task InServiceInspection_IsSavedOffline_ThenUploadSendsItAndMarksItSent()
+        {
+            var depots = await InServiceDepotsAsync();
+            _ = depots.DepotsNavigationCommand.ExecuteAsync(depots.DepotsColl.First());
+            var vehicles = await program.ScreenAsync<UntrackedInspectionVehiclesViewModel>();
+            await Until(() => !vehicles.IsLoading && vehicles.Vehicles?.Count > 0, "the depot's vehicles");
+            _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == "TRK-001"));
+            var summary = await program.ScreenAsync<UntrackedInspectionVehicleSummaryViewModel>();
+            await summary.InitializeTask.Task;
+            _ = summary.CreateInspectionCommand.ExecuteAsync();
+            var page = await program.ScreenAsync<UntrackedInspectionPageViewModel>();
+            await page.InitializeTask.Task;
+            var comment = "in service " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            page.Comment = comment;
+            page.InspectionDateTime ??= DateTime.Today.AddDays(-new Random().Next(30, 3000));
+            await page.MoveNextCommand.ExecuteAsync();
+            var details = await program.ScreenAsync<UntrackedInspectionDetailsViewModel>();
+            await Until(() => !details.IsLoading && details.UntrackedInspectionDetail != null && details.CurrentPositionCode != null, "the inspection details");
+            details.StrRTD1 = "9";
+            details.SaveInspectionCommand.Execute();
+            await Until(() => !program.Presenter.Shown.Any(s => s.ViewModel == details), "the details screen closing after the save");
+
+            var inspections = Mvx.IoCProvider.Resolve<IUntrackedInspectionService>();
+            var saved = (await inspections.GetDepotInspectionAsync(depots.DepotsColl.First().Id)).Single(i => i.Comment == comment);
+            Assert.True(saved.Id < 0);
+            Assert.Contains(await inspections.GetUntrackedInspectionDetails(saved.Id), d => d.RTD1 == 9);
+            Assert.True(await inspections.IsSyncUpRequiredAsync());
+            Assert.True(await Mvx.IoCProvider.Resolve<IUpSyncService>().CheckForUnsyncDataAsync());
+
+            var fleets = await program.ScreenAsync<FleetsPageViewModel>();
+            await fleets.HamburgerUploadAllCommand.ExecuteAsync();
+            Dump();
+
+            var onServer = program.Server.Store.Items("UntrackedInspection").Single(i => DataStore.Text(i["Comment"]) == comment);
+            Assert.Contains(onServer["Details"].AsArray(), d => DataStore.Num(d["RTD1"]) == 9);
+            foreach (var i in await inspections.GetDepotInspectionAsync(depots.DepotsColl.First().Id)) { output.WriteLine($"LOCAL {i.Id} {i.Comment} upd={i.IsUpdated}"); foreach (var d in await inspections.GetUntrackedInspectionDetails(i.Id)) output.WriteLine($"   DET {d.Id} {d.UntrackedInspectionId} {d.MountingPositionCode} {d.RTD1}"); }
+            output.WriteLine(onServer.ToJsonString());
+            var sent = (await inspections.GetDepotInspectionAsync(depots.DepotsColl.First().Id)).Single(i => i.Comment == comment);
+            Assert.False(await inspections.IsSyncUpRequiredAsync());
+            Assert.Equal((int)DataStore.Num(onServer["Id"]), sent.Id);
+        }
+    
+        /// <summary>Answers the picker the app opened with the item whose id is given.</summary>
+        async Task PickAsync(int id)
+        {
+            var picker = await program.ScreenAsync<BaseSelectionViewModel>();
+            try { await Until(() => picker.FilteredItems.Any(i => i.Id == id), "x", 5); }
+            catch (TimeoutException) { throw new TimeoutException("item " + id + " in the picker " + picker.GetType().Name + ": " + string.Join(",", picker.FilteredItems.Select(i => i.Id)) + " shown " + string.Join(", ", program.Presenter.Shown)); }
+            await picker.ItemClickAndSaveCommand.ExecuteAsync(picker.FilteredItems.First(i => i.Id == id));
+        }
+
+        [Fact]
+        public async Task OutOfServiceInspection_OfAScrappedTyre_IsStoredOnTheDevice()
+        {
+            await program.SignInAsync();
+            var fleet = (await program.ScreenAsync<FleetsPageViewModel>()).Fleets.Single(f => f.Name == "Demo Fleet");
+            var locations = Mvx.IoCProvider.IoCConstruct<ScrappedInspectionLocationsViewModel>();
+            locations.SetFleetId(fleet.Id);
+            locations.ViewAppearing(); // as the Out Service tab's fragment does when it comes up
+            await Until(() => locations.HasDepots, "the fleet's depots");
+            var depot = locations.Depots.First();
+            locations.ItemSelectedCommand.Execute(depot);
+            var unsent = await program.ScreenAsync<UnsentScrappedInspectionViewModel>();
+            await unsent.InitializeTask.Task;
+            await ((IMvxAsyncCommand)unsent.AddNewCommand).ExecuteAsync();
+            var group = await program.ScreenAsync<AddScrappedInspectionGroupPageViewModel>();
+            await group.InitializeTask.Task;
+            await ((IMvxAsyncCommand)group.SaveCommand).ExecuteAsync();
+            var details = await program.ScreenAsync<ScrappedInspectionDetailsPageViewModel>();
+            await details.InitializeTask.Task;
+            var ms = Mvx.IoCProvider.Resolve<IMasterService>();
+            output.WriteLine($"DAMAGES all={(await ms.GetDamagesAsync()).Count} pref={(await ms.GetDamageByUserPreferenceAsync(null)).Count} vm={details.Damages?.Count}");
+            var tyre = "OOS-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            details.ScrappedInspectionRecord.TireNumber = tyre;
+            _ = ((IMvxAsyncCommand)details.ShowConditionsCommand).ExecuteAsync();
+            await PickAsync(3);
+            details.ScrappedInspectionRecord.FleetNewTireId = details.FleetNewTires.Single().Id; // the casing picker (a SingleSelection) closes itself in Prepare on the MvvmCross stand-in
+            details.SaveExistingScrappedInspectionCommand.Execute();
+            await Task.Delay(2000); output.WriteLine($"HASERR {details.HasErrors} {Newtonsoft.Json.JsonConvert.SerializeObject(details.Errors)} rec={details.ScrappedInspectionRecord?.TireNumber} dmg={details.ScrappedInspectionRecord?.DamageId} {details.ScrappedInspectionRecord?.DamageName} casing={details.ScrappedInspectionRecord?.FleetNewTireId}"); Dump();
+
+            var scrapped = Mvx.IoCProvider.Resolve<IScrappedInspectionService>();
+            var stored = await Eventually(async () => (await scrapped.GetScrappedInspectionsByGroupAsync(group.ScrappedInspectionGroup)).SingleOrDefault(i => i.TireNumber == tyre), "the scrapped inspection in SQLite");
+            Assert.Equal(3, stored.DamageId);
+            Assert.Equal(1, stored.FleetNewTireId);
+            Assert.True(stored.Id < 0);
+            Assert.Contains(await scrapped.GetScrappedInspectionGroupsAsync(depot.Id), g => g.Id == group.ScrappedInspectionGroup.Id);
+        }
+
+        static async Task<T> Eventually<T>(Func<Task<T>> read, string what, int seconds = 30) where T : class
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (true)
+            {
+                var value = await read();
+                if (value != null) return value;
+                if (DateTime.UtcNow > until) throw new TimeoutException(what);
+                await Task.Delay(100);
+            }
+        }
+    }
+}
