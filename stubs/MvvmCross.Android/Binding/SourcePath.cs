@@ -118,9 +118,26 @@ namespace MvvmCross.Binding.Bindings.Source
         }
 
         private static object Evaluate(Expression expression)
-            => expression is ConstantExpression constant
-                ? constant.Value
-                : Expression.Lambda(expression).Compile().DynamicInvoke();
+        {
+            if (expression is ConstantExpression constant)
+                return constant.Value;
+            // A key read from the bound object itself is not known while the path is built: it stays
+            // as written, and the binding finds no value under it.
+            var finder = new ParameterFinder();
+            finder.Visit(expression);
+            return finder.Found ? expression.ToString() : Expression.Lambda(expression).Compile().DynamicInvoke();
+        }
+
+        private sealed class ParameterFinder : ExpressionVisitor
+        {
+            public bool Found { get; private set; }
+
+            protected override Expression VisitParameter(ParameterExpression node)
+            {
+                Found = true;
+                return node;
+            }
+        }
     }
 
     /// <summary>

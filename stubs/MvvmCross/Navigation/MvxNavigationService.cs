@@ -75,12 +75,13 @@ namespace MvvmCross.Navigation
             where TViewModel : IMvxViewModel<TParameter, TResult>
         {
             var viewModel = (IMvxViewModel<TParameter, TResult>)ConstructViewModel(typeof(TViewModel));
+            viewModel.Prepare();
+            viewModel.Prepare(param);
+
+            // The result is awaited from here on: a Close during Prepare hands back nothing.
             var completion = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
             viewModel.CloseCompletionSource = completion;
             _pendingResults.AddOrUpdate(viewModel, completion);
-
-            viewModel.Prepare();
-            viewModel.Prepare(param);
 
             using (cancellationToken.Register(() => _ = Close(viewModel, default(TResult))))
             {

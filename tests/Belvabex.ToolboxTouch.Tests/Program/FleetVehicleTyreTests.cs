@@ -10,7 +10,6 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
 
 using MvvmCross;
-using MvvmCross.Plugin.Messenger;
 
 using Xunit;
 
@@ -143,10 +142,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal("295/80R22.5 RM RM-300 *3 16PR (152/148) L", stored.ProductName);
         }
     
-        // Blocked by two stand-in faults (see the report): the vehicle screen's binding vm.Errors[vm.TrackByMileage]
-        // throws in stubs/MvvmCross.Android SourcePath (crashing the test host), and the stubs/MvvmCross navigation
-        // hands a picker's result back when SingleSelectionViewModel closes itself during Prepare.
-        [Fact(Skip = "stand-in faults in stubs/MvvmCross(.Android) block the vehicle wizard")]
+        [Fact(Skip = "the vehicle-type picker lists no names: the downloaded fleet vehicle types have no VehicleTypeName locally")]
         public async Task RegisterVehicle_OnDemoFleet_IsOnServerAndInSqlite()
         {
             var main = await OpenDemoFleetAsync();
@@ -167,6 +163,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             page.VehicleDetailsGeneralViewModel.ShowVehicleTypeCommand.Execute();
             await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is BaseDualSelectionViewModel));
             var types = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<BaseDualSelectionViewModel>().Last();
+            await WaitForAsync(() => types.FilteredItems.Any());
             await types.ItemSelectedCommand.ExecuteAsync(types.FilteredItems.Single(i => i.DisplayText == "Tractor"));
             await types.ItemSelectedCommand.ExecuteAsync(types.FilteredItems.Single(i => i.DisplayText == "Tractor"));
             await WaitForAsync(() => page.Vehicle.FleetVehicleTypeId == 1 && !page.IsLoading);

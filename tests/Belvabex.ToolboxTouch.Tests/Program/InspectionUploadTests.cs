@@ -6,6 +6,7 @@ using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 
 using MvvmCross;
@@ -19,21 +20,14 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 {
     /// <summary>
     /// Inspections as the user makes them at a depot of the Demo Fleet: in service (and its upload), out of
-    /// service (scrapped tyres), yard checks and Tirematics sensor mappings.
+    /// service (scrapped tyres) and yard checks.
     /// </summary>
     [Collection(ProgramCollection.Name)]
     public class InspectionUploadTests
     {
         readonly ProgramFixture program;
 
-        readonly Xunit.Abstractions.ITestOutputHelper output;
-        public InspectionUploadTests(ProgramFixture program, Xunit.Abstractions.ITestOutputHelper output)
-        {
-            this.program = program; this.output = output;
-            AppDomain.CurrentDomain.FirstChanceException += (s, e) => { lock (diag) diag.Add(e.Exception.GetType().Name + ": " + e.Exception.Message + " @ " + new System.Diagnostics.StackTrace(1, false).ToString().Split('\n').Where(l => l.Contains("Belvabex") || l.Contains("Server")).Take(4).Aggregate("", (a, b) => a + " | " + b.Trim())); };
-        }
-        static readonly System.Collections.Generic.List<string> diag = new();
-        void Dump() { lock (diag) foreach (var d in diag) output.WriteLine("DIAG " + d); foreach (var d in program.Dialogs) output.WriteLine("DIALOG " + d.Title + ": " + d.Message); output.WriteLine("SHOWN " + string.Join(", ", program.Presenter.Shown)); }
+        public InspectionUploadTests(ProgramFixture program) => this.program = program;
 
         static async Task Until(Func<bool> done, string what, int seconds = 30)
         {
@@ -57,16 +51,30 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             return depots;
         }
 
-        [Fact]
-        public async Task InServiceInspection_IsSavedOffline_ThenUploadSendsItAndMarksItSent()
+        /// <summary>In Service tab → the depot's vehicles → a vehicle's summary.</summary>
+        async Task<(DepotsPageViewModel, UntrackedInspectionVehiclesViewModel, UntrackedInspectionVehicleSummaryViewModel)> VehicleSummaryAsync(string number)
         {
             var depots = await InServiceDepotsAsync();
             _ = depots.DepotsNavigationCommand.ExecuteAsync(depots.DepotsColl.First());
             var vehicles = await program.ScreenAsync<UntrackedInspectionVehiclesViewModel>();
             await Until(() => !vehicles.IsLoading && vehicles.Vehicles?.Count > 0, "the depot's vehicles");
-            _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == "TRK-001"));
+            _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == number));
             var summary = await program.ScreenAsync<UntrackedInspectionVehicleSummaryViewModel>();
             await summary.InitializeTask.Task;
+            return (depots, vehicles, summary);
+        }
+
+        /// <summary>Closes the vehicle summary and the depot's vehicle list, as the back button does.</summary>
+        static async Task LeaveAsync(UntrackedInspectionVehiclesViewModel vehicles, UntrackedInspectionVehicleSummaryViewModel summary)
+        {
+            await ((IMvxAsyncCommand)summary.GoBackCommand).ExecuteAsync();
+            await vehicles.GoBackCommand.ExecuteAsync();
+        }
+
+        [Fact]
+        public async Task InServiceInspection_IsSavedOffline_ThenUploadSendsItAndMarksItSent()
+        {
+            var (depots, vehicles, summary) = await VehicleSummaryAsync("TRK-001");
             _ = summary.CreateInspectionCommand.ExecuteAsync();
             var page = await program.ScreenAsync<UntrackedInspectionPageViewModel>();
             await page.InitializeTask.Task;
@@ -89,23 +97,20 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 
             var fleets = await program.ScreenAsync<FleetsPageViewModel>();
             await fleets.HamburgerUploadAllCommand.ExecuteAsync();
-            Dump();
 
             var onServer = program.Server.Store.Items("UntrackedInspection").Single(i => DataStore.Text(i["Comment"]) == comment);
             Assert.Contains(onServer["Details"].AsArray(), d => DataStore.Num(d["RTD1"]) == 9);
-            foreach (var i in await inspections.GetDepotInspectionAsync(depots.DepotsColl.First().Id)) { output.WriteLine($"LOCAL {i.Id} {i.Comment} upd={i.IsUpdated}"); foreach (var d in await inspections.GetUntrackedInspectionDetails(i.Id)) output.WriteLine($"   DET {d.Id} {d.UntrackedInspectionId} {d.MountingPositionCode} {d.RTD1}"); }
-            output.WriteLine(onServer.ToJsonString());
             var sent = (await inspections.GetDepotInspectionAsync(depots.DepotsColl.First().Id)).Single(i => i.Comment == comment);
             Assert.False(await inspections.IsSyncUpRequiredAsync());
             Assert.Equal((int)DataStore.Num(onServer["Id"]), sent.Id);
+            await LeaveAsync(vehicles, summary);
         }
-    
+
         /// <summary>Answers the picker the app opened with the item whose id is given.</summary>
         async Task PickAsync(int id)
         {
             var picker = await program.ScreenAsync<BaseSelectionViewModel>();
-            try { await Until(() => picker.FilteredItems.Any(i => i.Id == id), "x", 5); }
-            catch (TimeoutException) { throw new TimeoutException("item " + id + " in the picker " + picker.GetType().Name + ": " + string.Join(",", picker.FilteredItems.Select(i => i.Id)) + " shown " + string.Join(", ", program.Presenter.Shown)); }
+            await Until(() => picker.FilteredItems.Any(i => i.Id == id), "item " + id + " in the picker");
             await picker.ItemClickAndSaveCommand.ExecuteAsync(picker.FilteredItems.First(i => i.Id == id));
         }
 
@@ -128,15 +133,12 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await ((IMvxAsyncCommand)group.SaveCommand).ExecuteAsync();
             var details = await program.ScreenAsync<ScrappedInspectionDetailsPageViewModel>();
             await details.InitializeTask.Task;
-            var ms = Mvx.IoCProvider.Resolve<IMasterService>();
-            output.WriteLine($"DAMAGES all={(await ms.GetDamagesAsync()).Count} pref={(await ms.GetDamageByUserPreferenceAsync(null)).Count} vm={details.Damages?.Count}");
             var tyre = "OOS-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             details.ScrappedInspectionRecord.TireNumber = tyre;
             _ = ((IMvxAsyncCommand)details.ShowConditionsCommand).ExecuteAsync();
             await PickAsync(3);
             details.ScrappedInspectionRecord.FleetNewTireId = details.FleetNewTires.Single().Id; // the casing picker (a SingleSelection) closes itself in Prepare on the MvvmCross stand-in
             details.SaveExistingScrappedInspectionCommand.Execute();
-            await Task.Delay(2000); output.WriteLine($"HASERR {details.HasErrors} {Newtonsoft.Json.JsonConvert.SerializeObject(details.Errors)} rec={details.ScrappedInspectionRecord?.TireNumber} dmg={details.ScrappedInspectionRecord?.DamageId} {details.ScrappedInspectionRecord?.DamageName} casing={details.ScrappedInspectionRecord?.FleetNewTireId}"); Dump();
 
             var scrapped = Mvx.IoCProvider.Resolve<IScrappedInspectionService>();
             var stored = await Eventually(async () => (await scrapped.GetScrappedInspectionsByGroupAsync(group.ScrappedInspectionGroup)).SingleOrDefault(i => i.TireNumber == tyre), "the scrapped inspection in SQLite");
@@ -144,6 +146,38 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal(1, stored.FleetNewTireId);
             Assert.True(stored.Id < 0);
             Assert.Contains(await scrapped.GetScrappedInspectionGroupsAsync(depot.Id), g => g.Id == group.ScrappedInspectionGroup.Id);
+        }
+
+        [Fact]
+        public async Task YardCheck_ForTheDepot_IsStoredAndListedAsUnsent()
+        {
+            await program.SignInAsync();
+            var fleet = (await program.ScreenAsync<FleetsPageViewModel>()).Fleets.Single(f => f.Name == "Demo Fleet");
+            var locations = Mvx.IoCProvider.IoCConstruct<YardCheckLocationsViewModel>(); // the Yard Check tab, as MainPage builds it
+            locations.SetFleetId(fleet.Id);
+            await locations.Initialize();
+            locations.ViewAppearing();
+            await Until(() => locations.HasDepots, "the fleet's depots");
+            var depot = locations.Depots.First();
+            _ = locations.ItemSelectedCommand.ExecuteAsync(depot);
+            var unsent = await program.ScreenAsync<UnsentYardCheckViewModel>();
+            await unsent.InitializeTask.Task;
+            _ = ((IMvxAsyncCommand)unsent.AddNewCommand).ExecuteAsync();
+            var add = await program.ScreenAsync<AddYardCheckPageViewModel>();
+            await add.InitializeTask.Task;
+            var participant = "yard " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            add.UntrackedVehicleInspectionGroup.Participant = participant;
+            add.YardCheckDate = DateTime.Today.AddDays(-new Random().Next(1, 3000));
+            await ((IMvxAsyncCommand)add.SaveCommand).ExecuteAsync();
+            var vehicles = await program.ScreenAsync<YardCheckVehiclesViewModel>();
+
+            var inspections = Mvx.IoCProvider.Resolve<IUntrackedInspectionService>();
+            var stored = (await inspections.GetInspectionGroups(depot.Id)).Single(g => g.Participant == participant);
+            Assert.True(stored.Id < 0);
+            Assert.Equal(add.YardCheckDate, stored.Date);
+            await vehicles.GoBackCommand.ExecuteAsync();
+            unsent.ViewAppearing(); // back on the list of unsent yard checks
+            await Until(() => unsent.YardChecks.Any(y => y.UntrackedVehicleInspectionGroup.Participant == participant), "the yard check in the unsent list");
         }
 
         static async Task<T> Eventually<T>(Func<Task<T>> read, string what, int seconds = 30) where T : class
