@@ -137,7 +137,8 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             details.ScrappedInspectionRecord.TireNumber = tyre;
             _ = ((IMvxAsyncCommand)details.ShowConditionsCommand).ExecuteAsync();
             await PickAsync(3);
-            details.ScrappedInspectionRecord.FleetNewTireId = details.FleetNewTires.Single().Id; // the casing picker (a SingleSelection) closes itself in Prepare on the MvvmCross stand-in
+            _ = ((IMvxAsyncCommand)details.SelectCasingCommand).ExecuteAsync();
+            await PickAsync(details.FleetNewTires.Single().Id);
             details.SaveExistingScrappedInspectionCommand.Execute();
 
             var scrapped = Mvx.IoCProvider.Resolve<IScrappedInspectionService>();
