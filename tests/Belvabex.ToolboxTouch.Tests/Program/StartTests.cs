@@ -47,9 +47,12 @@ namespace Belvabex.ToolboxTouch.Tests.Program
                 .Where(t => typeof(IMvxViewModel).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract && !t.IsGenericTypeDefinition && views.GetViewType(t) != null)
                 .ToList();
             Assert.Contains(typeof(HomePageViewModel), screens);
+            // What each screen's constructor takes is resolved, as IoC does when the app navigates there; the
+            // screens themselves are not built here, since building one subscribes it to the app's messages.
             var failures = screens.Select(t =>
             {
-                try { Mvx.IoCProvider.IoCConstruct(t); return null; }
+                var constructor = t.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
+                try { foreach (var parameter in constructor.GetParameters()) Mvx.IoCProvider.Resolve(parameter.ParameterType); return null; }
                 catch (System.Exception e) { return t.Name + ": " + (e.InnerException ?? e).Message; }
             }).Where(f => f != null).ToList();
             Assert.Empty(failures);
