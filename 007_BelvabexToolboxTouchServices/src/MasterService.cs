@@ -135,14 +135,15 @@ namespace Belvabex.ToolboxTouch.Services
 
             // Select is lazy. Each enumeration of tasksWrapped, including each WhenAll below,
             // calls AnalyticDownloader again for every entry.
-            var tasksWrapped = tasks.Select(async task =>
+            // It enumerates a copy of tasks: the callbacks below remove finished entries from tasks
+            // on other threads while WhenAll is still enumerating.
+            var tasksWrapped = tasks.ToList().Select(async task =>
             {
                 await AnalyticDownloader(task, throttler,
                                          () =>
                                          {
                                              // Runs when AnalyticDownloader invokes the callback.
-                                             // It removes the finished delegate from tasks, the
-                                             // same list this Select is enumerating.
+                                             // It removes the finished delegate from tasks.
                                              tasks.Remove(task);
                                          });
             });
