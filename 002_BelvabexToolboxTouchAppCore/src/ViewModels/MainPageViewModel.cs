@@ -86,13 +86,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 // Fills ModuleInfo from the module manager before any navigation.
                 // NavigateOnStartup reloads it if it is still null.
                 LoadModuleInformation();
-                SubscribeToMessages();
                 GeneralViewModel = Mvx.IoCConstruct<FleetViewPageViewModel>();
                 InserviceViewModel = Mvx.IoCConstruct<DepotsPageViewModel>();
                 VehiclesPageViewModel = Mvx.IoCConstruct<VehiclesPageViewModel>();
                 TrackerHomeViewModel = Mvx.IoCConstruct<TrackerHomeViewModel>();
                 YardCheckLocationsViewModel = Mvx.IoCConstruct<YardCheckLocationsViewModel>();
                 ScrappedInspectionLocationsViewModel = Mvx.IoCConstruct<ScrappedInspectionLocationsViewModel>();
+                // Subscribed once the tab view models exist: the header messages act on them.
+                SubscribeToMessages();
             }
             catch (Exception ex)
             {
