@@ -34,6 +34,14 @@ namespace Android.Host
             MvxIoCProvider.ClearAllSingletons();
             await DataBaseHelperClass.ResetLocalDatabaseConnection();
 
+            // The layouts of the app are not in its first commit; these views are the list classes its
+            // activities read without binding them in code.
+            var layoutViewTypes = Android.Views.LayoutInflater.LayoutViewTypes;
+            layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.lst_editFleetVehicle_fittingTires] = typeof(MvvmCross.Platforms.Android.Binding.Views.MvxListView);
+            layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.searchResults] = typeof(Android.Widget.ListView);
+            layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.tabhost] = typeof(Android.Widget.TabHost);
+            layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.tabsText] = typeof(Android.Widget.TextView);
+
             var application = new MainApplication();
             Application.Context = application;
             application.OnCreate();

@@ -338,6 +338,10 @@ namespace Android.Views
                 return same;
             if (this is ViewGroup group)
             {
+                // The class the app's layouts give this id, when it is a kind of the asked type
+                // (e.g. an MvxListView asked for as a ListView).
+                if (found == null && LayoutInflater.LayoutViewTypes.TryGetValue(id, out var known) && known != typeof(T) && typeof(T).IsAssignableFrom(known))
+                    return (T)FindViewById(id);
                 var created = ViewFactory.Create<T>(Context);
                 if (created == null)
                     return null;

@@ -55,6 +55,7 @@ namespace Server
             ("UntrackedVehicleInspectionGroupId", "UntrackedVehicleInspectionGroup"), ("TrackedTireId", "TrackedTire"),
             ("FleetVehicleTypeId", "FleetVehicleType"), ("ScrappedInspectionGroupId", "ScrappedInspectionGroup"),
             ("ScrappedInspectionId", "ScrappedInspection"), ("TrackedTireInspectionId", "TrackedTireInspection"),
+            ("TirematicsSensorId", "TirematicsSensor"),
         };
 
         public static JsonObject Process(DataStore store, JsonObject model)
@@ -97,7 +98,7 @@ namespace Server
                     if (replies == null) continue;
                     if (p[3] == "-") { replies.Add(saved.DeepClone()); continue; }
                     reply["LocalRecordId"] = local;
-                    reply[p[3]] = p[3] == "TrackerInspectionResultModel" ? TrackerResult(saved) : saved.DeepClone();
+                    reply[p[3]] = p[3] == "TrackerInspectionResultModel" ? TrackerResult(saved, local) : saved.DeepClone();
                     replies.Add(reply);
                 }
             }
@@ -116,11 +117,15 @@ namespace Server
                 foreach (var item in a) Settle(item);
         }
 
-        private static JsonObject TrackerResult(JsonNode saved)
+        /// <summary>
+        /// An inspection's reply is keyed by its tyre (Id and OriginalId: the tyre's server id, which the
+        /// device holds once the tyre replies are in) and lists the inspection's own result (server and local id).
+        /// </summary>
+        private static JsonObject TrackerResult(JsonNode saved, int local)
         {
-            var result = Api.Result(saved["Id"]);
+            var result = Api.Result(saved["TrackedTireId"], (int)DataStore.Num(saved["TrackedTireId"]));
             result["IsRollback"] = false;
-            result["TrackedTireInspectionResult"] = new JsonArray();
+            result["TrackedTireInspectionResult"] = new JsonArray(Api.Result(saved["Id"], local));
             result["TrackedTireFitmentHistoryResult"] = new JsonArray();
             return result;
         }

@@ -2,6 +2,7 @@
 // MvvmCross's Android platform brings: counting, indexing and finding the items of a non-generic
 // IEnumerable, as the list and recycler adapters do.
 using System.Collections;
+using System.Collections.Specialized;
 
 namespace MvvmCross.Binding.Extensions
 {
@@ -38,6 +39,22 @@ namespace MvvmCross.Binding.Extensions
                 index++;
             }
             return -1;
+        }
+
+        /// <summary>
+        /// An adapter's new ItemsSource: the collection-changed handler moves from the old source to
+        /// the new one. False when the source is the same, so nothing needs refreshing.
+        /// </summary>
+        internal static bool ReplaceItemsSource(ref IEnumerable itemsSource, IEnumerable value, NotifyCollectionChangedEventHandler onCollectionChanged)
+        {
+            if (ReferenceEquals(itemsSource, value))
+                return false;
+            if (itemsSource is INotifyCollectionChanged oldObservable)
+                oldObservable.CollectionChanged -= onCollectionChanged;
+            itemsSource = value;
+            if (itemsSource is INotifyCollectionChanged newObservable)
+                newObservable.CollectionChanged += onCollectionChanged;
+            return true;
         }
     }
 }

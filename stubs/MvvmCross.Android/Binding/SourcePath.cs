@@ -278,7 +278,15 @@ namespace MvvmCross.Binding.Bindings.Source
             var property = FindProperty(source.GetType(), step.PropertyName);
             if (property != null)
             {
-                value = property.GetValue(source);
+                // As MvvmCross does, a getter that throws (a view model not yet loaded) reads as unset.
+                try
+                {
+                    value = property.GetValue(source);
+                }
+                catch (TargetInvocationException)
+                {
+                    return false;
+                }
                 return true;
             }
             var field = source.GetType().GetField(step.PropertyName, BindingFlags.Public | BindingFlags.Instance);

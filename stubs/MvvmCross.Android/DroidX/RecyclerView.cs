@@ -155,14 +155,8 @@ namespace MvvmCross.DroidX.RecyclerView
             get => _itemsSource;
             set
             {
-                if (ReferenceEquals(_itemsSource, value))
-                    return;
-                if (_itemsSource is INotifyCollectionChanged oldObservable)
-                    oldObservable.CollectionChanged -= OnItemsSourceCollectionChanged;
-                _itemsSource = value;
-                if (_itemsSource is INotifyCollectionChanged newObservable)
-                    newObservable.CollectionChanged += OnItemsSourceCollectionChanged;
-                NotifyDataSetChanged();
+                if (MvxEnumerableExtensions.ReplaceItemsSource(ref _itemsSource, value, OnItemsSourceCollectionChanged))
+                    NotifyDataSetChanged();
             }
         }
 

@@ -88,14 +88,8 @@ namespace MvvmCross.Platforms.Android.Binding.Views
             get => _itemsSource;
             set
             {
-                if (ReferenceEquals(_itemsSource, value))
-                    return;
-                if (_itemsSource is INotifyCollectionChanged oldObservable)
-                    oldObservable.CollectionChanged -= OnItemsSourceCollectionChanged;
-                _itemsSource = value;
-                if (_itemsSource is INotifyCollectionChanged newObservable)
-                    newObservable.CollectionChanged += OnItemsSourceCollectionChanged;
-                NotifyDataSetChanged();
+                if (MvxEnumerableExtensions.ReplaceItemsSource(ref _itemsSource, value, OnItemsSourceCollectionChanged))
+                    NotifyDataSetChanged();
             }
         }
 
