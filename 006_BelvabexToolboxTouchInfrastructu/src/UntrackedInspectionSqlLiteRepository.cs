@@ -206,7 +206,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                                             Id = GenerateNewGuid,
                                             FileName = detail.ImagePath,
                                             Module = Module.UntrackedInspections.ToString(),
-                                            Status = PhotoUplodStatus.New.ToString(),
+                                            Status = PhotoUplodStatus.Initialize.ToString(),
                                             TransactionSurrogateId = detail.SurrogateId
                                         };
                                         await photoSyncSqlLiteRepository.SaveUnSyncPhoto(photoLogEntryForUpdate);
@@ -273,7 +273,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                                         Id = GenerateNewGuid,
                                         FileName = detail.ImagePath,
                                         Module = Module.UntrackedInspections.ToString(),
-                                        Status = PhotoUplodStatus.New.ToString(),
+                                        Status = PhotoUplodStatus.Initialize.ToString(),
                                         TransactionSurrogateId = detail.SurrogateId
                                     };
                                     await photoSyncSqlLiteRepository.SaveUnSyncPhoto(photoLogEntryForUpdate);
@@ -370,7 +370,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                                     Id = GenerateNewGuid,
                                     FileName = detail.ImagePath,
                                     Module = Module.UntrackedInspections.ToString(),
-                                    Status = PhotoUplodStatus.New.ToString(),
+                                    Status = PhotoUplodStatus.Initialize.ToString(),
                                     TransactionSurrogateId = detail.SurrogateId
                                 };
                                 await photoSyncSqlLiteRepository.SaveUnSyncPhoto(photoLogEntryForUpdate);

@@ -55,7 +55,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         /// Tells "no match for the search" apart from "fleet has no depots", so it reads allDepots
         /// rather than Depots.
         /// </summary>
-        public string EmptyDepotsText => allDepots.Any() ? resourceLoader.GetString("NoLocationsSearchMatch")
+        public string EmptyDepotsText => allDepots != null && allDepots.Any() ? resourceLoader.GetString("NoLocationsSearchMatch")
                                                          : resourceLoader.GetString("NoLocations");
 
         public IMvxCommand<ModelDepot> ItemSelectedCommand { get; private set; }

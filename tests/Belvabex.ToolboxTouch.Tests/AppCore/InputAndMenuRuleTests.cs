@@ -163,6 +163,18 @@ namespace Belvabex.ToolboxTouch.Tests.AppCore
                 Assert.Equal(expected?.Split(", ").Contains(entry.Key) == true ? entry.Value : null, menu.GetModuleStartupType(entry.Key));
         }
 
+        /// <summary>
+        /// The Out Service tab's location list binds its empty-list text as soon as it is shown,
+        /// before the fleet's depots have loaded: it then says there are no locations.
+        /// </summary>
+        [Fact]
+        public void OutServiceLocations_SayNoLocationsUntilTheDepotsHaveLoaded()
+        {
+            var locations = new ScrappedInspectionLocationsViewModel(Fake.Of<IFleetService>(), Resources, Fake.Of<IMvxNavigationService>());
+
+            Assert.Equal("NoLocations", locations.EmptyDepotsText);
+        }
+
         private static InspectionDetailCellViewModel Cell(UntrackedVehicleInspectionGroup group, bool outer, bool inaccessibleValve, bool autoInflate)
         {
             return new InspectionDetailCellViewModel(Resources, Fake.Of<IMvxNavigationService>(), Fake.Of<IAccountService>(), Fake.Of<IMasterService>(),

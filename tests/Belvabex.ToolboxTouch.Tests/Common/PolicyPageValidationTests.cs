@@ -138,14 +138,16 @@ namespace Belvabex.ToolboxTouch.Tests.Common
         }
 
         /// <summary>
-        /// The pull point must lie within the fleet country's tread depth range: 0-200 mm or
-        /// 0-256 thirty-seconds.
+        /// The pull point must lie within the fleet country's tread depth range: 0-200 mm,
+        /// 0-256 thirty-seconds or 0-8 inches.
         /// </summary>
         [Theory]
         [InlineData(TreadDepthUnit.Millimeters, 200, "")]
         [InlineData(TreadDepthUnit.Millimeters, 200.1, "MustBeBetween 0 - 200")]
         [InlineData(TreadDepthUnit.ThirtySeconds, 256, "")]
         [InlineData(TreadDepthUnit.ThirtySeconds, 257, "MustBeBetween 0 - 256")]
+        [InlineData(TreadDepthUnit.Inches, 8, "")]
+        [InlineData(TreadDepthUnit.Inches, 8.1, "MustBeBetween 0 - 8")]
         public async Task AxlePage_PullPointRange_FollowsTheFleetTreadDepthUnit(TreadDepthUnit fleetUnit, double pullPoint, string expectedError)
         {
             var vm = await AxlePage(PressureUnit.Psi, fleetUnit);

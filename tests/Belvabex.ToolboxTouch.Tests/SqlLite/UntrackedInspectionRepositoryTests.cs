@@ -146,5 +146,40 @@ namespace Belvabex.ToolboxTouch.Tests.SqlLite
                 await repository.DeleteUntrackedInspectionInfo(vehicleId);
             }
         }
+
+        /// <summary>
+        /// A tyre photo taken in an inspection is queued once for the photo upload, however often
+        /// the inspection is saved again, and the queued entry follows a changed photo.
+        /// </summary>
+        [Fact]
+        public async Task SaveInspection_QueuesEachTyrePhotoOnceForTheUpload()
+        {
+            const int vehicleId = 770300;
+            var repository = NewRepository();
+            var photos = new PhotoSyncSqlLiteRepository();
+            var detail = new UntrackedInspectionDetail { MountingPositionCode = "1L", ImagePath = "tyre-1.jpg" };
+            var inspection = new UntrackedInspection
+            {
+                Id = await repository.GetNextNewInspectionIdAsync(), IndividualVehicleId = vehicleId, InspectionDateTime = DateTime.UtcNow,
+                Details = new List<UntrackedInspectionDetail> { detail },
+            };
+            try
+            {
+                Assert.True(await repository.SaveInspectionAsync(inspection));
+                detail.ImagePath = "tyre-2.jpg";
+                Assert.True(await repository.SaveInspectionAsync(inspection));
+                Assert.True(await repository.SaveInspectionAsync(inspection));
+
+                var queued = (await photos.GetAllUnSyncPhotosAsync()).Where(p => p.TransactionSurrogateId == detail.SurrogateId);
+                Assert.Equal("tyre-2.jpg", Assert.Single(queued).FileName);
+            }
+            finally
+            {
+                await photos.DeleteUnSyncPhotoByTransactionSurrogateIdAsync(detail.SurrogateId);
+                await repository.DeleteUntrackedInspectionDetails(inspection.Id);
+                await repository.DeleteUntrackedInspection(inspection);
+                await repository.DeleteUntrackedInspectionInfo(vehicleId);
+            }
+        }
     }
 }

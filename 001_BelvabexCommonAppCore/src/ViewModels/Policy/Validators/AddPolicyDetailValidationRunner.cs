@@ -86,6 +86,8 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy.Validators
                     return new MMValidator(resourceLoader);
                 case TreadDepthUnit.ThirtySeconds:
                     return new ThirtySecondsValidator(resourceLoader);
+                case TreadDepthUnit.Inches:
+                    return new InchesValidator(resourceLoader);
                 default:
                     throw new NotSupportedException("Validator does not exist");
             }
