@@ -220,14 +220,16 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             var connection = await VerifyTableAndGetConnection<FleetVehicleType>();
             // Soft-deleted types are left out, and the list is ordered with the largest NoOfUnit
             // first.
-            return await connection.Table<FleetVehicleType>().Where(x => x.FleetId == fleetId && x.IsDeleted==false).OrderByDescending(x => x.NoOfUnit).ToListAsync();
+            var fleetVehicleTypes = await connection.Table<FleetVehicleType>().Where(x => x.FleetId == fleetId && x.IsDeleted==false).OrderByDescending(x => x.NoOfUnit).ToListAsync();
+            return await new FleetVehicleTypeNamePopulator(connection).Populate(fleetVehicleTypes);
         }
 
         public async Task<List<FleetVehicleType>> GetAllFleetVehicleTypesAsync(int fleetId)
         {
             var connection = await VerifyTableAndGetConnection<FleetVehicleType>();
             // Unlike GetFleetVehicleTypesAsync, this also returns soft-deleted types.
-            return await connection.Table<FleetVehicleType>().Where(x => x.FleetId == fleetId).OrderByDescending(x => x.NoOfUnit).ToListAsync();
+            var fleetVehicleTypes = await connection.Table<FleetVehicleType>().Where(x => x.FleetId == fleetId).OrderByDescending(x => x.NoOfUnit).ToListAsync();
+            return await new FleetVehicleTypeNamePopulator(connection).Populate(fleetVehicleTypes);
         }
 
         public async Task<List<FleetVehicleLayout>> GetFleetVehicleLayoutsAsync(int fleetId)

@@ -1408,8 +1408,8 @@ namespace Belvabex.ToolboxTouch.Services
         }
 
         /// <summary>
-        /// Uploads every locally changed fleet record one by one, through the same saves the
-        /// screens use, and returns the results of the uploads that failed. A record that fails
+        /// Uploads every locally changed fleet record one by one (a visit through the save the
+        /// screens use) and returns the results of the uploads that failed. A record that fails
         /// keeps its IsUpdated flag and is sent again next time.
         /// </summary>
         public async Task<List<Result>> DoSyncUpAsync()
@@ -1508,27 +1508,12 @@ namespace Belvabex.ToolboxTouch.Services
 
             foreach (var fleetVisit in await fleetSqlLiteRepository.GetUpdatedFleetVisitRecords() ?? new List<FleetVisit>())
             {
-                fleetVisit.LastUpdateString = UtcDateForIncrementalSync.ToDateString(fleetVisit.LastUpdateDateTime);
-                fleetVisit.VisitDateTimeString = UtcDateForIncrementalSync.ToDateString(fleetVisit.VisitDateTime);
-                if (fleetVisit.Deadline != null)
+                // The visit goes through the screen's save, which hands back only whether it
+                // worked, so a failed visit is reported by its id.
+                if (!await SaveFleetVisitAsync(fleetVisit))
                 {
-                    fleetVisit.DeadlineDateTimeString = UtcDateForIncrementalSync.ToDateString((DateTime)fleetVisit.Deadline);
+                    unsuccessfulResults.Add(new Result { HasError = true, Id = fleetVisit.Id });
                 }
-                await CollectFailure(unsuccessfulResults, () => fleetHttpRepository.UploadFleetVisitAsync(fleetVisit), async result =>
-                {
-                    if (fleetVisit.Id < 0)
-                    {
-                        await DeleteFleetVisitAsync(fleetVisit.Id);
-                        fleetVisit.Id = result.Id;
-                    }
-                    fleetVisit.LastUpdateBy = result.LastUpdatedBy;
-                    fleetVisit.LastUpdateDateTime = result.LastUpdatedDateTime;
-                    fleetVisit.CreatedBy = result.CreatedBy;
-                    fleetVisit.CreatedDateTime = result.CreatedDateTime;
-                    fleetVisit.LastUpdateString = UtcDateForIncrementalSync.ToDateString(result.LastUpdatedDateTime);
-                    fleetVisit.IsUpdated = false;
-                    await fleetSqlLiteRepository.SaveFleetVisitLocallyAsync(fleetVisit);
-                });
             }
 
             foreach (var newTireProductPending in await fleetSqlLiteRepository.GetUpdatedNewTireProductpendingRecords() ?? new List<NewTireProductpending>())

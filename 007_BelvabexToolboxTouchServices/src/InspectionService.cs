@@ -17,11 +17,13 @@ namespace Belvabex.ToolboxTouch.Services
     {
         private readonly IInspectionSqlLiteRepository inspectionSqlLiteRepository;
         private readonly IAccountService accountService;
+        private readonly ITrackedTireSqlLiteRepository trackedTireSqlLiteRepository;
 
-        public InspectionService(IInspectionSqlLiteRepository inspectionSqlLiteRepository, IAccountService accountService)
+        public InspectionService(IInspectionSqlLiteRepository inspectionSqlLiteRepository, IAccountService accountService, ITrackedTireSqlLiteRepository trackedTireSqlLiteRepository)
         {
             this.inspectionSqlLiteRepository = inspectionSqlLiteRepository;
             this.accountService = accountService;
+            this.trackedTireSqlLiteRepository = trackedTireSqlLiteRepository;
         }
 
         private string CurrentUserName => accountService.CurrentUser?.UserName;
@@ -75,9 +77,15 @@ namespace Belvabex.ToolboxTouch.Services
             return await inspectionSqlLiteRepository.GetTrackedTireInspectionsByIdAsync(trackedTireInspectionId);
         }
 
+        /// <summary>
+        /// The active inspection at the position, with the tyre mounted there (the inspection
+        /// screen shows and updates it).
+        /// </summary>
         public async Task<TrackedTireInspection> GetTrackedTireInspectionByMountingPositionAsync(int vehicleId, string mountingPositionCode)
         {
-            return await inspectionSqlLiteRepository.GetTrackedTireInspectionByMountingPositionAsync(vehicleId, mountingPositionCode);
+            var inspection = await inspectionSqlLiteRepository.GetTrackedTireInspectionByMountingPositionAsync(vehicleId, mountingPositionCode);
+            inspection.TrackedTire = await trackedTireSqlLiteRepository.GetTrackedTireByIdAsync(inspection.TrackedTireId);
+            return inspection;
         }
 
         public async Task<Result> UpdateInspectionAsync(TrackedTireInspection inspection)

@@ -99,6 +99,8 @@ namespace Belvabex.ToolboxTouch.Services
                 DownloadTransportTypesAsync,
                 DownloadPurchasingRoutesAsync,
                 DownloadInfluenceLevelsAsync,
+                tirematicsService.DownloadTirematicsSolutionsAsync,
+                tirematicsService.DownloadTirematicsSolutionDevicesAsync,
                 DownloadSizesAsync,
                 DownloadSizeCategoryAsync,
                 DownloadTRACodeAsync,

@@ -230,11 +230,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             set
             {
                 SetProperty(ref dotAge, value);
-
-                var parsed = dotHelper.ParseDotStringAsDateParts(DotAge, IsCasingDotRequired);
-                dotWeek = parsed.WeekPart;
-                dotYear = parsed.YearPart;
-                DotAgeError = parsed.ErrorMessage;
+                DotAgeError = ParseDot(DotAge, IsCasingDotRequired, out dotWeek, out dotYear);
 
                 // The retread DOT is compared with the casing DOT.
                 RevalidateRetreadDot();
@@ -307,11 +303,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             set
             {
                 SetProperty(ref retreadDotAge, value);
-
-                var parsed = dotHelper.ParseDotStringAsDateParts(RetreadDotAge, IsRetreadDotRequired);
-                retreadDotWeek = parsed.WeekPart;
-                retreadDotYear = parsed.YearPart;
-                RetreadDotAgeError = parsed.ErrorMessage;
+                RetreadDotAgeError = ParseDot(RetreadDotAge, IsRetreadDotRequired, out retreadDotWeek, out retreadDotYear);
 
                 RevalidateRetreadDot();
             }
@@ -647,7 +639,6 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 Id = id,
                 TireNumber = item.TireNumber,
-                DisplayTireNumber = item.TireNumber,
                 FleetNewTireId = item.Casing.Id,
                 FleetNewTire = item.Casing,
                 FleetDepotId = item.FleetDepotId,
@@ -745,49 +736,57 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         private async Task DoSelectDepot()
         {
-            var items = depots.Select(depot => (ISelectable)new Selectable { Id = depot.Id, DisplayText = depot.DisplayName }).ToList();
-            var args = BaseSelectionArgs.Create(
-                items,
-                items.FirstOrDefault(item => item.Id == SelectedDepot?.Id),
-                title: ResourceLoader.GetString("Depots"));
-
-            var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
-            if (selection?.SelectedItem != null)
+            var id = await PickIdAsync(depots.Select(depot => (depot.Id, depot.DisplayName)), SelectedDepot?.Id, ResourceLoader.GetString("Depots"));
+            if (id != null)
             {
-                SelectedDepot = depots.FirstOrDefault(depot => depot.Id == selection.SelectedItem.Id);
+                SelectedDepot = depots.FirstOrDefault(depot => depot.Id == id);
             }
         }
 
         private async Task DoSelectCasing()
         {
-            var items = fleetNewTires.Select(casing => (ISelectable)new Selectable { Id = casing.Id, DisplayText = casing.ProductName }).ToList();
-            var args = BaseSelectionArgs.Create(
-                availableItems: items,
-                currentSelection: items.FirstOrDefault(item => item.Id == SelectedFleetNewTire?.Id),
-                title: ResourceLoader.GetString("Casing"),
-                searchPlaceholder: ResourceLoader.GetString("SearchForACasing"));
-
-            var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
-            if (selection?.SelectedItem != null)
+            var id = await PickIdAsync(fleetNewTires.Select(casing => (casing.Id, casing.ProductName)), SelectedFleetNewTire?.Id, ResourceLoader.GetString("Casing"), ResourceLoader.GetString("SearchForACasing"));
+            if (id != null)
             {
-                SelectedFleetNewTire = fleetNewTires.FirstOrDefault(casing => casing.Id == selection.SelectedItem.Id);
+                SelectedFleetNewTire = fleetNewTires.FirstOrDefault(casing => casing.Id == id);
             }
         }
 
         private async Task DoSelectRetreadProduct()
         {
-            var items = fleetRetreads.Select(product => (ISelectable)new Selectable { Id = product.Id, DisplayText = product.ProductName }).ToList();
+            var id = await PickIdAsync(fleetRetreads.Select(product => (product.Id, product.ProductName)), SelectedFleetRetreadProduct?.Id, ResourceLoader.GetString("RetreadProduct"), ResourceLoader.GetString("SearchForARetread"));
+            if (id != null)
+            {
+                SelectedFleetRetreadProduct = fleetRetreads.FirstOrDefault(product => product.Id == id);
+            }
+        }
+
+        /// <summary>
+        /// Opens the single-selection list on the given entries; returns the id picked, or null
+        /// when the list is closed without a pick.
+        /// </summary>
+        private async Task<int?> PickIdAsync(IEnumerable<(int Id, string DisplayText)> entries, int? currentId, string title, string searchPlaceholder = null)
+        {
+            var items = entries.Select(entry => (ISelectable)new Selectable { Id = entry.Id, DisplayText = entry.DisplayText }).ToList();
             var args = BaseSelectionArgs.Create(
                 availableItems: items,
-                currentSelection: items.FirstOrDefault(item => item.Id == SelectedFleetRetreadProduct?.Id),
-                title: ResourceLoader.GetString("RetreadProduct"),
-                searchPlaceholder: ResourceLoader.GetString("SearchForARetread"));
+                currentSelection: items.FirstOrDefault(item => item.Id == currentId),
+                title: title,
+                searchPlaceholder: searchPlaceholder);
 
             var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
-            if (selection?.SelectedItem != null)
-            {
-                SelectedFleetRetreadProduct = fleetRetreads.FirstOrDefault(product => product.Id == selection.SelectedItem.Id);
-            }
+            return selection?.SelectedItem?.Id;
+        }
+
+        /// <summary>
+        /// Splits a typed DOT (WWYY) into its week and year parts; returns the parse error, if any.
+        /// </summary>
+        private string ParseDot(string text, bool isRequired, out int? week, out int? year)
+        {
+            var parsed = dotHelper.ParseDotStringAsDateParts(text, isRequired);
+            week = parsed.WeekPart;
+            year = parsed.YearPart;
+            return parsed.ErrorMessage;
         }
 
         private void RevalidateRetreadDot()

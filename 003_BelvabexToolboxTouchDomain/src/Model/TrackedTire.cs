@@ -50,8 +50,9 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         [MaxLength(50)]
         public string LastUpdateBy { get; set; }
         public DateTime LastUpdateDateTime { get; set; }
+        /// <summary>The number the screens show for the tyre.</summary>
         [Ignore]
-        public string DisplayTireNumber { get; set; }
+        public string DisplayTireNumber => TireNumber;
         [Ignore]
         public FleetNewTire FleetNewTire { get; set; }
         [Ignore]

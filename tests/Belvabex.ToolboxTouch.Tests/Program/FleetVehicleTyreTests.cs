@@ -142,7 +142,32 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal("295/80R22.5 RM RM-300 *3 16PR (152/148) L", stored.ProductName);
         }
     
-        [Fact(Skip = "the vehicle-type picker lists no names: the downloaded fleet vehicle types have no VehicleTypeName locally")]
+        [Fact]
+        public async Task EditVehicleType_NumberOfUnitsIsOnServerAndInSqlite()
+        {
+            var main = await OpenDemoFleetAsync();
+            var profile = main.GeneralViewModel;
+            await WaitForAsync(() => profile.Fleet != null && !profile.IsLoading);
+            profile.SelectedTab = "LAYOUTS";
+            await WaitForAsync(() => profile.FleetVehicleTypes.Any(t => t.Id == 1) && !profile.IsLoading);
+            // Tapping the type in the list opens its details page, which closes itself once saved.
+            var before = program.Presenter.Shown.Count;
+            var closed = profile.FleetVehicleTypeNavigationCommand.ExecuteAsync(profile.FleetVehicleTypes.Single(t => t.Id == 1));
+            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is FleetVehicleDetailsPageViewModel));
+            var details = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<FleetVehicleDetailsPageViewModel>().Last();
+            await WaitForAsync(() => details.FleetVehicleType?.Id == 1 && !details.IsLoading);
+            var units = 3 + new Random().Next(1000);
+
+            details.NoOfUnits = units;
+            details.SaveFleetVehicleCommand.Execute();
+            await WaitForAsync(() => closed.IsCompleted);
+
+            Assert.Equal(units, (int)global::Server.DataStore.Num(program.Server.Store.Find("FleetVehicleType", "Id", "1")["NoOfUnit"]));
+            var stored = await Mvx.IoCProvider.Resolve<IFleetSqlLiteRepository>().GetVehicleTypeByFleetVehicleIdAsync(1);
+            Assert.Equal(units, stored.NoOfUnit);
+        }
+
+        [Fact]
         public async Task RegisterVehicle_OnDemoFleet_IsOnServerAndInSqlite()
         {
             var main = await OpenDemoFleetAsync();

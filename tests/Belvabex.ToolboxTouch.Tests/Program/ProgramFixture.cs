@@ -59,6 +59,11 @@ namespace Belvabex.ToolboxTouch.Tests.Program
                 var which = Answer(alert);
                 if (which != null) Task.Run(() => alert.Click(which.Value));
             };
+            // A new install: what the rule tests left in the app's folder (the database among it) goes first.
+            await Belvabex.ToolboxTouch.Infrastructure.SqlLite.DataBaseHelperClass.ResetLocalDatabaseConnection();
+            var personal = Path.Combine(TestEnvironment.Home, "Documents");
+            Directory.Delete(personal, true);
+            Directory.CreateDirectory(personal);
             FirstScreenOnNewInstall = await OpenAppAsync();
         }
 

@@ -10,6 +10,8 @@ using MvvmCross.Views;
 
 using Xunit;
 
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
+
 namespace Belvabex.ToolboxTouch.Tests.Program
 {
     /// <summary>
@@ -31,9 +33,20 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Same(program.FirstScreenOnNewInstall.ViewModel, ((LoginPageActivity)program.FirstScreenOnNewInstall.View).ViewModel);
 
             await program.SignInAsync();
-            var reopened = await program.OpenAppAsync();
+            // Data another job left unsent is kept for later (Cancel on the upload prompt), so home goes on to
+            // the fleet list, where the other jobs start.
+            program.Answer = dialog => dialog.Message == "&-UpSyncRequired" ? AlertDialog.ButtonNegative : ProgramFixture.DefaultAnswer(dialog);
+            try
+            {
+                var reopened = await program.OpenAppAsync();
 
-            Assert.IsType<HomePageViewModel>(reopened.ViewModel);
+                Assert.IsType<HomePageViewModel>(reopened.ViewModel);
+                await program.ScreenAsync<FleetsPageViewModel>();
+            }
+            finally
+            {
+                program.Answer = ProgramFixture.DefaultAnswer;
+            }
         }
 
         /// <summary>Every screen (a view model with a view) can be built from what Setup and the App register.</summary>

@@ -50,6 +50,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Fleets.Locations
 
         public bool ShouldShowOpenInMapsOption => LocationItemViewModel?.HasCoordinates == true;
 
+        /// <summary>
+        /// An account manager's fleets are among the favourites without a favourite row, their
+        /// depots are not, so every user can favourite a depot.
+        /// </summary>
+        public override bool CanFavouriteItem => true;
+
         public void Prepare(ManageLocationArgs parameter)
         {
             Prepare((ManageFleetArgs)parameter);

@@ -1,0 +1,107 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+
+using Belvabex.ToolboxTouch.App.Core.ViewModels;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.Report;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
+
+using MvvmCross;
+using MvvmCross.Commands;
+
+using Server;
+
+using Xunit;
+
+namespace Belvabex.ToolboxTouch.Tests.Program
+{
+    /// <summary>
+    /// Reports as the user sends them: the in-service tyre maintenance e-mail of a depot of the Demo Fleet.
+    /// </summary>
+    [Collection(ProgramCollection.Name)]
+    public class ReportTests
+    {
+        readonly ProgramFixture program;
+
+        public ReportTests(ProgramFixture program) => this.program = program;
+
+        static async Task Until(Func<bool> done, string what, int seconds = 30)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done())
+            {
+                if (DateTime.UtcNow > until) throw new TimeoutException(what);
+                await Task.Delay(50);
+            }
+        }
+
+        /// <summary>
+        /// The Demo Fleet's first depot on the In Service tab, and its vehicle list once the vehicle summary of
+        /// TRK-001 has saved a new inspection there (so the report has an inspection date and data to upload).
+        /// </summary>
+        async Task<(DepotsPageViewModel, UntrackedInspectionVehiclesViewModel)> DepotWithNewInspectionAsync(string comment)
+        {
+            await program.SignInAsync();
+            var fleet = (await program.ScreenAsync<FleetsPageViewModel>()).Fleets.Single(f => f.Name == "Demo Fleet");
+            var depots = Mvx.IoCProvider.IoCConstruct<DepotsPageViewModel>();
+            depots.Prepare(DepotNavigationArgs.ForUntrachedInspection(fleet.Id));
+            await depots.Initialize();
+            _ = depots.DepotsNavigationCommand.ExecuteAsync(depots.DepotsColl.First());
+            var vehicles = await program.ScreenAsync<UntrackedInspectionVehiclesViewModel>();
+            await Until(() => !vehicles.IsLoading && vehicles.Vehicles?.Count > 0, "the depot's vehicles");
+            _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == "TRK-001"));
+            var summary = await program.ScreenAsync<UntrackedInspectionVehicleSummaryViewModel>();
+            await summary.InitializeTask.Task;
+            _ = summary.CreateInspectionCommand.ExecuteAsync();
+            var page = await program.ScreenAsync<UntrackedInspectionPageViewModel>();
+            await page.InitializeTask.Task;
+            page.Comment = comment;
+            page.InspectionDateTime ??= DateTime.Today.AddDays(-new Random().Next(30, 3000));
+            await page.MoveNextCommand.ExecuteAsync();
+            var details = await program.ScreenAsync<UntrackedInspectionDetailsViewModel>();
+            await Until(() => !details.IsLoading && details.UntrackedInspectionDetail != null && details.CurrentPositionCode != null, "the inspection details");
+            details.StrRTD1 = "3";
+            details.SaveInspectionCommand.Execute();
+            await Until(() => !program.Presenter.Shown.Any(s => s.ViewModel == details), "the details screen closing after the save");
+            await ((IMvxAsyncCommand)summary.GoBackCommand).ExecuteAsync();
+            return (depots, vehicles);
+        }
+
+        /// <summary>
+        /// On the depot's vehicle list, "Upload and send immediate actions" opens the report; the user picks a
+        /// contact as recipient and sends it. The unsent inspection goes up first, then the e-mail request.
+        /// </summary>
+        [Fact]
+        public async Task TyreMaintenanceReport_IsUploadedAndSentToTheChosenContact()
+        {
+            var comment = "report " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var (depots, vehicles) = await DepotWithNewInspectionAsync(comment);
+            program.Answer = dialog => dialog.Items?.Count == 4 ? 2 : ProgramFixture.DefaultAnswer(dialog);
+            try
+            {
+                _ = vehicles.MoreOptionsCommand.ExecuteAsync();
+                var report = await program.ScreenAsync<UntrackedInspectionVehiclesReportViewModel>();
+                await Until(() => report.SelectedDate != null && report.FleetContactWithEmails?.Count > 0, "the report's date and contacts");
+                _ = report.SearchCommand.ExecuteAsync("TO");
+                var search = await program.ScreenAsync<SearchWithAddViewModel>();
+                var contact = search.CollectionList.Single(c => c.AdditionalKey == "sam.carter@example.com");
+                contact.IsSelected = true;
+                await search.DoSelectValue(search.CollectionList);
+                report.UpdateSelectedEmails(search.CollectionList); // the choice, handed back as the view must (the report subscribes only on tablets)
+                await report.SendEmailCommand.ExecuteAsync();
+            }
+            finally
+            {
+                program.Answer = ProgramFixture.DefaultAnswer;
+            }
+
+            var sent = program.Server.Store.Items("TireMaintenanceEmail_Param").Last();
+            Assert.Equal("sam.carter@example.com", DataStore.Text(sent["To"]));
+            Assert.Equal(depots.DepotsColl.First().Id.ToString(), DataStore.Text(sent["SelectedDepotListId"]));
+            Assert.Equal("Sam Carter", DataStore.Text(sent["FullName"]));
+            Assert.Contains(program.Server.Store.Items("UntrackedInspection"), i => DataStore.Text(i["Comment"]) == comment);
+            await vehicles.GoBackCommand.ExecuteAsync();
+        }
+    }
+}
