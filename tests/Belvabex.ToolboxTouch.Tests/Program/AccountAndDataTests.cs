@@ -15,6 +15,8 @@ using Server;
 
 using Xunit;
 
+using static Belvabex.ToolboxTouch.Tests.Program.ProgramFixture;
+
 namespace Belvabex.ToolboxTouch.Tests.Program
 {
     /// <summary>
@@ -45,13 +47,6 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         }
 
         IReadOnlyList<IMvxViewModel> Snapshot() => program.Presenter.Shown.Select(s => s.ViewModel).ToList();
-
-        static async Task UntilAsync(Func<bool> done, int seconds = 30)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!done() && DateTime.UtcNow < until) await Task.Delay(50);
-            Assert.True(done(), "timed out");
-        }
 
         /// <summary>J1: a wrong password is refused by the server; the login screen says so and stays.</summary>
         [Fact]
@@ -105,12 +100,12 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var before = Snapshot();
             fleets.HamburgerSettingNavigation.Execute();
             var settings = await NewScreenAsync<SettingsPageViewModel>(before);
-            await UntilAsync(() => settings.InitializeTask?.IsCompleted == true && settings.SelectedThemeString != null);
+            await WaitForAsync(() => settings.InitializeTask?.IsCompleted == true && settings.SelectedThemeString != null);
             var original = settings.UseQRCode;
             try
             {
                 settings.UseQRCode = !original;
-                await UntilAsync(() => !settings.SaveCommand.IsRunning);
+                await WaitForAsync(() => !settings.SaveCommand.IsRunning);
 
                 Assert.Equal(!original, (await Resolve<IAccountService>().GetLocalDBUserAsync()).UseQRCode);
                 Assert.Equal(!original, (bool)program.Server.Store.Find("User", "UserName", ProgramFixture.UserName)["UseQRCode"]);
@@ -118,7 +113,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             finally
             {
                 settings.UseQRCode = original;
-                await UntilAsync(() => !settings.SaveCommand.IsRunning);
+                await WaitForAsync(() => !settings.SaveCommand.IsRunning);
                 settings.GoBackCommand.Execute();
             }
             Assert.Equal(original, (await Resolve<IAccountService>().GetLocalDBUserAsync()).UseQRCode);
@@ -140,7 +135,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.False(session.ContainsKey<User>("ToolboxTouch"));
             // Logout puts a fresh copy of the bundled database in place: no user is stored any more.
             Assert.Null(await Resolve<IAccountService>().GetLocalDBUserAsync());
-            await UntilAsync(() => login.InitializeTask?.IsCompleted == true);
+            await WaitForAsync(() => login.InitializeTask?.IsCompleted == true);
             Assert.False(login.IsReturningUser);
 
             before = Snapshot();

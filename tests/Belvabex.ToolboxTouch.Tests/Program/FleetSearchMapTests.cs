@@ -12,6 +12,8 @@ using MvvmCross;
 
 using Xunit;
 
+using static Belvabex.ToolboxTouch.Tests.Program.ProgramFixture;
+
 namespace Belvabex.ToolboxTouch.Tests.Program
 {
     /// <summary>
@@ -26,16 +28,6 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         readonly ProgramFixture program;
 
         public FleetSearchMapTests(ProgramFixture program) => this.program = program;
-
-        static async Task WaitForAsync(Func<bool> condition, int seconds = 20)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > until) throw new TimeoutException("condition not met");
-                await Task.Delay(50);
-            }
-        }
 
         async Task<TViewModel> ShownAfterAsync<TViewModel>(int before) where TViewModel : class
         {

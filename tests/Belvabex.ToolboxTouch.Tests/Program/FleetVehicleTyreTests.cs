@@ -13,6 +13,8 @@ using MvvmCross;
 
 using Xunit;
 
+using static Belvabex.ToolboxTouch.Tests.Program.ProgramFixture;
+
 namespace Belvabex.ToolboxTouch.Tests.Program
 {
     /// <summary>
@@ -29,24 +31,6 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         public FleetVehicleTyreTests(ProgramFixture program) => this.program = program;
 
         /// <summary>
-        /// On the fleet list, shows all fleets and taps the Demo Fleet (the list's navigation command, as the
-        /// screen does); returns the fleet's main screen once it has come up.
-        /// </summary>
-        async Task<MainPageViewModel> OpenDemoFleetAsync()
-        {
-            await program.SignInAsync();
-            var fleets = await program.ScreenAsync<FleetsPageViewModel>();
-            var before = program.Presenter.Shown.Count;
-            await fleets.AllFleetButtonCommand.ExecuteAsync();
-            var item = fleets.FleetItems.FirstOrDefault(i => i.FleetModel.Name == DemoFleet);
-            Assert.NotNull(item);
-            await fleets.FleetNavigationCommand.ExecuteAsync(item);
-            var main = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<MainPageViewModel>().LastOrDefault();
-            Assert.NotNull(main);
-            return main;
-        }
-
-        /// <summary>
         /// On the fleet's Profile tab, selects the sub-tab (as its tab strip does) and presses the toolbar's
         /// add/edit button (MainPage.AddCommand, as MainPageActivity does); returns the screen that opens.
         /// </summary>
@@ -61,20 +45,10 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             return program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<TViewModel>().Last();
         }
 
-        static async Task WaitForAsync(Func<bool> condition, int seconds = 20)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > until) throw new TimeoutException("condition not met");
-                await Task.Delay(50);
-            }
-        }
-
         [Fact]
         public async Task PickFleet_OpensItsMainScreenWithTheRolesTabs()
         {
-            var main = await OpenDemoFleetAsync();
+            var main = await program.OpenDemoFleetAsync();
 
             // The seeded role allows every module; Profile opens first, on the fleet chosen.
             await WaitForAsync(() => main.ModuleInfo != null && main.GeneralViewModel.Fleet != null);
@@ -87,7 +61,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         [Fact]
         public async Task FleetProfile_EditedFleetDataIsOnServerAndInSqlite()
         {
-            var main = await OpenDemoFleetAsync();
+            var main = await program.OpenDemoFleetAsync();
             var details = await PressAddOnProfileTabAsync<FleetDetailsPageViewModel>(main, "GENERAL");
             await WaitForAsync(() => details.Fleet?.Id == 1 && !details.IsLoading);
             var demand = 1000 + new Random().Next(100000);
@@ -121,7 +95,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         [Fact]
         public async Task RegisterNewTire_FromSeededSizeBrandPattern_IsOnServerAndInSqlite()
         {
-            var main = await OpenDemoFleetAsync();
+            var main = await program.OpenDemoFleetAsync();
             var page = await PressAddOnProfileTabAsync<RegisterNewTirePageViewModel>(main, "NEWTYRES");
             await WaitForAsync(() => page.Size != null && !page.IsLoading);
 
@@ -145,7 +119,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         [Fact]
         public async Task EditVehicleType_NumberOfUnitsIsOnServerAndInSqlite()
         {
-            var main = await OpenDemoFleetAsync();
+            var main = await program.OpenDemoFleetAsync();
             var profile = main.GeneralViewModel;
             await WaitForAsync(() => profile.Fleet != null && !profile.IsLoading);
             profile.SelectedTab = "LAYOUTS";
@@ -170,7 +144,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         [Fact]
         public async Task RegisterVehicle_OnDemoFleet_IsOnServerAndInSqlite()
         {
-            var main = await OpenDemoFleetAsync();
+            var main = await program.OpenDemoFleetAsync();
             var page = await PressAddOnProfileTabAsync<AddVehicleRegistrationPageViewModel>(main, "VEHICLES");
             await WaitForAsync(() => page.Vehicle != null && page.InitializeTask.Task.IsCompleted);
             var number = "TRK-" + Guid.NewGuid().ToString("N").Substring(0, 8);

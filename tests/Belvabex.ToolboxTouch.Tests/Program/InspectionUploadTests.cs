@@ -16,6 +16,8 @@ using Server;
 
 using Xunit;
 
+using static Belvabex.ToolboxTouch.Tests.Program.ProgramFixture;
+
 namespace Belvabex.ToolboxTouch.Tests.Program
 {
     /// <summary>
@@ -28,16 +30,6 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         readonly ProgramFixture program;
 
         public InspectionUploadTests(ProgramFixture program) => this.program = program;
-
-        static async Task Until(Func<bool> done, string what, int seconds = 30)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!done())
-            {
-                if (DateTime.UtcNow > until) throw new TimeoutException(what);
-                await Task.Delay(50);
-            }
-        }
 
         /// <summary>The Demo Fleet's depot list, as the In Service tab of the fleet's main page builds it.</summary>
         async Task<DepotsPageViewModel> InServiceDepotsAsync()
@@ -57,7 +49,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var depots = await InServiceDepotsAsync();
             _ = depots.DepotsNavigationCommand.ExecuteAsync(depots.DepotsColl.First());
             var vehicles = await program.ScreenAsync<UntrackedInspectionVehiclesViewModel>();
-            await Until(() => !vehicles.IsLoading && vehicles.Vehicles?.Count > 0, "the depot's vehicles");
+            await WaitForAsync(() => !vehicles.IsLoading && vehicles.Vehicles?.Count > 0, "the depot's vehicles");
             _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == number));
             var summary = await program.ScreenAsync<UntrackedInspectionVehicleSummaryViewModel>();
             await summary.InitializeTask.Task;
@@ -83,10 +75,10 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             page.InspectionDateTime ??= DateTime.Today.AddDays(-new Random().Next(30, 3000));
             await page.MoveNextCommand.ExecuteAsync();
             var details = await program.ScreenAsync<UntrackedInspectionDetailsViewModel>();
-            await Until(() => !details.IsLoading && details.UntrackedInspectionDetail != null && details.CurrentPositionCode != null, "the inspection details");
+            await WaitForAsync(() => !details.IsLoading && details.UntrackedInspectionDetail != null && details.CurrentPositionCode != null, "the inspection details");
             details.StrRTD1 = "9";
             details.SaveInspectionCommand.Execute();
-            await Until(() => !program.Presenter.Shown.Any(s => s.ViewModel == details), "the details screen closing after the save");
+            await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == details), "the details screen closing after the save");
 
             var inspections = Mvx.IoCProvider.Resolve<IUntrackedInspectionService>();
             var saved = (await inspections.GetDepotInspectionAsync(depots.DepotsColl.First().Id)).Single(i => i.Comment == comment);
@@ -110,7 +102,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         async Task PickAsync(int id)
         {
             var picker = await program.ScreenAsync<BaseSelectionViewModel>();
-            await Until(() => picker.FilteredItems.Any(i => i.Id == id), "item " + id + " in the picker");
+            await WaitForAsync(() => picker.FilteredItems.Any(i => i.Id == id), "item " + id + " in the picker");
             await picker.ItemClickAndSaveCommand.ExecuteAsync(picker.FilteredItems.First(i => i.Id == id));
         }
 
@@ -122,7 +114,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var locations = Mvx.IoCProvider.IoCConstruct<ScrappedInspectionLocationsViewModel>();
             locations.SetFleetId(fleet.Id);
             locations.ViewAppearing(); // as the Out Service tab's fragment does when it comes up
-            await Until(() => locations.HasDepots, "the fleet's depots");
+            await WaitForAsync(() => locations.HasDepots, "the fleet's depots");
             var depot = locations.Depots.First();
             locations.ItemSelectedCommand.Execute(depot);
             var unsent = await program.ScreenAsync<UnsentScrappedInspectionViewModel>();
@@ -158,7 +150,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             locations.SetFleetId(fleet.Id);
             await locations.Initialize();
             locations.ViewAppearing();
-            await Until(() => locations.HasDepots, "the fleet's depots");
+            await WaitForAsync(() => locations.HasDepots, "the fleet's depots");
             var depot = locations.Depots.First();
             _ = locations.ItemSelectedCommand.ExecuteAsync(depot);
             var unsent = await program.ScreenAsync<UnsentYardCheckViewModel>();
@@ -178,7 +170,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal(add.YardCheckDate, stored.Date);
             await vehicles.GoBackCommand.ExecuteAsync();
             unsent.ViewAppearing(); // back on the list of unsent yard checks
-            await Until(() => unsent.YardChecks.Any(y => y.UntrackedVehicleInspectionGroup.Participant == participant), "the yard check in the unsent list");
+            await WaitForAsync(() => unsent.YardChecks.Any(y => y.UntrackedVehicleInspectionGroup.Participant == participant), "the yard check in the unsent list");
         }
 
         static async Task<T> Eventually<T>(Func<Task<T>> read, string what, int seconds = 30) where T : class

@@ -91,6 +91,35 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         /// <summary>Opens the app as the device does (a new process each time) and returns its first screen.</summary>
         public Task<MvxShownView> OpenAppAsync() => DeviceStart.OpenAppAsync(TimeSpan.FromSeconds(60));
 
+        /// <summary>Waits until the condition holds; what names it in the timeout's message.</summary>
+        public static async Task WaitForAsync(Func<bool> condition, string what = "the awaited state", int seconds = 30)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > until) throw new TimeoutException(what);
+                await Task.Delay(50);
+            }
+        }
+
+        /// <summary>
+        /// On the fleet list, shows all fleets and taps the Demo Fleet (the list's navigation command, as the
+        /// screen does); returns the fleet's main screen once it has come up.
+        /// </summary>
+        public async Task<Belvabex.ToolboxTouch.App.Core.ViewModels.MainPageViewModel> OpenDemoFleetAsync()
+        {
+            await SignInAsync();
+            var fleets = await ScreenAsync<Belvabex.ToolboxTouch.App.Core.ViewModels.FleetsPageViewModel>();
+            var before = Presenter.Shown.Count;
+            await fleets.AllFleetButtonCommand.ExecuteAsync();
+            var item = fleets.FleetItems.FirstOrDefault(i => i.FleetModel.Name == "Demo Fleet");
+            Assert.NotNull(item);
+            await fleets.FleetNavigationCommand.ExecuteAsync(item);
+            var main = Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<Belvabex.ToolboxTouch.App.Core.ViewModels.MainPageViewModel>().LastOrDefault();
+            Assert.NotNull(main);
+            return main;
+        }
+
         /// <summary>Waits until a screen of view model TViewModel is shown and returns its view model.</summary>
         public async Task<TViewModel> ScreenAsync<TViewModel>(int seconds = 60) where TViewModel : class, IMvxViewModel
         {

@@ -14,6 +14,8 @@ using Server;
 
 using Xunit;
 
+using static Belvabex.ToolboxTouch.Tests.Program.ProgramFixture;
+
 namespace Belvabex.ToolboxTouch.Tests.Program
 {
     /// <summary>
@@ -25,16 +27,6 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         readonly ProgramFixture program;
 
         public ReportTests(ProgramFixture program) => this.program = program;
-
-        static async Task Until(Func<bool> done, string what, int seconds = 30)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!done())
-            {
-                if (DateTime.UtcNow > until) throw new TimeoutException(what);
-                await Task.Delay(50);
-            }
-        }
 
         /// <summary>
         /// The Demo Fleet's first depot on the In Service tab, and its vehicle list once the vehicle summary of
@@ -49,7 +41,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await depots.Initialize();
             _ = depots.DepotsNavigationCommand.ExecuteAsync(depots.DepotsColl.First());
             var vehicles = await program.ScreenAsync<UntrackedInspectionVehiclesViewModel>();
-            await Until(() => !vehicles.IsLoading && vehicles.Vehicles?.Count > 0, "the depot's vehicles");
+            await WaitForAsync(() => !vehicles.IsLoading && vehicles.Vehicles?.Count > 0, "the depot's vehicles");
             _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == "TRK-001"));
             var summary = await program.ScreenAsync<UntrackedInspectionVehicleSummaryViewModel>();
             await summary.InitializeTask.Task;
@@ -60,10 +52,10 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             page.InspectionDateTime ??= DateTime.Today.AddDays(-new Random().Next(30, 3000));
             await page.MoveNextCommand.ExecuteAsync();
             var details = await program.ScreenAsync<UntrackedInspectionDetailsViewModel>();
-            await Until(() => !details.IsLoading && details.UntrackedInspectionDetail != null && details.CurrentPositionCode != null, "the inspection details");
+            await WaitForAsync(() => !details.IsLoading && details.UntrackedInspectionDetail != null && details.CurrentPositionCode != null, "the inspection details");
             details.StrRTD1 = "3";
             details.SaveInspectionCommand.Execute();
-            await Until(() => !program.Presenter.Shown.Any(s => s.ViewModel == details), "the details screen closing after the save");
+            await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == details), "the details screen closing after the save");
             await ((IMvxAsyncCommand)summary.GoBackCommand).ExecuteAsync();
             return (depots, vehicles);
         }
@@ -82,7 +74,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             {
                 _ = vehicles.MoreOptionsCommand.ExecuteAsync();
                 var report = await program.ScreenAsync<UntrackedInspectionVehiclesReportViewModel>();
-                await Until(() => report.SelectedDate != null && report.FleetContactWithEmails?.Count > 0, "the report's date and contacts");
+                await WaitForAsync(() => report.SelectedDate != null && report.FleetContactWithEmails?.Count > 0, "the report's date and contacts");
                 _ = report.SearchCommand.ExecuteAsync("TO");
                 var search = await program.ScreenAsync<SearchWithAddViewModel>();
                 var contact = search.CollectionList.Single(c => c.AdditionalKey == "sam.carter@example.com");

@@ -14,6 +14,8 @@ using Server;
 
 using Xunit;
 
+using static Belvabex.ToolboxTouch.Tests.Program.ProgramFixture;
+
 namespace Belvabex.ToolboxTouch.Tests.Program
 {
     /// <summary>
@@ -23,44 +25,16 @@ namespace Belvabex.ToolboxTouch.Tests.Program
     [Collection(ProgramCollection.Name)]
     public class SensorTests
     {
-        const string DemoFleet = "Demo Fleet", Vehicle = "TPMS-003";
+        const string Vehicle = "TPMS-003";
 
         readonly ProgramFixture program;
 
         public SensorTests(ProgramFixture program) => this.program = program;
 
-        /// <summary>
-        /// On the fleet list, shows all fleets and taps the Demo Fleet (the list's navigation command, as the
-        /// screen does); returns the fleet's main screen once it has come up.
-        /// </summary>
-        async Task<MainPageViewModel> OpenDemoFleetAsync()
-        {
-            await program.SignInAsync();
-            var fleets = await program.ScreenAsync<FleetsPageViewModel>();
-            var before = program.Presenter.Shown.Count;
-            await fleets.AllFleetButtonCommand.ExecuteAsync();
-            var item = fleets.FleetItems.FirstOrDefault(i => i.FleetModel.Name == DemoFleet);
-            Assert.NotNull(item);
-            await fleets.FleetNavigationCommand.ExecuteAsync(item);
-            var main = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<MainPageViewModel>().LastOrDefault();
-            Assert.NotNull(main);
-            return main;
-        }
-
-        static async Task WaitForAsync(Func<bool> condition, string what, int seconds = 30)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > until) throw new TimeoutException(what);
-                await Task.Delay(50);
-            }
-        }
-
         /// <summary>In Service tab (as its bottom-navigation item does) → the depot → the vehicle → its summary.</summary>
         async Task<(UntrackedInspectionVehiclesViewModel, UntrackedInspectionVehicleSummaryViewModel)> VehicleSummaryAsync()
         {
-            var main = await OpenDemoFleetAsync();
+            var main = await program.OpenDemoFleetAsync();
             await WaitForAsync(() => main.ModuleInfo != null, "the fleet's tabs");
             main.Navigate("In Service");
             var depots = main.InserviceViewModel;

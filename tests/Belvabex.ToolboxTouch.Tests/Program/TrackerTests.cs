@@ -14,6 +14,8 @@ using MvvmCross.Commands;
 
 using Xunit;
 
+using static Belvabex.ToolboxTouch.Tests.Program.ProgramFixture;
+
 namespace Belvabex.ToolboxTouch.Tests.Program
 {
     /// <summary>
@@ -26,16 +28,6 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         readonly ProgramFixture program;
 
         public TrackerTests(ProgramFixture program) => this.program = program;
-
-        static async Task WaitForAsync(Func<bool> condition, string what, int seconds = 30)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > until) throw new TimeoutException(what);
-                await Task.Delay(50);
-            }
-        }
 
         /// <summary>Shows all fleets and taps the Demo Fleet, then its Tracker tab (as MainPageActivity does).</summary>
         async Task<TrackerHomeViewModel> OpenTrackerTabAsync()
