@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using Belvabex.Common.App.Core.Dialogs;
 using Belvabex.Common.App.Core.Utilities;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.Common.App.Core.ViewModels.Selection;
@@ -808,19 +809,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         /// </summary>
         private async Task DoGoBack()
         {
-            if (HasNewTires)
+            if (HasNewTires && (await new ShowDiscardKeepEditingDialog(dialogManager, ResourceLoader).ExecuteAsync()).Response != DialogResponse.Discard)
             {
-                var responses = new Dictionary<DialogResponse, string>
-                {
-                    { DialogResponse.Discard, ResourceLoader.GetString("Discard") },
-                    { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") }
-                };
-
-                var result = await dialogManager.ShowMessageAsync(ResourceLoader.GetString("DiscardChanges"), string.Empty, DialogButton.DiscardCancel, responses);
-                if (result.Response != DialogResponse.Discard)
-                {
-                    return;
-                }
+                return;
             }
 
             await navigationService.Close(this, (TrackedTire)null);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Belvabex.Common.App.Core.Dialogs;
 using Belvabex.Common.App.Core.Utilities;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.Command;
@@ -186,19 +187,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         private async Task DoGoBack()
         {
-            if (HasChanges)
+            if (HasChanges && (await new ShowDiscardKeepEditingDialog(dialogManager, ResourceLoader).ExecuteAsync()).Response != DialogResponse.Discard)
             {
-                var responses = new Dictionary<DialogResponse, string>
-                {
-                    { DialogResponse.Discard, ResourceLoader.GetString("Discard") },
-                    { DialogResponse.Cancel, ResourceLoader.GetString("Cancel") }
-                };
-
-                var result = await dialogManager.ShowMessageAsync(ResourceLoader.GetString("DiscardChanges"), string.Empty, DialogButton.DiscardCancel, responses);
-                if (result.Response != DialogResponse.Discard)
-                {
-                    return;
-                }
+                return;
             }
 
             await navigationService.Close(this);
