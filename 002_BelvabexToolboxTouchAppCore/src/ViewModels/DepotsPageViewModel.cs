@@ -274,14 +274,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
         /// <summary>
         /// Records the depot as the last selection before navigating. On a scrapped inspection
-        /// outside Field_mobile, it records the depot but navigates nowhere.
+        /// outside iOS, it records the depot but navigates nowhere.
         /// </summary>
         private async Task NavigateToItem(Depot depot)
         {
            
             NavigationHelper.LastSelectedDepot = depot;
 
-            if (IsScrappedInspection && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Field_mobile)
+            if (IsScrappedInspection && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
             {
                 await navigationService.Navigate<UnsentScrappedInspectionViewModel, DepotNavigationArgs>(DepotNavigationArgs.ForScrappedInspection(depot.Id));
             }

@@ -655,7 +655,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
 
         /// <summary>
-        /// Every path unsubscribes from search results before leaving. On phone the page closes and
+        /// Every path unsubscribes from search results before leaving. On iOS the page closes and
         /// a ValueAddorUpdatedMessage tells the origin page, either the fleet e-mail page or the
         /// fleet details page, to refresh. On other platforms the page closes and, unless the user
         /// came from the e-mail page, the main page opens on "Contacts".
@@ -677,7 +677,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 {
                     unsubscribeSearchMessage();
 
-                    if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Phone)
+                    if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                     {
                         await navigationService.Close(this);
                         var navigationName = IsFromEmailPage ? NavigationPageName.TireMaintainanceIssueEmail : NavigationPageName.FleetContactDetails;
@@ -696,7 +696,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 {
                     unsubscribeSearchMessage();
 
-                    if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Phone)
+                    if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                     {
                         await navigationService.Close(this);
                         var navigationName = IsFromEmailPage ? NavigationPageName.TireMaintainanceIssueEmail : NavigationPageName.FleetContactDetails;
@@ -717,7 +717,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 unsubscribeSearchMessage();
 
-                if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Phone)
+                if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                 {
                     await navigationService.Close(this);
                     var navigationName = IsFromEmailPage ? NavigationPageName.TireMaintainanceIssueEmail : NavigationPageName.FleetContactDetails;
@@ -818,11 +818,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                             parameters.Parameters.Add("FleetContactId", FleetContact.Id.ToString());
                             parameters.Parameters.Add("FleetId", FleetContact.FleetId.ToString());
 
-                            // On phone, a contact that did not come from the e-mail page goes
+                            // On iOS, a contact that did not come from the e-mail page goes
                             // straight to the "Contacts" tab without closing this page first. A
                             // contact from the e-mail page closes this page and tells the e-mail
                             // page to refresh.
-                            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Phone)
+                            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                             {
                                 if (!IsFromEmailPage)
                                 {

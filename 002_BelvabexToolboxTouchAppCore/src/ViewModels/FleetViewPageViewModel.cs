@@ -81,7 +81,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         private bool isSyncUpRequired;
 
         /// <summary>
-        /// Kept false while the tablet search page is open, so ViewDisappearing does not drop the
+        /// Kept false while the iOS search page is open, so ViewDisappearing does not drop the
         /// search subscription that the search page's result needs.
         /// </summary>
         private bool _isAllowToUnsubscribeSearchOptionMessage = true;
@@ -146,7 +146,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         private int _selectedTabIndex;
         /// <summary>
-        /// On tablets, setting the index also loads the selected tab. On phones only the change is
+        /// On iOS, setting the index also loads the selected tab. Elsewhere only the change is
         /// raised, and loading is driven by SelectedTab.
         /// </summary>
         public int SelectedTabIndex
@@ -156,7 +156,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 _selectedTabIndex = value;
 
-                if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Tablet)
+                if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
                 {
                     LoadTabSelection();
                 }
@@ -534,13 +534,13 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
 
         /// <summary>
-        /// Only tablets unsubscribe here. The phone search flow does not subscribe at all.
+        /// Only iOS unsubscribes here. The other platforms' search flow does not subscribe at all.
         /// </summary>
         public override void ViewDisappearing()
         {
             base.ViewDisappearing();
 
-            if (_isAllowToUnsubscribeSearchOptionMessage && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Tablet)
+            if (_isAllowToUnsubscribeSearchOptionMessage && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
             {
                 UnsubscribeSearchOptionMessage();
             }
@@ -549,9 +549,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         #region Navigate Command
         /// <summary>
-        /// Phones open a plain search page with the list. Tablets store the list and the page type
-        /// in the session under a fixed key, then open the search-with-add page, which reads that
-        /// key. On tablets the subscription is made before navigating, so the selected result is
+        /// Other platforms open a plain search page with the list. iOS stores the list and the page
+        /// type in the session under a fixed key, then opens the search-with-add page, which reads
+        /// that key. On iOS the subscription is made before navigating, so the selected result is
         /// not missed.
         /// </summary>
         public async void GoSearchCommand(string param)
@@ -562,7 +562,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             if (sourceList == null)
                 return;
 
-            if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.Tablet)
+            if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.iOS)
             {
                 await this.navigationService.Navigate<SearchViewModel, List<SearchViewHelper>>(sourceList);
             }
@@ -922,7 +922,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
 
         /// <summary>
-        /// The vehicle list is always reloaded on return. On phones that also clears any search
+        /// The vehicle list is always reloaded on return. On iOS that also clears any search
         /// text.
         /// </summary>
         private async Task NavigateToAddVehicle()
@@ -1320,9 +1320,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             // pair, so the index falls back to 0.
             SelectedTabIndex = tabIndexDict.Where(a => a.Value.ToUpper() == SelectedTab.ToUpper()).FirstOrDefault().Key;
 
-            // On tablets, the loading indicator is cleared before the freshness check, which may
+            // On iOS, the loading indicator is cleared before the freshness check, which may
             // show a dialog.
-            if (!string.IsNullOrEmpty(SelectedTab) && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Tablet)
+            if (!string.IsNullOrEmpty(SelectedTab) && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS)
             {
                 NavigationHelper.IsBackNavigation = false;
 
@@ -1494,9 +1494,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 if (isSyncUpRequired)
                 {
-                    // Phones show the message as content, tablets as the title. The text is the
-                    // same.
-                    if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.Tablet)
+                    // Other platforms show the message as content, iOS as the title. The text is
+                    // the same.
+                    if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.iOS)
                     {
                         await UserDialogs.ShowMessageAsync(string.Empty, ResourceLoader.GetString("UpSyncRequiredBeforeRefresh"));
                     }
@@ -2061,9 +2061,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             VehiclesColl.AddRange(
                 masterVehicles.OrderBy(v => v.Number));
 
-            // On phones a leftover search text is cleared, and that setter refills the list from
+            // On iOS a leftover search text is cleared, and that setter refills the list from
             // masterVehicles in service order, not sorted by number.
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Phone && !string.IsNullOrEmpty(this.VehicleSearchText))
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.iOS && !string.IsNullOrEmpty(this.VehicleSearchText))
             {
                 this.VehicleSearchText = string.Empty;
             }

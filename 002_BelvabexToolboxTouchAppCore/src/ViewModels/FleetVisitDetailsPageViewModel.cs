@@ -263,9 +263,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 return;
             }
 
-            // Non-phone layouts get the plain search view. Phones also get the page type and the
+            // Other than iOS, the plain search view is opened. iOS also gets the page type and the
             // multi-select flag.
-            if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.Phone)
+            if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.iOS)
             {
                 await navigationService.Navigate<SearchViewModel, List<SearchViewHelper>>(searchList);
             }

@@ -40,9 +40,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels{
             MovePreviousCommand = new MvxCommand(DoMovePreviousCommand);
             FleetNewTire = new FleetNewTire();
 
-            // Only UWP delivers search-picker choices through the messenger, so only there is the
-            // subscription made.
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
+            // Windows and Android deliver search-picker choices through the messenger (the shared
+            // SearchViewModel publishes them), so there the subscription is made.
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows || ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
             {
                 SubscribeSearchOptionSelectedMessage();
             }

@@ -86,11 +86,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             this.GoBackCommand = new MvxAsyncCommand(this.DoGoBack);
             this.FleetRetread = new FleetRetread();
 
-            // only on windows
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows)
+            // only on windows and android
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Windows || ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
             {
-                // Only the WinForms build receives search-option selections through the messenger,
-                // so only it subscribes here.
+                // Windows and Android receive search-option selections through the messenger, so
+                // they subscribe here.
                 SubscribeSearchOptionSelectedMessage();
             }
         }

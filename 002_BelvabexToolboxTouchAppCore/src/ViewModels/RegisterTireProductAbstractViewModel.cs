@@ -237,7 +237,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
 
         /// <summary>
-        /// param names the list to search. The tablet search screen also receives it as the page
+        /// param names the list to search. The iOS search screen also receives it as the page
         /// type.
         /// </summary>
         public async Task GoSearchCommand(string param)
@@ -249,7 +249,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             if (searchViewHelper == null)
                 return;
 
-            if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.Tablet)
+            if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.iOS)
                 await navigationService.Navigate<SearchViewModel, List<SearchViewHelper>>(searchViewHelper);
             else
             {

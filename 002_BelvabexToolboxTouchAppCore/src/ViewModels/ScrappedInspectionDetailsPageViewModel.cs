@@ -3073,9 +3073,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         private async Task PopulateTireInfoFromExternalDatabase(string rfidHex)
         {
             bool isError = true;
-            // The external lookup runs only on the Xamarin platform while online. Anywhere else it
+            // The external lookup runs only on Android while online. Anywhere else it
             // is skipped without a message.
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Xamarin)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
             {
                 isError = !await _platformService.IsConnectedToNetwork();
             }

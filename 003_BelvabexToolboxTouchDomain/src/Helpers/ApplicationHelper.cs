@@ -22,19 +22,7 @@ namespace Belvabex.ToolboxTouch.Domain.Helpers
         {
             Windows = 0,
             iOS = 1,
-            Android = 2,
-
-            // Names used by callers elsewhere in the app; they come after the values above and have no
-            // description or sort order of their own.
-            Field_mobile,
-            FsFileReader,
-            LastDriveLastUpdated,
-            Other,
-            Phone,
-            Tab,
-            Tablet,
-            TouchMobile,
-            Xamarin
+            Android = 2
         }
 
         /// <summary>

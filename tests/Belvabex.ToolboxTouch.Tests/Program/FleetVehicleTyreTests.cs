@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 
-using Belvabex.Common.App.Core.Messages;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.Domain.Model;
@@ -76,9 +75,8 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         }
     
         /// <summary>
-        /// Taps a search field of the register-tyre screen (SearchCommand), picks the entry in the search list
-        /// (DoSelectValue, as SearchView does), and hands the choice to the screen the way Android must:
-        /// RegisterNewTirePageViewModel only subscribes to the search message on Windows, so its view delivers it.
+        /// Taps a search field of the register-tyre screen (SearchCommand) and picks the entry in the search list
+        /// it opens (DoSelectValue, as SearchView's row tap does); the screen takes the pick from the search message.
         /// </summary>
         async Task PickAsync(RegisterNewTirePageViewModel page, string field, string value)
         {
@@ -89,7 +87,6 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var item = search.CollectionList?.SingleOrDefault(i => i.Value == value);
             Assert.True(item != null, field + ": " + string.Join("|", search.CollectionList?.Select(i => i.Value) ?? new string[0]));
             await search.DoSelectValue(item);
-            page.OnSelectedMessage(new SearchOptionSelectedMessage(search, item));
         }
 
         [Fact]

@@ -61,11 +61,12 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         }
 
         /// <summary>
-        /// On the depot's vehicle list, "Upload and send immediate actions" opens the report; the user picks a
-        /// contact as recipient and sends it. The unsent inspection goes up first, then the e-mail request.
+        /// On the depot's vehicle list, "Upload and send immediate actions" opens the report; the user picks two
+        /// contacts as recipients in the contact list and sends it. The unsent inspection goes up first, then the
+        /// e-mail request.
         /// </summary>
         [Fact]
-        public async Task TyreMaintenanceReport_IsUploadedAndSentToTheChosenContact()
+        public async Task TyreMaintenanceReport_IsUploadedAndSentToTheChosenContacts()
         {
             var comment = "report " + Guid.NewGuid().ToString("N").Substring(0, 8);
             var (depots, vehicles) = await DepotWithNewInspectionAsync(comment);
@@ -77,10 +78,15 @@ namespace Belvabex.ToolboxTouch.Tests.Program
                 await WaitForAsync(() => report.SelectedDate != null && report.FleetContactWithEmails?.Count > 0, "the report's date and contacts");
                 _ = report.SearchCommand.ExecuteAsync("TO");
                 var search = await program.ScreenAsync<SearchWithAddViewModel>();
-                var contact = search.CollectionList.Single(c => c.AdditionalKey == "sam.carter@example.com");
-                contact.IsSelected = true;
-                await search.DoSelectValue(search.CollectionList);
-                report.UpdateSelectedEmails(search.CollectionList); // the choice, handed back as the view must (the report subscribes only on tablets)
+                // As SearchWithAddView does: each tapped row toggles its IsSelected, and collapsing the search
+                // box hands the whole list back when the list is multi-select.
+                foreach (var email in new[] { "sam.carter@example.com", "jo.lee@example.com" })
+                {
+                    var row = search.CollectionList.Single(c => c.AdditionalKey == email);
+                    row.IsSelected = !row.IsSelected;
+                }
+                if (search.CollectionList.Any() && search.MultiSelect)
+                    await search.DoSelectValue(search.CollectionList);
                 await report.SendEmailCommand.ExecuteAsync();
             }
             finally
@@ -89,9 +95,9 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             }
 
             var sent = program.Server.Store.Items("TireMaintenanceEmail_Param").Last();
-            Assert.Equal("sam.carter@example.com", DataStore.Text(sent["To"]));
+            Assert.Equal("jo.lee@example.com, sam.carter@example.com", DataStore.Text(sent["To"]));
             Assert.Equal(depots.DepotsColl.First().Id.ToString(), DataStore.Text(sent["SelectedDepotListId"]));
-            Assert.Equal("Sam Carter", DataStore.Text(sent["FullName"]));
+            Assert.Equal(DataStore.Text(sent["ResourceString"]), DataStore.Text(sent["FullName"]));
             Assert.Contains(program.Server.Store.Items("UntrackedInspection"), i => DataStore.Text(i["Comment"]) == comment);
             await vehicles.GoBackCommand.ExecuteAsync();
         }

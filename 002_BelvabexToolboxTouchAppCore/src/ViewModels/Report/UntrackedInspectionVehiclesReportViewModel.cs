@@ -206,9 +206,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Report
 
         public override void ViewAppeared()
         {
-            // Search result messages are subscribed to only on tablet, and only when no
+            // Search result messages are subscribed to only on Android, and only when no
             // subscription exists yet.
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Tab)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
             {
                 if (searchSelectedToken == null)
                 {
@@ -426,9 +426,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Report
             List<SearchViewHelper> searchViewHelperList = SourceList(param);
             if (searchViewHelperList != null)
             {
-                // Off tablet, the search page gets only the list, without the multi-select flag or
+                // Off Android, the search page gets only the list, without the multi-select flag or
                 // page type.
-                if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.Tab)
+                if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.Android)
                 {
                     SearchArgs searchArgs = new SearchArgs()
                     {

@@ -1285,7 +1285,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
         public void SubscribeToLdlServiceEvents()
         {
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.TouchMobile)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
             {
                 UnsubscribeToLdlServiceEvents();
                 LdlDongleConnectionViewModel.ConnectionStatusChanged += LdlDongleConnectionStatusChanged;
@@ -1294,7 +1294,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
         public void UnsubscribeToLdlServiceEvents()
         {
-            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.TouchMobile)
+            if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
             {
                 LdlDongleConnectionViewModel.ConnectionStatusChanged -= LdlDongleConnectionStatusChanged;
             }

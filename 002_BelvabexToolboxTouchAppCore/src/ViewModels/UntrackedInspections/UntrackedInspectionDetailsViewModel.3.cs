@@ -376,9 +376,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
 		private void CheckToShowPressureRefreshButton()
 		{
-			// The refresh button state is updated only on the Other platform. Elsewhere
+			// The refresh button state is updated only on Android. Elsewhere
 			// IsShowPressureRefresh keeps its prior value.
-			if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Other)
+			if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
 			{
 				IsShowPressureRefresh = LdlDongleConnectionViewModel.IsConnected && !IsShowPressureProgressRing && string.IsNullOrEmpty(StrPressure) && !string.IsNullOrEmpty(SelectedSensorDataId);
 			}

@@ -140,9 +140,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
                 AddValidationRule(() => StrLife, () => ValidateLife(), fsRequiredMessage);
                 AddValidationRule(() => UntrackedInspectionDetail.FleetRetreadId, () => ValidateFleetRetread(), fsRequiredMessage);
 
-                // Format checks on the entered strings are skipped on the FsFileReader platform,
+                // Format checks on the entered strings are skipped on Windows,
                 // but the numeric range rules below are still registered.
-                if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.FsFileReader)
+                if (ApplicationHelper.SelectedPlatform != ApplicationHelper.ApplicationPlatform.Windows)
                 {
                     AddValidationRule(() => StrRTD1, () => ValidateMinRTD1(), formatInvalidRTD);
                     AddValidationRule(() => StrRTD2, () => ValidateMinRTD2(), formatInvalidRTD);

@@ -727,9 +727,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
             IsDuplicate = false;
 
-            // The damage selection callback is wired only on phone; on other platforms
+            // The damage selection callback is wired only on iOS; on other platforms
             // DamageSelectedAction keeps whatever value it already had.
-            if (ApplicationHelper.SelectedPlatform == ApplicationPlatform.Phone)
+            if (ApplicationHelper.SelectedPlatform == ApplicationPlatform.iOS)
             {
                 DamageSelectedAction = DamageSelectedIndexChange;
             }
