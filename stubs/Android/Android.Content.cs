@@ -250,6 +250,8 @@ namespace Android.Content
 
         public bool GetBooleanExtra(string name, bool defaultValue) => Extras?.GetBoolean(name, defaultValue) ?? defaultValue;
 
+        public Java.Lang.Object GetParcelableExtra(string name) => Extras?.GetParcelable(name) as Java.Lang.Object;
+
         /// <summary>The activity of this app that handles the intent; outside apps are not installed here.</summary>
         public ComponentName ResolveActivity(PackageManager packageManager) =>
             packageManager?.QueryIntentActivities(this, PackageInfoFlags.MatchDefaultOnly).Count > 0 ? Component : null;

@@ -1,24 +1,30 @@
 // Stand-in for the device services of the Android SDK: Android.Hardware.Usb and Android.Bluetooth
-// report no device (no USB device attached, an adapter that is off and finds nothing),
-// Android.Provider gives plain settings and no media, Android.Media reads no EXIF data, and
-// Android.Renderscripts copies a bitmap unchanged instead of blurring it.
+// are a plain device: a USB port where a device can be plugged in (permission asked of the user, who
+// grants it; the connection's transfers go to the device, see Android.Devices.Links.cs), and a Bluetooth
+// adapter that is off until switched on, knows the devices bonded to it and finds the devices in range by
+// discovery (broadcast as ACTION_FOUND). What is plugged in or in range is placed there by a pretend
+// device (Android.Devices.Pretend.cs). Android.Provider gives plain settings and no media,
+// Android.Media reads no EXIF data, and Android.Renderscripts copies a bitmap unchanged instead of blurring it.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 
 namespace Android.Hardware.Usb
 {
-    public class UsbDevice : Java.Lang.Object
+    public partial class UsbDevice : Java.Lang.Object, Android.OS.IParcelable
     {
         public string DeviceName { get; set; }
+
+        public string ProductName { get; set; }
 
         public int VendorId { get; set; }
 
         public int ProductId { get; set; }
     }
 
-    /// <summary>No USB device is attached to the stand-in device.</summary>
+    /// <summary>The device's USB port: what is plugged in, and the user's answer to a permission request (granted).</summary>
     public class UsbManager : Java.Lang.Object
     {
         public const string ActionUsbDeviceAttached = "android.hardware.usb.action.USB_DEVICE_ATTACHED";
@@ -26,24 +32,62 @@ namespace Android.Hardware.Usb
         public const string ExtraDevice = "device";
         public const string ExtraPermissionGranted = "permission";
 
-        public IDictionary<string, UsbDevice> DeviceList { get; } = new Dictionary<string, UsbDevice>();
+        static readonly Dictionary<string, UsbDevice> attached = new Dictionary<string, UsbDevice>();
+        static readonly HashSet<UsbDevice> granted = new HashSet<UsbDevice>();
 
-        public bool HasPermission(UsbDevice device) => false;
+        public IDictionary<string, UsbDevice> DeviceList
+        {
+            get { lock (attached) return new Dictionary<string, UsbDevice>(attached); }
+        }
 
-        /// <summary>Answers at once, by broadcasting the pending intent with permission refused.</summary>
+        public bool HasPermission(UsbDevice device)
+        {
+            lock (attached) return granted.Contains(device);
+        }
+
+        /// <summary>The user grants access to a plugged-in device; the answer comes by the pending intent's broadcast.</summary>
         public void RequestPermission(UsbDevice device, Android.App.PendingIntent pi)
         {
+            bool answer;
+            lock (attached)
+            {
+                answer = device != null && attached.ContainsValue(device);
+                if (answer) granted.Add(device);
+            }
             if (pi?.Intent == null) return;
-            var answer = new Intent(pi.Intent);
-            answer.PutExtra(ExtraPermissionGranted, false);
-            Android.App.Application.Context.SendBroadcast(answer);
+            var intent = new Intent(pi.Intent);
+            intent.PutExtra(ExtraDevice, device);
+            intent.PutExtra(ExtraPermissionGranted, answer);
+            Android.App.Application.Context.SendBroadcast(intent);
+        }
+
+        /// <summary>A connection to a plugged-in device the app may use; null otherwise.</summary>
+        public UsbDeviceConnection OpenDevice(UsbDevice device) =>
+            HasPermission(device) && IsAttached(device) ? new UsbDeviceConnection(device) : null;
+
+        internal static bool IsAttached(UsbDevice device)
+        {
+            lock (attached) return attached.ContainsValue(device);
+        }
+
+        /// <summary>Plugs the device in (or pulls it out) and broadcasts it, as the system does.</summary>
+        internal static void Plug(UsbDevice device, bool plugIn)
+        {
+            lock (attached)
+            {
+                if (plugIn) attached[device.DeviceName] = device;
+                else { attached.Remove(device.DeviceName); granted.Remove(device); }
+            }
+            var intent = new Intent(plugIn ? ActionUsbDeviceAttached : ActionUsbDeviceDetached);
+            intent.PutExtra(ExtraDevice, device);
+            Android.App.Application.Context.SendBroadcast(intent);
         }
     }
 }
 
 namespace Android.Bluetooth
 {
-    public class BluetoothDevice : Java.Lang.Object
+    public partial class BluetoothDevice : Java.Lang.Object, Android.OS.IParcelable
     {
         public const string ActionFound = "android.bluetooth.device.action.FOUND";
         public const string ExtraDevice = "android.bluetooth.device.extra.DEVICE";
@@ -53,28 +97,46 @@ namespace Android.Bluetooth
         public string Address { get; set; }
     }
 
-    /// <summary>An adapter that is switched off: it knows no devices and finds none.</summary>
+    /// <summary>The device's adapter: off until switched on; it knows its bonded devices and finds those in range.</summary>
     public class BluetoothAdapter : Java.Lang.Object
     {
         public const string ActionDiscoveryStarted = "android.bluetooth.adapter.action.DISCOVERY_STARTED";
         public const string ActionDiscoveryFinished = "android.bluetooth.adapter.action.DISCOVERY_FINISHED";
         public const string ActionRequestEnable = "android.bluetooth.adapter.action.REQUEST_ENABLE";
 
+        readonly List<BluetoothDevice> inRange = new List<BluetoothDevice>();
+
         public static BluetoothAdapter DefaultAdapter { get; } = new BluetoothAdapter();
 
-        public bool IsEnabled => false;
+        public bool IsEnabled { get; private set; }
 
         public bool IsDiscovering { get; private set; }
 
         public ICollection<BluetoothDevice> BondedDevices { get; } = new List<BluetoothDevice>();
 
-        /// <summary>Starts and at once finishes a scan that finds nothing (reported by broadcast).</summary>
+        /// <summary>Switches Bluetooth on (as the user does in the device's settings).</summary>
+        public bool Enable() => IsEnabled = true;
+
+        public bool Disable()
+        {
+            IsEnabled = false;
+            return true;
+        }
+
+        /// <summary>Broadcasts the start, each device in range (ACTION_FOUND with the device) and the end of a scan.</summary>
         public bool StartDiscovery()
         {
+            if (!IsEnabled) return false;
             IsDiscovering = true;
-            Android.App.Application.Context.SendBroadcast(new Intent(ActionDiscoveryStarted));
+            var context = Android.App.Application.Context;
+            context.SendBroadcast(new Intent(ActionDiscoveryStarted));
+            foreach (var device in InRange)
+            {
+                if (!IsDiscovering) break;
+                context.SendBroadcast(new Intent(BluetoothDevice.ActionFound).PutExtra(BluetoothDevice.ExtraDevice, device));
+            }
             IsDiscovering = false;
-            Android.App.Application.Context.SendBroadcast(new Intent(ActionDiscoveryFinished));
+            context.SendBroadcast(new Intent(ActionDiscoveryFinished));
             return true;
         }
 
@@ -82,6 +144,21 @@ namespace Android.Bluetooth
         {
             IsDiscovering = false;
             return true;
+        }
+
+        internal IReadOnlyList<BluetoothDevice> InRange
+        {
+            get { lock (inRange) return inRange.ToList(); }
+        }
+
+        /// <summary>A device comes into range (or leaves it).</summary>
+        internal void SetInRange(BluetoothDevice device, bool isInRange)
+        {
+            lock (inRange)
+            {
+                inRange.Remove(device);
+                if (isInRange) inRange.Add(device);
+            }
         }
     }
 

@@ -3,11 +3,13 @@ using System;
 using Android.Bluetooth;
 using Android.Content;
 
+using Belvabex.ToolboxTouch.Droid.App.Services;
+
 namespace Belvabex.ToolboxTouch.Droid.App.BroadcastReceivers
 {
 	/// <summary>
 	/// Follows the Bluetooth discovery broadcasts on the probe selection page: whether a discovery
-	/// is running (DeviceDiscoverStatusChanged).
+	/// is running (DeviceDiscoverStatusChanged), and each device found, handed to the probe manager.
 	/// </summary>
 	public class BluetoothProbeDeviceReceiver : BroadcastReceiver
 	{
@@ -21,6 +23,9 @@ namespace Belvabex.ToolboxTouch.Droid.App.BroadcastReceivers
 		{
 			switch (intent?.Action)
 			{
+				case BluetoothDevice.ActionFound:
+					BluetoothLEManager.Instance.AddDiscoveredDevice(intent.GetParcelableExtra(BluetoothDevice.ExtraDevice) as BluetoothDevice);
+					break;
 				case BluetoothAdapter.ActionDiscoveryStarted:
 					DeviceDiscoverStatusChanged?.Invoke(this, true);
 					break;

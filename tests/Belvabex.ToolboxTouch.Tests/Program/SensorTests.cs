@@ -32,7 +32,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         public SensorTests(ProgramFixture program) => this.program = program;
 
         /// <summary>In Service tab (as its bottom-navigation item does) → the depot → the vehicle → its summary.</summary>
-        async Task<(UntrackedInspectionVehiclesViewModel, UntrackedInspectionVehicleSummaryViewModel)> VehicleSummaryAsync()
+        internal static async Task<(UntrackedInspectionVehiclesViewModel, UntrackedInspectionVehicleSummaryViewModel)> VehicleSummaryAsync(ProgramFixture program, string number)
         {
             var main = await program.OpenDemoFleetAsync();
             await WaitForAsync(() => main.ModuleInfo != null, "the fleet's tabs");
@@ -42,7 +42,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             _ = depots.DepotsNavigationCommand.ExecuteAsync(depots.DepotsColl.First());
             var vehicles = await program.ScreenAsync<UntrackedInspectionVehiclesViewModel>();
             await WaitForAsync(() => !vehicles.IsLoading && vehicles.Vehicles?.Count > 0, "the depot's vehicles");
-            _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == Vehicle));
+            _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == number));
             var summary = await program.ScreenAsync<UntrackedInspectionVehicleSummaryViewModel>();
             await summary.InitializeTask.Task;
             return (vehicles, summary);
@@ -51,7 +51,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         [Fact]
         public async Task MapNewSensor_ToAWheel_IsStoredThenUploadedAndTheLastReadingIsShown()
         {
-            var (vehicles, summary) = await VehicleSummaryAsync();
+            var (vehicles, summary) = await VehicleSummaryAsync(program, Vehicle);
             Assert.True(summary.IsTirematicsEquippedVehicle); // the toolbar shows the Tirematics icon
             _ = summary.TirematicsIconCommand.ExecuteAsync();
             var mapping = await program.ScreenAsync<TMSensorVehiclePositionMappingViewModel>();

@@ -252,7 +252,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UsbDongle
 
         private bool ValidateSelectedPlatform()
         {
-            return ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.LastDriveLastUpdated;
+            return ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android;
         }
     }
 }

@@ -1,3 +1,5 @@
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Belvabex.ToolboxTouch.Droid.App")]
+
 namespace Belvabex.ToolboxTouch.Services.Providers.Bluetooth
 {
     /// <summary>
