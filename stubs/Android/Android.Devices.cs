@@ -1,4 +1,4 @@
-// Stand-in for the device services of the Android SDK: Android.Hardware.Usb and Android.Bluetooth
+// Device stand-in for the device services of the Android SDK: Android.Hardware.Usb and Android.Bluetooth
 // are a plain device: a USB port where a device can be plugged in (permission asked of the user, who
 // grants it; the connection's transfers go to the device, see Android.Devices.Links.cs), and a Bluetooth
 // adapter that is off until switched on, knows the devices bonded to it and finds the devices in range by

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 
+using Android.Devices.Pretend;
+
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
@@ -53,6 +55,8 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         {
             var (vehicles, summary) = await VehicleSummaryAsync(program, Vehicle);
             Assert.True(summary.IsTirematicsEquippedVehicle); // the toolbar shows the Tirematics icon
+            var dongle = new PretendSteDongle();
+            dongle.Place(); // the STE dongle plugged into the device's USB port
             _ = summary.TirematicsIconCommand.ExecuteAsync();
             var mapping = await program.ScreenAsync<TMSensorVehiclePositionMappingViewModel>();
             await mapping.InitializeTask.Task;
@@ -62,6 +66,12 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var wheels = mapping.TirematicsSensorPositionOnVehicleList;
             Assert.Equal("A1B2C301", wheels.Single(w => w.MountingPositionCode == "1R").SensorId);
             Assert.InRange(wheels.Single(w => w.MountingPositionCode == "1R").Pressure.Value, 123.0, 123.5);
+
+            // The dongle hears that sensor at 9 bar: the wheel shows it (in psi).
+            dongle.SendReading("A1B2C301", 9.0, 60);
+            await WaitForAsync(() => wheels.Single(w => w.MountingPositionCode == "1R").Pressure > 130, "the dongle's reading on 1R");
+            Assert.InRange(wheels.Single(w => w.MountingPositionCode == "1R").Pressure.Value, 130.0, 131.0);
+            dongle.Remove();
 
             // 1L: the sensor picker, the sensor id typed in, Add sensor.
             var sensorId = "F" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
