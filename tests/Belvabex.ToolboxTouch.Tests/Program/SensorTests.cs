@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 
+using Android.Devices.Pretend;
+
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
@@ -32,7 +34,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         public SensorTests(ProgramFixture program) => this.program = program;
 
         /// <summary>In Service tab (as its bottom-navigation item does) → the depot → the vehicle → its summary.</summary>
-        async Task<(UntrackedInspectionVehiclesViewModel, UntrackedInspectionVehicleSummaryViewModel)> VehicleSummaryAsync()
+        internal static async Task<(UntrackedInspectionVehiclesViewModel, UntrackedInspectionVehicleSummaryViewModel)> VehicleSummaryAsync(ProgramFixture program, string number)
         {
             var main = await program.OpenDemoFleetAsync();
             await WaitForAsync(() => main.ModuleInfo != null, "the fleet's tabs");
@@ -42,7 +44,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             _ = depots.DepotsNavigationCommand.ExecuteAsync(depots.DepotsColl.First());
             var vehicles = await program.ScreenAsync<UntrackedInspectionVehiclesViewModel>();
             await WaitForAsync(() => !vehicles.IsLoading && vehicles.Vehicles?.Count > 0, "the depot's vehicles");
-            _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == Vehicle));
+            _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == number));
             var summary = await program.ScreenAsync<UntrackedInspectionVehicleSummaryViewModel>();
             await summary.InitializeTask.Task;
             return (vehicles, summary);
@@ -51,8 +53,10 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         [Fact]
         public async Task MapNewSensor_ToAWheel_IsStoredThenUploadedAndTheLastReadingIsShown()
         {
-            var (vehicles, summary) = await VehicleSummaryAsync();
+            var (vehicles, summary) = await VehicleSummaryAsync(program, Vehicle);
             Assert.True(summary.IsTirematicsEquippedVehicle); // the toolbar shows the Tirematics icon
+            var dongle = new PretendSteDongle();
+            dongle.Place(); // the STE dongle plugged into the device's USB port
             _ = summary.TirematicsIconCommand.ExecuteAsync();
             var mapping = await program.ScreenAsync<TMSensorVehiclePositionMappingViewModel>();
             await mapping.InitializeTask.Task;
@@ -62,6 +66,12 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var wheels = mapping.TirematicsSensorPositionOnVehicleList;
             Assert.Equal("A1B2C301", wheels.Single(w => w.MountingPositionCode == "1R").SensorId);
             Assert.InRange(wheels.Single(w => w.MountingPositionCode == "1R").Pressure.Value, 123.0, 123.5);
+
+            // The dongle hears that sensor at 9 bar: the wheel shows it (in psi).
+            dongle.SendReading("A1B2C301", 9.0, 60);
+            await WaitForAsync(() => wheels.Single(w => w.MountingPositionCode == "1R").Pressure > 130, "the dongle's reading on 1R");
+            Assert.InRange(wheels.Single(w => w.MountingPositionCode == "1R").Pressure.Value, 130.0, 131.0);
+            dongle.Remove();
 
             // 1L: the sensor picker, the sensor id typed in, Add sensor.
             var sensorId = "F" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
