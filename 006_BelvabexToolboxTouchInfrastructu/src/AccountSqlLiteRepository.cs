@@ -29,6 +29,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 existingUser.ValveCap = user.ValveCap;
                 existingUser.ExtensionValve = user.ExtensionValve;
                 existingUser.UseQRCode = user.UseQRCode;
+                existingUser.UseRFID = user.UseRFID;
                 existingUser.TPMSModule = user.TPMSModule;
                 existingUser.DefaultFleet = user.DefaultFleet;
                 existingUser.ExclusiveLocation = user.ExclusiveLocation;

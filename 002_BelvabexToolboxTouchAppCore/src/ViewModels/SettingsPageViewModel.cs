@@ -126,11 +126,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 _valvecap = value;
                 // On Android each change away from the loaded value saves at once.
-                // Task.RunSynchronously on an async method's task throws
-                // InvalidOperationException, because that task is not a plain unstarted task.
                 if (_valvecap != OriginalValveCap && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
                 {
-                    SaveAsync().RunSynchronously();
+                    SaveCommand.Execute();
                 }
                 RaisePropertyChanged("ValveCap");
             }
@@ -166,7 +164,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 _extensionValve = value;
                 if (_extensionValve != OriginalExtnValve && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
                 {
-                    SaveAsync().RunSynchronously();
+                    SaveCommand.Execute();
                 }
                 this.RaisePropertyChanged("ExtensionValve");
             }
@@ -184,7 +182,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 _activatekPaConverstion = value;
                 if (_activatekPaConverstion != OriginalActivatekPaConverstion && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
                 {
-                    SaveAsync().RunSynchronously();
+                    SaveCommand.Execute();
                 }
                 this.RaisePropertyChanged("ActivatekPaConverstion");
             }
@@ -258,11 +256,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         default:
                             break;
                     }
-                    SaveAsync().RunSynchronously();
+                    SaveCommand.Execute();
                 }
                 else if (ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
                 {
-                    SaveUserThemeAsync(ApplicationHelper.SelectedTheme).RunSynchronously();
+                    _ = SaveUserThemeAsync(ApplicationHelper.SelectedTheme);
                 }
                 RaisePropertyChanged("SelectedTheme");
             }
@@ -1500,10 +1498,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             try
             {
                 SelectedThemeString = applicationTheme == ApplicationHelper.ApplicationTheme.Dark ? darkThemeString : lightThemeString;
+                _user.AppTheme = applicationTheme.ToString();
                 if (await _accountService.SaveUserAsync(_user))
                 {
-                    // _user.AppTheme is not set in this method; it must already be non-null or
-                    // Equals throws, which the catch only logs.
                     if (!_user.AppTheme.Equals(OriginalTheme, StringComparison.OrdinalIgnoreCase))
                     {
                         onThemeChanged?.Invoke(null, null);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
+using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
 
@@ -16,6 +17,8 @@ using Server;
 using Xunit;
 
 using static Belvabex.ToolboxTouch.Tests.Program.ProgramFixture;
+
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 
 namespace Belvabex.ToolboxTouch.Tests.Program
 {
@@ -91,16 +94,26 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal("Tracker", Resolve<IResourceLoader>().GetString("NavTracker"));
         }
 
-        /// <summary>J15: a setting switched on the settings screen is saved in SQLite and on the server.</summary>
-        [Fact]
-        public async Task SettingsSwitch_SavesUserLocallyAndOnServer()
+        /// <summary>Opens Settings from the fleet list's hamburger menu and waits until the screen has loaded.</summary>
+        async Task<SettingsPageViewModel> OpenSettingsAsync()
         {
-            await program.SignInAsync();
             var fleets = await program.ScreenAsync<FleetsPageViewModel>();
             var before = Snapshot();
             fleets.HamburgerSettingNavigation.Execute();
             var settings = await NewScreenAsync<SettingsPageViewModel>(before);
             await WaitForAsync(() => settings.InitializeTask?.IsCompleted == true && settings.SelectedThemeString != null);
+            return settings;
+        }
+
+        /// <summary>
+        /// J15: settings switched on the settings screen are saved in SQLite and on the server; the dark theme and
+        /// UseRFID are still set when the app is opened again.
+        /// </summary>
+        [Fact]
+        public async Task SettingsSwitch_SavesUserLocallyAndOnServer()
+        {
+            await program.SignInAsync();
+            var settings = await OpenSettingsAsync();
             var original = settings.UseQRCode;
             try
             {
@@ -114,9 +127,46 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             {
                 settings.UseQRCode = original;
                 await WaitForAsync(() => !settings.SaveCommand.IsRunning);
-                settings.GoBackCommand.Execute();
             }
             Assert.Equal(original, (await Resolve<IAccountService>().GetLocalDBUserAsync()).UseQRCode);
+
+            var (valveCap, rfid) = (settings.ValveCap, settings.UseRFID);
+            try
+            {
+                // UseRFID goes with the next save: the valve-cap switch saves the whole user at once.
+                settings.UseRFID = !rfid;
+                settings.ValveCap = !valveCap;
+                await WaitForAsync(() => !settings.SaveCommand.IsRunning && !settings.IsLoading);
+                var stored = await Resolve<IAccountService>().GetLocalDBUserAsync();
+                var onServer = program.Server.Store.Find("User", "UserName", ProgramFixture.UserName);
+                Assert.Equal((!valveCap, !rfid), (stored.ValveCap, stored.UseRFID));
+                Assert.Equal((!valveCap, !rfid), ((bool)onServer["ValveCap"], (bool)onServer["UseRFID"]));
+
+                settings.SelectedTheme = false;
+                await WaitForAsync(() => !settings.IsLoading);
+                Assert.Equal("Dark", (await Resolve<IAccountService>().GetLocalDBUserAsync()).AppTheme);
+
+                // The app opened again (a new process, which starts on the default light theme) takes the stored user.
+                ApplicationHelper.SelectedTheme = ApplicationHelper.ApplicationTheme.Light;
+                program.Answer = dialog => dialog.Message == "&-UpSyncRequired" ? AlertDialog.ButtonNegative : ProgramFixture.DefaultAnswer(dialog);
+                await program.OpenAppAsync();
+                await program.ScreenAsync<FleetsPageViewModel>();
+                Assert.Equal(ApplicationHelper.ApplicationTheme.Dark, ApplicationHelper.SelectedTheme);
+                Assert.Equal(!rfid, (await Resolve<IAccountService>().GetLocalDBUserAsync()).UseRFID);
+            }
+            finally
+            {
+                program.Answer = ProgramFixture.DefaultAnswer;
+                settings = await OpenSettingsAsync();
+                settings.SelectedTheme = true;
+                await WaitForAsync(() => !settings.IsLoading);
+                settings.UseRFID = rfid;
+                settings.ValveCap = valveCap;
+                await WaitForAsync(() => !settings.SaveCommand.IsRunning && !settings.IsLoading);
+                settings.GoBackCommand.Execute();
+            }
+            var restored = await Resolve<IAccountService>().GetLocalDBUserAsync();
+            Assert.Equal((valveCap, rfid, "Light"), (restored.ValveCap, restored.UseRFID, restored.AppTheme));
         }
 
         /// <summary>J1: logout from the fleet list empties the session and shows login; logging in there opens the fleets again.</summary>
