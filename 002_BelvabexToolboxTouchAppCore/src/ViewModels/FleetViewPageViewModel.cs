@@ -1153,8 +1153,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                             key++;
                         }
 
-                        // POLICIES is always added, after the last visible tab.
-                        tabIndexDict.Add(key, "POLICIES");
+                        // POLICIES comes after the last visible tab.
+                        if (!tabIndexDict.ContainsKey(key))
+                        {
+                            tabIndexDict.Add(key, "POLICIES");
+                        }
                     }
                 }
             }

@@ -58,6 +58,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal("DEMO", main.PageTitleFull);
         }
 
+        /// <summary>The save reopens the Profile, and so does its tab in the bottom navigation: neither throws on the way.</summary>
         [Fact]
         public async Task FleetProfile_EditedFleetDataIsOnServerAndInSqlite()
         {
@@ -65,10 +66,27 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var details = await PressAddOnProfileTabAsync<FleetDetailsPageViewModel>(main, "GENERAL");
             await WaitForAsync(() => details.Fleet?.Id == 1 && !details.IsLoading);
             var demand = 1000 + new Random().Next(100000);
+            // The Profile logs what it throws while loading its tabs and goes on, so it is caught as it is thrown.
+            var thrown = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
+            EventHandler<System.Runtime.ExceptionServices.FirstChanceExceptionEventArgs> watch = (sender, e) =>
+            {
+                if (Environment.StackTrace.Contains(nameof(FleetViewPageViewModel.LoadTabVisibility))) thrown.Enqueue(e.Exception);
+            };
+            AppDomain.CurrentDomain.FirstChanceException += watch;
+            try
+            {
+                details.Fleet.NewTireYearlyDemand = demand;
+                await details.SaveFleetCommand.ExecuteAsync();
+                await WaitForAsync(() => !main.GeneralViewModel.IsLoading);
+                main.Navigate("Profile");
+                await WaitForAsync(() => !main.GeneralViewModel.IsLoading);
+            }
+            finally
+            {
+                AppDomain.CurrentDomain.FirstChanceException -= watch;
+            }
 
-            details.Fleet.NewTireYearlyDemand = demand;
-            await details.SaveFleetCommand.ExecuteAsync();
-
+            Assert.Empty(thrown);
             Assert.Equal(demand, (double)global::Server.DataStore.Num(program.Server.Store.Find("Fleet", "Id", "1")["NewTireYearlyDemand"]));
             var stored = await Mvx.IoCProvider.Resolve<IFleetSqlLiteRepository>().GetFleetByIdAsync(1);
             Assert.Equal(demand, stored.NewTireYearlyDemand);
