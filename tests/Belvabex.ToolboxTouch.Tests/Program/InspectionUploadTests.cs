@@ -98,6 +98,30 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await LeaveAsync(vehicles, summary);
         }
 
+        /// <summary>The in-service details of the Tirematics vehicle open on its first tyre, rated against the vehicle's standard.</summary>
+        [Fact]
+        public async Task InServiceDetails_OfTheTirematicsVehicle_OpenOnItsFirstTyre()
+        {
+            var (_, vehicles, summary) = await VehicleSummaryAsync("TPMS-003");
+            _ = summary.CreateInspectionCommand.ExecuteAsync();
+            var page = await program.ScreenAsync<UntrackedInspectionPageViewModel>();
+            await page.InitializeTask.Task;
+            page.InspectionDateTime ??= DateTime.Today.AddDays(-new Random().Next(30, 3000));
+            await page.MoveNextCommand.ExecuteAsync();
+            var details = await program.ScreenAsync<UntrackedInspectionDetailsViewModel>();
+            await WaitForAsync(() => !details.IsLoading && details.UntrackedInspectionDetail != null && details.CurrentPositionCode != null, "the inspection details");
+
+            Assert.Equal(3, details.UntrackedInspection.IndividualVehicleId);
+            Assert.NotNull(details.PressureCondition);
+
+            // Back without saving: the inspection page again, where Discard closes it.
+            await ((IMvxAsyncCommand)details.GoBackCommand).ExecuteAsync();
+            var again = await program.ScreenAsync<UntrackedInspectionPageViewModel>();
+            again.GoBackCommand.Execute();
+            await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel is UntrackedInspectionPageViewModel || s.ViewModel is UntrackedInspectionDetailsViewModel), "the inspection screens closing");
+            await LeaveAsync(vehicles, summary);
+        }
+
         /// <summary>Answers the picker the app opened with the item whose id is given.</summary>
         async Task PickAsync(int id)
         {
