@@ -102,11 +102,24 @@ namespace Server
             return Done(Json(call.Store.Find("FleetVehicleType", "Id", DataStore.Text(vehicle?["FleetVehicleTypeId"]))));
         }
 
-        /// <summary>Body (FleetVehicleDefault, fleetId) as {Item1, Item2}; reply (SaveStatus, FleetVehicleDefault).</summary>
+        /// <summary>
+        /// Body (FleetVehicleDefault, fleetId) as {Item1, Item2}; reply (SaveStatus, FleetVehicleDefault). The policy's
+        /// axles (FleetVehicleDefaultStandards) are stored as FleetVehicleDefaultStandard records of the saved policy.
+        /// </summary>
         private static async Task<IResult> AddFleetVehicleDefault(Call call)
         {
-            var body = await call.Body();
-            var saved = call.Store.Upsert("FleetVehicleDefault", (JsonObject)body["Item1"]);
+            var policy = (JsonObject)(await call.Body())["Item1"];
+            var axles = policy["FleetVehicleDefaultStandards"] as JsonArray ?? new JsonArray();
+            policy.Remove("FleetVehicleDefaultStandards");
+            policy.Remove("VehicleDefaultStandards");
+            var saved = call.Store.Upsert("FleetVehicleDefault", policy);
+            var stored = new JsonArray();
+            foreach (var axle in axles.OfType<JsonObject>())
+            {
+                axle["FleetVehicleDefaultId"] = saved["Id"].DeepClone();
+                stored.Add(call.Store.Upsert("FleetVehicleDefaultStandard", axle));
+            }
+            saved["FleetVehicleDefaultStandards"] = stored;
             return Json(new JsonObject { ["Item1"] = "Success", ["Item2"] = saved });
         }
 

@@ -55,7 +55,8 @@ namespace Server
             ("UntrackedVehicleInspectionGroupId", "UntrackedVehicleInspectionGroup"), ("TrackedTireId", "TrackedTire"),
             ("FleetVehicleTypeId", "FleetVehicleType"), ("ScrappedInspectionGroupId", "ScrappedInspectionGroup"),
             ("ScrappedInspectionId", "ScrappedInspection"), ("TrackedTireInspectionId", "TrackedTireInspection"),
-            ("TirematicsSensorId", "TirematicsSensor"),
+            ("TirematicsSensorId", "TirematicsSensor"), ("LastInspectionOdometerReadingId", "OdometerReading"),
+            ("FitmentOdometerReadingId", "OdometerReading"), ("TrackedTireFitmentHistoryId", "TrackedTireFitmentHistory"),
         };
 
         public static JsonObject Process(DataStore store, JsonObject model)
