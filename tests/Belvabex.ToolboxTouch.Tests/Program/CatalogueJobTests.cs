@@ -1,0 +1,138 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+
+using Belvabex.Common.App.Core.ViewModels.Selection;
+using Belvabex.ToolboxTouch.App.Core.ViewModels;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.ConvertToKnownTire;
+using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
+using Belvabex.ToolboxTouch.Domain.Model;
+
+using MvvmCross;
+
+using MvvmCross.Commands;
+
+using Server;
+
+using Xunit;
+
+using static Belvabex.ToolboxTouch.Tests.Program.ProgramFixture;
+
+namespace Belvabex.ToolboxTouch.Tests.Program
+{
+    /// <summary>
+    /// Jobs that rest on what the service holds for the Demo Fleet: the all-fleets list, the tyre database's
+    /// status picker, the retread product request, and an unknown tyre in a tracker inspection.
+    /// </summary>
+    [Collection(ProgramCollection.Name)]
+    public class CatalogueJobTests
+    {
+        readonly ProgramFixture program;
+
+        public CatalogueJobTests(ProgramFixture program) => this.program = program;
+
+        /// <summary>Waits for the next screen of view model TViewModel opened after the given count of shown screens.</summary>
+        async Task<TViewModel> NextScreenAsync<TViewModel>(int before) where TViewModel : class
+        {
+            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is TViewModel), typeof(TViewModel).Name);
+            return program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<TViewModel>().Last();
+        }
+
+        /// <summary>Runs a command that opens a screen and returns that screen.</summary>
+        async Task<TViewModel> OpenAsync<TViewModel>(Func<Task> command) where TViewModel : class
+        {
+            var before = program.Presenter.Shown.Count;
+            _ = command();
+            return await NextScreenAsync<TViewModel>(before);
+        }
+
+        /// <summary>
+        /// Opens the Demo Fleet; the first time, the app offers its one-time download (accepted) and then opens
+        /// the fleet anew, on which screen the job goes on.
+        /// </summary>
+        async Task<MainPageViewModel> OpenDownloadedDemoFleetAsync()
+        {
+            var downloaded = await Mvx.IoCProvider.Resolve<IVehicleService>().HasDownloadedFleet(1);
+            var main = await program.OpenDemoFleetAsync();
+            if (!downloaded) main = await NextScreenAsync<MainPageViewModel>(program.Presenter.Shown.Count);
+            await WaitForAsync(() => main.GeneralViewModel.Fleet != null && !main.GeneralViewModel.IsLoading, "the fleet profile");
+            return main;
+        }
+
+        /// <summary>Opens a picker with the command, picks the entry whose text is given and waits for the command to end.</summary>
+        async Task PickAsync(Func<Task> command, string text)
+        {
+            var before = program.Presenter.Shown.Count;
+            var running = command();
+            var picker = await NextScreenAsync<BaseSelectionViewModel>(before);
+            await WaitForAsync(() => picker.FilteredItems.Any(i => i.DisplayText == text), text + " in the picker");
+            await picker.ItemClickAndSaveCommand.ExecuteAsync(picker.FilteredItems.First(i => i.DisplayText == text));
+            await running;
+        }
+
+        [Fact]
+        public async Task AllFleets_ListsEveryFleetOfTheCompany()
+        {
+            await program.SignInAsync();
+            var fleets = await program.ScreenAsync<FleetsPageViewModel>();
+
+            await fleets.AllFleetButtonCommand.ExecuteAsync();
+
+            Assert.False(fleets.IsLoading);
+            Assert.False(fleets.IsGridHidden);
+            var names = program.Server.Store.Items("Fleet").Select(f => DataStore.Text(f["Name"]));
+            Assert.Equal(names.OrderBy(n => n), fleets.FleetItems.Select(i => i.FleetModel.Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public async Task TyreDatabase_StatusPickerListsTheFleetsStatuses()
+        {
+            var main = await OpenDownloadedDemoFleetAsync();
+            await WaitForAsync(() => main.ModuleInfo != null && main.TrackerHomeViewModel != null, "the fleet's tabs");
+            main.Navigate("Tracker");
+            var tracker = main.TrackerHomeViewModel;
+            await WaitForAsync(() => tracker.IsRegisterTireVisible && !tracker.IsLoading, "the tracker tiles");
+
+            var database = await OpenAsync<TrackedTireDatabaseViewModel>(() => tracker.TireDatabaseCommand.ExecuteAsync());
+            await WaitForAsync(() => database.TireTypes != null && !database.IsLoading, "the tyre database");
+
+            Assert.Contains(TrackedTireStatus.InStock, database.TireTypes);
+            Assert.Contains(TrackedTireStatus.OnVehicle, database.TireTypes);
+            Assert.Contains(database.SelectedTireType.Value, database.TireTypes);
+            await ((IMvxAsyncCommand)database.GoBackCommand).ExecuteAsync();
+        }
+
+        [Fact]
+        public async Task RetreadProductRequest_FromRegisterRetread_IsOnServer()
+        {
+            var main = await OpenDownloadedDemoFleetAsync();
+            main.GeneralViewModel.SelectedTab = "RETREADS";
+            await WaitForAsync(() => main.SelectedHeader == "RETREADS", "the retreads tab");
+            var register = await OpenAsync<RegisterRetreadPageViewModel>(() => main.AddCommand.ExecuteAsync());
+            await WaitForAsync(() => register.Fleet != null && register.Size?.Any() == true, "the register retread screen");
+            var request = await OpenAsync<RequestRetreadPageViewModel>(() => register.RequestProductRetreadButtonClickCommand.ExecuteAsync());
+            await WaitForAsync(() => request.RetreadSizes?.Any() == true, "the retread sizes");
+
+            await PickAsync(() => request.SearchCommand.ExecuteAsync("SIZE"), "295/80R22.5");
+            await PickAsync(() => request.SearchCommand.ExecuteAsync("BRAND"), "Retreadco");
+            await PickAsync(() => request.SearchCommand.ExecuteAsync("PATTERN"), "RT-200");
+            var before = program.Presenter.Shown.Count;
+            var choosing = request.SearchCommand.ExecuteAsync("PRODUCT_CATEGORY");
+            var categories = await NextScreenAsync<BaseMultiSelectionViewModel>(before);
+            await WaitForAsync(() => categories.FilteredItems.Any(), "the product categories");
+            await categories.ItemSelectedCommand.ExecuteAsync(categories.FilteredItems.First());
+            await categories.SaveCommand.ExecuteAsync();
+            await choosing;
+            var comment = "retread " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            request.Comment = comment;
+            request.RetreadOTD = 18;
+            request.SaveCommand.Execute();
+
+            await WaitForAsync(() => program.Server.Store.Find("RetreadProductPending", "Comment", comment) != null, "the request on the server");
+            var sent = program.Server.Store.Find("RetreadProductPending", "Comment", comment);
+            Assert.Equal("2", DataStore.Text(sent["PatternId"]));
+            Assert.Equal("RT-200", DataStore.Text(sent["Pattern"]));
+        }
+    }
+}
