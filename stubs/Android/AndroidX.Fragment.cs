@@ -1,6 +1,9 @@
 // Stand-in for AndroidX.Fragment.App (AndroidX Fragment library): FragmentActivity with its support
 // fragment manager, Fragment and DialogFragment. Committing a transaction runs the lifecycle of the
 // fragments it adds or removes at once (attach, create, create view, start, resume / the reverse).
+// The fragments are stopped and resumed with their activity. The app's layouts are not in its first
+// commit, so a transaction put on the back stack covers the screen: the fragments shown before it are
+// stopped (not removed) until it is popped, which removes what it added and resumes them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +24,18 @@ namespace AndroidX.Fragment.App
         protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public FragmentManager SupportFragmentManager => supportFragmentManager ??= new FragmentManager(this);
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            supportFragmentManager?.DispatchResume();
+        }
+
+        protected override void OnStop()
+        {
+            supportFragmentManager?.DispatchStop();
+            base.OnStop();
+        }
     }
 
     public class Fragment : Java.Lang.Object
@@ -122,16 +137,28 @@ namespace AndroidX.Fragment.App
                 OnViewCreated(View, null);
             }
             OnActivityCreated(null);
+            PerformResume();
+        }
+
+        internal void PerformResume()
+        {
+            if (IsResumed) return;
             OnStart();
             OnResume();
             IsResumed = true;
         }
 
-        internal virtual void PerformRemove()
+        internal void PerformStop()
         {
+            if (!IsResumed) return;
             IsResumed = false;
             OnPause();
             OnStop();
+        }
+
+        internal virtual void PerformRemove()
+        {
+            PerformStop();
             if (View?.Parent is ViewGroup parent) parent.RemoveView(View);
             OnDestroyView();
             View = null;
@@ -206,8 +233,7 @@ namespace AndroidX.Fragment.App
                 Dialog.CancelEvent += (s, e) => OnCancel(Dialog);
                 Dialog.Show();
             }
-            OnStart();
-            OnResume();
+            PerformResume();
         }
 
         internal override void PerformRemove()
@@ -222,7 +248,7 @@ namespace AndroidX.Fragment.App
     {
         private readonly FragmentActivity activity;
         private readonly List<Fragment> fragments = new List<Fragment>();
-        private readonly List<List<Fragment>> backStack = new List<List<Fragment>>();
+        private readonly List<(string Name, List<Fragment> Added, List<Fragment> Covered)> backStack = new List<(string, List<Fragment>, List<Fragment>)>();
 
         internal FragmentManager(FragmentActivity activity, Fragment parent = null)
         {
@@ -242,19 +268,49 @@ namespace AndroidX.Fragment.App
 
         public Fragment FindFragmentById(int id) => fragments.LastOrDefault(f => f.Id == id);
 
-        /// <summary>Undoes the last transaction added to the back stack: removes what it added.</summary>
+        public const int PopBackStackInclusive = 1;
+
+        /// <summary>Undoes the last transaction added to the back stack: removes what it added, resumes what it covered.</summary>
         public bool PopBackStackImmediate()
         {
             if (backStack.Count == 0) return false;
-            var added = backStack[backStack.Count - 1];
+            var (_, added, covered) = backStack[backStack.Count - 1];
             backStack.RemoveAt(backStack.Count - 1);
             foreach (var fragment in added) Remove(fragment);
+            if (!stopped && Parent?.IsResumed != false)
+                foreach (var fragment in covered.Where(fragments.Contains)) fragment.PerformResume();
+            return true;
+        }
+
+        /// <summary>Pops the transactions above the last one named so (and it too with PopBackStackInclusive); false when none is.</summary>
+        public bool PopBackStackImmediate(string name, int flags)
+        {
+            var index = backStack.FindLastIndex(entry => entry.Name == name);
+            if (index < 0) return false;
+            while (backStack.Count > ((flags & PopBackStackInclusive) != 0 ? index : index + 1)) PopBackStackImmediate();
             return true;
         }
 
         public void PopBackStack() => PopBackStackImmediate();
 
-        internal void PushBackStack(List<Fragment> added) => backStack.Add(added);
+        internal void PushBackStack(string name, List<Fragment> added, List<Fragment> covered) => backStack.Add((name, added, covered));
+
+        /// <summary>The resumed fragments, which a transaction put on the back stack covers.</summary>
+        internal List<Fragment> Resumed => fragments.Where(f => f.IsResumed).ToList();
+
+        private bool stopped;
+
+        internal void DispatchStop()
+        {
+            stopped = true;
+            fragments.ForEach(f => f.PerformStop());
+        }
+
+        internal void DispatchResume()
+        {
+            stopped = false;
+            foreach (var fragment in fragments.Where(f => !backStack.Any(entry => entry.Covered.Contains(f))).ToList()) fragment.PerformResume();
+        }
 
         private ViewGroup FindContainer(int containerId)
         {
@@ -276,9 +332,9 @@ namespace AndroidX.Fragment.App
             fragment.PerformRemove();
         }
 
-        internal void Replace(int containerId, Fragment fragment, string tag)
+        internal void Replace(int containerId, Fragment fragment, string tag, bool keepOld)
         {
-            foreach (var old in fragments.Where(f => f.Id == containerId).ToList()) Remove(old);
+            foreach (var old in fragments.Where(f => f.Id == containerId && !keepOld).ToList()) Remove(old);
             Add(containerId, fragment, tag);
         }
     }
@@ -289,6 +345,7 @@ namespace AndroidX.Fragment.App
         private readonly List<Action> operations = new List<Action>();
         private readonly List<Fragment> added = new List<Fragment>();
         private bool addToBackStack;
+        private string backStackName;
 
         internal FragmentTransaction(FragmentManager manager) { this.manager = manager; }
 
@@ -309,7 +366,7 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag = null)
         {
             added.Add(fragment);
-            operations.Add(() => manager.Replace(containerViewId, fragment, tag));
+            operations.Add(() => manager.Replace(containerViewId, fragment, tag, addToBackStack));
             return this;
         }
 
@@ -322,6 +379,7 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction AddToBackStack(string name)
         {
             addToBackStack = true;
+            backStackName = name;
             return this;
         }
 
@@ -333,9 +391,11 @@ namespace AndroidX.Fragment.App
 
         public int Commit()
         {
+            var covered = addToBackStack ? manager.Resumed : null;
+            covered?.ForEach(f => f.PerformStop());
             foreach (var operation in operations) operation();
             operations.Clear();
-            if (addToBackStack) manager.PushBackStack(added.ToList());
+            if (addToBackStack) manager.PushBackStack(backStackName, added.ToList(), covered);
             return 0;
         }
 

@@ -232,10 +232,7 @@ namespace MvvmCross.Platforms.Android.Presenters
             var tag = attribute?.Tag ?? viewType.FullName;
             Record(new MvxShownView(fragment, viewModel, "Fragment"));
 
-            var manager = host.SupportFragmentManager;
-            if (attribute != null && attribute.PopBackStackImmediateFlag == MvxPopBackStack.Inclusive)
-                while (manager.PopBackStackImmediate()) { }
-            var transaction = manager.BeginTransaction();
+            var transaction = host.SupportFragmentManager.BeginTransaction();
             if (attribute != null && attribute.EnterAnimation != int.MinValue)
                 transaction.SetCustomAnimations(attribute.EnterAnimation, attribute.ExitAnimation);
             transaction.Replace(contentId, fragment, tag);
@@ -298,7 +295,8 @@ namespace MvvmCross.Platforms.Android.Presenters
         private static MvxAndroidCurrentTopActivity CurrentTopActivityTracker
             => Mvx.IoCProvider != null && Mvx.IoCProvider.TryResolve<IMvxAndroidCurrentTopActivity>(out var top) ? top as MvxAndroidCurrentTopActivity : null;
 
-        /// <summary>Closes the view model's most recent view: finishes the activity, dismisses the dialog, removes the fragment.</summary>
+        /// <summary>Closes the view model's most recent view: finishes the activity, dismisses the dialog, pops the
+        /// fragment's back stack entry (with those above it) or else removes the fragment.</summary>
         public virtual Task<bool> Close(IMvxViewModel viewModel)
         {
             MvxShownView shown;
@@ -316,7 +314,9 @@ namespace MvvmCross.Platforms.Android.Presenters
                     dialog.Dismiss();
                     break;
                 case global::AndroidX.Fragment.App.Fragment fragment:
-                    fragment.ParentFragmentManager?.BeginTransaction().Remove(fragment).Commit();
+                    var manager = fragment.ParentFragmentManager;
+                    if (manager != null && manager.Fragments.Contains(fragment) && !manager.PopBackStackImmediate(fragment.Tag, global::AndroidX.Fragment.App.FragmentManager.PopBackStackInclusive))
+                        manager.BeginTransaction().Remove(fragment).Commit();
                     break;
                 case Activity activity:
                     activity.Finish();

@@ -67,6 +67,8 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         public async Task InServiceInspection_IsSavedOffline_ThenUploadSendsItAndMarksItSent()
         {
             var (depots, vehicles, summary) = await VehicleSummaryAsync("TRK-001");
+            var tyres = summary.SubViewModels.SelectMany(g => g).OfType<Belvabex.ToolboxTouch.App.Core.Models.UntrackedInspection.UntrackedInspectionCollection>().Single();
+            var listed = tyres.InspectionCollectionGoup.ToList();
             _ = summary.CreateInspectionCommand.ExecuteAsync();
             var page = await program.ScreenAsync<UntrackedInspectionPageViewModel>();
             await page.InitializeTask.Task;
@@ -79,6 +81,8 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             details.StrRTD1 = "9";
             details.SaveInspectionCommand.Execute();
             await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == details), "the details screen closing after the save");
+            // The vehicle summary, resumed under the closed inspection, lists its tyres again, now with an inspection.
+            await WaitForAsync(() => !summary.IsLoading && tyres.HasInspection && tyres.InspectionCollectionGoup.Any() && !tyres.InspectionCollectionGoup.Intersect(listed).Any(), "the summary showing the inspection");
 
             var inspections = Mvx.IoCProvider.Resolve<IUntrackedInspectionService>();
             var saved = (await inspections.GetDepotInspectionAsync(depots.DepotsColl.First().Id)).Single(i => i.Comment == comment);

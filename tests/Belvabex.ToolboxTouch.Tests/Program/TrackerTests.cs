@@ -194,6 +194,8 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var tire = await Mvx.IoCProvider.Resolve<ITrackedTireSqlLiteRepository>().GetTrackedTireByIdAsync(tyre);
             Assert.Equal(11, tire.StockRtd1);
             Assert.True(tire.IsUpdated);
+            // The vehicle's detail screen, resumed under the closed inspection, shows the new treads.
+            await WaitForAsync(() => detail.TrackedTireInspectionModels.Any(m => m.TrackedTireInspection.MountingPositionCode == position && m.TrackedTireInspection.LastInspectionRtd1 == stored.LastInspectionRtd1 && m.TrackedTireInspection.FitmentRtd1 == stored.FitmentRtd1), "the new treads on the detail screen");
             await LeaveTrackedVehicleAsync(detail);
         }
     }
