@@ -39,6 +39,8 @@ namespace Android.OS
 
         public void PutParcelable(string key, IParcelable value) => values[key] = value;
 
+        public IParcelable GetParcelable(string key) => values.TryGetValue(key, out var v) ? v as IParcelable : null;
+
     }
 
     public enum BuildVersionCodes

@@ -129,6 +129,18 @@ namespace MvvmCross.Platforms.Android.Presenters
         public MvxAndroidViewPresenter(IEnumerable<Assembly> androidViewAssemblies)
         {
             _androidViewAssemblies = androidViewAssemblies?.Where(a => a != null).Distinct().ToList() ?? new List<Assembly>();
+            ActivityThread.ActivityStarted += OnActivityStarted;
+        }
+
+        /// <summary>An activity the device started again with a shown view model's intent (a restart) is that view model's view now.</summary>
+        private void OnActivityStarted(object sender, Activity activity)
+        {
+            lock (_shown)
+            {
+                var index = _shown.FindLastIndex(s => s.View is Activity && s.View != activity && s.ViewModel != null && ReferenceEquals(s.ViewModel, (activity as IMvxView)?.ViewModel));
+                if (index >= 0)
+                    _shown[index] = new MvxShownView(activity, _shown[index].ViewModel, "Activity");
+            }
         }
 
         /// <summary>Raised after a view has been created and brought up.</summary>
@@ -211,13 +223,14 @@ namespace MvvmCross.Platforms.Android.Presenters
         protected virtual void ShowActivity(Type viewType, IMvxViewModel viewModel)
         {
             var activity = (Activity)Activator.CreateInstance(viewType, true);
-            if (activity is MvxActivity mvxActivity)
-                mvxActivity.SetPendingViewModel(viewModel);
+            var caller = CurrentTopActivity;
+            var intent = new Intent(caller ?? global::Android.App.Application.Context, viewType);
+            if (activity is MvxActivity)
+                intent.PutExtra(MvxActivity.ViewModelExtra, new MvxActivity.ViewModelParcel(viewModel));
             else if (activity is IMvxView view)
                 view.ViewModel = viewModel;
-            var caller = CurrentTopActivity;
             Record(new MvxShownView(activity, viewModel, "Activity"));
-            ActivityThread.Launch(activity, new Intent(caller ?? global::Android.App.Application.Context, viewType), caller);
+            ActivityThread.Launch(activity, intent, caller);
             CurrentTopActivityTracker?.SetActivity(activity);
             ViewShown?.Invoke(this, CurrentViewOf(activity));
         }

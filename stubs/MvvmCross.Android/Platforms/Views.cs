@@ -3,6 +3,8 @@
 // ViewModel is its binding context's DataContext; setting it runs OnViewModelSet. The lifecycle
 // is passed on to the view model (OnCreate: ViewCreated, OnStart: ViewAppearing, OnResume:
 // ViewAppeared, OnPause: ViewDisappearing, OnStop: ViewDisappeared, OnDestroy: ViewDestroy).
+// An activity takes its view model from the intent the presenter started it with (MvvmCross keeps
+// it under a key the intent carries), so an activity restarted with that intent gets it back.
 using System;
 using Android.OS;
 using Android.Views;
@@ -30,7 +32,15 @@ namespace MvvmCross.Platforms.Android.Views
     /// <summary>An AppCompat activity bound to a view model.</summary>
     public class MvxActivity : AppCompatActivity, IMvxAndroidView
     {
-        private IMvxViewModel _pendingViewModel;
+        internal const string ViewModelExtra = "MvxSubViewModelKey";
+
+        /// <summary>The view model an intent carries to the activity it starts.</summary>
+        internal sealed class ViewModelParcel : Java.Lang.Object, IParcelable
+        {
+            public ViewModelParcel(IMvxViewModel viewModel) => ViewModel = viewModel;
+
+            public IMvxViewModel ViewModel { get; }
+        }
 
         public MvxActivity()
         {
@@ -68,9 +78,6 @@ namespace MvvmCross.Platforms.Android.Views
         /// <summary>The fragments this activity hosts.</summary>
         public System.Collections.Generic.IList<AndroidX.Fragment.App.Fragment> Fragments => SupportFragmentManager.Fragments;
 
-        /// <summary>The view model the presenter hands over; it becomes ViewModel in OnCreate.</summary>
-        internal void SetPendingViewModel(IMvxViewModel viewModel) => _pendingViewModel = viewModel;
-
         protected virtual void OnViewModelSet()
         {
         }
@@ -81,12 +88,8 @@ namespace MvvmCross.Platforms.Android.Views
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            if (_pendingViewModel != null)
-            {
-                var viewModel = _pendingViewModel;
-                _pendingViewModel = null;
-                ViewModel = viewModel;
-            }
+            if (ViewModel == null && Intent?.Extras?.GetParcelable(ViewModelExtra) is ViewModelParcel parcel)
+                ViewModel = parcel.ViewModel;
             ViewModel?.ViewCreated();
         }
 
