@@ -34,10 +34,13 @@ namespace Android.Host
             MvxIoCProvider.ClearAllSingletons();
             await DataBaseHelperClass.ResetLocalDatabaseConnection();
 
-            // The layouts of the app are not in its first commit; these views are the list classes its
-            // activities read without binding them in code.
+            // The layouts of the app are not in its first commit; these are the classes of the views its
+            // activities and dialogs look up untyped, or as a kind of their class (a list read for its adapter).
             var layoutViewTypes = Android.Views.LayoutInflater.LayoutViewTypes;
             layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.lst_editFleetVehicle_fittingTires] = typeof(MvvmCross.Platforms.Android.Binding.Views.MvxListView);
+            layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.mpdP_comments_listview] = typeof(MvvmCross.Platforms.Android.Binding.Views.MvxListView);
+            layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.fleetspage_fleetTypeRadioGroup] = typeof(Android.Widget.RadioGroup);
+            layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.vehicle_layout_container] = typeof(Android.Widget.LinearLayout);
             layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.searchResults] = typeof(Android.Widget.ListView);
             layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.tabhost] = typeof(Android.Widget.TabHost);
             layoutViewTypes[Belvabex.ToolboxTouch.Droid.App.Resource.Id.tabsText] = typeof(Android.Widget.TextView);

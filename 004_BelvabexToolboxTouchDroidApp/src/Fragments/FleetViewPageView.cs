@@ -17,17 +17,17 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments
 	/// </summary>
 	public class FleetViewPageView : BaseFragment<FleetViewPageViewModel>
 	{
-		static readonly (string TitleKey, Func<MvxFragment> Create)[] Tabs =
+		static readonly (string TitleKey, string Tab, Func<MvxFragment> Create)[] Tabs =
 		{
-			("FleetProfileGeneral", () => new FleetProfileGeneralFragment()),
-			("Locations", () => new FleetProfileLocationsFragment()),
-			("Contacts", () => new FleetProfileContactsFragment()),
-			("NewTires", () => new FleetProfileNewTyresFragment()),
-			("Retreads", () => new FleetProfileRetreadsFragment()),
-			("VehicleTypes", () => new FleetProfileVehicleTypesFragment()),
-			("Vehicles", () => new FleetProfileVehiclesFragment()),
-			("Activities", () => new FleetProfileActivitiesFragment()),
-			("MaintenancePolicies", () => new FleetProfileMaintenancePolicyFragment()),
+			("FleetProfileGeneral", "GENERAL", () => new FleetProfileGeneralFragment()),
+			("Locations", "DEPOTS", () => new FleetProfileLocationsFragment()),
+			("Contacts", "CONTACTS", () => new FleetProfileContactsFragment()),
+			("NewTires", "NEWTYRES", () => new FleetProfileNewTyresFragment()),
+			("Retreads", "RETREADS", () => new FleetProfileRetreadsFragment()),
+			("VehicleTypes", "LAYOUTS", () => new FleetProfileVehicleTypesFragment()),
+			("Vehicles", "VEHICLES", () => new FleetProfileVehiclesFragment()),
+			("Activities", "ACTIVITIES", () => new FleetProfileActivitiesFragment()),
+			("MaintenancePolicies", "POLICIES", () => new FleetProfileMaintenancePolicyFragment()),
 		};
 
 		TabHost tabHost;
@@ -58,6 +58,13 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments
 				spec.SetIndicator(new TextView(Context) { Text = ViewModel[tab.TitleKey] });
 				tabHost.AddTab(spec);
 			}
+			// A tab the user switches to is loaded by the view model, which tells the toolbar which tab
+			// is shown; the first tab is the one the view model selects as it loads.
+			tabHost.TabChanged += (sender, e) =>
+			{
+				ViewModel.SelectedTabIndex = tabHost.CurrentTab;
+				ViewModel.SelectedTab = Tabs[tabHost.CurrentTab].Tab;
+			};
 		}
 
 		void ShowTab(int index)

@@ -66,8 +66,18 @@ namespace Belvabex.ToolboxTouch.Droid.App.Services
         }
 
         // IPlatformService
+        /// <summary>
+        /// Opens the mail apps on a message to the address, as the main screen's OpenEmail does: an
+        /// ACTION_SENDTO intent with a mailto: URI carrying the subject and body, in a chooser.
+        /// </summary>
         public Task ComposeEmail(string recipientEmail, string messageBody)
         {
+            var uriText = "mailto:" + recipientEmail + "?" +
+                            "subject=" + Uri.Encode("Belvabex Support") +
+                            "&body=" + Uri.Encode(messageBody);
+            var emailIntent = new Intent(Intent.ActionSendto);
+            emailIntent.SetData(Uri.Parse(uriText));
+            topActivity.Activity.StartActivity(Intent.CreateChooser(emailIntent, "Send mail"));
             return Task.CompletedTask;
         }
 

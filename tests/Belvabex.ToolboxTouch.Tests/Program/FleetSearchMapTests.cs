@@ -40,6 +40,9 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         {
             await program.SignInAsync();
             var fleets = await program.ScreenAsync<FleetsPageViewModel>();
+            // The drawer's Support entry hands the device a mail to the support address.
+            fleets.HamburgerSupportCommand.Execute();
+            Assert.Contains(Android.App.ActivityThread.ExternalIntents, i => i.Target?.Action == Android.Content.Intent.ActionSendto && i.Target.Data.ToString().StartsWith("mailto:support@fleetapp.example?subject=Belvabex%20Support"));
             var before = program.Presenter.Shown.Count;
 
             // The toolbar's map button (FleetsPageActivity: viewtools_fleetsMapLegacy); it returns once the map closes.

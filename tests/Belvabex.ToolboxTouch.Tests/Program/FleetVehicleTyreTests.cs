@@ -30,15 +30,25 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 
         public FleetVehicleTyreTests(ProgramFixture program) => this.program = program;
 
+        /// <summary>Taps the sub-tab on the Profile's tab strip (the TabHost of its FleetViewPageView).</summary>
+        async Task TapProfileTabAsync(MainPageViewModel main, string tab)
+        {
+            var activity = (Belvabex.ToolboxTouch.Droid.App.Activities.MainPageActivity)program.Presenter.Shown.Last(s => s.ViewModel == main).View;
+            await WaitForAsync(() => activity.SupportFragmentManager.FindFragmentByTag("MainContainer") is Belvabex.ToolboxTouch.Droid.App.Fragments.FleetViewPageView
+                && main.GeneralViewModel.tabIndexDict.ContainsValue(main.SelectedHeader ?? ""), "the Profile showing a tab");
+            var tabs = activity.SupportFragmentManager.FindFragmentByTag("MainContainer").View.FindViewById<Android.Widget.TabHost>(Belvabex.ToolboxTouch.Droid.App.Resource.Id.tabhost);
+            tabs.CurrentTab = main.GeneralViewModel.tabIndexDict.Single(t => t.Value == tab).Key;
+        }
+
         /// <summary>
-        /// On the fleet's Profile tab, selects the sub-tab (as its tab strip does) and presses the toolbar's
+        /// On the fleet's Profile tab, taps the sub-tab on its tab strip and presses the toolbar's
         /// add/edit button (MainPage.AddCommand, as MainPageActivity does); returns the screen that opens.
         /// </summary>
         async Task<TViewModel> PressAddOnProfileTabAsync<TViewModel>(MainPageViewModel main, string tab) where TViewModel : class, MvvmCross.ViewModels.IMvxViewModel
         {
             await WaitForAsync(() => main.GeneralViewModel.Fleet != null && !main.GeneralViewModel.IsLoading);
             var before = program.Presenter.Shown.Count;
-            main.GeneralViewModel.SelectedTab = tab;
+            await TapProfileTabAsync(main, tab);
             await WaitForAsync(() => main.SelectedHeader == tab);
             await main.AddCommand.ExecuteAsync();
             await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is TViewModel));
@@ -122,7 +132,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var main = await program.OpenDemoFleetAsync();
             var profile = main.GeneralViewModel;
             await WaitForAsync(() => profile.Fleet != null && !profile.IsLoading);
-            profile.SelectedTab = "LAYOUTS";
+            await TapProfileTabAsync(main, "LAYOUTS");
             await WaitForAsync(() => profile.FleetVehicleTypes.Any(t => t.Id == 1) && !profile.IsLoading);
             // Tapping the type in the list opens its details page, which closes itself once saved.
             var before = program.Presenter.Shown.Count;
@@ -139,6 +149,27 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal(units, (int)global::Server.DataStore.Num(program.Server.Store.Find("FleetVehicleType", "Id", "1")["NoOfUnit"]));
             var stored = await Mvx.IoCProvider.Resolve<IFleetSqlLiteRepository>().GetVehicleTypeByFleetVehicleIdAsync(1);
             Assert.Equal(units, stored.NoOfUnit);
+        }
+
+        [Fact]
+        public async Task MaintenancePolicy_OnTheProfile_OpensOnItsAxles()
+        {
+            var main = await program.OpenDemoFleetAsync();
+            var profile = main.GeneralViewModel;
+            await WaitForAsync(() => profile.Fleet != null && !profile.IsLoading);
+            await TapProfileTabAsync(main, "POLICIES");
+            await WaitForAsync(() => profile.FleetMaintenanceVehiclePolicy.Any() && !profile.IsLoading, "the fleet's policies");
+            // Tapping the policy in the list opens its detail page.
+            var before = program.Presenter.Shown.Count;
+            _ = profile.MaintenancePolicyDetailNavigationCommand.ExecuteAsync(profile.FleetMaintenanceVehiclePolicy.Single());
+            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is MaintenancePolicyDetailPageViewModel), "the policy's detail page");
+            var shown = program.Presenter.Shown.Skip(before).Last(s => s.ViewModel is MaintenancePolicyDetailPageViewModel);
+            var details = (MaintenancePolicyDetailPageViewModel)shown.ViewModel;
+            await details.InitializeTask.Task;
+
+            Assert.NotEmpty(details.AxleInfo);
+            Assert.Same(shown.View, Android.App.ActivityThread.TopActivity);
+            await details.GoBackCommand.ExecuteAsync();
         }
 
         [Fact]
