@@ -129,6 +129,18 @@ namespace MvvmCross.Platforms.Android.Presenters
         public MvxAndroidViewPresenter(IEnumerable<Assembly> androidViewAssemblies)
         {
             _androidViewAssemblies = androidViewAssemblies?.Where(a => a != null).Distinct().ToList() ?? new List<Assembly>();
+            ActivityThread.ActivityStarted += OnActivityStarted;
+        }
+
+        /// <summary>An activity the device started again with a shown view model's intent (a restart) is that view model's view now.</summary>
+        private void OnActivityStarted(object sender, Activity activity)
+        {
+            lock (_shown)
+            {
+                var index = _shown.FindLastIndex(s => s.View is Activity && s.View != activity && s.ViewModel != null && ReferenceEquals(s.ViewModel, (activity as IMvxView)?.ViewModel));
+                if (index >= 0)
+                    _shown[index] = new MvxShownView(activity, _shown[index].ViewModel, "Activity");
+            }
         }
 
         /// <summary>Raised after a view has been created and brought up.</summary>
@@ -211,13 +223,14 @@ namespace MvvmCross.Platforms.Android.Presenters
         protected virtual void ShowActivity(Type viewType, IMvxViewModel viewModel)
         {
             var activity = (Activity)Activator.CreateInstance(viewType, true);
-            if (activity is MvxActivity mvxActivity)
-                mvxActivity.SetPendingViewModel(viewModel);
+            var caller = CurrentTopActivity;
+            var intent = new Intent(caller ?? global::Android.App.Application.Context, viewType);
+            if (activity is MvxActivity)
+                intent.PutExtra(MvxActivity.ViewModelExtra, new MvxActivity.ViewModelParcel(viewModel));
             else if (activity is IMvxView view)
                 view.ViewModel = viewModel;
-            var caller = CurrentTopActivity;
             Record(new MvxShownView(activity, viewModel, "Activity"));
-            ActivityThread.Launch(activity, new Intent(caller ?? global::Android.App.Application.Context, viewType), caller);
+            ActivityThread.Launch(activity, intent, caller);
             CurrentTopActivityTracker?.SetActivity(activity);
             ViewShown?.Invoke(this, CurrentViewOf(activity));
         }
@@ -232,10 +245,7 @@ namespace MvvmCross.Platforms.Android.Presenters
             var tag = attribute?.Tag ?? viewType.FullName;
             Record(new MvxShownView(fragment, viewModel, "Fragment"));
 
-            var manager = host.SupportFragmentManager;
-            if (attribute != null && attribute.PopBackStackImmediateFlag == MvxPopBackStack.Inclusive)
-                while (manager.PopBackStackImmediate()) { }
-            var transaction = manager.BeginTransaction();
+            var transaction = host.SupportFragmentManager.BeginTransaction();
             if (attribute != null && attribute.EnterAnimation != int.MinValue)
                 transaction.SetCustomAnimations(attribute.EnterAnimation, attribute.ExitAnimation);
             transaction.Replace(contentId, fragment, tag);
@@ -298,7 +308,8 @@ namespace MvvmCross.Platforms.Android.Presenters
         private static MvxAndroidCurrentTopActivity CurrentTopActivityTracker
             => Mvx.IoCProvider != null && Mvx.IoCProvider.TryResolve<IMvxAndroidCurrentTopActivity>(out var top) ? top as MvxAndroidCurrentTopActivity : null;
 
-        /// <summary>Closes the view model's most recent view: finishes the activity, dismisses the dialog, removes the fragment.</summary>
+        /// <summary>Closes the view model's most recent view: finishes the activity, dismisses the dialog, pops the
+        /// fragment's back stack entry (with those above it) or else removes the fragment.</summary>
         public virtual Task<bool> Close(IMvxViewModel viewModel)
         {
             MvxShownView shown;
@@ -316,7 +327,9 @@ namespace MvvmCross.Platforms.Android.Presenters
                     dialog.Dismiss();
                     break;
                 case global::AndroidX.Fragment.App.Fragment fragment:
-                    fragment.ParentFragmentManager?.BeginTransaction().Remove(fragment).Commit();
+                    var manager = fragment.ParentFragmentManager;
+                    if (manager != null && manager.Fragments.Contains(fragment) && !manager.PopBackStackImmediate(fragment.Tag, global::AndroidX.Fragment.App.FragmentManager.PopBackStackInclusive))
+                        manager.BeginTransaction().Remove(fragment).Commit();
                     break;
                 case Activity activity:
                     activity.Finish();
