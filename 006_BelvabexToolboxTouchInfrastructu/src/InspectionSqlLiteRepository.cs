@@ -203,7 +203,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         {
             // Builds the list of active inspections for a vehicle and fills in display-only fields
             // that are not stored on the inspection itself.
-            var dbConnection = await VerifyTablesAndGetConnection<TrackedTireInspection, Damage,OdometerReading>();
+            var dbConnection = await VerifyTablesAndGetConnection<TrackedTireInspection, Damage,OdometerReading, TrackedTire, FleetNewTire>();
 
             var trackedTireInspections = await dbConnection.Table<TrackedTireInspection>().Where(x => x.IndividualVehicleId == individualVehicleId && x.IsDeleted == false).ToListAsync();
 
@@ -211,6 +211,10 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             {
                 // A missing or unknown damage id leaves the name null.
                 tti.LatestDamageName = (await dbConnection.Table<Damage>().FirstOrDefaultAsync(d => d.Id == tti.LatestDamageId))?.DisplayName;
+                // The tyre's number and its casing (the fleet's new tyre product), as the tyre card shows them.
+                var tire = await dbConnection.Table<TrackedTire>().FirstOrDefaultAsync(t => t.Id == tti.TrackedTireId);
+                tti.TireNumber = tire?.TireNumber;
+                tti.TireCasingDescription = tire == null ? null : (await dbConnection.Table<FleetNewTire>().FirstOrDefaultAsync(f => f.Id == tire.FleetNewTireId))?.ProductName;
                
                 // When no inspection date is stored, the date is taken from the last inspection
                 // reading, or from the fitment reading if the tyre has not been inspected since it
@@ -1072,7 +1076,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                                 TransactionSurrogateId = inspectionPhoto.SurrogateId,
                                 FileName = inspectionPhoto.PhotoPath,
                                 Module = Module.TireInspection.ToString(),
-                                Status = Domain.Enums.PhotoUplodStatus.Pending.ToString()
+                                Status = Domain.Enums.PhotoUplodStatus.Initialize.ToString()
                             };
                             // The upload log links to the photo by surrogate id, not by row id,
                             // because the row id changes once the photo is uploaded.

@@ -376,7 +376,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                             Id = GenerateNewGuid,
                             FileName = inspectionPhoto.PhotoPath,
                             Module = Module.ScrapInspection.ToString(),
-                            Status = PhotoUplodStatus.NotSynced.ToString()
+                            Status = PhotoUplodStatus.Initialize.ToString()
                         };
                         await photoSyncSqlLiteRepository.SaveUnSyncPhoto(photoUploadLog);
                     }

@@ -685,7 +685,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         public async Task<List<PerformanceTrackingTire>> GetPerformanceTrackingTiresByIsUpdated()
         {
             var database = await this.VerifyTableAndGetConnection<PerformanceTrackingTire>();
-            return await database.Table<PerformanceTrackingTire>().Where(x => x.IsUpdated == true).ToListAsync();
+            return await database.Table<PerformanceTrackingTire>().Where(x => x.Id < 0 || x.IsUpdated == true).ToListAsync();
         }
 
         public async Task<List<UntrackedInspection>> GetUntrackedInspectionByIsUpdated()

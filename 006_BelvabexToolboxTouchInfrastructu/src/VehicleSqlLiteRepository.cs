@@ -377,8 +377,8 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 		}
 
 		/// <summary>
-		/// Inserts the incoming mappings after dropping any whose Id matches a locally edited
-		/// mapping, so local edits stay in place until synced up.
+		/// Inserts the incoming mappings, replacing stored ones of the same Id, after dropping any
+		/// whose Id matches a locally edited mapping, so local edits stay in place until synced up.
 		/// </summary>
 		public async Task SaveAllTirematicsSensorPositionMappingAsync(List<TirematicsSensorPositionMapping> TirematicsSensorPositionMappings)
 		{
@@ -394,7 +394,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 				}
 			}
 
-			await connection.InsertAllAsync(TirematicsSensorPositionMappings);
+			await connection.InsertOrReplaceAllAsync(TirematicsSensorPositionMappings);
 		}
 
 		/// <summary>

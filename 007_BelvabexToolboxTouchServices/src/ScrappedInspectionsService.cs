@@ -304,18 +304,23 @@ namespace Belvabex.ToolboxTouch.Services
             var result = await scrappedInspectionsHttpRepository
                 .UploadScrappedInspectionGroup(inspectionGroup);
 
+            await SettleScrappedInspectionGroupAsync(inspectionGroup, scrappedInspections, result.Id);
+
+            return result;
+        }
+
+        private async Task SettleScrappedInspectionGroupAsync(ScrappedInspectionGroup inspectionGroup, IReadOnlyCollection<ScrappedInspection> scrappedInspections, int newId)
+        {
             // A negative id marks a group that exists only on the device; groups with positive ids
             // already carry a server id and are saved as they are.
             if (inspectionGroup.Id < 0)
             {
-                inspectionGroup = await PrepareNewScrappedInspectionGroupForSave(inspectionGroup, result.Id);
-                await UpdateScrappedInspectionForNewlySyncedGroup(scrappedInspections, result.Id);
+                inspectionGroup = await PrepareNewScrappedInspectionGroupForSave(inspectionGroup, newId);
+                await UpdateScrappedInspectionForNewlySyncedGroup(scrappedInspections, newId);
             }
 
             inspectionGroup.IsUpdated = false;
             await scrappedInspectionsSqlLiteRepository.SaveScrappedInspectionGroupAsync(inspectionGroup);
-
-            return result;
         }
 
         private async Task UpdateScrappedInspectionForNewlySyncedGroup(IReadOnlyCollection<ScrappedInspection> scrappedInspections, int newId)
@@ -382,28 +387,7 @@ namespace Belvabex.ToolboxTouch.Services
 
                     if (syncResult != null && !syncResult.HasError)
                     {
-                        // Re-keying only happens when the local row was actually deleted, which
-                        // avoids saving a duplicate under the new id.
-                        if (await scrappedInspectionsSqlLiteRepository.DeleteScrappedInspectionLocallyAsync(inspection.Id) > 0)
-                        {
-                            //Will delete already sycned photo 
-                            await DeleteLocalPhotoAsync(PhotoUploadTable.ScrappedInspectionPhotos.ToString(), inspection.Id);
-
-                            // The old id is kept because conditions and photos still reference it
-                            // and must be moved to the new id afterwards.
-                            int localInspectionId = inspection.Id;
-                            inspection.Id = syncResult.Id;
-                            inspection.IsUpdated = false;
-                            inspection.LastUpdateBy = syncResult.LastUpdatedBy;
-                            inspection.LastUpdateDateTime = syncResult.LastUpdatedDateTime;
-                            inspection.CreatedBy = syncResult.CreatedBy;
-                            inspection.CreatedDateTime = syncResult.CreatedDateTime;
-
-                            await scrappedInspectionsSqlLiteRepository.SaveScrappedInspectionLocallyAsync(inspection);
-
-                            await UpdateScrappedInspectionConditionsForNewlySyncInspectionAsync(localInspectionId, inspection.Id);
-                            await UpdateScrappedInspectionPhotoForNewlySyncInspectionAsync(localInspectionId, inspection.Id);
-                        }
+                        await SettleScrappedInspectionAsync(inspection, syncResult);
                     }
                     else
                     {
@@ -412,6 +396,78 @@ namespace Belvabex.ToolboxTouch.Services
                 }
             }
             return unsuccessfulScrappedInspectionErrorResults;
+        }
+
+        private async Task SettleScrappedInspectionAsync(ScrappedInspection inspection, Result syncResult)
+        {
+            // Re-keying only happens when the local row was actually deleted, which
+            // avoids saving a duplicate under the new id.
+            if (await scrappedInspectionsSqlLiteRepository.DeleteScrappedInspectionLocallyAsync(inspection.Id) > 0)
+            {
+                //Will delete already sycned photo 
+                await DeleteLocalPhotoAsync(PhotoUploadTable.ScrappedInspectionPhotos.ToString(), inspection.Id);
+
+                // The old id is kept because conditions and photos still reference it
+                // and must be moved to the new id afterwards.
+                int localInspectionId = inspection.Id;
+                inspection.Id = syncResult.Id;
+                inspection.IsUpdated = false;
+                inspection.LastUpdateBy = syncResult.LastUpdatedBy;
+                inspection.LastUpdateDateTime = syncResult.LastUpdatedDateTime;
+                inspection.CreatedBy = syncResult.CreatedBy;
+                inspection.CreatedDateTime = syncResult.CreatedDateTime;
+
+                await scrappedInspectionsSqlLiteRepository.SaveScrappedInspectionLocallyAsync(inspection);
+
+                await UpdateScrappedInspectionConditionsForNewlySyncInspectionAsync(localInspectionId, inspection.Id);
+                await UpdateScrappedInspectionPhotoForNewlySyncInspectionAsync(localInspectionId, inspection.Id);
+            }
+        }
+
+        /// <summary>
+        /// Settles what the up-sync reply says the server stored, as DoSyncUpAsync settles what it
+        /// sent: groups first (their inspections follow the group's server id), then inspections,
+        /// then photos, each re-keyed to its server id and no longer pending.
+        /// </summary>
+        public async Task DoProcessUpSyncResponse(OOSTASyncResponseModel OOSTASyncResponseModel)
+        {
+            var response = OOSTASyncResponseModel?.ScrappedInspectionsResponse;
+            if (response == null)
+            {
+                return;
+            }
+
+            foreach (var reply in response.ScrappedInspectionGroupModels.Where(reply => reply.IsSuccess && reply.scrappedInspectionGroupModel != null))
+            {
+                var group = await scrappedInspectionsSqlLiteRepository.GetScrappedInspectionGroupByIdAsync(reply.LocalRecordId);
+                if (group != null)
+                {
+                    await SettleScrappedInspectionGroupAsync(group, await scrappedInspectionsSqlLiteRepository.GetScrappedInspectionsByGroupAsync(group), reply.scrappedInspectionGroupModel.Id);
+                }
+            }
+
+            foreach (var reply in response.ScrappedInspectionModels.Where(reply => reply.IsSuccess && reply.scrappedInspectionModel != null))
+            {
+                var inspection = await scrappedInspectionsSqlLiteRepository.GetScrappedInspectionAsync(reply.LocalRecordId);
+                if (inspection != null)
+                {
+                    var serverCopy = reply.scrappedInspectionModel;
+                    await SettleScrappedInspectionAsync(inspection, new Result { Id = serverCopy.Id, LastUpdatedBy = serverCopy.LastUpdateBy, LastUpdatedDateTime = serverCopy.LastUpdateDateTime, CreatedBy = serverCopy.CreatedBy, CreatedDateTime = serverCopy.CreatedDateTime });
+                }
+            }
+
+            foreach (var reply in response.ScrappedInspectionPhotoModels.Where(reply => reply.IsSuccess && reply.scrappedInspectionPhotoModel != null))
+            {
+                var photo = (await scrappedInspectionsSqlLiteRepository.GetScrappedInspectionPhotosAsync(reply.scrappedInspectionPhotoModel.ScrappedInspectionId)).FirstOrDefault(p => p.Id == reply.LocalRecordId);
+                if (photo != null)
+                {
+                    photo = await PrepareNewScrappedInspectionPhotoForSave(photo, reply.scrappedInspectionPhotoModel.Id);
+                    await UpdateScrappedInspectionPhotoConditionForNewlySyncedPhoto(photo.ScrappedInspectionPhotoConditions, photo.Id);
+                    photo.IsUpdated = false;
+                    photo.IsPhotoPathUpdated = false;
+                    await scrappedInspectionsSqlLiteRepository.SaveScrappedInspectionPhotoAsync(photo);
+                }
+            }
         }
 
         /// <summary>

@@ -367,6 +367,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 await vehicleService.DoProcessUpSyncResponse(response.VehicleSyncResponseModel);
             if (response.INSTASyncResponseModel != null)
                 await untrackedInspectionService.DoProcessUpSyncResponse(response.INSTASyncResponseModel);
+            if (response.OOSTASyncResponseModel != null)
+                await scrappedInspectionService.DoProcessUpSyncResponse(response.OOSTASyncResponseModel);
             if (response.TMSensorSyncResponseModel != null)
                 await tirematicsService.DoProcessUpSyncResponse(response.TMSensorSyncResponseModel);
             if (response.TrackerSyncResponseModel != null)

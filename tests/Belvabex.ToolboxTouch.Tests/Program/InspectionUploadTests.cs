@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -7,7 +8,9 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles;
+using Belvabex.ToolboxTouch.Domain.Interfaces.Providers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
+using Belvabex.ToolboxTouch.Services.Providers;
 
 using MvvmCross;
 using MvvmCross.Commands;
@@ -106,8 +109,18 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await picker.ItemClickAndSaveCommand.ExecuteAsync(picker.FilteredItems.First(i => i.Id == id));
         }
 
+        /// <summary>Hands the camera a new photo file (the next one the app takes) and returns its bytes.</summary>
+        internal static byte[] HandPhoto()
+        {
+            var bytes = Guid.NewGuid().ToByteArray();
+            var file = Path.Combine(TestEnvironment.Home, Guid.NewGuid() + ".jpg");
+            File.WriteAllBytes(file, bytes);
+            ((MediaProvider)Mvx.IoCProvider.Resolve<IMediaProvider>()).HandPhoto(file);
+            return bytes;
+        }
+
         [Fact]
-        public async Task OutOfServiceInspection_OfAScrappedTyre_IsStoredOnTheDevice()
+        public async Task OutOfServiceInspection_OfAScrappedTyre_IsStoredOnTheDevice_ThenUploadSettlesItAndSendsItsPhoto()
         {
             await program.SignInAsync();
             var fleet = (await program.ScreenAsync<FleetsPageViewModel>()).Fleets.Single(f => f.Name == "Demo Fleet");
@@ -131,6 +144,13 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await PickAsync(3);
             _ = ((IMvxAsyncCommand)details.SelectCasingCommand).ExecuteAsync();
             await PickAsync(details.FleetNewTires.Single().Id);
+            var photoBytes = HandPhoto();
+            var photoPage = ((IMvxAsyncCommand)details.NavigateToScrappedInspectionPhotoPageCommand).ExecuteAsync();
+            var photos = await program.ScreenAsync<ScrappedInspectionPhotoViewModel>();
+            await photos.InitializeTask.Task;
+            await ((IMvxAsyncCommand)photos.TakePhotoCommand).ExecuteAsync();
+            await ((IMvxAsyncCommand)photos.DoneCommand).ExecuteAsync();
+            await photoPage;
             details.SaveExistingScrappedInspectionCommand.Execute();
 
             var scrapped = Mvx.IoCProvider.Resolve<IScrappedInspectionService>();
@@ -139,6 +159,15 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal(1, stored.FleetNewTireId);
             Assert.True(stored.Id < 0);
             Assert.Contains(await scrapped.GetScrappedInspectionGroupsAsync(depot.Id), g => g.Id == group.ScrappedInspectionGroup.Id);
+
+            await (await program.ScreenAsync<FleetsPageViewModel>()).HamburgerUploadAllCommand.ExecuteAsync();
+            Assert.False(await Mvx.IoCProvider.Resolve<IUpSyncService>().CheckForUnsyncDataAsync());
+            var onServer = program.Server.Store.Items("ScrappedInspection").Single(i => DataStore.Text(i["TireNumber"]) == tyre);
+            var sent = Assert.Single(await scrapped.GetScrappedInspectionsByGroupAsync(await scrapped.GetScrappedInspectionGroupByIdAsync((int)DataStore.Num(onServer["ScrappedInspectionGroupId"]))));
+            Assert.Equal((int)DataStore.Num(onServer["Id"]), sent.Id);
+            var photo = Assert.Single(await scrapped.GetScrappedInspectionPhotosAsync(sent.Id));
+            Assert.True(photo.Id > 0 && !photo.IsUpdated);
+            Assert.Equal(photoBytes, program.Server.Store.GetPhoto("photo:" + photo.SurrogateId));
         }
 
         [Fact]

@@ -144,6 +144,8 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         public async Task RotateTires_OnATrackedVehicle_SwapsTheirPositionsInSqlite()
         {
             var detail = await OpenTrackedVehicleAsync("TRK-002");
+            Assert.All(detail.TrackedTireInspectionModels.Where(m => m.TrackedTireInspection.TrackedTireId > 0), m =>
+                Assert.Equal(("TT-000" + m.TrackedTireInspection.TrackedTireId, "Roadmaster RM-250 295/80R22.5"), (m.TireNumber, m.TireCasingDescription)));
             var before = program.Presenter.Shown.Count;
             _ = detail.RotateTiresCommand.ExecuteAsync();
             var rotation = await NextScreenAsync<TrackerTireRotationViewModel>(before);
@@ -183,6 +185,13 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal("TT-000" + tyre, inspection.TrackedTireFullName);
 
             inspection.FitmentRTD1 = 11;
+            var photoBytes = InspectionUploadTests.HandPhoto();
+            before = program.Presenter.Shown.Count;
+            var camera = inspection.LaunchCameraCommand.ExecuteAsync(); // the photo screen takes the photo as it appears
+            var photos = await NextScreenAsync<TrackerInspectionPhotoViewModel>(before);
+            await WaitForAsync(() => photos.InspectionPhotos.Any(), "the photo taken");
+            await photos.DoneCommand.ExecuteAsync();
+            await camera;
             await inspection.SaveCommand.ExecuteAsync();
 
             await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == inspection), "the inspection screen closing");
@@ -194,6 +203,9 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var tire = await Mvx.IoCProvider.Resolve<ITrackedTireSqlLiteRepository>().GetTrackedTireByIdAsync(tyre);
             Assert.Equal(11, tire.StockRtd1);
             Assert.True(tire.IsUpdated);
+            var photo = Assert.Single(await Mvx.IoCProvider.Resolve<IInspectionSqlLiteRepository>().GetCurrentTrackedTireInspectionPhotos(stored.MountGUID));
+            await (await program.ScreenAsync<FleetsPageViewModel>()).HamburgerUploadAllCommand.ExecuteAsync();
+            Assert.Equal(photoBytes, program.Server.Store.GetPhoto("photo:" + photo.SurrogateId));
             await LeaveTrackedVehicleAsync(detail);
         }
     }

@@ -80,6 +80,10 @@ namespace Belvabex.ToolboxTouch.Domain.Interfaces.Services
         /// Handles an upload batch that the server did not accept.
         /// </summary>
         Task ProcessUpSyncFailed(OOSTASyncModel OOSTASyncModel);
+        /// <summary>
+        /// Settles the records the server stored from an upload batch.
+        /// </summary>
+        Task DoProcessUpSyncResponse(OOSTASyncResponseModel OOSTASyncResponseModel);
         Task<RFIDResult> GetTireDetailByRFIDAsync(string rfidHex);
     }
 }
