@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
@@ -89,6 +90,15 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Contains(await Resolve<IMasterService>().GetDamagesAsync(), d => d.Code == "CUT");
             Assert.Contains(await Resolve<IMasterService>().GetAllSizeCatogoryAsync(), c => c.SizeId == 1);
             Assert.Equal("Tracker", Resolve<IResourceLoader>().GetString("NavTracker"));
+
+            // A second master download (hamburger menu) over what the first stored takes the server's new data.
+            program.Server.Store.Upsert("Damage", new JsonObject { ["Id"] = 4, ["Name"] = "Sidewall", ["DisplayName"] = "Sidewall", ["LanguageCode"] = "en-US", ["Category"] = 1, ["Code"] = "SW", ["Level"] = 2, ["IsDeleted"] = false });
+            var fleets = await program.ScreenAsync<FleetsPageViewModel>();
+            await fleets.HamburgerUploadAllCommand.ExecuteAsync(); // what other jobs left unsent goes first, as the app asks
+            var before = Snapshot();
+            await fleets.HamburgerMasterDownloadCommand.ExecuteAsync();
+            await NewScreenAsync<FleetsPageViewModel>(before, 5); // the download's own end: a fresh fleet list
+            Assert.Contains(await Resolve<IMasterService>().GetDamagesAsync(), d => d.Code == "SW");
         }
 
         /// <summary>J15: a setting switched on the settings screen is saved in SQLite and on the server.</summary>
