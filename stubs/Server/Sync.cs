@@ -22,8 +22,9 @@ namespace Server
             "FleetProfileSyncModel.RetreadProductPendings RetreadProductPending FleetProfileSyncResponseModel.ResponseRetreadPendings RetreadProductPending",
             "VehicleSyncModel.VehicleUploads * VehicleSyncResponseModel.VehicleUploadResponses vehicleUpload",
             "INSTASyncModel.UntrackedVehicleInspectionGroups UntrackedVehicleInspectionGroup INSTASyncResponseModel.UntrackedVehicleInspectionGroupResponses untrackedInspectionGroup",
-            "INSTASyncModel.UntrackedInspectionUploads * INSTASyncResponseModel.UntrackedInspectionUploadResponses untrackedInspectionUpload",
+            // Tyres first: an inspection detail's PerformanceTrackingInspection points at one by its id.
             "INSTASyncModel.PerformanceTrackingTires PerformanceTrackingTire INSTASyncResponseModel.PerformanceTrackingTires -",
+            "INSTASyncModel.UntrackedInspectionUploads * INSTASyncResponseModel.UntrackedInspectionUploadResponses untrackedInspectionUpload",
             "OOSTASyncModel.ScannerCodes ScannerCode OOSTASyncResponseModel.ScrappedInspectionsResponse.ScannerCodeModels scannerCodeModel",
             "OOSTASyncModel.ScrappedInspectionGroups ScrappedInspectionGroup OOSTASyncResponseModel.ScrappedInspectionsResponse.ScrappedInspectionGroupModels scrappedInspectionGroupModel",
             "OOSTASyncModel.ScrappedInspections ScrappedInspection OOSTASyncResponseModel.ScrappedInspectionsResponse.ScrappedInspectionModels scrappedInspectionModel",
@@ -56,6 +57,7 @@ namespace Server
             ("FleetVehicleTypeId", "FleetVehicleType"), ("ScrappedInspectionGroupId", "ScrappedInspectionGroup"),
             ("ScrappedInspectionId", "ScrappedInspection"), ("TrackedTireInspectionId", "TrackedTireInspection"),
             ("TirematicsSensorId", "TirematicsSensor"),
+            ("PerformanceTrackingTireId", "PerformanceTrackingTire"),
         };
 
         public static JsonObject Process(DataStore store, JsonObject model)
@@ -223,6 +225,8 @@ namespace Server
                 {
                     detail["UntrackedInspectionId"] = existing["Id"].DeepClone();
                     var services = detail["SuggestedServices"] as JsonArray;
+                    foreach (var tracking in (detail["PerformanceTrackingInspection"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+                        Remap(tracking, ids);
                     var savedDetail = store.Upsert("UntrackedInspectionDetail", detail, out var localDetail);
                     detailResults.Add(Api.Result(savedDetail["Id"], localDetail));
                     foreach (var service in (services ?? new JsonArray()).OfType<JsonObject>())

@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTracking;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Providers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
@@ -171,7 +173,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         }
 
         [Fact]
-        public async Task YardCheck_ForTheDepot_IsStoredAndListedAsUnsent()
+        public async Task YardCheck_ForTheDepot_IsStoredAndListedAsUnsent_ItsPerformanceTrackedTyreGoesUpWithIt()
         {
             await program.SignInAsync();
             var fleet = (await program.ScreenAsync<FleetsPageViewModel>()).Fleets.Single(f => f.Name == "Demo Fleet");
@@ -189,6 +191,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await add.InitializeTask.Task;
             var participant = "yard " + Guid.NewGuid().ToString("N").Substring(0, 8);
             add.UntrackedVehicleInspectionGroup.Participant = participant;
+            add.UntrackedVehicleInspectionGroup.PressureCheckNeeded = add.UntrackedVehicleInspectionGroup.PullPointCheckNeeded = false; // the two switches off
             add.YardCheckDate = DateTime.Today.AddDays(-new Random().Next(1, 3000));
             await ((IMvxAsyncCommand)add.SaveCommand).ExecuteAsync();
             var vehicles = await program.ScreenAsync<YardCheckVehiclesViewModel>();
@@ -197,6 +200,39 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var stored = (await inspections.GetInspectionGroups(depot.Id)).Single(g => g.Participant == participant);
             Assert.True(stored.Id < 0);
             Assert.Equal(add.YardCheckDate, stored.Date);
+
+            // A tyre of TRK-001 starts performance tracking on the yard check; the upload sends it with the inspection.
+            await Task.Delay(1000); // the list loads first (its search waits half a second for typing to pause)
+            vehicles.VehiclesSearchText = "TRK-001";
+            await WaitForAsync(() => vehicles.Vehicles?.OfType<YardCheckVehicleViewModel>().Any(v => v.MainText == "TRK-001") == true, "TRK-001 found");
+            _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<YardCheckVehicleViewModel>().Single(v => v.MainText == "TRK-001"));
+            var inspection = await program.ScreenAsync<YardCheckInspectionViewModel>();
+            await inspection.InitializeTask.Task;
+            _ = inspection.PerformanceTrackingOdometerCommand.ExecuteAsync();
+            var odometer = await program.ScreenAsync<PerformanceTrackingOdometerCreationViewModel>();
+            await odometer.InitializeTask.Task;
+            odometer.Odometer = 123456;
+            await odometer.SaveCommand.ExecuteAsync();
+            await WaitForAsync(() => inspection.HasPerformanceTrackingOdometerReading, "tracking on");
+            var cell = inspection.DisplayedInspections.First();
+            _ = cell.LaunchPerformanceTrackingCommand.ExecuteAsync();
+            var tracking = await program.ScreenAsync<PerformanceTrackingPageViewModel>();
+            await tracking.InitializeTask.Task;
+            foreach (var (command, text) in new[] { (tracking.SelectTireSizeCommand, "295/80R22.5"), (tracking.SelectTireBrandCommand, "Roadmaster"), (tracking.SelectTirePatternCommand, "RM-250") })
+            {
+                _ = command.ExecuteAsync();
+                var picker = await program.ScreenAsync<BaseSelectionViewModel>();
+                await WaitForAsync(() => picker.FilteredItems.Any(i => i.DisplayText == text), text + " in the picker");
+                await picker.ItemClickAndSaveCommand.ExecuteAsync(picker.FilteredItems.First(i => i.DisplayText == text));
+            }
+            await tracking.SaveCommand.ExecuteAsync();
+            await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == tracking), "the tracking page closing");
+            await ((IMvxAsyncCommand)inspection.SaveInspectionCommand).ExecuteAsync();
+            await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == inspection), "the yard check inspection closing");
+            await (await program.ScreenAsync<FleetsPageViewModel>()).HamburgerUploadAllCommand.ExecuteAsync();
+            var tyre = program.Server.Store.Items("PerformanceTrackingTire").Single(t => DataStore.Text(t["MountingPositionCode"]) == cell.MountingPosition.MountingPositionCode);
+            Assert.True(DataStore.Num(tyre["Id"]) > 0);
+            Assert.Contains(program.Server.Store.Items("UntrackedInspectionDetail"), d => d["PerformanceTrackingInspection"] is JsonArray a && a.Count > 0 && DataStore.Num(a[0]["PerformanceTrackingTireId"]) == DataStore.Num(tyre["Id"]));
             await vehicles.GoBackCommand.ExecuteAsync();
             unsent.ViewAppearing(); // back on the list of unsent yard checks
             await WaitForAsync(() => unsent.YardChecks.Any(y => y.UntrackedVehicleInspectionGroup.Participant == participant), "the yard check in the unsent list");
