@@ -8,6 +8,7 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
+using Belvabex.ToolboxTouch.Droid.App.Activities;
 
 using MvvmCross;
 using MvvmCross.Commands;
@@ -152,9 +153,12 @@ namespace Belvabex.ToolboxTouch.Tests.Program
                 Assert.Equal((!valveCap, !rfid), (stored.ValveCap, stored.UseRFID));
                 Assert.Equal((!valveCap, !rfid), ((bool)onServer["ValveCap"], (bool)onServer["UseRFID"]));
 
+                var screen = program.Presenter.Shown.Last(s => s.ViewModel == settings).View;
                 settings.SelectedTheme = false;
                 await WaitForAsync(() => !settings.IsLoading);
                 Assert.Equal("Dark", (await Resolve<IAccountService>().GetLocalDBUserAsync()).AppTheme);
+                // The screen is recreated on the new theme and comes back on its view model.
+                await WaitForAsync(() => program.Presenter.Shown.Last().View is SettingsPageActivity recreated && recreated != screen && recreated.ViewModel == settings, "Settings recreated");
 
                 // The app opened again (a new process, which starts on the default light theme) takes the stored user.
                 ApplicationHelper.SelectedTheme = ApplicationHelper.ApplicationTheme.Light;
