@@ -87,6 +87,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
                 }
                 if (search.CollectionList.Any() && search.MultiSelect)
                     await search.DoSelectValue(search.CollectionList);
+                await WaitForAsync(() => report.SelectedFleetContactWithEmail?.Contains("jo.lee@example.com") == true && report.SelectedFleetContactWithEmail.Contains("sam.carter@example.com"), "the picked recipients on the report");
                 await report.SendEmailCommand.ExecuteAsync();
             }
             finally
