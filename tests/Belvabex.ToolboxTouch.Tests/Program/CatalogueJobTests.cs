@@ -7,6 +7,7 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.ConvertToKnownTire;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
+using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
 using Belvabex.ToolboxTouch.Domain.Model;
 
 using MvvmCross;
@@ -101,6 +102,37 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Contains(TrackedTireStatus.OnVehicle, database.TireTypes);
             Assert.Contains(database.SelectedTireType.Value, database.TireTypes);
             await ((IMvxAsyncCommand)database.GoBackCommand).ExecuteAsync();
+        }
+
+        /// <summary>Size, brand and pattern are picked in the search list the page's fields open; Next, then Save.</summary>
+        [Fact]
+        public async Task RegisterRetread_PickedInTheSearchList_IsOnServerAndInSqlite()
+        {
+            var main = await OpenDownloadedDemoFleetAsync();
+            main.GeneralViewModel.SelectedTab = "RETREADS";
+            await WaitForAsync(() => main.SelectedHeader == "RETREADS", "the retreads tab");
+            var register = await OpenAsync<RegisterRetreadPageViewModel>(() => main.AddCommand.ExecuteAsync());
+            await WaitForAsync(() => register.Fleet != null && register.Size?.Any() == true && !register.IsLoading, "the register retread screen");
+            var search = new FleetVehicleTyreTests(program);
+
+            await search.PickAsync(register, "SIZE", "295/80R22.5");
+            await WaitForAsync(() => register.Brand?.Any() == true && !register.IsLoading, "the retread brands");
+            await search.PickAsync(register, "BRAND", "Retreadco");
+            await WaitForAsync(() => register.Pattern?.Any() == true && !register.IsLoading, "the retread patterns");
+            await search.PickAsync(register, "PATTERN", "RT-200");
+            await WaitForAsync(() => register.Product?.Id == 2, "the RT-200 product");
+            register.MoveNextCommand.Execute();
+            Assert.True(register.SaveVisibility);
+            register.SaveNewTireCommand.Execute();
+
+            await WaitForAsync(() => program.Server.Store.Find("FleetRetread", "RetreadProductId", "2") != null, "the retread on the server");
+            var onServer = program.Server.Store.Find("FleetRetread", "RetreadProductId", "2");
+            Assert.Equal("1", onServer["FleetId"].ToJsonString());
+            var serverId = (int)DataStore.Num(onServer["Id"]);
+            FleetRetread stored = null;
+            await WaitForAsync(() => (stored = Mvx.IoCProvider.Resolve<IFleetSqlLiteRepository>().GetFleetRetreadByIdAsync(serverId).Result) != null, "the retread in SQLite");
+            Assert.Equal("295/80R22.5 RC RT-200", stored.ProductName);
+            Assert.Equal(1, stored.FleetId);
         }
 
         [Fact]

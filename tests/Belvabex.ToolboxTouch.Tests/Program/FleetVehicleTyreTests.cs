@@ -93,10 +93,10 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         }
     
         /// <summary>
-        /// Taps a search field of the register-tyre screen (SearchCommand) and picks the entry in the search list
+        /// Taps a search field of a register-tyre or register-retread screen (SearchCommand) and picks the entry in the search list
         /// it opens (DoSelectValue, as SearchView's row tap does); the screen takes the pick from the search message.
         /// </summary>
-        async Task PickAsync(RegisterNewTirePageViewModel page, string field, string value)
+        internal async Task PickAsync(RegisterTireProductAbstractViewModel page, string field, string value)
         {
             var before = program.Presenter.Shown.Count;
             page.SearchCommand.Execute(field);
