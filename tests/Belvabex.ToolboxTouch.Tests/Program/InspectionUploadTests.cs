@@ -113,6 +113,10 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 
             Assert.Equal(3, details.UntrackedInspection.IndividualVehicleId);
             Assert.NotNull(details.PressureCondition);
+            // Next goes to the wheel the layout names next for the seeded user (reads anticlockwise, inner first).
+            var next = DataStore.Text(program.Server.Store.Find("VehicleLayoutMountingPosition", "MountingPositionCode", details.CurrentPositionCode)["NextMountingPositionCodeAntiClockwiseInner"]);
+            details.MoveNextCommand.Execute();
+            await WaitForAsync(() => details.CurrentPositionCode == next && !details.IsLoading, "the next wheel, " + next);
 
             // Back without saving: the inspection page again, where Discard closes it.
             await ((IMvxAsyncCommand)details.GoBackCommand).ExecuteAsync();
