@@ -12,6 +12,8 @@ using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
 using MvvmCross;
 using MvvmCross.Commands;
 
+using Server;
+
 using Xunit;
 
 using static Belvabex.ToolboxTouch.Tests.Program.ProgramFixture;
@@ -104,11 +106,15 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         TrackerLocationsViewModel locations;
         TrackerVehiclesViewModel vehicles;
 
-        /// <summary>Leaves the vehicle's detail screen, the depot's vehicles and the depot list, as the back button does.</summary>
-        async Task LeaveTrackedVehicleAsync(TrackerVehicleDetailViewModel detail)
+        /// <summary>
+        /// Leaves the vehicle's detail screen, the depot's vehicles and the depot list, as the back button does;
+        /// with sync, presses the vehicle list's refresh (upload, then download) on the way.
+        /// </summary>
+        async Task LeaveTrackedVehicleAsync(TrackerVehicleDetailViewModel detail, bool sync = false)
         {
             await WaitForAsync(() => !detail.IsLoading, "the vehicle's detail screen refreshed");
             await detail.GoBackCommand.ExecuteAsync();
+            if (sync) await vehicles.SyncCommand.ExecuteAsync();
             await vehicles.GoBackCommand.ExecuteAsync();
             await ((IMvxAsyncCommand)locations.GoBackCommand).ExecuteAsync();
         }
@@ -194,7 +200,14 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var tire = await Mvx.IoCProvider.Resolve<ITrackedTireSqlLiteRepository>().GetTrackedTireByIdAsync(tyre);
             Assert.Equal(11, tire.StockRtd1);
             Assert.True(tire.IsUpdated);
-            await LeaveTrackedVehicleAsync(detail);
+            Assert.Contains(new[] { stored.LastInspectionOdometerReadingId, stored.FitmentOdometerReadingId }, id => id < 0);
+            await LeaveTrackedVehicleAsync(detail, sync: true);
+
+            // The server's copy points at the odometer readings it stored, not at the device's ids.
+            var sent = program.Server.Store.Items("TrackedTireInspection").Last(i => DataStore.Text(i["MountGUID"]) == stored.MountGUID);
+            var readings = new[] { sent["LastInspectionOdometerReadingId"], sent["FitmentOdometerReadingId"] }.Where(r => r != null).Select(r => DataStore.Text(r)).ToList();
+            Assert.NotEmpty(readings);
+            Assert.All(readings, id => Assert.NotNull(program.Server.Store.Find("OdometerReading", "Id", id)));
         }
     }
 }
