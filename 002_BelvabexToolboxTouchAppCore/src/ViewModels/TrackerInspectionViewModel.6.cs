@@ -36,7 +36,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             // order, then newest CreatedDateTime, then TireNumber descending.
             var selectableTires = (await _trackedTireService.GetKnownTrackedTiresByFleetId(_fleetId))
                                    .Where(x => Constants.MountableTireStatuses.Contains(x.Status))
-                                   .Select(tt => new { TrackedTire = tt, StatusEnum = (TrackedTireStatus)(Enum.IsDefined(typeof(TrackedTireStatus), tt.Status) ? tt.Status : 9) })
+                                   .Select(tt => new { TrackedTire = tt, StatusEnum = (TrackedTireStatus)(Enum.IsDefined(typeof(TrackedTireStatus), (int)tt.Status) ? tt.Status : 9) })
                                    .OrderBy(x => SortAttribute.GetSortOrder(x.StatusEnum))
                                    .ThenByDescending(x => x.TrackedTire.CreatedDateTime)
                                    .ThenByDescending(x => x.TrackedTire.TireNumber)

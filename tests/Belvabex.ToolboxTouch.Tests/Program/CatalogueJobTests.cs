@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.ConvertToKnownTire;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
@@ -24,7 +25,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 {
     /// <summary>
     /// Jobs that rest on what the service holds for the Demo Fleet: the all-fleets list, the tyre database's
-    /// status picker, the retread product request, and an unknown tyre in a tracker inspection.
+    /// status picker, a retread registered and a retread product requested, and an unknown tyre in a tracker inspection.
     /// </summary>
     [Collection(ProgramCollection.Name)]
     public class CatalogueJobTests
@@ -133,6 +134,52 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await WaitForAsync(() => (stored = Mvx.IoCProvider.Resolve<IFleetSqlLiteRepository>().GetFleetRetreadByIdAsync(serverId).Result) != null, "the retread in SQLite");
             Assert.Equal("295/80R22.5 RC RT-200", stored.ProductName);
             Assert.Equal(1, stored.FleetId);
+        }
+
+        /// <summary>
+        /// In a tracker inspection of TRK-002, on an empty wheel: the tyre field's picker offers an unknown tyre; demounting
+        /// it asks what to do with it, and "set unique id" opens the conversion to a known tyre. Left without saving.
+        /// </summary>
+        [Fact]
+        public async Task UnknownTyre_InATrackerInspection_OpensItsConversionToAKnownTyre()
+        {
+            var vehicle = new TrackerTests(program);
+            var detail = await vehicle.OpenTrackedVehicleAsync("TRK-002");
+            var before = program.Presenter.Shown.Count;
+            _ = detail.InspectVehicleCommand.ExecuteAsync();
+            var inspection = await NextScreenAsync<TrackerInspectionViewModel>(before);
+            await WaitForAsync(() => inspection.InitializeTask?.IsCompleted == true || program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is OdometerCreationViewModel), "the inspection or its odometer screen");
+            if (inspection.InitializeTask?.IsCompleted != true)
+                await TrackerTests.EnterOdometerAsync(await NextScreenAsync<OdometerCreationViewModel>(before), 100300);
+            await WaitForAsync(() => inspection.InitializeTask?.IsCompleted == true && !inspection.IsLoading, "the inspection");
+            inspection.VehicleLayoutViewModel.WheelPositions.Single(w => w.MountingCode == "2LO").OnTapCommand.Execute();
+            await WaitForAsync(() => inspection.CurrentPositionCode == "2LO" && !inspection.IsLoading && inspection.TrackedTireInspection?.TrackedTireId == 0, "the empty wheel 2LO");
+
+            before = program.Presenter.Shown.Count;
+            inspection.TireIdFieldTapped.Execute();
+            var picker = await NextScreenAsync<SingleSelectionViewModel>(before);
+            await picker.FooterActionButtonCommand.ExecuteAsync();
+            await WaitForAsync(() => inspection.IsCurrentTireUnknown, "the unknown tyre on the wheel");
+            var unknown = inspection.TrackedTireFullName;
+            Assert.StartsWith("UNKN-1-", unknown);
+            // Demounting it offers discard, set unique id and cancel as a list: the user taps "set unique id".
+            program.Answer = dialog => dialog.Items?.Count == 3 ? 1 : DefaultAnswer(dialog);
+            try
+            {
+                before = program.Presenter.Shown.Count;
+                _ = inspection.DemountToggleCommand.ExecuteAsync();
+                var conversion = await NextScreenAsync<ConvertToKnownTireViewModel>(before);
+                Assert.Equal(unknown, conversion.CurrentId);
+                await conversion.GoBackCommand.ExecuteAsync();
+            }
+            finally
+            {
+                program.Answer = DefaultAnswer;
+            }
+
+            await inspection.GoBackCommand.ExecuteAsync();
+            await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == inspection), "the inspection screen closing");
+            await vehicle.LeaveTrackedVehicleAsync(detail);
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Model;
+using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
 
 using MvvmCross;
@@ -110,7 +111,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         /// Leaves the vehicle's detail screen, the depot's vehicles and the depot list, as the back button does;
         /// with sync, presses the vehicle list's refresh (upload, then download) on the way.
         /// </summary>
-        async Task LeaveTrackedVehicleAsync(TrackerVehicleDetailViewModel detail, bool sync = false)
+        internal async Task LeaveTrackedVehicleAsync(TrackerVehicleDetailViewModel detail, bool sync = false)
         {
             await WaitForAsync(() => !detail.IsLoading, "the vehicle's detail screen refreshed");
             await detail.GoBackCommand.ExecuteAsync();
@@ -120,15 +121,16 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         }
 
         /// <summary>Tracker tab → Inspect → the fleet's depot → the vehicle's detail screen, once its tyres are listed.</summary>
-        async Task<TrackerVehicleDetailViewModel> OpenTrackedVehicleAsync(string number)
+        internal async Task<TrackerVehicleDetailViewModel> OpenTrackedVehicleAsync(string number)
         {
             var tracker = await OpenTrackerTabAsync();
             var before = program.Presenter.Shown.Count;
             _ = tracker.InspectCommand.ExecuteAsync();
             locations = await NextScreenAsync<TrackerLocationsViewModel>(before);
             await WaitForAsync(() => locations.HasDepots, "the fleet's depots");
-            before = program.Presenter.Shown.Count;
-            _ = locations.ItemSelectedCommand.ExecuteAsync(locations.Depots.First());
+            // With a default depot (the last one picked on the fleet list or the map) the list opens it by itself.
+            if (await Mvx.IoCProvider.Resolve<IAccountService>().RetrieveDefaultLocationIdForUser() == null)
+                _ = locations.ItemSelectedCommand.ExecuteAsync(locations.Depots.First());
             vehicles = await NextScreenAsync<TrackerVehiclesViewModel>(before);
             await WaitForAsync(() => vehicles.Vehicles?.OfType<TrackerVehicleViewModel>().Any(v => v.MainText == number) == true, number + " in the vehicle list");
             before = program.Presenter.Shown.Count;
@@ -139,7 +141,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         }
 
         /// <summary>Types the reading on the odometer screen and saves it.</summary>
-        static async Task EnterOdometerAsync(OdometerCreationViewModel odometer, double reading)
+        internal static async Task EnterOdometerAsync(OdometerCreationViewModel odometer, double reading)
         {
             await WaitForAsync(() => odometer.OdometerReading != null && !odometer.IsLoading, "the odometer screen");
             odometer.Odometer = reading;
