@@ -7,10 +7,13 @@ using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Model;
+using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
 
 using MvvmCross;
 using MvvmCross.Commands;
+
+using Server;
 
 using Xunit;
 
@@ -104,8 +107,10 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         TrackerLocationsViewModel locations;
         TrackerVehiclesViewModel vehicles;
 
-        /// <summary>Leaves the vehicle's detail screen, the depot's vehicles and the depot list, as the back button does.</summary>
-        async Task LeaveTrackedVehicleAsync(TrackerVehicleDetailViewModel detail)
+        /// <summary>
+        /// Leaves the vehicle's detail screen, the depot's vehicles and the depot list, as the back button does.
+        /// </summary>
+        internal async Task LeaveTrackedVehicleAsync(TrackerVehicleDetailViewModel detail)
         {
             await WaitForAsync(() => !detail.IsLoading, "the vehicle's detail screen refreshed");
             await detail.GoBackCommand.ExecuteAsync();
@@ -114,15 +119,16 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         }
 
         /// <summary>Tracker tab → Inspect → the fleet's depot → the vehicle's detail screen, once its tyres are listed.</summary>
-        async Task<TrackerVehicleDetailViewModel> OpenTrackedVehicleAsync(string number)
+        internal async Task<TrackerVehicleDetailViewModel> OpenTrackedVehicleAsync(string number)
         {
             var tracker = await OpenTrackerTabAsync();
             var before = program.Presenter.Shown.Count;
             _ = tracker.InspectCommand.ExecuteAsync();
             locations = await NextScreenAsync<TrackerLocationsViewModel>(before);
             await WaitForAsync(() => locations.HasDepots, "the fleet's depots");
-            before = program.Presenter.Shown.Count;
-            _ = locations.ItemSelectedCommand.ExecuteAsync(locations.Depots.First());
+            // With a default depot (the last one picked on the fleet list or the map) the list opens it by itself.
+            if (await Mvx.IoCProvider.Resolve<IAccountService>().RetrieveDefaultLocationIdForUser() == null)
+                _ = locations.ItemSelectedCommand.ExecuteAsync(locations.Depots.First());
             vehicles = await NextScreenAsync<TrackerVehiclesViewModel>(before);
             await WaitForAsync(() => vehicles.Vehicles?.OfType<TrackerVehicleViewModel>().Any(v => v.MainText == number) == true, number + " in the vehicle list");
             before = program.Presenter.Shown.Count;
@@ -133,7 +139,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         }
 
         /// <summary>Types the reading on the odometer screen and saves it.</summary>
-        static async Task EnterOdometerAsync(OdometerCreationViewModel odometer, double reading)
+        internal static async Task EnterOdometerAsync(OdometerCreationViewModel odometer, double reading)
         {
             await WaitForAsync(() => odometer.OdometerReading != null && !odometer.IsLoading, "the odometer screen");
             odometer.Odometer = reading;
@@ -205,10 +211,17 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.True(tire.IsUpdated);
             // The vehicle's detail screen, resumed under the closed inspection, shows the new treads.
             await WaitForAsync(() => detail.TrackedTireInspectionModels.Any(m => m.TrackedTireInspection.MountingPositionCode == position && m.TrackedTireInspection.LastInspectionRtd1 == stored.LastInspectionRtd1 && m.TrackedTireInspection.FitmentRtd1 == stored.FitmentRtd1), "the new treads on the detail screen");
+            Assert.Contains(new[] { stored.LastInspectionOdometerReadingId, stored.FitmentOdometerReadingId }, id => id < 0);
             var photo = Assert.Single(await Mvx.IoCProvider.Resolve<IInspectionSqlLiteRepository>().GetCurrentTrackedTireInspectionPhotos(stored.MountGUID));
             await (await program.ScreenAsync<FleetsPageViewModel>()).HamburgerUploadAllCommand.ExecuteAsync();
             Assert.Equal(photoBytes, program.Server.Store.GetPhoto("photo:" + photo.SurrogateId));
             await LeaveTrackedVehicleAsync(detail);
+
+            // The server's copy points at the odometer readings it stored, not at the device's ids.
+            var sent = program.Server.Store.Items("TrackedTireInspection").Last(i => DataStore.Text(i["MountGUID"]) == stored.MountGUID);
+            var readings = new[] { sent["LastInspectionOdometerReadingId"], sent["FitmentOdometerReadingId"] }.Where(r => r != null).Select(r => DataStore.Text(r)).ToList();
+            Assert.NotEmpty(readings);
+            Assert.All(readings, id => Assert.NotNull(program.Server.Store.Find("OdometerReading", "Id", id)));
         }
     }
 }
