@@ -29,11 +29,11 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 
         public FleetVehicleTyreTests(ProgramFixture program) => this.program = program;
 
-        /// <summary>Taps the sub-tab on the Profile's tab strip (the TabHost of its FleetViewPageView).</summary>
+        /// <summary>Taps the sub-tab on the Profile's tab strip (the TabHost of its FleetViewPageView), once the Profile is up (resumed).</summary>
         async Task TapProfileTabAsync(MainPageViewModel main, string tab)
         {
             var activity = (Belvabex.ToolboxTouch.Droid.App.Activities.MainPageActivity)program.Presenter.Shown.Last(s => s.ViewModel == main).View;
-            await WaitForAsync(() => activity.SupportFragmentManager.FindFragmentByTag("MainContainer") is Belvabex.ToolboxTouch.Droid.App.Fragments.FleetViewPageView
+            await WaitForAsync(() => activity.SupportFragmentManager.FindFragmentByTag("MainContainer") is Belvabex.ToolboxTouch.Droid.App.Fragments.FleetViewPageView { IsResumed: true }
                 && main.GeneralViewModel.tabIndexDict.ContainsValue(main.SelectedHeader ?? ""), "the Profile showing a tab");
             var tabs = activity.SupportFragmentManager.FindFragmentByTag("MainContainer").View.FindViewById<Android.Widget.TabHost>(Belvabex.ToolboxTouch.Droid.App.Resource.Id.tabhost);
             tabs.CurrentTab = main.GeneralViewModel.tabIndexDict.Single(t => t.Value == tab).Key;

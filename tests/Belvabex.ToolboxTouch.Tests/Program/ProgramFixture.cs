@@ -114,11 +114,21 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await fleets.AllFleetButtonCommand.ExecuteAsync();
             var item = fleets.FleetItems.FirstOrDefault(i => i.FleetModel.Name == "Demo Fleet");
             Assert.NotNull(item);
+            var download = await NeedsDownloadAsync(item.FleetModel.Id);
             await fleets.FleetNavigationCommand.ExecuteAsync(item);
+            // A fleet not downloaded yet offers its one-time download as it opens (the user answers Refresh);
+            // once it is in, the app opens the fleet's main screen anew, and that is the screen the user goes on with.
+            if (download)
+                await WaitForAsync(() => Presenter.Shown.Skip(before).Count(s => s.ViewModel is Belvabex.ToolboxTouch.App.Core.ViewModels.MainPageViewModel) > 1, "the fleet's main screen after its download");
             var main = Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<Belvabex.ToolboxTouch.App.Core.ViewModels.MainPageViewModel>().LastOrDefault();
             Assert.NotNull(main);
             return main;
         }
+
+        /// <summary>Whether opening the fleet offers its one-time download (what the Profile checks as it opens).</summary>
+        static async Task<bool> NeedsDownloadAsync(int fleetId)
+            => !await Mvx.IoCProvider.Resolve<Belvabex.ToolboxTouch.Domain.Interfaces.Services.IVehicleService>().HasDownloadedFleet(fleetId)
+               || (await Mvx.IoCProvider.Resolve<Belvabex.ToolboxTouch.Domain.Interfaces.Services.IFleetService>().GetFleetByIdAsync(fleetId))?.HasDownloadedData == false;
 
         /// <summary>Waits until a screen of view model TViewModel is shown and returns its view model.</summary>
         public async Task<TViewModel> ScreenAsync<TViewModel>(int seconds = 60) where TViewModel : class, IMvxViewModel

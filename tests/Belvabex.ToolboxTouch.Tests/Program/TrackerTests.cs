@@ -32,12 +32,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         /// <summary>Shows all fleets and taps the Demo Fleet, then its Tracker tab (as MainPageActivity does).</summary>
         async Task<TrackerHomeViewModel> OpenTrackerTabAsync()
         {
-            await program.SignInAsync();
-            var fleets = await program.ScreenAsync<FleetsPageViewModel>();
-            var before = program.Presenter.Shown.Count;
-            await fleets.AllFleetButtonCommand.ExecuteAsync();
-            await fleets.FleetNavigationCommand.ExecuteAsync(fleets.FleetItems.Single(i => i.FleetModel.Name == "Demo Fleet"));
-            var main = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<MainPageViewModel>().Last();
+            var main = await program.OpenDemoFleetAsync(); // waits for the fleet's one-time download where it is offered
             await WaitForAsync(() => main.ModuleInfo != null && main.TrackerHomeViewModel != null, "the fleet's tabs");
             main.Navigate("Tracker");
             await WaitForAsync(() => main.TrackerHomeViewModel.IsRegisterTireVisible && !main.TrackerHomeViewModel.IsLoading, "the tracker tiles");
