@@ -252,6 +252,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
                 var picker = await program.ScreenAsync<BaseSelectionViewModel>();
                 await WaitForAsync(() => picker.FilteredItems.Any(i => i.DisplayText == text), text + " in the picker");
                 await picker.ItemClickAndSaveCommand.ExecuteAsync(picker.FilteredItems.First(i => i.DisplayText == text));
+                await WaitForAsync(() => new[] { tracking.SelectedTireSizeText, tracking.SelectedTireBrandText, tracking.SelectedTirePatternText }.Contains(text), text + " on the tracking page");
             }
             await tracking.SaveCommand.ExecuteAsync();
             await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == tracking), "the tracking page closing");
