@@ -105,7 +105,7 @@ namespace MvvmCross.Binding.BindingContext
 
         public virtual void ClearAllBindings()
         {
-            foreach (var (_, binding) in _bindings)
+            foreach (var (_, binding) in _bindings.ToList())
                 binding.Dispose();
             _bindings.Clear();
             _delayedActions.Clear();

@@ -151,7 +151,9 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await WaitForAsync(() => inspection.InitializeTask?.IsCompleted == true || program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is OdometerCreationViewModel), "the inspection or its odometer screen");
             if (inspection.InitializeTask?.IsCompleted != true)
                 await TrackerTests.EnterOdometerAsync(await NextScreenAsync<OdometerCreationViewModel>(before), 100300);
-            await WaitForAsync(() => inspection.InitializeTask?.IsCompleted == true && !inspection.IsLoading, "the inspection");
+            // The user taps another wheel once the screen is up on its first one.
+            await WaitForAsync(() => inspection.InitializeTask?.IsCompleted == true && !inspection.IsLoading && inspection.TrackedTireInspection?.MountingPositionCode == inspection.CurrentPositionCode
+                && program.Presenter.Shown.Last(s => s.ViewModel == inspection).View is AndroidX.Fragment.App.Fragment { IsResumed: true }, "the inspection");
             inspection.VehicleLayoutViewModel.WheelPositions.Single(w => w.MountingCode == "2LO").OnTapCommand.Execute();
             await WaitForAsync(() => inspection.CurrentPositionCode == "2LO" && !inspection.IsLoading && inspection.TrackedTireInspection?.TrackedTireId == 0, "the empty wheel 2LO");
 
