@@ -75,7 +75,9 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             {
                 _ = vehicles.MoreOptionsCommand.ExecuteAsync();
                 var report = await program.ScreenAsync<UntrackedInspectionVehiclesReportViewModel>();
-                await WaitForAsync(() => report.SelectedDate != null && report.FleetContactWithEmails?.Count > 0, "the report's date and contacts");
+                // The user taps the recipients' field once the report is up with its date and contacts.
+                await WaitForAsync(() => report.SelectedDate != null && report.FleetContactWithEmails?.Count > 0
+                    && program.Presenter.Shown.Last(s => s.ViewModel == report).View is AndroidX.Fragment.App.Fragment { IsResumed: true }, "the report's date and contacts");
                 _ = report.SearchCommand.ExecuteAsync("TO");
                 var search = await program.ScreenAsync<SearchWithAddViewModel>();
                 // As SearchWithAddView does: each tapped row toggles its IsSelected, and collapsing the search
