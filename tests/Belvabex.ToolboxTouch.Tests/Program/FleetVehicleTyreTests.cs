@@ -84,11 +84,15 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             AppDomain.CurrentDomain.FirstChanceException += watch;
             try
             {
+                // Each reload of the Profile shows its busy indicator (IsLoading) until it is done; the user waits for it to go.
+                var reloading = false;
+                main.GeneralViewModel.PropertyChanged += (sender, e) => reloading |= e.PropertyName == "IsLoading" && main.GeneralViewModel.IsLoading;
                 details.Fleet.NewTireYearlyDemand = demand;
                 await details.SaveFleetCommand.ExecuteAsync();
-                await WaitForAsync(() => !main.GeneralViewModel.IsLoading);
+                await WaitForAsync(() => reloading && !main.GeneralViewModel.IsLoading, "the Profile's reload after the save");
+                reloading = false;
                 main.Navigate("Profile");
-                await WaitForAsync(() => !main.GeneralViewModel.IsLoading);
+                await WaitForAsync(() => reloading && !main.GeneralViewModel.IsLoading, "the Profile's reload on its tab");
             }
             finally
             {
