@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Belvabex.Common.App.Core.ViewModels;
+using Belvabex.Common.App.Core.ViewModels.Policy;
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.Domain.Model;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
@@ -170,23 +171,58 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal(units, stored.NoOfUnit);
         }
 
+        /// <summary>
+        /// A policy added on the POLICIES tab (its layout picked, each axle's pressure and pull point typed, the last
+        /// axle's Next saves) is on the server with its axles; after the save's download the app opens its detail
+        /// page, and again from the reloaded list, on those axles.
+        /// </summary>
         [Fact]
-        public async Task MaintenancePolicy_OnTheProfile_OpensOnItsAxles()
+        public async Task MaintenancePolicy_AddedOnTheProfile_OpensOnItsAxles()
         {
             var main = await program.OpenDemoFleetAsync();
             var profile = main.GeneralViewModel;
-            await WaitForAsync(() => profile.Fleet != null && !profile.IsLoading);
-            await TapProfileTabAsync(main, "POLICIES");
-            await WaitForAsync(() => profile.FleetMaintenanceVehiclePolicy.Any() && !profile.IsLoading, "the fleet's policies");
-            // Tapping the policy in the list opens its detail page.
+            var page = await PressAddOnProfileTabAsync<AddMaintenancePolicyDetailsPageViewModel>(main, "POLICIES");
+            await page.InitializeTask.Task;
             var before = program.Presenter.Shown.Count;
-            _ = profile.MaintenancePolicyDetailNavigationCommand.ExecuteAsync(profile.FleetMaintenanceVehiclePolicy.Single());
+            _ = page.VehicleLayoutSelectionCommand.ExecuteAsync();
+            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is SingleSelectionViewModel), "the layout picker");
+            var layouts = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<SingleSelectionViewModel>().Last();
+            await layouts.ItemSelectedCommand.ExecuteAsync(layouts.FilteredItems.Single(i => i.DisplayText == "Tractor"));
+            await WaitForAsync(() => page.PolicyNameValue == "Tractor", "the policy named after its layout");
+            before = program.Presenter.Shown.Count;
+            _ = page.GoForwardCommand.ExecuteAsync();
+            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is AddMaintenancePolicyAxleDetailsPageViewModel), "the axle page");
+            var axles = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<AddMaintenancePolicyAxleDetailsPageViewModel>().Last();
+            await axles.InitializeTask.Task;
+            for (var pressure = 100; ; pressure += 5)
+            {
+                axles.PressureValue = pressure;
+                axles.PullPointValue = 3;
+                if (axles.IsLastAxle) break;
+                axles.GoForwardCommand.Execute();
+            }
+            // The save closes both pages; the Profile reloads its policies and opens the new one's detail page.
+            _ = ((MvvmCross.Commands.IMvxAsyncCommand)axles.GoForwardCommand).ExecuteAsync();
+
+            await WaitForAsync(() => program.Presenter.CurrentView?.ViewModel is MaintenancePolicyDetailPageViewModel, "the new policy's detail page");
+            var opened = (MaintenancePolicyDetailPageViewModel)program.Presenter.CurrentView.ViewModel;
+            await opened.InitializeTask.Task;
+            var onServer = program.Server.Store.Find("FleetVehicleDefault", "Name", "Tractor");
+            Assert.NotNull(onServer);
+            var axleCodes = program.Server.Store.Items("FleetVehicleDefaultStandard").Where(a => global::Server.DataStore.Same(a["FleetVehicleDefaultId"], onServer["Id"].ToJsonString())).Select(a => global::Server.DataStore.Text(a["AxleCode"]));
+            Assert.Equal(new[] { "1", "2" }, axleCodes.OrderBy(c => c));
+            Assert.Equal(new[] { "1", "2" }, opened.AxleInfo.Select(a => a.AxleCode));
+            await opened.GoBackCommand.ExecuteAsync();
+            // Tapping the policy in the reloaded list opens its detail page again.
+            await WaitForAsync(() => !profile.IsLoading && profile.FleetMaintenanceVehiclePolicy.Any(p => p.Name == "Tractor"), "the reloaded policies");
+            before = program.Presenter.Shown.Count;
+            _ = profile.MaintenancePolicyDetailNavigationCommand.ExecuteAsync(profile.FleetMaintenanceVehiclePolicy.Single(p => p.Name == "Tractor"));
             await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is MaintenancePolicyDetailPageViewModel), "the policy's detail page");
             var shown = program.Presenter.Shown.Skip(before).Last(s => s.ViewModel is MaintenancePolicyDetailPageViewModel);
             var details = (MaintenancePolicyDetailPageViewModel)shown.ViewModel;
             await details.InitializeTask.Task;
 
-            Assert.NotEmpty(details.AxleInfo);
+            Assert.Equal(new[] { "1", "2" }, details.AxleInfo.Select(a => a.AxleCode));
             Assert.Same(shown.View, Android.App.ActivityThread.TopActivity);
             await details.GoBackCommand.ExecuteAsync();
         }
