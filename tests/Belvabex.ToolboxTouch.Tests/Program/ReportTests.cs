@@ -42,7 +42,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             _ = depots.DepotsNavigationCommand.ExecuteAsync(depots.DepotsColl.First());
             var vehicles = await program.ScreenAsync<UntrackedInspectionVehiclesViewModel>();
             await WaitForAsync(() => !vehicles.IsLoading && vehicles.Vehicles?.Count > 0, "the depot's vehicles");
-            _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == "TRK-001"));
+            var selected = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<UntrackedInspectionVehicleViewModel>().Single(v => v.MainText == "TRK-001"));
             var summary = await program.ScreenAsync<UntrackedInspectionVehicleSummaryViewModel>();
             await summary.InitializeTask.Task;
             _ = summary.CreateInspectionCommand.ExecuteAsync();
@@ -57,6 +57,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             details.SaveInspectionCommand.Execute();
             await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == details), "the details screen closing after the save");
             await ((IMvxAsyncCommand)summary.GoBackCommand).ExecuteAsync();
+            await selected; // the list rebuilds the vehicle's row once its summary has closed
             return (depots, vehicles);
         }
 
