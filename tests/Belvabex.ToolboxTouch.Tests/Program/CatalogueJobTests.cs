@@ -34,19 +34,12 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 
         public CatalogueJobTests(ProgramFixture program) => this.program = program;
 
-        /// <summary>Waits for the next screen of view model TViewModel opened after the given count of shown screens.</summary>
-        async Task<TViewModel> NextScreenAsync<TViewModel>(int before) where TViewModel : class
-        {
-            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is TViewModel), typeof(TViewModel).Name);
-            return program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<TViewModel>().Last();
-        }
-
         /// <summary>Runs a command that opens a screen and returns that screen.</summary>
         async Task<TViewModel> OpenAsync<TViewModel>(Func<Task> command) where TViewModel : class
         {
             var before = program.Presenter.Shown.Count;
             _ = command();
-            return await NextScreenAsync<TViewModel>(before);
+            return await program.NextScreenAsync<TViewModel>(before);
         }
 
         /// <summary>
@@ -57,7 +50,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         {
             var downloaded = await Mvx.IoCProvider.Resolve<IVehicleService>().HasDownloadedFleet(1);
             var main = await program.OpenDemoFleetAsync();
-            if (!downloaded) main = await NextScreenAsync<MainPageViewModel>(program.Presenter.Shown.Count);
+            if (!downloaded) main = await program.NextScreenAsync<MainPageViewModel>(program.Presenter.Shown.Count);
             await WaitForAsync(() => main.GeneralViewModel.Fleet != null && !main.GeneralViewModel.IsLoading, "the fleet profile");
             return main;
         }
@@ -67,7 +60,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         {
             var before = program.Presenter.Shown.Count;
             var running = command();
-            var picker = await NextScreenAsync<BaseSelectionViewModel>(before);
+            var picker = await program.NextScreenAsync<BaseSelectionViewModel>(before);
             await WaitForAsync(() => picker.FilteredItems.Any(i => i.DisplayText == text), text + " in the picker");
             await picker.ItemClickAndSaveCommand.ExecuteAsync(picker.FilteredItems.First(i => i.DisplayText == text));
             await running;
@@ -147,10 +140,10 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var detail = await vehicle.OpenTrackedVehicleAsync("TRK-002");
             var before = program.Presenter.Shown.Count;
             _ = detail.InspectVehicleCommand.ExecuteAsync();
-            var inspection = await NextScreenAsync<TrackerInspectionViewModel>(before);
+            var inspection = await program.NextScreenAsync<TrackerInspectionViewModel>(before);
             await WaitForAsync(() => inspection.InitializeTask?.IsCompleted == true || program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is OdometerCreationViewModel), "the inspection or its odometer screen");
             if (inspection.InitializeTask?.IsCompleted != true)
-                await TrackerTests.EnterOdometerAsync(await NextScreenAsync<OdometerCreationViewModel>(before), 100300);
+                await TrackerTests.EnterOdometerAsync(await program.NextScreenAsync<OdometerCreationViewModel>(before), 100300);
             // The user taps another wheel once the screen is up on its first one.
             await WaitForAsync(() => inspection.InitializeTask?.IsCompleted == true && !inspection.IsLoading && inspection.TrackedTireInspection?.MountingPositionCode == inspection.CurrentPositionCode
                 && program.Presenter.Shown.Last(s => s.ViewModel == inspection).View is AndroidX.Fragment.App.Fragment { IsResumed: true }, "the inspection");
@@ -159,7 +152,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 
             before = program.Presenter.Shown.Count;
             inspection.TireIdFieldTapped.Execute();
-            var picker = await NextScreenAsync<SingleSelectionViewModel>(before);
+            var picker = await program.NextScreenAsync<SingleSelectionViewModel>(before);
             await picker.FooterActionButtonCommand.ExecuteAsync();
             await WaitForAsync(() => inspection.IsCurrentTireUnknown, "the unknown tyre on the wheel");
             var unknown = inspection.TrackedTireFullName;
@@ -170,7 +163,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             {
                 before = program.Presenter.Shown.Count;
                 _ = inspection.DemountToggleCommand.ExecuteAsync();
-                var conversion = await NextScreenAsync<ConvertToKnownTireViewModel>(before);
+                var conversion = await program.NextScreenAsync<ConvertToKnownTireViewModel>(before);
                 Assert.Equal(unknown, conversion.CurrentId);
                 await conversion.GoBackCommand.ExecuteAsync();
             }
@@ -200,7 +193,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await PickAsync(() => request.SearchCommand.ExecuteAsync("PATTERN"), "RT-200");
             var before = program.Presenter.Shown.Count;
             var choosing = request.SearchCommand.ExecuteAsync("PRODUCT_CATEGORY");
-            var categories = await NextScreenAsync<BaseMultiSelectionViewModel>(before);
+            var categories = await program.NextScreenAsync<BaseMultiSelectionViewModel>(before);
             await WaitForAsync(() => categories.FilteredItems.Any(), "the product categories");
             await categories.ItemSelectedCommand.ExecuteAsync(categories.FilteredItems.First());
             await categories.SaveCommand.ExecuteAsync();

@@ -130,6 +130,13 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             => !await Mvx.IoCProvider.Resolve<Belvabex.ToolboxTouch.Domain.Interfaces.Services.IVehicleService>().HasDownloadedFleet(fleetId)
                || (await Mvx.IoCProvider.Resolve<Belvabex.ToolboxTouch.Domain.Interfaces.Services.IFleetService>().GetFleetByIdAsync(fleetId))?.HasDownloadedData == false;
 
+        /// <summary>Waits for the next screen of view model TViewModel opened after the given count of shown screens.</summary>
+        public async Task<TViewModel> NextScreenAsync<TViewModel>(int before) where TViewModel : class
+        {
+            await WaitForAsync(() => Presenter.Shown.Skip(before).Any(s => s.ViewModel is TViewModel), typeof(TViewModel).Name);
+            return Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<TViewModel>().Last();
+        }
+
         /// <summary>Waits until a screen of view model TViewModel is shown and returns its view model.</summary>
         public async Task<TViewModel> ScreenAsync<TViewModel>(int seconds = 60) where TViewModel : class, IMvxViewModel
         {

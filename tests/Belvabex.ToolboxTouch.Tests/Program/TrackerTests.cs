@@ -82,19 +82,12 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.DoesNotContain(program.Presenter.Shown, s => s.ViewModel == page);
         }
 
-        /// <summary>Waits for the next screen of view model TViewModel opened after the given count of shown screens.</summary>
-        async Task<TViewModel> NextScreenAsync<TViewModel>(int before) where TViewModel : class
-        {
-            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is TViewModel), typeof(TViewModel).Name);
-            return program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<TViewModel>().Last();
-        }
-
         /// <summary>On the rotation screen, taps a position and picks in the selection screen the entry chosen.</summary>
         async Task MoveAsync(TrackerTireRotationViewModel rotation, string position, Func<TrackerTireRotationSelectionViewModel, TrackerTireRotationModel> pick)
         {
             var before = program.Presenter.Shown.Count;
             var tapped = rotation.MountingPositionSelectionCommand.ExecuteAsync(rotation.MountingPositions.Single(p => p.MountingPositionCode == position));
-            var selection = await NextScreenAsync<TrackerTireRotationSelectionViewModel>(before);
+            var selection = await program.NextScreenAsync<TrackerTireRotationSelectionViewModel>(before);
             await selection.MountingPositionSelectionCommand.ExecuteAsync(pick(selection));
             await tapped;
         }
@@ -119,16 +112,16 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var tracker = await OpenTrackerTabAsync();
             var before = program.Presenter.Shown.Count;
             _ = tracker.InspectCommand.ExecuteAsync();
-            locations = await NextScreenAsync<TrackerLocationsViewModel>(before);
+            locations = await program.NextScreenAsync<TrackerLocationsViewModel>(before);
             await WaitForAsync(() => locations.HasDepots, "the fleet's depots");
             // With a default depot (the last one picked on the fleet list or the map) the list opens it by itself.
             if (await Mvx.IoCProvider.Resolve<IAccountService>().RetrieveDefaultLocationIdForUser() == null)
                 _ = locations.ItemSelectedCommand.ExecuteAsync(locations.Depots.First());
-            vehicles = await NextScreenAsync<TrackerVehiclesViewModel>(before);
+            vehicles = await program.NextScreenAsync<TrackerVehiclesViewModel>(before);
             await WaitForAsync(() => vehicles.Vehicles?.OfType<TrackerVehicleViewModel>().Any(v => v.MainText == number) == true, number + " in the vehicle list");
             before = program.Presenter.Shown.Count;
             _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<TrackerVehicleViewModel>().Single(v => v.MainText == number));
-            var detail = await NextScreenAsync<TrackerVehicleDetailViewModel>(before);
+            var detail = await program.NextScreenAsync<TrackerVehicleDetailViewModel>(before);
             await WaitForAsync(() => !detail.IsLoading && detail.TrackedTireInspectionModels.Count(m => m.TrackedTireInspection.TrackedTireId > 0) == 2, "the vehicle's tyres");
             return detail;
         }
@@ -149,7 +142,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
                 Assert.Equal(("TT-000" + m.TrackedTireInspection.TrackedTireId, "Roadmaster RM-250 295/80R22.5"), (m.TireNumber, m.TireCasingDescription)));
             var before = program.Presenter.Shown.Count;
             _ = detail.RotateTiresCommand.ExecuteAsync();
-            var rotation = await NextScreenAsync<TrackerTireRotationViewModel>(before);
+            var rotation = await program.NextScreenAsync<TrackerTireRotationViewModel>(before);
             await WaitForAsync(() => rotation.MountingPositions.Any(), "the rotation's positions");
 
             // The right steer tyre goes left; the left one, now unassigned, goes right.
@@ -157,7 +150,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await MoveAsync(rotation, "1R", selection => selection.DemountedTires.Single());
             before = program.Presenter.Shown.Count;
             _ = rotation.SaveCommand.ExecuteAsync();
-            await EnterOdometerAsync(await NextScreenAsync<OdometerCreationViewModel>(before), 100500);
+            await EnterOdometerAsync(await program.NextScreenAsync<OdometerCreationViewModel>(before), 100500);
             await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == rotation), "the rotation screen closing");
 
             var mounted = await Mvx.IoCProvider.Resolve<IInspectionSqlLiteRepository>().GetTrackedTireInspectionsByIndividualVehicleIdAsync(2);
@@ -175,11 +168,11 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var detail = await OpenTrackedVehicleAsync("TRK-002");
             var before = program.Presenter.Shown.Count;
             _ = detail.InspectVehicleCommand.ExecuteAsync();
-            var inspection = await NextScreenAsync<TrackerInspectionViewModel>(before);
+            var inspection = await program.NextScreenAsync<TrackerInspectionViewModel>(before);
             // Without a reading of today the inspection first asks for one (below the rotation's, which is later).
             await WaitForAsync(() => inspection.InitializeTask?.IsCompleted == true || program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is OdometerCreationViewModel), "the inspection or its odometer screen");
             if (inspection.InitializeTask?.IsCompleted != true)
-                await EnterOdometerAsync(await NextScreenAsync<OdometerCreationViewModel>(before), 100300);
+                await EnterOdometerAsync(await program.NextScreenAsync<OdometerCreationViewModel>(before), 100300);
             await WaitForAsync(() => inspection.InitializeTask?.IsCompleted == true && !inspection.IsLoading && inspection.TrackedTireInspection?.TrackedTireId > 0, "the inspection of a mounted tyre");
             var position = inspection.TrackedTireInspection.MountingPositionCode;
             var tyre = inspection.TrackedTireInspection.TrackedTireId;
@@ -189,7 +182,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var photoBytes = InspectionUploadTests.HandPhoto();
             before = program.Presenter.Shown.Count;
             var camera = inspection.LaunchCameraCommand.ExecuteAsync(); // the photo screen takes the photo as it appears
-            var photos = await NextScreenAsync<TrackerInspectionPhotoViewModel>(before);
+            var photos = await program.NextScreenAsync<TrackerInspectionPhotoViewModel>(before);
             await WaitForAsync(() => photos.InspectionPhotos.Any(), "the photo taken");
             await photos.DoneCommand.ExecuteAsync();
             await camera;
