@@ -58,7 +58,7 @@ namespace Server
             ("ScrappedInspectionId", "ScrappedInspection"), ("TrackedTireInspectionId", "TrackedTireInspection"),
             ("TirematicsSensorId", "TirematicsSensor"), ("LastInspectionOdometerReadingId", "OdometerReading"),
             ("FitmentOdometerReadingId", "OdometerReading"), ("TrackedTireFitmentHistoryId", "TrackedTireFitmentHistory"),
-            ("PerformanceTrackingTireId", "PerformanceTrackingTire"),
+            ("PerformanceTrackingTireId", "PerformanceTrackingTire"), ("ScannerCodeId", "ScannerCode"),
         };
 
         public static JsonObject Process(DataStore store, JsonObject model)
@@ -77,6 +77,7 @@ namespace Server
                     JsonObject reply = new JsonObject { ["IsSuccess"] = true, ["IsDuplicate"] = false, ["Message"] = null };
                     JsonNode saved;
                     int local;
+                    var sentTyreId = (int)DataStore.Num(item["TrackedTireId"]); // as the device sent it, before Remap re-keys it
                     if (path[1] == "VehicleUploads") saved = SaveVehicleUpload(store, item, ids, out local);
                     else if (path[1] == "UntrackedInspectionUploads")
                     {
@@ -101,7 +102,7 @@ namespace Server
                     if (replies == null) continue;
                     if (p[3] == "-") { replies.Add(saved.DeepClone()); continue; }
                     reply["LocalRecordId"] = local;
-                    reply[p[3]] = p[3] == "TrackerInspectionResultModel" ? TrackerResult(saved, local) : saved.DeepClone();
+                    reply[p[3]] = p[3] == "TrackerInspectionResultModel" ? TrackerResult(saved, local, sentTyreId) : saved.DeepClone();
                     replies.Add(reply);
                 }
             }
@@ -121,12 +122,12 @@ namespace Server
         }
 
         /// <summary>
-        /// An inspection's reply is keyed by its tyre (Id and OriginalId: the tyre's server id, which the
-        /// device holds once the tyre replies are in) and lists the inspection's own result (server and local id).
+        /// An inspection's reply is keyed by its tyre (Id: the tyre's server id; OriginalId: the tyre's id as the device
+        /// sent it, by which the device looks the tyre up) and lists the inspection's own result (server and local id).
         /// </summary>
-        private static JsonObject TrackerResult(JsonNode saved, int local)
+        private static JsonObject TrackerResult(JsonNode saved, int local, int sentTyreId)
         {
-            var result = Api.Result(saved["TrackedTireId"], (int)DataStore.Num(saved["TrackedTireId"]));
+            var result = Api.Result(saved["TrackedTireId"], sentTyreId);
             result["IsRollback"] = false;
             result["TrackedTireInspectionResult"] = new JsonArray(Api.Result(saved["Id"], local));
             result["TrackedTireFitmentHistoryResult"] = new JsonArray();

@@ -131,10 +131,11 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 
         /// <summary>
         /// In a tracker inspection of TRK-002, on an empty wheel: the tyre field's picker offers an unknown tyre; demounting
-        /// it asks what to do with it, and "set unique id" opens the conversion to a known tyre. Left without saving.
+        /// it asks what to do with it, and "set unique id" opens the conversion to a known tyre. Converted, measured and
+        /// saved, the tyre and its inspection go up through the Tracker home's Sync, which settles them.
         /// </summary>
         [Fact]
-        public async Task UnknownTyre_InATrackerInspection_OpensItsConversionToAKnownTyre()
+        public async Task UnknownTyre_InATrackerInspection_ConvertedToAKnownTyre_IsUploadedByTheTrackerSync()
         {
             var vehicle = new TrackerTests(program);
             var detail = await vehicle.OpenTrackedVehicleAsync("TRK-002");
@@ -165,16 +166,44 @@ namespace Belvabex.ToolboxTouch.Tests.Program
                 _ = inspection.DemountToggleCommand.ExecuteAsync();
                 var conversion = await program.NextScreenAsync<ConvertToKnownTireViewModel>(before);
                 Assert.Equal(unknown, conversion.CurrentId);
-                await conversion.GoBackCommand.ExecuteAsync();
+                conversion.UniqueId = "KX-7731";
+                before = program.Presenter.Shown.Count;
+                var picking = conversion.SelectCasingCommand.ExecuteAsync();
+                var casings = await program.NextScreenAsync<SingleSelectionViewModel>(before);
+                await casings.ItemClickAndSaveCommand.ExecuteAsync(casings.FilteredItems.First(i => i.DisplayText == "Roadmaster RM-250 295/80R22.5"));
+                await picking;
+                conversion.DotAge = "2419";
+                await WaitForAsync(() => conversion.IsValidForSave, "a complete conversion");
+                await conversion.SaveCommand.ExecuteAsync();
             }
             finally
             {
                 program.Answer = DefaultAnswer;
             }
 
-            await inspection.GoBackCommand.ExecuteAsync();
+            await WaitForAsync(() => inspection.TrackedTireFullName == "KX-7731" && !inspection.IsCurrentTireUnknown, "the converted tyre on the wheel");
+            inspection.FitmentRTD1 = 14;
+            inspection.FitmentRTD2 = 14;
+            inspection.FitmentPressure = 110;
+            await inspection.SaveCommand.ExecuteAsync();
             await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == inspection), "the inspection screen closing");
             await vehicle.LeaveTrackedVehicleAsync(detail);
+
+            var tracker = (await program.ScreenAsync<MainPageViewModel>()).TrackerHomeViewModel;
+            before = program.Presenter.Shown.Count;
+            var syncing = tracker.SyncCommand.ExecuteAsync();
+            var sync = await program.NextScreenAsync<SyncPageViewModel>(before);
+            await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == sync), "the sync page closing", 90);
+            Assert.False(sync.HasErrors);
+            await syncing;
+
+            var tyre = program.Server.Store.Find("TrackedTire", "TireNumber", "KX-7731");
+            Assert.NotNull(tyre);
+            var sent = program.Server.Store.Items("TrackedTireInspection").Last(i => DataStore.Same(i["TrackedTireId"], DataStore.Text(tyre["Id"])));
+            var readings = new[] { sent["LastInspectionOdometerReadingId"], sent["FitmentOdometerReadingId"] }.Where(r => r != null).Select(r => DataStore.Text(r)).ToList();
+            Assert.NotEmpty(readings);
+            Assert.All(readings, id => Assert.NotNull(program.Server.Store.Find("OdometerReading", "Id", id)));
+            Assert.False(await Mvx.IoCProvider.Resolve<IUpSyncService>().CheckForUnsyncDataAsync());
         }
 
         [Fact]

@@ -122,7 +122,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             before = program.Presenter.Shown.Count;
             _ = vehicles.VehicleSelectedCommand.ExecuteAsync(vehicles.Vehicles.OfType<TrackerVehicleViewModel>().Single(v => v.MainText == number));
             var detail = await program.NextScreenAsync<TrackerVehicleDetailViewModel>(before);
-            await WaitForAsync(() => !detail.IsLoading && detail.TrackedTireInspectionModels.Count(m => m.TrackedTireInspection.TrackedTireId > 0) == 2, "the vehicle's tyres");
+            await WaitForAsync(() => !detail.IsLoading && detail.TrackedTireInspectionModels.Count(m => m.TrackedTireInspection.TrackedTireId > 0) >= 2, "the vehicle's tyres");
             return detail;
         }
 
@@ -138,7 +138,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         public async Task RotateTires_OnATrackedVehicle_SwapsTheirPositionsInSqlite()
         {
             var detail = await OpenTrackedVehicleAsync("TRK-002");
-            Assert.All(detail.TrackedTireInspectionModels.Where(m => m.TrackedTireInspection.TrackedTireId > 0), m =>
+            Assert.All(detail.TrackedTireInspectionModels.Where(m => m.TrackedTireInspection.TrackedTireId is 1 or 2), m =>
                 Assert.Equal(("TT-000" + m.TrackedTireInspection.TrackedTireId, "Roadmaster RM-250 295/80R22.5"), (m.TireNumber, m.TireCasingDescription)));
             var before = program.Presenter.Shown.Count;
             _ = detail.RotateTiresCommand.ExecuteAsync();
