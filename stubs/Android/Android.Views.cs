@@ -665,7 +665,7 @@ namespace Android.Views
         {
             var self = base.FindInTree(id);
             if (self != null) return self;
-            foreach (var child in children)
+            foreach (var child in children.ToArray())
             {
                 var found = child.FindInTree(id);
                 if (found != null) return found;

@@ -166,6 +166,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
                 _ = inspection.DemountToggleCommand.ExecuteAsync();
                 var conversion = await program.NextScreenAsync<ConvertToKnownTireViewModel>(before);
                 Assert.Equal(unknown, conversion.CurrentId);
+                await WaitForAsync(() => conversion.InitializeTask?.IsCompleted == true, "the conversion screen loading");
                 conversion.UniqueId = "KX-7731";
                 before = program.Presenter.Shown.Count;
                 var picking = conversion.SelectCasingCommand.ExecuteAsync();
