@@ -68,9 +68,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         protected virtual async Task<IToolboxAsyncSqliteConnection> VerifyTableAndGetConnection<T>() where T : class, new()
         {
             await SqlConnection.CreateTableAsync<T>();
-            // Reads the field directly, which is safe only because the SqlConnection access above
-            // has already set it.
-            return sqlConnection;
+            return SqlConnection;
         }
 
         protected virtual async Task<IToolboxAsyncSqliteConnection> VerifyTablesAndGetConnection<T, T2>()
@@ -78,7 +76,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
           where T2 : class, new()
         {
             await SqlConnection.CreateTablesAsync<T, T2>();
-            return sqlConnection;
+            return SqlConnection;
         }
 
         protected virtual async Task<IToolboxAsyncSqliteConnection> VerifyTablesAndGetConnection<T, T2, T3>()

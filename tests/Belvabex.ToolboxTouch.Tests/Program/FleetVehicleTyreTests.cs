@@ -165,10 +165,9 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             details.NoOfUnits = units;
             details.SaveFleetVehicleCommand.Execute();
             await WaitForAsync(() => closed.IsCompleted);
-
-            Assert.Equal(units, (int)global::Server.DataStore.Num(program.Server.Store.Find("FleetVehicleType", "Id", "1")["NoOfUnit"]));
-            var stored = await Mvx.IoCProvider.Resolve<IFleetSqlLiteRepository>().GetVehicleTypeByFleetVehicleIdAsync(1);
-            Assert.Equal(units, stored.NoOfUnit);
+            // The saved number is awaited where it lands: on the server, then in SQLite.
+            await WaitForAsync(() => (int)global::Server.DataStore.Num(program.Server.Store.Find("FleetVehicleType", "Id", "1")["NoOfUnit"]) == units, "the new number of units on the server");
+            await WaitForAsync(() => Mvx.IoCProvider.Resolve<IFleetSqlLiteRepository>().GetVehicleTypeByFleetVehicleIdAsync(1).Result?.NoOfUnit == units, "the new number of units in SQLite");
         }
 
         /// <summary>

@@ -102,6 +102,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
         {
             await WaitForAsync(() => !detail.IsLoading, "the vehicle's detail screen refreshed");
             await detail.GoBackCommand.ExecuteAsync();
+            await WaitForAsync(() => !vehicles.IsLoading, "the vehicle list refreshed");
             await vehicles.GoBackCommand.ExecuteAsync();
             await ((IMvxAsyncCommand)locations.GoBackCommand).ExecuteAsync();
         }
