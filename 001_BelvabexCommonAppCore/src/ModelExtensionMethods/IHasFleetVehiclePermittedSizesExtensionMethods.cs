@@ -55,8 +55,8 @@ namespace Belvabex.Common.App.Core.ModelExtensionMethods
         static string GetTireSizesTextForMatchingTireSizes(this IHasFleetVehicleLayoutWithPermittedTireSizes self, IResourceLoader resourceLoader, AxleDetailLevel axleDetailLevel)
         {
             // FirstOrDefault gives null when there are no sizes, so an empty list that passed the
-            // match check throws here.
-            var tireSize = self.FleetVehiclePermittedSizes.FirstOrDefault().Size.Name;
+            // match check gives an empty size name here.
+            var tireSize = self.FleetVehiclePermittedSizes.FirstOrDefault()?.Size.Name ?? string.Empty;
             if (axleDetailLevel == AxleDetailLevel.Abbreviated)
             {
                 return resourceLoader.GetString("All") + " : " + tireSize;
