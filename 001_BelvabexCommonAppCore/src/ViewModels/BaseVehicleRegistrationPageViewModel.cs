@@ -287,11 +287,14 @@ namespace Belvabex.Common.App.Core.ViewModels
             set
             {
                 this.SetProperty(ref _vehicleHP, value);
-                if (!string.IsNullOrEmpty(_vehicleHP))
+                // Text that is not a whole number, or empty text, clears the HP on the vehicle.
+                if (int.TryParse(_vehicleHP, out var hp))
                 {
-                    // Convert.ToInt32 throws on text that is not a whole number, and clearing the
-                    // text leaves the previous HP on the vehicle.
-                    Vehicle.HP = Convert.ToInt32(_vehicleHP);
+                    Vehicle.HP = hp;
+                }
+                else
+                {
+                    Vehicle.HP = default;
                 }
             }
         }
@@ -1075,12 +1078,22 @@ namespace Belvabex.Common.App.Core.ViewModels
                         if (selectedMessage.Helper.Id != null)
                         {
                             IsLoading = true;
-                            // Changing the maker reloads models and clears the model, since the
-                            // old model belongs to the previous maker.
-                            await LoadModelsForType(selectedMessage.Helper.Id);
-                            SelectedModel = null;
-                            this.Vehicle.VehicleModelId = null;
-                            IsLoading = false;
+                            try
+                            {
+                                // Changing the maker reloads models and clears the model, since the
+                                // old model belongs to the previous maker.
+                                await LoadModelsForType(selectedMessage.Helper.Id);
+                                SelectedModel = null;
+                                this.Vehicle.VehicleModelId = null;
+                            }
+                            catch (Exception ex)
+                            {
+                                analyticsService.TrackError(ex);
+                            }
+                            finally
+                            {
+                                IsLoading = false;
+                            }
                         }
                         break;
                     case "VEHICLEMODEL":
@@ -1092,8 +1105,18 @@ namespace Belvabex.Common.App.Core.ViewModels
                         if (selectedMessage.Helper.Id != null)
                         {
                             IsLoading = true;
-                            await SetSelectedDepot(selectedMessage.Helper.Id.Value);
-                            IsLoading = false;
+                            try
+                            {
+                                await SetSelectedDepot(selectedMessage.Helper.Id.Value);
+                            }
+                            catch (Exception ex)
+                            {
+                                analyticsService.TrackError(ex);
+                            }
+                            finally
+                            {
+                                IsLoading = false;
+                            }
                         }
                         break;
                     default:
@@ -1177,7 +1200,7 @@ namespace Belvabex.Common.App.Core.ViewModels
                         Id = Vehicle.VehicleLayoutId
                     }
                 },
-                FleetVehicleSizeGroupRefId = VehicleDetailsGeneralViewModel.SelectedFleetVehicleSizeGroup?.FleetVehicleSizeGroupRef.Id
+                FleetVehicleSizeGroupRefId = VehicleDetailsGeneralViewModel.SelectedFleetVehicleSizeGroup?.FleetVehicleSizeGroupRef?.Id
             };
 
             var result = await navigationService.Navigate<AddMaintenancePolicyDetailsPageViewModel, NavigationArgs.Policies.AddPolicyNavigationArgs, PolicyNavigationReturnArgs>(new NavigationArgs.Policies.AddPolicyNavigationArgs(Fleet.Id, defaultToCreate));
@@ -1675,7 +1698,7 @@ namespace Belvabex.Common.App.Core.ViewModels
                             vehicleStandards.Add(new TPMS.VehicleStandard
                             {
                                 AxleCode = axle.AxleCode,
-                                IndividualVehicleId = vehicle.Id,
+                                IndividualVehicleId = Vehicle.Id,
                                 AllowRetread = standard.AllowRetread,
                                 MinPSI = standard.MinPSI,
                                 Pressure = standard.Pressure,
@@ -1692,7 +1715,7 @@ namespace Belvabex.Common.App.Core.ViewModels
                         vehicleStandards.Add(new TPMS.VehicleStandard
                         {
                             AxleCode = axle.AxleCode,
-                            IndividualVehicleId = vehicle.Id
+                            IndividualVehicleId = isCopy ? Vehicle.Id : vehicle.Id
                         });
                     }
                 }
@@ -2120,6 +2143,10 @@ namespace Belvabex.Common.App.Core.ViewModels
             if (fleetVehicleLayout != null)
             {
                 allPoliciesForSelectedLayout = await VehicleService.GetMaintenancePoliciesByVehicleTypeId(fleetVehicleLayout.Id);
+            }
+            else
+            {
+                allPoliciesForSelectedLayout = new List<TPMS.FleetVehicleDefault>();
             }
             await UpdateSelectedFleetSize();
         }
