@@ -67,6 +67,7 @@ namespace Belvabex.Common.App.Core.ViewModels
             bool accessIssue = false;
             bool proxyIssue = false;
             bool networkIssue = false;
+            bool saveIssue = false;
             try
             {
                 viewModel.FleetVehicleType.LastUpdateDateString = viewModel.FleetVehicleType.LastUpdateDateTime.ToDateString();
@@ -75,7 +76,7 @@ namespace Belvabex.Common.App.Core.ViewModels
                 // has none for this id.
                 await EnrichFleetVehicleLayout(layoutId);
                 // Size objects are detached before the save and reattached afterwards only for
-                // duplicate, proxy or network failures.
+                // unsaved results, duplicate, proxy, network or other unrecognised failures.
                 new FleetVehicleTypeFleetSizeGroupSizeRemover(viewModel.FleetVehicleType).Execute();
 
                 var (status, fleetVehicleType) = await fleetService.AddOrUpdateFleetVehicleType(viewModel.FleetVehicleType);
@@ -106,6 +107,7 @@ namespace Belvabex.Common.App.Core.ViewModels
                 }
                 else
                 {
+                    new FleetVehicleTypeFleetSizeGroupSizeAddition(viewModel.FleetVehicleType, viewModel.Sizes).Execute();
                     await dialogManager.ShowMessageAsync(resourceLoader.GetString("SaveError"), viewModel.FleetVehicleType.VehicleLayoutName);
                 }
             }
@@ -145,12 +147,14 @@ namespace Belvabex.Common.App.Core.ViewModels
             }
             catch (Exception ex)
             {
-                // Any other exception is matched on message fragments; unmatched ones are only
-                // tracked.
+                // Any other exception is matched on message fragments; unmatched ones are shown
+                // as a save error.
                 if (ex.Message.Contains("connection with the server could not be established"))
                     networkIssue = true;
                 else if (ex.Message.Contains("Unable to resolve host"))
                     networkIssue = true;
+                else
+                    saveIssue = true;
                 analyticsService.TrackError(ex);
             }
             finally
@@ -160,7 +164,7 @@ namespace Belvabex.Common.App.Core.ViewModels
 
             // Restores the Size objects removed before the save, matching them from
             // viewModel.Sizes by SizeId.
-            if (sizesOutOfSync || proxyIssue || networkIssue)
+            if (sizesOutOfSync || proxyIssue || networkIssue || saveIssue)
             {
                 new FleetVehicleTypeFleetSizeGroupSizeAddition(viewModel.FleetVehicleType, viewModel.Sizes).Execute();
             }
@@ -181,6 +185,10 @@ namespace Belvabex.Common.App.Core.ViewModels
             else if (networkIssue)
             {
                 await dialogManager.ShowMessageAsync("Connection with the server could not be established", resourceLoader.GetString("Warning"));
+            }
+            else if (saveIssue)
+            {
+                await dialogManager.ShowMessageAsync(resourceLoader.GetString("SaveError"), viewModel.FleetVehicleType.VehicleLayoutName);
             }
         }
 
