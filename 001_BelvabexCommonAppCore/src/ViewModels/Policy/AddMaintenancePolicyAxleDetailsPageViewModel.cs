@@ -412,15 +412,17 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
         {
             // With preset details a details duplicate is only reported by the save. The matches
             // are queried again, and when the first one carries the same name the user is sent to
-            // the policy from the pre-save list without a dialog.
+            // that policy without a dialog.
             if (hasPresetDetails && saveResult.Item1 == SaveError.SaveStatus.DuplicatePolicyDetails)
             {
                 var currentMatchingPolicies = await fleetService.GetPolicyIdsWithMatchingDetails(PolicyAdapter.GetFleetVehicleDefault());
                 var policyName = PolicyAdapter.Name;
-                var existingPolicy = await fleetService.GetFullPolicyByFleetVehicleDefaultId(currentMatchingPolicies.First());
-                if (policyName == existingPolicy.Name)
+                var existingPolicy = currentMatchingPolicies.Any()
+                    ? await fleetService.GetFullPolicyByFleetVehicleDefaultId(currentMatchingPolicies.First())
+                    : null;
+                if (existingPolicy != null && policyName == existingPolicy.Name)
                 {
-                    await NavigateToMaintenancePolicyDetail(matchingPolicies.First());
+                    await NavigateToMaintenancePolicyDetail(currentMatchingPolicies.First());
                     return true;
                 }
             }
