@@ -396,6 +396,10 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
                 this.SetPermittedTireSizeGroup(this.PolicyAdapter.FleetVehicleSizeGroupRefId.Value);
             }
 
+            this.WarningLimitValue = PolicyAdapter?.WarningLimit ?? WARNING_VALUE_DEFAULT;
+            this.CriticalLimitValue = PolicyAdapter?.CriticalLimit ?? CRITICAL_VALUE_DEFAULT;
+            this.DualPressureMismatchValue = PolicyAdapter?.MaxPressureMismatch ?? this.pressureMismatchDefaults.GetMismatchDefaultValue();
+
             this.UpdatePolicyName();
         }
 
