@@ -217,7 +217,7 @@ namespace Belvabex.Common.App.Core.ViewModels.Selection
                 // DisplayText, e.g. "pum" matches "Water Pump".
                 FilteredItems.AddRange(AvailableItems.Where(i => i is PlaceholderSelectable));
                 FilteredItems.AddRange(AvailableItems.Where(i => !(i is PlaceholderSelectable) &&
-                                                                 (i.DisplayText.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0)));
+                                                                 (i.DisplayText?.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0)));
             }
 
             // HasSelectableItems is computed from FilteredItems and has no backing field, so the
