@@ -129,6 +129,11 @@ namespace Belvabex.Common.App.Core.ViewModels.VehicleDetails
 
             var selectFleetVehicleSizeGroupResult = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(selectParams);
 
+            if (selectFleetVehicleSizeGroupResult == null)
+            {
+                return;
+            }
+
             if (selectFleetVehicleSizeGroupResult.DidSelectHeaderButtonAction)
             {
                 // The add page's return value is ignored. The list is reloaded afterwards, and the
@@ -204,7 +209,7 @@ namespace Belvabex.Common.App.Core.ViewModels.VehicleDetails
             // Every path that returns normally resets IsLoading, including the early return below.
             vehicleRegistrationPageViewModel.IsLoading = true;
 
-            if (selectionResult.DidSelectHeaderButtonAction)
+            if (selectionResult?.DidSelectHeaderButtonAction == true)
             {
                 var result = await navigationService.Navigate<FleetVehicleDetailsPageViewModel, FleetVehicleDetailsPageViewModelArgs,
                                                              FleetVehicleDetailsPageViewModelReturnArgs>(new FleetVehicleDetailsPageViewModelArgs(vehicleRegistrationPageViewModel.Fleet, null, false));
@@ -231,7 +236,7 @@ namespace Belvabex.Common.App.Core.ViewModels.VehicleDetails
             {
                 // Nothing was chosen in the second column. The names set by the first-column
                 // callback stay as they are, and only the loading flag is reset.
-                if (selectionResult.SecondarySelectedItem == null)
+                if (selectionResult?.SecondarySelectedItem == null)
                 {
                     vehicleRegistrationPageViewModel.IsLoading = false;
                     return;
