@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Input;
 using Belvabex.ToolboxTouch.Domain.Data;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using MvvmCross;
@@ -11,7 +12,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Command
     /// Command that sends an analytics event before it runs, named after its module and the view
     /// model that created it.
     /// </summary>
-    public abstract class TrackedMvxCommand<T> : MvxCommand<T>
+    public abstract class TrackedMvxCommand<T> : MvxCommand<T>, ICommand
     {
         /// <summary>
         /// Built once at construction as "&lt;module&gt; - &lt;view model&gt;", e.g. "Yard Check -
@@ -41,7 +42,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Command
 
         /// <summary>
         /// 'new' hides the base Execute, so the event is only sent when the call is made through
-        /// this type.
+        /// this type or through ICommand.
         /// </summary>
         new public void Execute()
         {
@@ -53,6 +54,16 @@ namespace Belvabex.ToolboxTouch.App.Core.Command
             });
 
             base.Execute();
+        }
+
+        void ICommand.Execute(object parameter)
+        {
+            analyticsService.TrackEvent(eventReportString, new Dictionary<string, string>
+            {
+                {Constants.AppCenter.CommandTrackingMethodPropertyName, methodName }
+            });
+
+            base.Execute(parameter);
         }
 
         private void GenerateEventData(string moduleType)
