@@ -20,8 +20,9 @@ namespace Belvabex.ToolboxTouch.App.Core.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Parses with the current thread culture, not the user culture used by Convert.
-            return DateTime.Parse(value.ToString());
+            // Parses with the user culture, as used by Convert.
+            culture = new CultureInfo(DownloadedDataHelper.GetInstance().UserInfo.LanguageCode);
+            return DateTime.Parse(value.ToString(), culture);
         }
     }
 }
