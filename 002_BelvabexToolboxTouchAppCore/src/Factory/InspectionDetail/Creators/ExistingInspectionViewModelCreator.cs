@@ -50,7 +50,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Factory.InspectionDetail.Creators
         /// Returns null when the detail has no matching damage, including when it has no DamageId.
         /// </summary>
         protected override Damage GetDamageFor(UntrackedInspectionDetail inspectionDetail) =>
-            Damages.FirstOrDefault(d => d.Id == inspectionDetail.DamageId);
+            inspectionDetail == null ? null : Damages.FirstOrDefault(d => d.Id == inspectionDetail.DamageId);
 
         /// <summary>
         /// Returns null when no stored detail exists for this mounting position.
