@@ -25,7 +25,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Helper
                     {
                         await action();
                     }
-                });
+                }).Unwrap();
         }
 
         public async Task Debounce(Func<CancellationToken, Task> action)
