@@ -109,12 +109,12 @@ namespace Belvabex.ToolboxTouch.App.Core.Models.Conditions
         }
 
         /// <summary>
-        /// Uses DepthOne only. HasValue does not guarantee DepthOne is set, so .Value can throw
-        /// when only the other depths are filled.
+        /// Uses DepthOne only. Returns false when DepthOne is not set, even if other depths
+        /// are filled.
         /// </summary>
         private bool IsTreadGreaterThanLastInspection()
         {
-            if (LastInspectionRTD.HasValue && CurrentDepths.HasValue)
+            if (LastInspectionRTD.HasValue && CurrentDepths.DepthOne.HasValue)
                 return CurrentDepths.DepthOne.Value > LastInspectionRTD.Value;
 
             return false;
