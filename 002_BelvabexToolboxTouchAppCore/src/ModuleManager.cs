@@ -21,7 +21,7 @@ namespace Belvabex.ToolboxTouch.App.Core
 
         /// <summary>
         /// Runs setup only on the first call; later calls are ignored until something sets
-        /// IsInitialized back to false, which ResetModuleManager does not do.
+        /// IsInitialized back to false, as ResetModuleManager does.
         /// </summary>
         public void Initialize(IResourceLoader _resourceLoader, IAccountService accountService)
         {
@@ -229,9 +229,9 @@ namespace Belvabex.ToolboxTouch.App.Core
 
         public IEnumerable<Module> GetAllModuleInfo()
         {
-            // Throws when _modules is null, as it is before setup completes or after
-            // ResetModuleManager.
-            return _modules.Values;
+            // Returns an empty sequence when _modules is null, as it is before setup completes or
+            // after ResetModuleManager.
+            return _modules?.Values ?? Enumerable.Empty<Module>();
         }
 
         public IEnumerable<Module> GetModulesForSplitView()
@@ -249,6 +249,10 @@ namespace Belvabex.ToolboxTouch.App.Core
         public void ResetIconsWhite()
         {
             // change all modules icons to their white versions
+            if (_modules == null)
+            {
+                return;
+            }
             foreach (var mod in _modules)
             {
                 var whiteIcon = GetWhiteDisplayIcon(mod.Value.ModuleName);
@@ -287,9 +291,9 @@ namespace Belvabex.ToolboxTouch.App.Core
 
         public void ResetModuleManager()
         {
-            // Clears the menu but leaves IsInitialized true, so a later Initialize call returns
-            // without rebuilding.
+            // Clears the menu and IsInitialized, so a later Initialize call rebuilds it.
             _modules = null;
+            IsInitialized = false;
         }
     }
 }
