@@ -35,9 +35,16 @@ namespace Belvabex.ToolboxTouch.App.Core.Services
         {
             // Pending photos are only uploaded while online; offline messages are dropped, not
             // queued.
-            if (await platformService.IsConnectedToNetwork())
+            try
             {
-                await photoUploadService.ProcessUnsyncPhotosAsync(photoUploadMessage.TransactionSurrogateId);
+                if (await platformService.IsConnectedToNetwork())
+                {
+                    await photoUploadService.ProcessUnsyncPhotosAsync(photoUploadMessage.TransactionSurrogateId);
+                }
+            }
+            catch (System.Exception exception)
+            {
+                System.Diagnostics.Debug.WriteLine(exception);
             }
 
             if (mvxSubscriptionToken == null)
