@@ -148,12 +148,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             selectedInspectionGroup = parameter.InspectionGroup;
         }
         /// <summary>
-        /// The busy indicator is shown first and hidden only at the end; an exception in any
-        /// awaited step leaves it on screen.
+        /// The busy indicator is shown first and hidden at the end, also when an awaited step
+        /// throws.
         /// </summary>
         public override async Task Initialize()
         {
             UserDialogs.ShowBusyIndicator(resourceLoader.GetString("Loading"));
+            try
+            {
             await base.Initialize();
 
             // Must finish before the redraw below, which reads fleetVehicleType.VehicleLayoutId.
@@ -183,7 +185,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             await CreateViewModels();
 
             CanAccessPerformanceTracking = await accountService.CanAccessRoleFeature("FleetAudit.YardCheck.PerformanceTracking.View");
-            UserDialogs.HideBusyIndicator();
+            }
+            finally
+            {
+                UserDialogs.HideBusyIndicator();
+            }
         }
 
         /// <summary>
