@@ -341,7 +341,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             BaseSelectionResult selectVehicleResult = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(selectArgs);
 
             // Only acts when the user picked an item. Cancelling the selection does nothing.
-            if (selectVehicleResult.MadeSelection)
+            if (selectVehicleResult?.MadeSelection ?? false)
             {
                 // The selection list was built from Vehicles, so the chosen id is expected to be
                 // found here. First throws if it is not, and DepotId.Value throws for a vehicle
