@@ -110,7 +110,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             GoBackCommand = new MvxCommand(DoGoBack, CanGoBack);
             SaveFleetContactCommand = new MvxAsyncCommand(SaveFleetContact);
             RemovePhotoCommand = new MvxCommand(RemovePhoto);
-            GoBackCommand = new MvxCommand(DoGoBack);
+            GoBackCommand = new MvxCommand(DoGoBack, CanGoBack);
             SearchCommand = new MvxAsyncCommand<string>(async (param) => await GoSearchCommand(param));
             // The newest instance takes over the search subscription. The previous instance's
             // token is dropped, so a picked search result updates only the contact currently on
