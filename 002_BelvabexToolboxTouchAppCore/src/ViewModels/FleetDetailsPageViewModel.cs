@@ -931,9 +931,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         }
                     }
 
-                    // The FE account manager is reset to the stored value, so a selection made on
-                    // this screen is not persisted by this save.
-                    Fleet.AccountManagerFE = oldFleet.AccountManagerFE;
+                    // The FE account manager falls back to the stored value only when none is set,
+                    // so a selection made on this screen is persisted by this save.
+                    Fleet.AccountManagerFE = Fleet.AccountManagerFE ?? oldFleet.AccountManagerFE;
 
                     Fleet.Name = Fleet?.Name.Trim().Replace("\n", "");
                     try
