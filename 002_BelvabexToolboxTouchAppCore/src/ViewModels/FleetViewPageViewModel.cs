@@ -1010,7 +1010,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
             var returnArgs = returnedResult;
             await LoadMaintenancePolicies();
-            if (returnArgs.FleetVehicleDefaultId != null)
+            if (returnArgs?.FleetVehicleDefaultId != null)
             {
                 await NavigateToMaintenancePolicyDetail(FleetMaintenanceVehiclePolicy.Where(f => f.Policy.Id == returnArgs.FleetVehicleDefaultId).FirstOrDefault());
             }
@@ -2012,10 +2012,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 }
                 finally
                 {
-                    // An empty or null result leaves Contacts and ContactsColl as they were, so
-                    // deleting the last contact does not clear the list.
+                    // The temporary list is released once it has been used.
                     tempContactsList = null;
                 }
+            }
+            else
+            {
+                Contacts = new List<FleetContact>();
+                ContactsColl = new MvxObservableCollection<FleetContact>();
             }
 
             // Raises every property, so all the Has… and Empty…Text values are evaluated again.
@@ -2055,12 +2059,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         protected async Task LoadVehicles()
         {
             IsLoading = true;
-            // The list is cleared before the fetch, so the view is empty while loading.
+            // The list is cleared after the fetch and refilled in the same step, so overlapping
+            // loads each leave one full list.
             // masterVehicles keeps the unsorted copy that filtering starts from.
-            VehiclesColl.Clear();
-
             masterVehicles = (await _vehicleService.GetVehicleListItemsByFleetAsync(fleetId)).ToList();
 
+            VehiclesColl.Clear();
             VehiclesColl.AddRange(
                 masterVehicles.OrderBy(v => v.Number));
 
