@@ -383,8 +383,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             try
             {
-                // If this call throws, the error is only tracked and NotifyToList keeps its
-                // previous value, which is null on first load.
+                // If this call throws, the error is tracked and NotifyToList keeps its
+                // previous value, or becomes an empty list on first load.
                 NotifyToList = await _fleetService.GetUserProfileUserNotifyByUserId();
 
                 List<UserProfileUserNotify> notifiyList = new List<UserProfileUserNotify>();
@@ -402,6 +402,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             }
             catch (Exception ex)
             {
+                NotifyToList = NotifyToList ?? new List<UserProfileUserNotify>();
                 analyticsService.TrackError(ex);
             }
         }
@@ -509,7 +510,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             // A visit never saved has no stored copy, so it counts as unmodified and leaving it
             // shows no prompt.
             var databaseFleetVisit = await _fleetService.GetFleetVisitByIdAsync(FleetVisitId);
-            if(databaseFleetVisit != null)
+            if(databaseFleetVisit != null && FleetVisit != null)
             {
                 // Only these fields are compared. Changes to status, assignee or notify recipients
                 // alone do not trigger the warning.
@@ -550,15 +551,15 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 bool isHttpAuthenticationRequried = false;
                 bool isHttpNotFound = false;
 
-                // The assignee's full name is refreshed from the server only when the device is
-                // online and an assignee is set. Otherwise the existing value is kept.
-                if (await platformService.IsConnectedToNetwork() && !string.IsNullOrEmpty(FleetVisit.AssignedTo))
-                {
-                    FleetVisit.AssignedToFullName = await _accountService.GetUserFullNameOnlineAsync(FleetVisit.AssignedTo);
-                }
-
                 try
                 {
+                    // The assignee's full name is refreshed from the server only when the device is
+                    // online and an assignee is set. Otherwise the existing value is kept.
+                    if (await platformService.IsConnectedToNetwork() && !string.IsNullOrEmpty(FleetVisit.AssignedTo))
+                    {
+                        FleetVisit.AssignedToFullName = await _accountService.GetUserFullNameOnlineAsync(FleetVisit.AssignedTo);
+                    }
+
                     if (await _fleetService.SaveFleetVisitAsync(FleetVisit))
                     {
                         // On success, the saved visit is returned to the caller as the navigation
