@@ -751,6 +751,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     return false;
                 })
                 .FirstOrDefault();
+            if (target == null)
+            {
+                return;
+            }
             target.UserFavourite = message.AddedUserFavourite;
             FavouriteFleetItems.Add(target);
         }
@@ -763,6 +767,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             FleetItemViewModel target =
                 AllFleetItems.FirstOrDefault(item => item.FleetModel.Id == message.AddedUserFavourite.Value);
+            if (target == null)
+            {
+                return;
+            }
             target.UserFavourite = message.AddedUserFavourite;
             FavouriteFleetItems.Add(target);
         }
@@ -797,7 +805,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             }
             var allFleetItem =
                 AllFleetItems.FirstOrDefault(item => item.UserFavourite?.Id == removedUserFavourite.Id);
-            allFleetItem.UserFavourite = null;
+            if (allFleetItem != null)
+            {
+                allFleetItem.UserFavourite = null;
+            }
         }
 
         /// <summary>
@@ -1084,6 +1095,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 if (FleetsVisibility == false)
                 {
                     IsGridHidden = true;
+                    IsLoading = false;
                     return;
                 }
 
@@ -1356,7 +1368,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             return Task.Run(async () =>
             {
                 ShouldShowLoadingIndicatorOnFleetsTable = true;
-                FleetItems.Clear();
+                lock (FleetItems)
+                {
+                    FleetItems.Clear();
+                }
 
                 if (doAwaitBuildFleetItems && buildFleetItemsTask != null)
                 {
@@ -1368,6 +1383,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 // checks fire while the lock is held, during AddRange.
                 lock (FleetItems)
                 {
+                    FleetItems.Clear();
                     IEnumerable<FleetItemViewModel> queriedItems = Enumerable.Empty<FleetItemViewModel>();
 
                     if (string.IsNullOrEmpty(text))
@@ -1630,13 +1646,13 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
 
         /// <summary>
-        /// AllFleetItems is null after this, so nothing may use it once the view is destroyed.
+        /// AllFleetItems is replaced by an empty list after this, so the built items are released.
         /// </summary>
         public override void ViewDestroy(bool viewFinishing = true)
         {
             base.ViewDestroy(viewFinishing);
             AllFleetItems.Clear();
-            AllFleetItems = null;
+            AllFleetItems = new List<FleetItemViewModel>();
             FleetItems.Clear();
         }
         #endregion
