@@ -796,13 +796,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
 
         /// <summary>
-        /// The Pressure write happens before locking, while the field may still be unlocked.
+        /// The Pressure write happens before locking, after the lock field is cleared.
         /// Locking then writes the sensor value again, so the value ends up stored whether or not
         /// the cell was already locked. The sensor flag is set after the write, since the Pressure
         /// setter clears it.
         /// </summary>
         public void SetTirematicsPressure(double? pressure)
         {
+            isPressureLocked = false;
             Pressure = pressure;
             TPMSPressure = pressure;
             IsPressureFromTirematics = true;
