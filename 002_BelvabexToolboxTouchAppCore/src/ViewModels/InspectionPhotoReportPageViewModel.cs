@@ -417,7 +417,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     {
                         var fleetRetread = await _fleetService.GetFleetRetreadByIdAsync(fleetRetreadId);
 
-                        tireProduct = tireProduct + "-" + inspection.Life + "-" + fleetRetread.ProductName;
+                        tireProduct = tireProduct + "-" + inspection.Life + "-" + fleetRetread?.ProductName;
                     }
 
                     inspection.TireProductName = tireProduct;
