@@ -189,7 +189,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         public DateTime OdometerDate
         {
             get => odometerDate;
-            set => SetProperty(ref odometerDate, value);
+            set
+            {
+                SetProperty(ref odometerDate, value);
+                OdometerReading.DateTime = value;
+            }
         }
 
         public string TitleText => resourceLoader.GetString("OdometerReading");
