@@ -78,10 +78,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         public PressureUnit? ProbePressureUnit => connectedProbe?.PressureUnit;
         public TreadDepthUnit? ProbeTreadDepthUnit => connectedProbe?.TreadDepthUnit;
         /// <summary>
-        /// Unlike the tread-depth cast, this is not nullable, so a null user or unit throws here;
+        /// Like the tread-depth cast, this is nullable, but a null user still throws here;
         /// user is only set in Initialize.
         /// </summary>
-        public PressureUnit? UserPressureUnit => (PressureUnit)user.PressureUnit;
+        public PressureUnit? UserPressureUnit => (PressureUnit?)user.PressureUnit;
         public TreadDepthUnit? UserTreadDepthUnit => (TreadDepthUnit?)user.UOMTreadDepth;
 
         private async Task GoBack()
