@@ -176,6 +176,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             if (!IsLoading && !HasErrors && Depot != null)
             {
                 LoadingText = "Saving";
+                IsLoading = true;
                 // These flags hold the outcome so the dialogs below are shown only after finally
                 // has cleared IsLoading. At most one dialog is shown, in the order checked below.
                 bool isDuplicate = false;
