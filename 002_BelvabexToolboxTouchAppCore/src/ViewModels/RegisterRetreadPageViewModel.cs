@@ -172,11 +172,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         if (pattern != null)
                         {
                             SelectedPatternId = pattern.Id;
-                            // The pattern id is written to the current Product before
+                            // The pattern id is written to the current Product, if any, before
                             // PatternSelectedIndexChange replaces Product with the one looked up
                             // by size, brand and pattern. If that lookup returns null, Product
                             // becomes null and saving is skipped.
-                            Product.PatternId = pattern.Id;
+                            if (Product != null)
+                            {
+                                Product.PatternId = pattern.Id;
+                            }
                             SelectedPatternName = pattern.Name;
 
                             this.PatternSelectedIndexChange(pattern);
@@ -492,6 +495,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
             if (parameter != null && !this.IsFirstLoad)
             {
+                this.Product = this.Product ?? new Product();
                 this.Product.BrandId = 0;
                 this.Product.PatternId = 0;
                 this.IsBrandVisible = true;
@@ -530,6 +534,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             this.IsLoading = true;
 
+            this.Product = this.Product ?? new Product();
             this.Product.BrandId = 0;
             this.Product.PatternId = 0;
             this.IsBrandVisible = true;
@@ -566,6 +571,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
             if (parameter != null && !this.IsFirstLoad)
             {
+                this.Product = this.Product ?? new Product();
                 this.Product.PatternId = 0;
                 RetreadBrand brand = (RetreadBrand)parameter;
 
@@ -598,6 +604,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             this.IsLoading = true;
 
+            this.Product = this.Product ?? new Product();
             this.Product.PatternId = 0;
             this.Product.BrandId = brandId;
 
