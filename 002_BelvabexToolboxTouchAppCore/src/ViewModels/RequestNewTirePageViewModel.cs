@@ -329,7 +329,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     // The selected ids are joined into one comma-separated string, for example
                     // "1,5". This string is what is stored in ProductCategory and sent with the
                     // request.
-                    this.SelectCategoriesValueByCategoriesId(string.Join(",", result.SelectedItems?.Where(s => s.IsSelected).Select(x => x.Id)));
+                    this.SelectCategoriesValueByCategoriesId(result.SelectedItems == null ? null : string.Join(",", result.SelectedItems.Where(s => s.IsSelected).Select(x => x.Id)));
 
                     break;
                 }
