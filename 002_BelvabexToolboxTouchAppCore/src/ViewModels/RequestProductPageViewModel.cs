@@ -467,11 +467,20 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             ReatreadProduct.PatternId = SelectedRetreadPatternId;
 
             // The typed text is trimmed before conversion, so " 12 " becomes 12 grooves. These
-            // conversions run before the try block, so the catch blocks below do not handle a
-            // conversion exception.
-            ReatreadProduct.NoOfGrooves = Convert.ToInt32(NbOfGroovesText.ToString().Trim());
-            ReatreadProduct.OTD = Convert.ToDouble(RetreadOTDText.ToString().Trim());
-            ReatreadProduct.Comment = Comment.ToString().Trim();
+            // conversions run before the try block; an empty field is stored as no value, and
+            // text that does not convert shows a message and stops the save.
+            int grooves = 0;
+            double otd = 0;
+            if ((!string.IsNullOrWhiteSpace(NbOfGroovesText) && !int.TryParse(NbOfGroovesText.Trim(), out grooves)) ||
+                (!string.IsNullOrWhiteSpace(RetreadOTDText) && !double.TryParse(RetreadOTDText.Trim(), out otd)))
+            {
+                await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("ErrorInvalid"),
+                    ResourceLoader.GetString("Warning"));
+                return;
+            }
+            ReatreadProduct.NoOfGrooves = string.IsNullOrWhiteSpace(NbOfGroovesText) ? (int?)null : grooves;
+            ReatreadProduct.OTD = string.IsNullOrWhiteSpace(RetreadOTDText) ? (double?)null : otd;
+            ReatreadProduct.Comment = (Comment ?? string.Empty).Trim();
 
             if (ReatreadProduct.ValidateProperties() && ReatreadProduct != null)
             {
