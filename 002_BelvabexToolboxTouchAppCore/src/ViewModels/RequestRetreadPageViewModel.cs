@@ -693,11 +693,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var userProfileList = await accountService.GetUserProfileSizeCategoryModels(currentUser);
 
             // SizeCategory must convert to an int, or Convert.ToInt32 throws; a null profile list
-            // makes userProfileListID null, so the Any call below throws.
+            // makes userProfileListID null, which leaves the category list empty.
             var userProfileListID = userProfileList?.Select(x => Convert.ToInt32(x.SizeCategory)).ToList().OrderBy(y => y);
 
             var selectableProductCategories = new List<Selectable>();
-            if (userProfileListID.Any())
+            if (userProfileListID != null && userProfileListID.Any())
             {
                 foreach (var item in userProfileListID)
                 {
@@ -851,18 +851,17 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 RetreadProductPending.ProductCategories = ProductCategory;
 
                 //Load Index Single
-                if (!string.IsNullOrWhiteSpace(LoadIndexSingle))
+                if (!string.IsNullOrWhiteSpace(LoadIndexSingle) && int.TryParse(LoadIndexSingle.ToString().Trim(), out var loadIndexSingleValue))
                 {
                     // The input is expected to be digits of at most MAX_INT_LENGTH (9), which fits
-                    // in an int; other text makes Convert.ToInt32 throw a FormatException here,
-                    // outside the try block.
-                    RetreadProductPending.LoadIndexSingle = Convert.ToInt32(LoadIndexSingle.ToString().Trim());
+                    // in an int; other text is not stored.
+                    RetreadProductPending.LoadIndexSingle = loadIndexSingleValue;
                 }
                 
                 //Load Index Dual
-                if (!string.IsNullOrWhiteSpace(LoadIndexDual))
+                if (!string.IsNullOrWhiteSpace(LoadIndexDual) && int.TryParse(LoadIndexDual.ToString().Trim(), out var loadIndexDualValue))
                 {
-                    RetreadProductPending.LoadIndexDual = Convert.ToInt32(LoadIndexDual.ToString().Trim());
+                    RetreadProductPending.LoadIndexDual = loadIndexDualValue;
                 }
                 
                 //Speed Symbol
