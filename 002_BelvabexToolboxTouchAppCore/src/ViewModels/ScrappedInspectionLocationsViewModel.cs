@@ -29,7 +29,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         /// Full list loaded for the fleet; Depots is only ever a filtered copy of it, rebuilt on
         /// every search change.
         /// </summary>
-        private IReadOnlyCollection<ModelDepot> allDepots;
+        private IReadOnlyCollection<ModelDepot> allDepots = new List<ModelDepot>();
 
         private int fleetId;
         private string depotsSearchText;
@@ -127,14 +127,21 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
 
         /// <summary>
-        /// Fire-and-forget from ViewAppearing; until the await finishes, allDepots is still unset
-        /// and filtering would throw.
+        /// Fire-and-forget from ViewAppearing; until the await finishes, allDepots holds the
+        /// previous load or is empty.
         /// </summary>
         private async void PopulateDepotsAsync()
         {
-            allDepots = await fleetService.GetDepotsAsync(fleetId);
-            // Null takes the unfiltered branch, showing every depot.
-            FilterDepots(null);
+            try
+            {
+                allDepots = await fleetService.GetDepotsAsync(fleetId);
+                // Null takes the unfiltered branch, showing every depot.
+                FilterDepots(null);
+            }
+            catch (System.Exception)
+            {
+                // The list keeps its last loaded state; the next appearance retries the load.
+            }
         }
     }
 }
