@@ -438,9 +438,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             var selectedAssociateconditions = GetSelectedAssociatedConditions();
 
-            // An empty selection returns here, so conditions already stored on the photo are left
-            // as they were.
-            if (!selectedAssociateconditions.Any())
+            // An empty selection returns here only when the photo has no stored conditions;
+            // otherwise the stored rows are all flagged deleted below.
+            if (!selectedAssociateconditions.Any() && !currentScrappedInspectionPhoto.ScrappedInspectionPhotoConditions.Any())
             {
                 return;
             }
@@ -530,7 +530,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             foreach (var selectedItem in selectedConditions)
             {
                 var condition = associatedConditions.FirstOrDefault(c => c.Id == selectedItem.DamageId);
-                if (condition != null)
+                if (condition != null && !selectedItem.IsDeleted)
                 {
                     condition.IsSelected = true;
 
