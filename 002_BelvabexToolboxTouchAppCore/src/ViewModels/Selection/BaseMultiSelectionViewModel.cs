@@ -52,10 +52,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Selection
         {
             await base.Initialize();
             // Runs after base.Initialize so AvailableItems is populated; prior selections are
-            // matched by Id only and ones no longer offered are dropped.
+            // matched by Id, or by DisplayText when they have no Id, and ones no longer offered are dropped.
             CurrentSelections?.ForEach(s => 
             {
-                var viewItem = AvailableItems.FirstOrDefault(i => i.Id == s.Id);
+                var viewItem = s.Id.HasValue
+                    ? AvailableItems.FirstOrDefault(i => i.Id == s.Id)
+                    : AvailableItems.FirstOrDefault(i => i.DisplayText == s.DisplayText);
                 if (viewItem != null)
                 {
                     viewItem.IsSelected = true;
