@@ -67,7 +67,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Selection
             {
                 dialogManager.ShowBusyIndicator(ResourceLoader.GetString("Connecting"), string.Empty, false);
                 var connectTask = bluetoothService.ConnectToDeviceAsync(SelectedItem.DisplayText);
-                await connectTask;
+                await Task.WhenAny(connectTask);
                 dialogManager.HideBusyIndicator();
                 // Failure is judged by ConnectedDevice still being null, not by the task, so a
                 // connect that finishes without connecting still shows the error.
