@@ -37,9 +37,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Selection
         public string DoneText => resourceLoader.GetString("Done");
 
         /// <summary>
-        /// True only when every group has at least one damage; an empty group list also gives true.
+        /// True when at least one group has at least one damage; an empty group list gives false.
         /// </summary>
-        public bool HasSelectableItems => AvailableItems.Select(a => a.Any()).All(x => x);
+        public bool HasSelectableItems => AvailableItems.Any(a => a.Any());
 
         public string SearchPlaceholder
         {
