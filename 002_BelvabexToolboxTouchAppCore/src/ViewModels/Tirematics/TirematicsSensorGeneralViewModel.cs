@@ -71,8 +71,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tirematics
                 ? await GetActiveTirematicsSensor(selectedSensorId, fleetId)
                 : await GetActiveTirematicsSensor(currentSensorId, fleetId);
 
-            // A null here with a blank selection still goes to new-sensor handling, which would
-            // then create a sensor with an empty id.
+            // A null here with a blank selection means there is nothing to remove, so nothing
+            // changes.
+            if (tirematicsSensor is null && string.IsNullOrWhiteSpace(selectedSensorId))
+                return false;
             if (tirematicsSensor is null)
                 return await HandleNewSensorSelection(selectedSensorId, mountingPositionCode, individualVehicleId, depotId);
 
