@@ -22,6 +22,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             this.resourceLoader = resourceLoader;
             this.taskDetail = taskDetail;
             this.sendFixedUpdateUp = sendFixedUpdateUp;
+            this.isFixed = this.taskDetail.IsFixed == true;
+            this.userFeedback = (TirematicsUserPredictiveFeedback?)this.taskDetail.UserPredictiveTaskFeedback;
 
             // Each disposition command can run only while the task is not fixed. CanExecute is not
             // re-queried on IsFixed changes here, so the view must refresh it.
