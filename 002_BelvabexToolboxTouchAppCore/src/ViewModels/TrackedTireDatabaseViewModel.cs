@@ -201,9 +201,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             }
             catch (Exception e)
             {
-                // A failed load is only reported to analytics, so the screen stays usable with
-                // whatever data was loaded before the failure.
+                // A failed load is reported to analytics, and anything not yet loaded is left
+                // empty, so the screen stays usable with whatever data was loaded before the failure.
                 analyticsService.TrackError(e);
+                allTrackedTires = allTrackedTires ?? new List<TrackedTireView>();
+                depots = depots ?? new List<Depot>();
             }
             finally
             {
