@@ -218,11 +218,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection
         {
             get
             {
-                if (HasSearchText)
+                if (HasSearchText && canRegisterNewVehicle)
                 {
-                    // While searching, the first row may be the register option. One row or fewer
-                    // therefore means no vehicles were found, even if canRegisterNewVehicle is
-                    // false.
+                    // While searching with register permission, the first row is the register
+                    // option. One row or fewer therefore means no vehicles were found.
                     return Vehicles.Count <= 1;
                 }
 
