@@ -186,7 +186,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 var sensorForSearch = TirematicsSensorGeneralViewModel.GetSensorForSearch(value);
                 _messenger.Publish(new TirematicsSensorMessage<ISelectable>(sensorForSearch));
             }
-            else
+            else if (currentSensorData != null)
             {
                 // An existing sensor has its entry swapped for the new reading in place, which
                 // keeps the list order.
@@ -201,9 +201,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             // Formats the reading into the user's pressure unit and culture as a string, which may
             // include unit text.
             var pressureInBar = PressureUnitConverter.ConvertFromBar(pressureInput, PressureUnit, UserCultureInfo);
-            // Strips everything except digits, '.' and '$' so the text can be parsed back to a
-            // number. A value formatted as "2.4 bar" becomes "2.4".
-            FitmentPressure = Convert.ToDouble(Regex.Replace(pressureInBar, @"[^0-9.$]", ""));
+            // Strips everything except digits, '.', ',' and '$' so the text can be parsed back to a
+            // number in the user's culture. A value formatted as "2.4 bar" becomes "2.4".
+            FitmentPressure = Convert.ToDouble(Regex.Replace(pressureInBar, @"[^0-9.,$]", ""), UserCultureInfo);
             IsPressureEnabled = false;
             // if presure augment is successful,  play pressure.wav to let technician know pressure has been greened
             Task.Run(async () =>
