@@ -58,7 +58,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             // the inspector answers.
             IsLoading = false;
             var result = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
-            await HandleMountingSelectedTrackedTire(result);
+            if (result != null)
+            {
+                await HandleMountingSelectedTrackedTire(result);
+            }
         }
 
         private async Task HandleMountingSelectedTrackedTire(BaseSelectionResult selectTrackedTireResult)
