@@ -369,6 +369,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         private async Task DisplaySensorSyncMessageIfNeeded()
         {
+           if (Depot == null)
+           {
+               return;
+           }
            await trackerService.DisplaySensorSyncMessageIfNeeded<TrackerVehicleDetailViewModel>(this, Depot.FleetId);
 
         }
