@@ -64,6 +64,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
         {
             if (navigationArgs.CurrentUntrackedInspectionDetail == null)
             {
+                Damages = damages.ToDictionary(d => d.Id, d => d.Name);
                 PopulateCasingCollection();
                 return;
             }
