@@ -179,10 +179,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
                             {
                                 // A retread needs a Life above zero. Returning here stops the loop
                                 // partway. Positions handled earlier in this call are already
-                                // added to Details, and the current position's old detail has
-                                // already been removed.
+                                // added to Details, and the current position's old detail is
+                                // put back before returning.
                                 if (UntrackedInspectionDetail.Life == null || UntrackedInspectionDetail.Life == 0)
                                 {
+                                    if (removeDetail != null)
+                                    {
+                                        UntrackedInspection.Details.Add(removeDetail);
+                                    }
                                     isErrorOccured = true;
                                     ValidateProperty("StrLife");
                                     return false;
