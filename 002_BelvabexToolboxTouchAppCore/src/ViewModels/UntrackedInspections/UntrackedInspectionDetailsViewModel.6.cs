@@ -362,9 +362,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
                 else if (IsMultipleMountingPositionSelected && _selectedMountingPositions.Count > 0)
                 {
                     // IsOuterTire of the first selected position sets whether an extension valve
-                    // is needed: outer means none, inner means one is required. .Value throws when
-                    // the code is missing from the layout or IsOuterTire is null.
-                    if ((VehicleLayoutMountingPositions.Where(x => x.MountingPositionCode == _selectedMountingPositions[0]).FirstOrDefault()?.IsOuterTire).Value)
+                    // is needed: outer means none, inner means one is required. A code missing
+                    // from the layout or a null IsOuterTire counts as inner.
+                    if ((VehicleLayoutMountingPositions.Where(x => x.MountingPositionCode == _selectedMountingPositions[0]).FirstOrDefault()?.IsOuterTire).GetValueOrDefault())
                     {
                         IsExtValveRequired = false;
                     }
