@@ -151,6 +151,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
                     AddValidationRule(() => StrPressure, () => ValidateMinPressure(), formatInvalidPressure);
                 }
 
+                Validator.AddRangeRule(() => UntrackedInspectionDetail.RTD1, 0, _treadDepthFormatService.MaxValue,
+                    minRtditvInvalid);
                 Validator.AddRangeRule(() => UntrackedInspectionDetail.RTD2, 0, _treadDepthFormatService.MaxValue,
                     minRtditvInvalid);
                 Validator.AddRangeRule(() => UntrackedInspectionDetail.RTD3, 0, _treadDepthFormatService.MaxValue,
