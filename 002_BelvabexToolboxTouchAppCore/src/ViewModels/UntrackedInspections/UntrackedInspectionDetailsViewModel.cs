@@ -401,9 +401,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
                         UntrackedInspectionDetail.InAccessibleValve = true;
                     }
 
-                    // This check reads UntrackedInspectionDetail without the null check used just
-                    // above, so setting this property before a detail is loaded throws.
-                    if (UntrackedInspectionDetail.PressureLock == false)
+                    // This check uses the same null check as above, so setting this property
+                    // before a detail is loaded leaves the pressure field as it is.
+                    if (UntrackedInspectionDetail != null && UntrackedInspectionDetail.PressureLock == false)
                     {
                         IsPressureEnabled = false;
                     }
@@ -417,7 +417,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
                     // Likewise, only an unlocked pressure field is re-enabled when the valve
                     // becomes accessible again.
-                    if (UntrackedInspectionDetail.PressureLock == false)
+                    if (UntrackedInspectionDetail != null && UntrackedInspectionDetail.PressureLock == false)
                     {
                         IsPressureEnabled = true;
                     }
