@@ -289,7 +289,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         public List<UntrackedInspection> UntrackedInspections
         {
             get { return _untrackedInspections; }
-            set { SetProperty(ref _untrackedInspections, value); }
+            set
+            {
+                SetProperty(ref _untrackedInspections, value);
+                openReportCommand?.RaiseCanExecuteChanged();
+            }
         }
 
         public UntrackedInspection SelectedDate
@@ -375,6 +379,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             set
             {
                 SetProperty(ref vehicleSearchText, value);
+                SearchTerm = value;
                 FilterVehicles(value);
                 RaisePropertyChanged(nameof(BackgroundViewText));
                 RaisePropertyChanged(nameof(DisplayedVehicles));
@@ -580,6 +585,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                 PreviousSearchTerm = null;
                 SelectedDepotName = _selectedDepot.DisplayName;
+                this._selectedFleet = await _fleetService.GetFleetByIdAsync(_selectedDepot.FleetId);
                 UntrackedInspection = new UntrackedInspection();
 
                 BindDataSource();
@@ -866,6 +872,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 await UserDialogs.ShowMessageAsync(SelectedItem.Number, ResourceLoader.GetString("VehicleDeleteSuccessful"));
                 BindDataSource();
+                await LoadVehicles(_selectedDepot.Id, _selectedDepot.FleetId);
+                SelectedItem = null;
             }
             else
             {
