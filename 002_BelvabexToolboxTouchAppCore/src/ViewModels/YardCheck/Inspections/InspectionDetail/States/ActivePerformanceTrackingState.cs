@@ -36,8 +36,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Inspections.Inspec
 	        // tire performance history.
 	        if (inspection.PerformanceTrackingData.TrackingTire.Id < 0)
 	        {
-		        inspection.PerformanceTrackingData =
+		        var startTrackingData =
 			        await navigationService.Navigate<PerformanceTrackingPageViewModel, StartPerformanceTrackingData, StartPerformanceTrackingData>(inspection.PerformanceTrackingData);
+		        if (startTrackingData != null)
+			        inspection.PerformanceTrackingData = startTrackingData;
 	        }
 	        else
 	        {
