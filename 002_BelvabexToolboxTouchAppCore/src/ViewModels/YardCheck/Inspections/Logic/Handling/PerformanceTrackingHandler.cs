@@ -82,12 +82,15 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Inspections.Logic.
         public async Task TakePerformanceTrackingOdometerReading()
         {
             // The page gets the current reading, which may be null. A cancelled page returns null
-            // and leaves tracking off.
-            currentOdometerReading = await navigationService
+            // and leaves the current reading as it is.
+            var reading = await navigationService
                                            .Navigate<PerformanceTrackingOdometerCreationViewModel, PerformanceTrackingOdometerCreationNavigationArgs, PerformanceTrackingOdometerReading>(new PerformanceTrackingOdometerCreationNavigationArgs(viewModel.Vehicle.Id, currentOdometerReading));
 
-            if (currentOdometerReading != null)
+            if (reading != null)
+            {
+                currentOdometerReading = reading;
                 await SetInspectionToUsePerformanceTracking();
+            }
         }
 
         /// <summary>
