@@ -119,7 +119,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTrackin
 
             var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(baseSelectionArgs);
             // A null SelectedItem leaves the previous casing in place instead of clearing it.
-            if (selection.SelectedItem != null)
+            if (selection?.SelectedItem != null)
                 selectedCasingForRetread = fleetNewTires.FirstOrDefault(fnt => selection.SelectedItem.Id == fnt.Id);
         }
 
