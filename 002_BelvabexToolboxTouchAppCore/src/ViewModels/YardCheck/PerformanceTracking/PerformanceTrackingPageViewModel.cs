@@ -486,12 +486,12 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTrackin
             base.ViewAppearing();
 
             // Initialize may still be running when the view shows. In that case a busy indicator
-            // blocks the screen until it finishes. This is an async void override, so an exception
-            // thrown by the awaited task is not returned to any caller.
+            // blocks the screen until it finishes. This is an async void override, so it waits on a
+            // task that completes without throwing, even when Initialize fails.
             if (InitializeTask.Status != TaskStatus.RanToCompletion)
             {
                 this.dialogManager.ShowBusyIndicator(resourceLoader.GetString("Loading"), string.Empty, false);
-                await InitializeTask.Task;
+                await InitializeTask.TaskCompleted;
                 this.dialogManager.HideBusyIndicator();
             }
         }
