@@ -542,7 +542,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles
             // navigation starts.
             await Task.Delay(300); // Navigation BUG: https://github.com/MvvmCross/MvvmCross/issues/3972
 
-            if (selectVehicleResult.SelectedItem is Belvabex.Common.App.Core.ViewModels.Selection.Models.ISelectable selectedItem)
+            if (selectVehicleResult?.SelectedItem is Belvabex.Common.App.Core.ViewModels.Selection.Models.ISelectable selectedItem)
             {
                 // A selected item with a null Id becomes 0, which NavigateToRegisterNewVehicle
                 // treats as a brand-new registration rather than a copy.
