@@ -144,16 +144,20 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
 
         /// <summary>
-        /// Detaches from the probe and from every cell's PropertyChanged. Otherwise the cells and
-        /// the probe view model would keep this instance alive and keep calling into it.
+        /// Detaches from the probe, and from every cell's PropertyChanged when the view is finishing.
+        /// Otherwise the cells and the probe view model would keep this instance alive and keep
+        /// calling into it.
         /// </summary>
         public override void ViewDestroy(bool viewFinishing = true)
         {
             base.ViewDestroy(viewFinishing);
             StopListeningForBluetoothEvents();
-            foreach (var inspection in AllInspections())
+            if (viewFinishing)
             {
-                UnhookConditionChangedForInspection(inspection);
+                foreach (var inspection in AllInspections())
+                {
+                    UnhookConditionChangedForInspection(inspection);
+                }
             }
         }
 
