@@ -4,13 +4,13 @@ using System.Collections.Generic;
 namespace Belvabex.ToolboxTouch.Domain.Comparer
 {
     /// <summary>
-    /// Equals compares references, while the hash is taken from Id.
+    /// Equals compares Id, and the hash is taken from Id.
     /// </summary>
     public class IdEqualityComparer : IEqualityComparer<IHasId>
     {
         public bool Equals(IHasId x, IHasId y)
         {
-            return ReferenceEquals(x, y);
+            return ReferenceEquals(x, y) || (x != null && y != null && object.Equals(x.Id, y.Id));
         }
 
         public int GetHashCode(IHasId obj)
