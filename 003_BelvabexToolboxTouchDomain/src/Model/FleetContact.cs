@@ -14,7 +14,7 @@ namespace Belvabex.ToolboxTouch.Domain.Model
     /// Position, InfluenceLevelName and FleetDepotName notify through the PropertyChanged event
     /// declared below rather than through SetProperty.
     /// </summary>
-    public class FleetContact : ValidatableBindableBase
+    public class FleetContact : ValidatableBindableBase, INotifyPropertyChanged
     {
         #region Backing fields
 
@@ -74,9 +74,15 @@ namespace Belvabex.ToolboxTouch.Domain.Model
             }
         }
         /// <summary>
-        /// Only the three properties that call NotifyPropertyChanged raise this event.
+        /// The three properties that call NotifyPropertyChanged raise this event, and notifications
+        /// from the base class are passed on through it as well.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
+
+        public FleetContact()
+        {
+            base.PropertyChanged += (sender, e) => PropertyChanged?.Invoke(this, e);
+        }
 
         public void NotifyPropertyChanged(string propertyName)
         {
