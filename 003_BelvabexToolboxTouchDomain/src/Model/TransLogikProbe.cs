@@ -79,8 +79,8 @@ namespace Belvabex.ToolboxTouch.Domain.Model
             if (value.Length > 3)
             {
                 var pressureUnitValue = value.Substring(0, 3);
-                // Substring(3, 3) throws for lengths 4 and 5, since it needs six characters.
-                var treadDepthUnitValue = value.Substring(3, 3);
+                // Takes up to three characters after the pressure code; a shorter tail is an unknown code.
+                var treadDepthUnitValue = new string(value.Skip(3).Take(3).ToArray());
                 UpdateUnitMeasure(pressureUnitValue);
                 UpdateUnitMeasure(treadDepthUnitValue);
             }
