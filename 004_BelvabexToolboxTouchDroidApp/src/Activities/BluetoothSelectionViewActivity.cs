@@ -176,12 +176,14 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
 
         private void RegisterDeviceDiscoverStatusEvent()
         {
-            _receiver.DeviceDiscoverStatusChanged += HandleDeviceDiscoverStatusChanged;
+            if (_receiver != null)
+                _receiver.DeviceDiscoverStatusChanged += HandleDeviceDiscoverStatusChanged;
         }
 
         private void UnregisterDeviceDiscoverStatusEvent()
         {
-            _receiver.DeviceDiscoverStatusChanged -= HandleDeviceDiscoverStatusChanged;
+            if (_receiver != null)
+                _receiver.DeviceDiscoverStatusChanged -= HandleDeviceDiscoverStatusChanged;
         }
 
         private void HandleDeviceDiscoverStatusChanged(object sender, bool status)
