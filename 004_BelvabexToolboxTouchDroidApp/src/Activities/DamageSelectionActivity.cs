@@ -37,8 +37,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
             base.OnCreate(bundle);
 
             SetTheme(ApplicationHelper.SelectedTheme == ApplicationHelper.ApplicationTheme.Dark
-                         ? Style.LightTheme
-                         : Style.DarkTheme);
+                         ? Style.DarkTheme
+                         : Style.LightTheme);
 
             SetContentView(Layout.DamageSelection);
 
