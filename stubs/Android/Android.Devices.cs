@@ -212,6 +212,16 @@ namespace Android.Provider
 
     public static class DocumentsContract
     {
+        /// <summary>True for a content URI whose path is document/{id} or tree/{id}/document/{id}.</summary>
+        public static bool IsDocumentUri(Context context, Android.Net.Uri uri)
+        {
+            var text = uri?.ToString() ?? string.Empty;
+            if (!text.StartsWith("content://")) return false;
+            var segments = text.Substring("content://".Length).Split('/');
+            return (segments.Length == 3 && segments[1] == "document")
+                || (segments.Length == 5 && segments[1] == "tree" && segments[3] == "document");
+        }
+
         /// <summary>The last path segment of a document URI.</summary>
         public static string GetDocumentId(Android.Net.Uri documentUri)
         {

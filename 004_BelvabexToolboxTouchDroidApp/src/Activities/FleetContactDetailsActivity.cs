@@ -304,11 +304,15 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
 			string fullFilePath = "";
 
 			// Get id from uri
+			if (!Android.Provider.DocumentsContract.IsDocumentUri(this, uri))
+				return fullFilePath;
 			string id = Android.Provider.DocumentsContract.GetDocumentId((Android.Net.Uri)uri);
 			// parse filepath from image id
 			string[] idParts = id.Split(':');
 			// Expects a document ID of the form "type:id", e.g. "image:42" gives "42"; an ID
-			// without ':' throws here.
+			// without ':' yields "".
+			if (idParts.Length < 2)
+				return fullFilePath;
 			var imageId = idParts[1];
 			string[] projections = { Android.Provider.MediaStore.Images.Media.InterfaceConsts.Data };
 			string selection = Android.Provider.MediaStore.Images.Media.InterfaceConsts.Id + "=?";
