@@ -206,9 +206,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
             set.Bind(FindViewById<ImageButton>(Resource.Id.btnBrowse)).For(btnBrowse => btnBrowse.BindClick()).To(vm => vm.SelectPhotoCommand);
             set.Bind(FindViewById<ImageButton>(Resource.Id.btnDeleteImg)).For(btnDelete => btnDelete.BindClick()).To(vm => vm.RemovePhotoCommand);
             set.Bind(FindViewById<ImageView>(Resource.Id.imgCarFleet)).For(iv => iv.BindBitmap()).To(vm => vm.Fleet.Image).WithConversion(new PathToBitmapConverter());
-            // The converter is inverted, so the progress bar's visibility is the opposite of
-            // IsPhotoLoading.
-            set.Bind(FindViewById<ProgressBar>(Resource.Id.photoLoading)).For(pb => pb.BindVisible()).To(vm => vm.IsPhotoLoading).WithConversion(new BoolToVisibilityInvertedConverter());
+            // The progress bar is visible exactly while IsPhotoLoading is true.
+            set.Bind(FindViewById<ProgressBar>(Resource.Id.photoLoading)).For(pb => pb.BindVisible()).To(vm => vm.IsPhotoLoading);
 
             set.Apply();
         }
