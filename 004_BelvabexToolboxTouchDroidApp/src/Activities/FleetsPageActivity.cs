@@ -268,8 +268,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
             // The subject and body are URI-encoded so spaces and reserved characters survive in
             // the query string. Subject "Belvabex Support" becomes "Belvabex%20Support", and an empty
             // body gives an empty body parameter.
-            var URIText = "mailto:" + recipientEmail + "?\r\n                           &subject=" + Android.Net.Uri.Encode("Belvabex Support") +
-                          "\r\n                           &body=" + Android.Net.Uri.Encode(messageBody);
+            var URIText = "mailto:" + recipientEmail + "?subject=" + Android.Net.Uri.Encode("Belvabex Support") +
+                          "&body=" + Android.Net.Uri.Encode(messageBody);
 
             var sendIntent = new Android.Content.Intent(Android.Content.Intent.ActionSendto);
             sendIntent.SetType("message/rfc822");
