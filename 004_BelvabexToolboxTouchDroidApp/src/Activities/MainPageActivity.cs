@@ -201,10 +201,9 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
                     break;
             }
 
-            // When already portrait, this always switches to landscape regardless of module; it
-            // returns to portrait only from a non-portrait orientation when the module is not "In
-            // Service".
-            if (RequestedOrientation != ScreenOrientation.Portrait && ViewModel.ModuleName != "In Service")
+            // Every module other than "In Service" is shown in portrait; "In Service" switches to
+            // landscape.
+            if (ViewModel.ModuleName != "In Service")
             {
                 RequestedOrientation = ScreenOrientation.Portrait;
             }
