@@ -197,7 +197,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
 		{
             // Multiple-choice lists hand the whole collection, with each item's IsSelected flag,
             // to the view model on close; single-choice lists were already handled by the row tap.
-            if (ViewModel.CollectionList.Any() && ViewModel.CollectionList[0].IsMultipleOption)
+            if (ViewModel.CollectionList != null && ViewModel.CollectionList.Any() && ViewModel.CollectionList[0].IsMultipleOption)
             {
                 ViewModel.DoSelectValue(ViewModel.CollectionList);
             }
@@ -358,8 +358,10 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
 					context.result.SetTag(Resource.Id.TypeAheadTextView, position);
 				}
 
-				// A recycled row keeps the background color it had, whatever the IsSelected state
+				// Multiple-option rows take their background color from the IsSelected state
 				// of the item now shown.
+				if (_list[position].IsMultipleOption)
+					context.result.SetBackgroundColor(_list[position].IsSelected ? Android.Graphics.Color.Gray : Android.Graphics.Color.White);
 				context.result.Text = _list[position].Value?.ToString();
 
 				return view;
