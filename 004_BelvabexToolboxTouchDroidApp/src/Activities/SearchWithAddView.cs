@@ -168,7 +168,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Activities
         /// </summary>
         public bool OnMenuItemActionCollapse(IMenuItem item)
         {
-            if (ViewModel.CollectionList.Any() && ViewModel.MultiSelect)
+            if (ViewModel.CollectionList != null && ViewModel.CollectionList.Any() && ViewModel.MultiSelect)
             {
                 ViewModel.DoSelectValue(ViewModel.CollectionList);
             }
