@@ -67,6 +67,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
             // created against that owner, so its data context is the group item passed to
             // GetBindableView.
             IMvxBindingContextOwner bindingOwner = convertView.Tag as IMvxBindingContextOwner;
+            bindingOwner.ClearAllBindings();
             MvxFluentBindingDescriptionSet<IMvxBindingContextOwner, SelectableListItemGroup> bindings = bindingOwner.CreateBindingSet<IMvxBindingContextOwner, SelectableListItemGroup>();
             bindings.Bind(convertView.FindViewById<TextView>(Resource.Id.txt_si_info_main))
                             .For(c => c.Text)
@@ -82,6 +83,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
             // The binding set is typed to the performance summary model, and every path below is
             // checked against that type. Nothing is shown until Apply is called at the end.
             IMvxBindingContextOwner bindingOwner = convertView.Tag as IMvxBindingContextOwner;
+            bindingOwner.ClearAllBindings();
             MvxFluentBindingDescriptionSet<IMvxBindingContextOwner, TrackerTireCardPerformanceSummaryModel> bindings = bindingOwner.CreateBindingSet<IMvxBindingContextOwner, TrackerTireCardPerformanceSummaryModel>();
 
             TextView label_remainingTread = convertView.FindViewById<TextView>(Resource.Id.subcell_tracker_tire_details_perf_label_1);
@@ -176,6 +178,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
             // The casing details cell follows the same pattern as the performance summary: seven
             // labelled rows, all applied together at the end.
             IMvxBindingContextOwner bindingOwner = convertView.Tag as IMvxBindingContextOwner;
+            bindingOwner.ClearAllBindings();
             MvxFluentBindingDescriptionSet<IMvxBindingContextOwner, TrackerTireCardCasingDetailsModel> bindings = bindingOwner.CreateBindingSet<IMvxBindingContextOwner, TrackerTireCardCasingDetailsModel>();
 
             InputLineItem_TextView_Stacked row_1 = convertView.FindViewById<InputLineItem_TextView_Stacked>(Resource.Id.subcell_tracker_tire_details_casing_row_1);
