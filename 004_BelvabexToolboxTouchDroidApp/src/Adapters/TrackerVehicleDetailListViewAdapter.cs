@@ -73,6 +73,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
             // This cast assumes GetBindableView left a binding context owner in the tag. Unlike
             // the group row, nothing here checks for that.
             var tag = convertView.Tag as IMvxBindingContextOwner;
+            tag.BindingContext.ClearAllBindings();
             var set = tag.CreateBindingSet<IMvxBindingContextOwner, SelectableOdometerReading>();
 
             var dateLabel = convertView.FindViewById<InputLineItem_TextView>(Resource.Id.odometerDate);
@@ -106,6 +107,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
         private void BindVehicleInformation(Android.Views.View convertView)
         {
             var tag = convertView.Tag as IMvxBindingContextOwner;
+            tag.BindingContext.ClearAllBindings();
             var set = tag.CreateBindingSet<IMvxBindingContextOwner, SelectableVehicleInformation>();
 
             var makeLabel = convertView.FindViewById<InputLineItem_TextView>(Resource.Id.vehicleMake);
