@@ -78,10 +78,9 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
 
             TextView temperatureTextViewUoM = view.FindViewById<TextView>(Resource.Id.sensor_item_temperature_uom);
             bindingSet.Bind(temperatureTextViewUoM).For(v => v.Text).To(vm => vm.TemperatureUoMLabel);
-            // Because of the inverted converter, the unit label is visible only while
-            // HasTemperature is false.
+            // The unit label is visible only while HasTemperature is true.
             bindingSet.Bind(temperatureTextViewUoM).For(v => v.BindVisible()).To(vm => vm.HasTemperature)
-                .WithConversion(new MvxInvertedVisibilityValueConverter()); ;
+                .WithConversion(new MvxVisibilityValueConverter()); ;
         }
 
         private void BindPressure(MvxFluentBindingDescriptionSet<IMvxBindingContextOwner, PositionTaskDetailViewModel> bindingSet, View view)
