@@ -58,7 +58,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
             // has given the label its Label colour, so the lock state decides the colour that
             // shows.
             bindingSet.Bind(view.FindViewById<TextView>(Resource.Id.statusValueLabel))
-                .For(lbl => lbl.CurrentTextColor)
+                .For("TextColor")
                 .To(vm => vm.IsLocked)
                 .WithDictionaryConversion(DictionaryConversionHelper.ForBool(Color.ParseColor(colors.Critical), Color.ParseColor(colors.TextField)));
 
