@@ -135,6 +135,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters.UntrackedInspection
 
         private void BindTires(View convertView)
         {
+            (convertView.Tag as IMvxBindingContextOwner)?.ClearAllBindings();
             var set = MvxBindingContextOwnerExtensions.CreateBindingSet<IMvxBindingContextOwner, UntrackedInspectionCollection>(convertView.Tag as IMvxBindingContextOwner);
 
             var expandableListView =
@@ -162,7 +163,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters.UntrackedInspection
 
         private void BindOdometerReading(View convertView)
         {
-            var set = MvxBindingContextOwnerExtensions.CreateBindingSet<IMvxBindingContextOwner, SelectableOdometerReading>(convertView.Tag as IMvxBindingContextOwner);
+            var owner = convertView.Tag as IMvxBindingContextOwner;
+            var set = MvxBindingContextOwnerExtensions.CreateBindingSet<IMvxBindingContextOwner, SelectableOdometerReading>(owner);
 
             //Areas
             var dateRead = convertView.FindViewById<InputLineItem_TextView>(Resource.Id.collection_odometer_date_lineItem);
@@ -170,6 +172,13 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters.UntrackedInspection
             var hoursReading = convertView.FindViewById<InputLineItem_TextView>(Resource.Id.collection_hours_reading_lineItem);
             var createOdometerReadingButton = convertView.FindViewById<Button>(Resource.Id.select_vehicle_create_odometer_reading_button);
             var editOdometerReadingButton = convertView.FindViewById<Button>(Resource.Id.select_vehicle_edit_odometer_reading_button);
+
+            // Bindings from an earlier bind of a reused row are removed before the new set is applied.
+            owner?.ClearBindings(dateRead);
+            owner?.ClearBindings(odometerReading);
+            owner?.ClearBindings(hoursReading);
+            owner?.ClearBindings(createOdometerReadingButton);
+            owner?.ClearBindings(editOdometerReadingButton);
 
             set?.Bind(dateRead).For(c => c.Label).To((SelectableOdometerReading vm) => vm.DateLabel);
             // The date passes through the empty-value and short-date converters.
@@ -202,6 +211,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters.UntrackedInspection
 
         private void BindVehicleInformation(View convertView)
         {
+            (convertView.Tag as IMvxBindingContextOwner)?.ClearAllBindings();
             var set = MvxBindingContextOwnerExtensions.CreateBindingSet<IMvxBindingContextOwner, SelectableVehicleInformation>(convertView.Tag as IMvxBindingContextOwner);
 
             //Areas
