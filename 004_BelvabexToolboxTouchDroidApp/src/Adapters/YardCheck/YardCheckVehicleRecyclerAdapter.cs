@@ -35,7 +35,11 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters.YardCheck
             var view = this.InflateViewForHolder(parent, viewType, binding);
             if (viewType == Resource.Layout.itemview_yarddetails_vehicle)
             {
-                return new YardCheckVehicleViewholder(view, binding);
+                return new YardCheckVehicleViewholder(view, binding)
+                {
+                    Click = ItemClick,
+                    LongClick = ItemLongClick
+                };
             }
             return base.OnCreateViewHolder(parent, viewType);
         }
