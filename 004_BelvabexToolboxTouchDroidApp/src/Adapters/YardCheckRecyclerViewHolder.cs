@@ -46,7 +46,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
                 // colour follows PullPointCheckNeeded, which also enables the tread depth EditText
                 // further down, keeping label and field in step.
                 set.Bind(inspectionDetailTreadDepthEditText)
-                    .For(textView => textView.CurrentTextColor)
+                    .For(textView => textView.BindTextColor())
                     .To(vm => vm.InspectionGroup.PullPointCheckNeeded)
                     .WithDictionaryConversion(GetLabelEnabledDisableColor());
 
@@ -54,7 +54,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
                 // A null DamageId gives the placeholder colour and any non-null value gives the
                 // critical colour, per ErrorTextColorConverter below.
                 set.Bind(inspectionDetailLabel)
-                    .For(txtView => txtView.CurrentTextColor)
+                    .For(txtView => txtView.BindTextColor())
                     .To(vm => vm.InspectionDetail.DamageId)
                     .WithConversion(ErrorTextColorConverter(), null);
                 set.Bind(inspectionDetailLabel)
@@ -126,7 +126,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
                     .For(txtView => txtView.Text)
                     .To(vm => vm.PressureLabelText);
                 set.Bind(inspectionDetailPressureInspectionLabel)
-                    .For(textView => textView.CurrentTextColor)
+                    .For(textView => textView.BindTextColor())
                     .To(vm => vm.IsPressureTextFieldEnabled)
                     .WithDictionaryConversion(GetLabelEnabledDisableColor());
 
@@ -184,7 +184,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters
 
                 var inspectionDetailInaccessibleValveLabel = itemView.FindViewById<TextView>(Resource.Id.inspection_detail_inaccessible_valve_label);
                 set.Bind(inspectionDetailInaccessibleValveLabel)
-                    .For(textView => textView.CurrentTextColor)
+                    .For(textView => textView.BindTextColor())
                     .To(vm => vm.IsInaccessibleValveEnabled)
                     .WithDictionaryConversion(GetLabelEnabledDisableColor());
                 set.Bind(inspectionDetailInaccessibleValveLabel)
