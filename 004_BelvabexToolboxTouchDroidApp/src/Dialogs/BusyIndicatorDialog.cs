@@ -77,8 +77,9 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
 			View view = inflater.Inflate(Resource.Layout.busy_indicator_dialog_fragment, null);
 
 			txtMessage = view.FindViewById<TextView> (Resource.Id.txtMessage);
-			// Assigned after txtMessage is found, so the setter also writes the text to the view.
-			Message = currentMessage;
+			// Assigned after txtMessage is found and written straight to the new view.
+			message = currentMessage;
+			txtMessage.Text = message;
 
 			// Inflate and set the layout for the dialog
 			// Pass null as the parent view because its going in the dialog layout
