@@ -156,6 +156,10 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
                 {
                     busyIndicatorDialog.Show(ft, "dialog");
                 }
+                else
+                {
+                    isBusyIndicatorDialogShowing = false;
+                }
             }
             catch (Exception ex)
             {
@@ -457,11 +461,11 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
                         });
                     }
                     break;
-                // Unhandled button kinds complete the task at once with a default DialogResult. A
-                // dialog with no buttons that cannot be cancelled is still shown below.
+                // Unhandled button kinds complete the task at once with a default DialogResult. No
+                // dialog is shown for them.
                 default:
                     tcs.TrySetResult(dialogResult);
-                    break;
+                    return tcs.Task;
             }
             // The builder is prepared on the calling thread, but Create and Show must run on the
             // UI thread. If there is no top activity, nothing is shown and the task stays pending
