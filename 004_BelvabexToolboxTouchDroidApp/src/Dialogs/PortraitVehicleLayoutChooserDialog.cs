@@ -119,6 +119,12 @@ namespace Belvabex.ToolboxTouch.Droid.App.Dialogs
             return view;
         }
 
+        public override void OnCancel(IDialogInterface dialog)
+        {
+            base.OnCancel(dialog);
+            ViewModel.ToggleVehicleLayoutRotation();
+        }
+
         public override void OnDismiss(IDialogInterface dialog)
         {
             // The handlers are detached before the grid is disposed, so no event reaches a
