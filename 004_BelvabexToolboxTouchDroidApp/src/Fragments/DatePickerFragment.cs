@@ -25,7 +25,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments
 
         /// <summary>
         /// Static, so it is shared by every instance and keeps the last value any factory set; the
-        /// min/max factory never resets it.
+        /// min/max factory clears it.
         /// </summary>
         public static bool _isLimitFutureDate = false;
 
@@ -43,6 +43,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments
             frag._dateSelectedHandler = onDateSelected;
             frag.minDate = minDate;
             frag.maxDate = maxDate;
+            _isLimitFutureDate = false;
             return frag;
         }
 
