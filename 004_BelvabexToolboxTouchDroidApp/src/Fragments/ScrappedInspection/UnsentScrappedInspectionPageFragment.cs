@@ -19,7 +19,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.ScrappedInspection
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
-            base.OnCreate(savedInstanceState);
+            base.OnViewCreated(view, savedInstanceState);
             // The toolbar must be installed before the back arrow is set, because the arrow helper
             // throws when SupportActionBar is still null.
             this.RequestMenuCreationFromParent()
