@@ -53,7 +53,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
             bindingSet.Bind(photo).For(c => c.BindClick()).To(vm => vm.LaunchCameraCommand);
             // Once HasInspectionPhotos is set, the camera image is replaced by a green check while
             // the click still launches the camera.
-            bindingSet.Bind(photo).For(c => c.BindDrawableId()).To(vm => vm.HasInspectionPhotos).WithDictionaryConversion(DictionaryConversionHelper.ForBool(Resource.Drawable.ic_photo_camera, Resource.Drawable.round_green_check_24));
+            bindingSet.Bind(photo).For(c => c.BindDrawableId()).To(vm => vm.HasInspectionPhotos).WithDictionaryConversion(DictionaryConversionHelper.ForBool(Resource.Drawable.round_green_check_24, Resource.Drawable.ic_photo_camera));
             // Only the opacity follows CanInputValues here.
             bindingSet.Bind(photo).For(c => c.Alpha).To(vm => vm.CanInputValues).WithConversion<BooleanToOpacityConverter>();
         }
