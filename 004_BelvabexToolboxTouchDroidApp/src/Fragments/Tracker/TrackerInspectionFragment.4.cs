@@ -7,6 +7,7 @@ using AndroidX.RecyclerView.Widget;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
+using Belvabex.Common.App.Core;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Droid.App.Adapters;
 using Belvabex.ToolboxTouch.Droid.App.Dialogs;
@@ -38,9 +39,9 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 
             bindingSet.Bind(inputLineTireStatus).For(c => c.Visibility).To(vm => vm.IsDemount).WithConversion<BoolToVisibilityConverter>();
 
-            // IsEnabled is fed the inverse opacity of IsCurrentTireUnknown, so the field dims when
-            // the current tyre is unknown rather than being switched off outright.
-            bindingSet.Bind(inputLineTireStatus).For(c => c.IsEnabled).To(vm => vm.IsCurrentTireUnknown).WithConversion<InverseBooleanToOpacityConverter>();
+            // IsEnabled is fed the inverse of IsCurrentTireUnknown, so the field is switched off
+            // when the current tyre is unknown.
+            bindingSet.Bind(inputLineTireStatus).For(c => c.IsEnabled).To(vm => vm.IsCurrentTireUnknown).WithConversion<BooleanReverseValueConverter>();
 
             bindingSet.Bind(inputLineTireStatus).For(c => c.ItemsSource).To(vm => vm.TireStatuses);
 
