@@ -55,7 +55,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
                 .WithDictionaryConversion(DictionaryConversionHelper.ForBool(ViewStates.Invisible, ViewStates.Visible))
                 ;
         bindingSet.Bind(InputLineItem_TextView_PressureLub)
-            .For(c => c.FontAwesomeValueIcon)
+            .For(c => c.FontAwesomeValueIconText)
             .To(vm => vm.PressureLockIcon)
             ;
 
