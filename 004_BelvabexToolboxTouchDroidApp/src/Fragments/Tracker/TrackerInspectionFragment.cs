@@ -29,6 +29,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 
         private VehicleLayoutGridView vehicleLayout;
 
+        private bool isFocusingSelectedField;
+
         protected override int FragmentId => Resource.Layout.tracker_inspection_page;
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
@@ -213,8 +215,14 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 
         private void OnFocusChangeHandler(InputLineItem_EditText sender, View.FocusChangeEventArgs e)
         {
-            // Any focus change, gained or lost, counts as manual input and ends probe mode before
-            // the focus flags are updated.
+            // Focus moved by FocusSelectedField is not manual input and is ignored here.
+            if (isFocusingSelectedField)
+            {
+                return;
+            }
+
+            // Any other focus change, gained or lost, counts as manual input and ends probe mode
+            // before the focus flags are updated.
             ViewModel.IsUsingProbe = false;
             // Losing focus leaves both flags as they were, so the model still knows the last field
             // the user was in.
@@ -235,6 +243,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
             var rtd2 = this.View.FindViewById<InputLineItem_EditText>(Resource.Id.tracker_rtd_2);
             // Both fields lose focus first so the later RequestFocus always moves focus, even when
             // the same field is chosen again.
+            isFocusingSelectedField = true;
             rtd1.ClearFocus();
             rtd2.ClearFocus();
 
@@ -247,6 +256,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
             {
                 rtd2.RequestFocus();
             }
+            isFocusingSelectedField = false;
         }
     }
 }
