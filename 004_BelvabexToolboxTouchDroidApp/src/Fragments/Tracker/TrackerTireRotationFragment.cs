@@ -124,7 +124,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 				.For(c => c.Text)
 				.To(vm => vm.UnassignedHeaderText);
 
-			var listViewMountingPositions = view.FindViewById<MvvmCross.Platforms.Android.Binding.Views.MvxListView>(Resource.Id.includeListViewItems);
+			var listViewMountingPositions = unassignedLayout.FindViewById<MvvmCross.Platforms.Android.Binding.Views.MvxListView>(Resource.Id.includeListViewItems);
 			listViewMountingPositions.ItemTemplateId = Resource.Layout.layout_tire_rotation_mounting_position_unassigned_item;
 			listViewMountingPositions.Adapter = new TrackerTireRotationUnassignedListViewAdapter(this.Context, BindingContext);
 
