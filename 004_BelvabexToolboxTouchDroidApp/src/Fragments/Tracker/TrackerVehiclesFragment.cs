@@ -86,9 +86,10 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
 
             inflater.Inflate(Resource.Menu.home_page, menu);
             this.MenuRefreshButton = menu.FindItem(Resource.Id.trackervehicles_refresh);
-            // MenuRefreshButton has to be assigned before this call, and SetMenuRefreshIcon is
-            // also reached from ViewModel_PropertyChanged, so a HasUnsyncedChanges change that
-            // arrives before the menu is inflated finds the field still null.
+            // MenuRefreshButton has to be assigned before this call. SetMenuRefreshIcon is also
+            // reached from ViewModel_PropertyChanged; a HasUnsyncedChanges change that arrives
+            // before the menu is inflated finds the field still null and leaves the icon to this
+            // call.
             SetMenuRefreshIcon();
 
             this.MenuTirematicsIcon = menu.FindItem(Resource.Id.download);
@@ -179,7 +180,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
         {
             var drawableId = ViewModel.HasUnsyncedChanges ? Resource.Drawable.baseline_cloud_upload_white_48 : Resource.Drawable.baseline_cloud_done_white_48;
 
-            MenuRefreshButton.SetIcon(drawableId);
+            MenuRefreshButton?.SetIcon(drawableId);
         }
 
         private void SetupBindings(View view)
