@@ -144,7 +144,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments
             // theirs and only the text changes.
             if (bWheel.Background is Graphics.Drawables.GradientDrawable)
             {
-                (bWheel.Background as Graphics.Drawables.GradientDrawable).SetColor(backgroundColor);
+                (bWheel.Background.Mutate() as Graphics.Drawables.GradientDrawable).SetColor(backgroundColor);
             }
 
             bWheel.SetTextColor(textColor);
