@@ -26,6 +26,10 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.YardCheck
         /// </summary>
         private readonly int locationsListId = Resource.Id.location_List;
 
+        public YardCheckLocationsFragment()
+        {
+        }
+
         public YardCheckLocationsFragment(YardCheckLocationsViewModel viewModel)
         {
             ViewModel = viewModel;
