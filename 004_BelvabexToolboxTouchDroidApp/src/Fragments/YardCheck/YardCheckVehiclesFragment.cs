@@ -125,7 +125,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.YardCheck
             // The input type asks the keyboard for capitals, and the all-caps filter also
             // upper-cases pasted or typed lower-case text, so the search text is always
             // upper-case.
-            searchEditText.InputType = InputTypes.TextFlagCapCharacters;
+            searchEditText.InputType = InputTypes.ClassText | InputTypes.TextFlagCapCharacters;
             searchEditText.SetFilters(new IInputFilter[] { new InputFilterAllCaps() });
         }
 
