@@ -270,6 +270,8 @@ namespace Android.Renderscripts
     public class RenderScript : Java.Lang.Object
     {
         public static RenderScript Create(Context context) => new RenderScript();
+
+        public void Destroy() { }
     }
 
     public class Element : Java.Lang.Object

@@ -65,6 +65,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Helper
             tmpIn.Destroy();
             tmpOut.Destroy();
             theIntrinsic.Destroy();
+            renderScript.Destroy();
 
             return outputBitmap;
         }
