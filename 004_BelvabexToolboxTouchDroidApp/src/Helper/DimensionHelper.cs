@@ -62,9 +62,15 @@ namespace Belvabex.ToolboxTouch.Droid.App.Helper
                     else if (control is ImageView imageView)
                     {
                         // The doubling is only picked up after the next layout pass. Negative
-                        // values such as MATCH_PARENT (-1) become -2, which is WRAP_CONTENT.
-                        imageView.LayoutParameters.Height *= 2;
-                        imageView.LayoutParameters.Width *= 2;
+                        // values such as MATCH_PARENT (-1) and WRAP_CONTENT (-2) are kept as they are.
+                        if (imageView.LayoutParameters.Height > 0)
+                        {
+                            imageView.LayoutParameters.Height *= 2;
+                        }
+                        if (imageView.LayoutParameters.Width > 0)
+                        {
+                            imageView.LayoutParameters.Width *= 2;
+                        }
                     }
                 }
             }
