@@ -87,8 +87,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Services
                             onClickedActionOne.Invoked();
                         }).SetTextColor(Color.White).SetActionTextColor(Color.White);
 
-                        // The second action fires on any dismissal, including after the first
-                        // action is tapped or on timeout.
+                        // The second action fires on any dismissal other than tapping the first
+                        // action, including on timeout.
                         displayedSnackbar.AddCallback(new DismissSnackbarCallback(onClickedActionTwo.Invoked));
                     }
 
@@ -125,8 +125,11 @@ namespace Belvabex.ToolboxTouch.Droid.App.Services
 
             public override void OnDismissed(Snackbar transientBottomBar, int e)
             {
-                // Runs for every dismiss event code, not only swipes.
-                onDismissedAction.Invoke();
+                // Runs for every dismiss event code except a tap on the action.
+                if (e != DismissEventAction)
+                {
+                    onDismissedAction.Invoke();
+                }
                 base.OnDismissed(transientBottomBar, e);
             }
         }
