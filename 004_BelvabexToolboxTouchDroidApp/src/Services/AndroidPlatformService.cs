@@ -150,8 +150,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Services
                 }
             }
 
-            // Runs even when Create returned null, so Release would then be called on null.
-            mediaPlayer.Release();
+            // Runs after playback; nothing is released when Create returned null.
+            mediaPlayer?.Release();
         }
 
         /// <summary>
