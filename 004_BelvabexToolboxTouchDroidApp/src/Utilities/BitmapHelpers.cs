@@ -23,11 +23,10 @@ namespace Belvabex.ToolboxTouch.Droid.App.Utilities
 
             Drawable drawable = imageView.Drawable;
 
-            // The cast assumes the drawable is a BitmapDrawable; any other drawable type makes the
-            // cast throw.
-            if ((drawable != null) && ((BitmapDrawable)drawable)?.Bitmap != null)
+            // Only a BitmapDrawable holds a bitmap to recycle; any other drawable type is skipped.
+            if ((drawable != null) && (drawable as BitmapDrawable)?.Bitmap != null)
             {
-                ((BitmapDrawable)drawable)?.Bitmap.Recycle();
+                (drawable as BitmapDrawable)?.Bitmap.Recycle();
             }
         }
 
