@@ -40,6 +40,19 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views
             this.BindingContext.DataContext = (object)this.ViewModel;
         }
 
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            this.ViewModel.PropertyChanged -= OnPropertyChanged;
+            this.ViewModel.PropertyChanged += OnPropertyChanged;
+        }
+
+        protected override void OnDetachedFromWindow()
+        {
+            this.ViewModel.PropertyChanged -= OnPropertyChanged;
+            base.OnDetachedFromWindow();
+        }
+
         public IMvxBindingContext BindingContext
         { 
             get
