@@ -16,14 +16,14 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
 
         /// <summary>
         /// Row count is the largest YAxis; wheel positions use 1-based axes, so YAxis 3 gives rows
-        /// 0 to 2. With no wheel positions, Max throws instead of falling back to 0.
+        /// 0 to 2. With no wheel positions, the count falls back to 0.
         /// </summary>
-        protected override int CalculatedRowCount => ViewModel?.WheelPositions?.Max(l => l.YAxis) ?? 0;
+        protected override int CalculatedRowCount => ViewModel?.WheelPositions?.Select(l => l.YAxis).DefaultIfEmpty().Max() ?? 0;
         /// <summary>
         /// Column count is one more than the largest XAxis on any row, which leaves grid column 0
         /// free for the axle label; e.g. a largest XAxis of 4 gives 5 columns.
         /// </summary>
-        protected override int CalculatedColumnCount => (ViewModel?.WheelPositions?.GroupBy(l => l.YAxis).Max(g => g.Max(i => i.XAxis))+1) ?? 0;
+        protected override int CalculatedColumnCount => (ViewModel?.WheelPositions?.GroupBy(l => l.YAxis).Select(g => g.Max(i => i.XAxis) + 1).DefaultIfEmpty().Max()) ?? 0;
         protected override bool IsSingleAxle => RowCount == 1;
         /// <summary>
         /// Middle column index, rounded down; e.g. 5 columns give spine index 2.
