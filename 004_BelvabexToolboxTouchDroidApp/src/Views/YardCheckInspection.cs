@@ -48,14 +48,11 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views
 
         public void SubscribeToNewViewModel(InspectionDetailCellViewModel viewModel)
         {
+            UnsubscribeFromViewModel();
             ViewModel = viewModel;
             SubscribeToViewModel();
-            if (ViewModel.IsReadonly)
-            {
-                // Controls are disabled only for read-only view models. Editable ones leave each
-                // control's Enabled state as it is.
-                UserInteractionEnabled(!ViewModel.IsReadonly);
-            }
+            // Controls are disabled for read-only view models and enabled for editable ones.
+            UserInteractionEnabled(!ViewModel.IsReadonly);
             ConfigureLargerTappableAreas();
         }
 
@@ -77,6 +74,10 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views
         /// </summary>
         private void ConfigureLargerTappableAreas()
         {
+            FindViewById<LinearLayout>(Resource.Id.llTreadDepth).Click -= TreadDepthLayout_Clicked;
+            FindViewById<LinearLayout>(Resource.Id.llPressure).Click -= PressureLayout_Clicked;
+            FindViewById<LinearLayout>(Resource.Id.llRetread).Click -= OnRetreadLayoutClicked;
+            FindViewById<LinearLayout>(Resource.Id.llValve).Click -= OnInaccessibleValveLayoutClicked;
             if (!ViewModel.IsReadonly)
             {
                 FindViewById<LinearLayout>(Resource.Id.llTreadDepth).Click += TreadDepthLayout_Clicked;
