@@ -721,7 +721,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
         /// </summary>
         public Task<List<CompositeModel>> GetNearbyDepots(Coordinate currentLocation, int searchRadiusInMiles)
         {
-            var by = string.Format("GetNearbyDepots?latitude={0}&longitude={1}&searchRadiusInMiles={2}", currentLocation.Latitude, currentLocation.Longitude, searchRadiusInMiles);
+            var by = string.Format(CultureInfo.InvariantCulture, "GetNearbyDepots?latitude={0}&longitude={1}&searchRadiusInMiles={2}", currentLocation.Latitude, currentLocation.Longitude, searchRadiusInMiles);
             return DownloadItems<CompositeModel>(by);
         }
 
