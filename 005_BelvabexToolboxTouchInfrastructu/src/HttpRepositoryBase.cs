@@ -275,7 +275,15 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
                         {
                             streamContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
                         }
-                        content.Add(streamContent, photoUpload.StreamName ?? "", "\"" + photoUpload.PhotoFileName + "\"");
+                        if (string.IsNullOrWhiteSpace(photoUpload.StreamName))
+                        {
+                            streamContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data") { FileName = "\"" + photoUpload.PhotoFileName + "\"" };
+                            content.Add(streamContent);
+                        }
+                        else
+                        {
+                            content.Add(streamContent, photoUpload.StreamName, "\"" + photoUpload.PhotoFileName + "\"");
+                        }
                         httpClient.DefaultRequestHeaders.Add(photoUpload.Parameter.Key, photoUpload.Parameter.Value);
                         var url = clientBaseUrl + apiPath;
 
