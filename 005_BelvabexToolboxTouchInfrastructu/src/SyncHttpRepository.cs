@@ -64,9 +64,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
                         // characters that are invalid in header values.
                         client.DefaultRequestHeaders.Add("UpSyncLog", obj);
 
-                        // The base URL already ends in a slash, so this path yields a double slash
-                        // before Initialize.
-                        var returnValue = await client.PostAsync(clientBaseUrl + "/Initialize", content);
+                        // The base URL already ends in a slash, so the path is appended without a
+                        // leading slash.
+                        var returnValue = await client.PostAsync(clientBaseUrl + "Initialize", content);
                         returnValue.EnsureSuccessStatusCode();
                         result = await returnValue.Content.ReadAsAsync<UpSyncLog>();
                     }
