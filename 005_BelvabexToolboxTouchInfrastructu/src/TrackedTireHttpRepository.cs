@@ -5,6 +5,7 @@ using Belvabex.ToolboxTouch.Infrastructure.Http.Client;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -247,9 +248,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
         /// <returns></returns>
         public async Task<OdometerReading> GetOdometerbyIndividualVehicleId(int individualVehicleId, DateTime datatime)
         {
-            // The DateTime is formatted with the current culture and not encoded, so the text sent
-            // depends on the device's regional settings.
-            var mScriptUrlPattern = string.Format("GetOdometerbyIndividualVehicleId?IndividualVehicleId={0}&datetime={1}", individualVehicleId, datatime);
+            // The DateTime is formatted with the invariant culture and encoded, so the text sent
+            // does not depend on the device's regional settings.
+            var mScriptUrlPattern = string.Format("GetOdometerbyIndividualVehicleId?IndividualVehicleId={0}&datetime={1}", individualVehicleId, Uri.EscapeDataString(datatime.ToString(CultureInfo.InvariantCulture)));
             return await DownloadItem<OdometerReading>(mScriptUrlPattern);
         }
 
