@@ -505,10 +505,11 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             {
                 foreach (var fleetDepot in fleetDepots)
                 {
-                    // The Id is changed in memory and the row is then written back through
-                    // UpdateAsync.
+                    // The row under the temporary Id is removed, the Id is changed in memory and
+                    // the row is then written back under the new Id.
+                    await connection.DeleteAsync(fleetDepot);
                     fleetDepot.Id = actualFleetDepotId;
-                    await connection.UpdateAsync(fleetDepot);
+                    await connection.InsertOrReplaceAsync(fleetDepot);
                 }
             }
         }
