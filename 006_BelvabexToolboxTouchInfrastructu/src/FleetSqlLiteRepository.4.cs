@@ -188,9 +188,12 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         {
             //Get the connection as we are performing multiple sql operations
             var connection = await VerifyTablesAndGetConnection<Depot, Fleet>();
-            // A null depotId matches no row, and a depot that is not found makes the next line
-            // throw a NullReferenceException.
+            // A null depotId matches no row, and a depot that is not found returns null.
             Depot depot = await connection.Table<Depot>().FirstOrDefaultAsync(x => x.Id == depotId);
+            if (depot == null)
+            {
+                return null;
+            }
             // The id is copied into a local so the query expression compares against a plain value
             // rather than a member of the depot object.
             int fleetId = depot.FleetId;
@@ -206,13 +209,16 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         {
             //Get the connection as we are performing multiple sql operations
             var connection = await VerifyTablesAndGetConnection<Depot, Fleet, Country>();
-            // As in the fleet lookup, a missing depot throws a NullReferenceException on the next
-            // line.
+            // As in the fleet lookup, a missing depot returns null.
             var depot = await connection.Table<Depot>().FirstOrDefaultAsync(x => x.Id == depotId);
+            if (depot == null)
+            {
+                return null;
+            }
             // The depot's own country takes priority. Only when it is null is the country of the
-            // depot's fleet used, and a missing fleet throws there.
+            // depot's fleet used, and a missing fleet leaves the country id null.
             var countryId = depot.CountryId ?? //if countryid is null
-                            (await connection.Table<Fleet>().FirstOrDefaultAsync(x => x.Id == depot.FleetId)).CountryId;
+                            (await connection.Table<Fleet>().FirstOrDefaultAsync(x => x.Id == depot.FleetId))?.CountryId;
             // Returns null when the resolved country id has no local row, or when both the depot
             // and fleet country ids are null.
             return await connection.Table<Country>().FirstOrDefaultAsync(x => x.Id == countryId);
@@ -367,11 +373,12 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             {
                 foreach (var item in newTireProductpending)
                 {
-                    // The id is the key being changed here, so the update is matched on the new id
-                    // and not the old one.
+                    // The id is the key being changed here, so the row under the old id is removed
+                    // and stored again under the new one.
+                    await conn.DeleteAsync(item);
                     item.Id = actualNewTireProductId;
                     //Update the New Tire Product to reflect matching new tire product with server 
-                    await conn.UpdateAsync(item);
+                    await conn.InsertOrReplaceAsync(item);
                 }
             }
         }
@@ -435,11 +442,12 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             {
                 foreach (var item in retreadProductpending)
                 {
-                    // The primary key itself is reassigned here, so the update is matched on the
-                    // new id and not the old one.
+                    // The primary key itself is reassigned here, so the row under the old id is
+                    // removed and stored again under the new one.
+                    await conn.DeleteAsync(item);
                     item.Id = actualRetreadProductId;
                     //Update the Retread Product to reflect matching retread product with server 
-                    await conn.UpdateAsync(item);
+                    await conn.InsertOrReplaceAsync(item);
                 }
             }
         }
