@@ -197,9 +197,12 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
             var policies = await connection.QueryAsync<FleetVehicleDefault>(sql);
 
-            // Returns the first match or null; the following lines then dereference it, so a
-            // deleted or unknown id does not return null to the caller.
+            // Returns the first match or null; a deleted or unknown id returns null to the caller.
             var policy = policies.FirstOrDefault();
+            if (policy == null)
+            {
+                return null;
+            }
 
             policy.FleetVehicleLayout = await PopulateFleetLayoutAndChildObjects(policy.FleetVehicleLayoutId,languageCode);
             if (policy.FleetVehicleSizeGroupRefId != null)
@@ -218,13 +221,16 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             var fleetLayout = await connection.Table<FleetVehicleLayout>().FirstOrDefaultAsync(l => l.Id == layoutId);
 
             // The vehicle layout is matched on language too; if no row exists for languageCode
-            // this is null and assigning AxleDetails below fails.
+            // this is null and AxleDetails is not assigned below.
             fleetLayout.VehicleLayout = await connection.Table<VehicleLayout>().FirstOrDefaultAsync(vl => vl.Id == fleetLayout.VehicleLayoutId && vl.LanguageCode == languageCode);
 
             //gets all the axles for that layout
             var axles = await connection.Table<VehicleLayoutAxle>().Where(axle => axle.VehicleLayoutId == fleetLayout.VehicleLayoutId).ToListAsync();
 
-            fleetLayout.VehicleLayout.AxleDetails = axles;
+            if (fleetLayout.VehicleLayout != null)
+            {
+                fleetLayout.VehicleLayout.AxleDetails = axles;
+            }
 
             return fleetLayout;
         }
