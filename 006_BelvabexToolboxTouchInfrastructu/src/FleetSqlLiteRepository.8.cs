@@ -76,12 +76,11 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
             var deleteItems = fleetAccountManagers.Where(d => d.IsDeleted).ToList();
 
-            // ForEach with an async lambda does not await the deletes; they may still be running
-            // when the insert below starts.
-            deleteItems.ForEach(async d =>
+            // Each delete is awaited before the insert below starts.
+            foreach (var d in deleteItems)
             {
                 await dbConection.Table<FleetAccountManager>().DeleteAsync(s => s.Id == d.Id);
-            });
+            }
 
             // Items marked deleted are left out so they are not written back after their rows are
             // removed; matching is by Id through IdEqualityComparer.
@@ -210,9 +209,11 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
             if (localItemsToDelete.Any())
             {
-                // Deletes go through SqlConnection and are not awaited, so they can overlap the
-                // save below.
-                localItemsToDelete.ForEach(x => SqlConnection.DeleteAsync(x));
+                // Deletes go through SqlConnection and are awaited before the save below.
+                foreach (var x in localItemsToDelete)
+                {
+                    await SqlConnection.DeleteAsync(x);
+                }
             }
 
             await SaveGenericTable(historyItems, false);
