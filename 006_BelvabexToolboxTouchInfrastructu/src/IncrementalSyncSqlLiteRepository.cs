@@ -84,7 +84,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             {
                 incrementalSyncRecord = new IncrementalSync
                 {
-                    LastDownload = Utility.GetUpdatedDateTime(),
+                    LastDownload = lastdate,
                     RowId = fleetId,
                     BasedOn = "FLEETID",
                     TableName = tableName
@@ -121,7 +121,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         public async Task UpdateLastDownloadByTableName(string tableName, string lastDownload = null)
         {
             var connection = await VerifyTableAndGetConnection<IncrementalSync>();
-            IncrementalSync incrementalSyncRecord = await connection.Table<IncrementalSync>().FirstOrDefaultAsync(x => x.TableName == tableName);
+            IncrementalSync incrementalSyncRecord = await connection.Table<IncrementalSync>().FirstOrDefaultAsync(x => x.TableName == tableName && x.BasedOn == null);
 
             if (incrementalSyncRecord != null)
             {
