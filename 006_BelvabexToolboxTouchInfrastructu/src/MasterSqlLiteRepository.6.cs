@@ -450,10 +450,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                     foreach (var item in newTirePatternsCategory)
                     {
                         var categoryToInsert = item;
-                        // This lookup matches on RetreadPatternId only, not on Category. Once one
-                        // category of a pattern exists, later items of that pattern take the
-                        // update branch instead of being inserted.
-                        if (await connection.Table<RetreadPatternCategory>().FirstOrDefaultAsync(x => x.RetreadPatternId == categoryToInsert.RetreadPatternId) != null)
+                        // This lookup matches on both RetreadPatternId and Category, so each
+                        // category of a pattern is inserted unless that same pair already exists.
+                        if (await connection.Table<RetreadPatternCategory>().FirstOrDefaultAsync(x => x.RetreadPatternId == categoryToInsert.RetreadPatternId && x.Category == categoryToInsert.Category) != null)
                         {
                             await connection.UpdateAsync(categoryToInsert);
                         }
@@ -741,9 +740,12 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 var connection = await VerifyTableAndGetConnection<Maker>();
                 // Makers flagged IsDeleted are removed locally instead of being stored.
                 var deletedVehicleManufacturers = (from v in vehicleManufacturers where v.IsDeleted select v).ToList();
-                // ForEach takes an async lambda here, so it does not wait for these deletes; the
-                // InsertOrReplaceAllAsync call below can run before they finish.
-                deletedVehicleManufacturers.ForEach(async d => { await connection.Table<Maker>().DeleteAsync(m => m.Id == d.Id); });
+                // Each delete is awaited in turn, so they all finish before the
+                // InsertOrReplaceAllAsync call below runs.
+                foreach (var d in deletedVehicleManufacturers)
+                {
+                    await connection.Table<Maker>().DeleteAsync(m => m.Id == d.Id);
+                }
                 // The IdEqualityComparer matches rows by Id, so any row whose Id appears among the
                 // deleted ones is left out of the insert-or-replace, even if it is a different
                 // instance.
