@@ -136,9 +136,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 var connection = await VerifyTableAndGetConnection<DamageCategory>();
                 //Remove deleted items
                 var deletedDamageCategories = damageCategories.Where(v => !v.IsActive).ToList();
-                // ForEach does not await async lambdas, so these deletes may still be running when
-                // the insert below starts.
-                deletedDamageCategories.ForEach(async d => await connection.Table<DamageCategory>().DeleteAsync(m => m.Id == d.Id));
+                // Each delete is awaited, so all of them finish before the insert below starts.
+                foreach (var d in deletedDamageCategories)
+                    await connection.Table<DamageCategory>().DeleteAsync(m => m.Id == d.Id);
 
                 //Insert or update
                 var classifiedDamageCategories = damageCategories.Except<IHasId>(deletedDamageCategories, new IdEqualityComparer());
@@ -218,9 +218,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 var connection = await VerifyTableAndGetConnection<TRACode>();
                 //Remove deleted items
                 var deletedTraCodes = traCodes.Where(s => s.IsDeleted).ToList();
-                // ForEach does not await async lambdas, so these deletes are not finished before
-                // the insert or replace below.
-                deletedTraCodes.ForEach(async d => await connection.Table<TRACode>().DeleteAsync(s => s.Id == d.Id));
+                // Each delete is awaited, so all of them finish before the insert or replace below.
+                foreach (var d in deletedTraCodes)
+                    await connection.Table<TRACode>().DeleteAsync(s => s.Id == d.Id);
 
                 //Insert or update
                 var classifiedTraCodes = traCodes.Except<IHasId>(deletedTraCodes, new IdEqualityComparer());
