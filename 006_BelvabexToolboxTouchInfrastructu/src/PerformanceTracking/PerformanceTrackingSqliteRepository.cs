@@ -90,10 +90,10 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite.PerformanceTracking
 
             if (existingLocalTires.Any())
             {
-                // Existing tires and their fitment readings are updated, and their row counts are
+                // Existing tires and their fitment readings are updated, and the tire row count is
                 // added to the total.
                 recordsSaved = await connection.UpdateAllAsync(existingLocalTires, true);
-                recordsSaved += await connection.UpdateAllAsync(existingLocalTires.Select(x => x.FitmentPerformanceTrackingOdometerReading), true);
+                await connection.UpdateAllAsync(existingLocalTires.Select(x => x.FitmentPerformanceTrackingOdometerReading), true);
             }
 
             var newTires = tires.Where(t => t.Id == 0).ToList();
@@ -120,10 +120,10 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite.PerformanceTracking
                 });
 
                 recordsSaved += await connection.InsertAllAsync(tiresWithUpdatedIds);
-                recordsSaved += await connection.InsertAllAsync(tiresWithUpdatedIds.Select(x => x.FitmentPerformanceTrackingOdometerReading));
+                await connection.InsertAllAsync(tiresWithUpdatedIds.Select(x => x.FitmentPerformanceTrackingOdometerReading));
             }
 
-            // Succeeds only when the total rows written by the updates and inserts above equals
+            // Succeeds only when the total tire rows written by the updates and inserts above equals
             // the number of tires passed in.
             return recordsSaved == tires.Count();
         }
@@ -254,7 +254,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite.PerformanceTracking
             var vehicle = await connection.Table<Vehicle>()
                                  .FirstOrDefaultAsync(x => x.Id == vehicleId && x.IsActive ==  true && x.IsDeleted == false);
 
-          return new(vehicle.TrackByMileage, vehicle.TrackByHours);
+          return new(vehicle?.TrackByMileage, vehicle?.TrackByHours);
         }
 
         public async Task<List<TirePerformanceHistory>> GetTirePerformanceHistoryByPerformanceTrackingTireId(int performanceTrackingTireId)
