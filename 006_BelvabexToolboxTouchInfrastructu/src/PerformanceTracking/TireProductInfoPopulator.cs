@@ -38,7 +38,8 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite.PerformanceTracking
 		private async Task<FleetRetread> GetFleetRetreadByIdAndInflatedTireProductInfoAsync(int fleetRetreadId)
 		{
 			var retread = await GetFleetRetreadByIdAsync(fleetRetreadId);
-			// If no retread row matches, retread is null and reading RetreadProductId throws here.
+			// If no retread row matches, there is no product info to return.
+			if (retread == null) return null;
 			var product = await GetRetreadProductByIdAsync(retread.RetreadProductId);
 
 			// Without a product row the tire is returned with its name fields untouched.
@@ -97,7 +98,8 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite.PerformanceTracking
 		private async Task<FleetNewTire> GetFleetNewTireAndInflatedTireProductInfoAsync(int fleetNewTireId)
 		{
 			var newTire = await GetFleetNewTireByIdAsync(fleetNewTireId);
-			// A missing new tire row leaves newTire null and this line throws.
+			// A missing new tire row leaves newTire null, so no product info is returned.
+			if (newTire == null) return null;
 			var product = await GetNewTireProductAsync(newTire.NewTireProductId);
 
 			if (product != null)
