@@ -153,16 +153,17 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 							left join RetreadProduct rp on rp.Id = fr.RetreadProductId
 							inner join Size s on ntp.sizeId = s.id
 							where si.FleetId = {fleetId} and ntp.sizeId in ({ToNumberList(sizeIds)}) and si.FleetDepotId in ({ToNumberList(depotIds)}) and (Life in ({ToNumberList(lifeIds)}) or Life is null)
+							and si.InspectionDateTime >= ? and si.InspectionDateTime < ?
 							and (ntp.OTD is not null and ntp.OTD > {referencePullPoint.ToString(CultureInfo.InvariantCulture)}) group by fnt.ProductName";
 
             var connection = await VerifyTablesAndGetConnection<ScrappedInspection, FleetNewTire, NewTireProduct, FleetRetread, RetreadProduct>();
             // Only makes sure the Size table exists; the query runs on the connection from the
             // line above.
             await VerifyTableAndGetConnection<Size>();
-            var scrappedInspectionTreadLossChartDatas = await connection.QueryAsync<ScrappedInspectionTreadLossChartData>(query);
+            var scrappedInspectionTreadLossChartDatas = await connection.QueryAsync<ScrappedInspectionTreadLossChartData>(query, dateFrom.Date, dateTo.Date.AddDays(1));
 
-            // Date filtering runs after grouping, on the one InspectionDateTime each grouped row
-            // carries.
+            // The date range is applied in SQL before grouping; this keeps the calendar-day check
+            // on the InspectionDateTime each grouped row carries.
             if (scrappedInspectionTreadLossChartDatas.Any())
             {
                 scrappedInspectionTreadLossChartDatas =
@@ -188,11 +189,12 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 							inner join FleetNewTire fnt on si.FleetNewTireId = fnt.Id
 							inner join NewtireProduct ntp on fnt.NewtireProductId = ntp.id
 							inner join Size s on ntp.sizeId = s.id
-							where si.FleetId = {fleetId} and ntp.sizeId in ({ToNumberList(sizeIds)}) and si.FleetDepotId in ({ToNumberList(depotIds)}) and (Life in ({ToNumberList(lifeIds)}) or Life is not null)
+							where si.FleetId = {fleetId} and ntp.sizeId in ({ToNumberList(sizeIds)}) and si.FleetDepotId in ({ToNumberList(depotIds)}) and (Life in ({ToNumberList(lifeIds)}))
+							and si.InspectionDateTime >= ? and si.InspectionDateTime < ?
 							group by fnt.ProductName";
 
             var connection = await VerifyTablesAndGetConnection<ScrappedInspection, FleetNewTire, NewTireProduct, Size>();
-            var scrapppedInspectionRetreadabilityChartData = await connection.QueryAsync<ScrappedInspectionRetreadabilityChartData>(query);
+            var scrapppedInspectionRetreadabilityChartData = await connection.QueryAsync<ScrappedInspectionRetreadabilityChartData>(query, dateFrom.Date, dateTo.Date.AddDays(1));
 
             if (scrapppedInspectionRetreadabilityChartData.Any())
             {
