@@ -57,7 +57,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 return "";
             }
             var fleetNewTire = await SqlConnection.Table<FleetNewTire>().FirstOrDefaultAsync(x => x.Id == fleetNewTireId);
-            return fleetNewTire.ProductName.Trim();
+            return fleetNewTire?.ProductName.Trim() ?? "";
         }
 
         public async Task<bool> IsSyncUpRequiredAsync()
@@ -237,7 +237,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             if (localPhotoExists != null)
             {
                 localPhotoExists.ImagePath = localPhoto.ImagePath;
-                await SqlConnection.UpdateAsync(localPhoto);
+                await SqlConnection.UpdateAsync(localPhotoExists);
             }
             else
             {
@@ -726,7 +726,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             var existingInspection = await SqlConnection.Table<Domain.Model.ScrappedInspection>().FirstOrDefaultAsync(x => x.Id == scrappedInspection.Id);
             if (existingInspection != null)
             {
-                await SqlConnection.DeleteAsync(scrappedInspection);
+                await SqlConnection.UpdateAsync(scrappedInspection);
             }
             else
             {
@@ -739,7 +739,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             var existingInspectionPhoto = await SqlConnection.Table<ScrappedInspectionPhoto>().FirstOrDefaultAsync(x => x.Id == scrappedInspectionPhoto.Id);
             if (existingInspectionPhoto != null)
             {
-                await SqlConnection.DeleteAsync(scrappedInspectionPhoto);
+                await SqlConnection.UpdateAsync(scrappedInspectionPhoto);
             }
             else
             {
