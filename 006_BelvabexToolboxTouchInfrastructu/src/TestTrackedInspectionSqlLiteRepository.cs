@@ -764,7 +764,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 	                vp.IsOuterTire,
 	                vp.[Order],
 	                vla.AxleTypeId as AxleId,
-	                tttt.TireNumber + '-' + tttt.ProductName as ProductName,
+	                tttt.TireNumber || '-' || tttt.ProductName as ProductName,
 	                tor1.DateTime as FitmentOdometerReadingDate,
 	                tor2.DateTime as InspectionOdometerReadingDate,
 	                tttt.InspectionAverageRtd,
