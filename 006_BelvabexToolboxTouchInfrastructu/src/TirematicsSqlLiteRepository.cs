@@ -47,9 +47,8 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 connection = await VerifyTableAndGetConnection<TirematicsSolution>();
 
                 var deletedItems = tirematicsSolutions.Where(s => s.IsDeleted).ToList();
-                // ForEach does not await async lambdas, so these deletes start here without being
-                // awaited and can still be running when the insert below begins.
-                deletedItems.ForEach(async d => await connection.Table<TirematicsSolution>().DeleteAsync(s => s.Id == d.Id));
+                // Each delete is awaited here, so all of them finish before the insert below begins.
+                foreach (var d in deletedItems) await connection.Table<TirematicsSolution>().DeleteAsync(s => s.Id == d.Id);
                 // IdEqualityComparer matches items by id, so any item sharing an id with a deleted
                 // item is also left out of the insert.
                 var updatedNewItems = tirematicsSolutions.Except(deletedItems, new IdEqualityComparer());
@@ -73,7 +72,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 connection = await VerifyTableAndGetConnection<TirematicsSolutionDevice>();
 
                 var deletedItems = tirematicsSolutionDevices.Where(d => d.IsDeleted).ToList();
-                deletedItems.ForEach(async d => await connection.Table<TirematicsSolutionDevice>().DeleteAsync(s => s.Id == d.Id));
+                foreach (var d in deletedItems) await connection.Table<TirematicsSolutionDevice>().DeleteAsync(s => s.Id == d.Id);
                 var updatedNewItems = tirematicsSolutionDevices.Except(deletedItems, new IdEqualityComparer());
                 await connection.InsertOrReplaceAllAsync(updatedNewItems);
             }
@@ -87,7 +86,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         {
             var connection = await VerifyTableAndGetConnection<FleetDepotSolution>();
             var deletedItems = fleetDepotSolution.Where(d => d.IsDeleted).ToList();
-            deletedItems.ForEach(async d => await connection.Table<FleetDepotSolution>().DeleteAsync(s => s.Id == d.Id));
+            foreach (var d in deletedItems) await connection.Table<FleetDepotSolution>().DeleteAsync(s => s.Id == d.Id);
             var updatedNewItems = fleetDepotSolution.Except(deletedItems, new IdEqualityComparer());
 
             await connection.InsertOrReplaceAllAsync(updatedNewItems);
@@ -101,7 +100,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         {
             var connection = await VerifyTableAndGetConnection<TirematicsSensor>();
             var deletedItems = tirematicsSensors.Where(d => d.IsDeleted).ToList();
-            deletedItems.ForEach(async d => await connection.Table<TirematicsSensor>().DeleteAsync(s => s.Id == d.Id));
+            foreach (var d in deletedItems) await connection.Table<TirematicsSensor>().DeleteAsync(s => s.Id == d.Id);
             var updatedNewItems = tirematicsSensors.Except(deletedItems, new IdEqualityComparer());
 
             await connection.InsertOrReplaceAllAsync(updatedNewItems);
