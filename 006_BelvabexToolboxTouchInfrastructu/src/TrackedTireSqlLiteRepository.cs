@@ -262,7 +262,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
             var trackedTire = await connection.Table<TrackedTire>().FirstOrDefaultAsync(x => x.Id == trackedTireId);
             var fleetNewTire = await connection.Table<FleetNewTire>().FirstOrDefaultAsync(x => x.Id == trackedTire.FleetNewTireId && x.IsDeleted == false);
-            var newTireProduct = await connection.Table<NewTireProduct>().FirstOrDefaultAsync(x => x.Id == fleetNewTire.NewTireProductId);
+            var newTireProduct = fleetNewTire == null ? null : await connection.Table<NewTireProduct>().FirstOrDefaultAsync(x => x.Id == fleetNewTire.NewTireProductId);
             trackedTire.LastTouchDate = await GetLastTouchDate(trackedTire);
             trackedTire.LastInspectionAvgRTD = await GetLatestTrackedTireInspectionRTD(trackedTire);
 
@@ -280,7 +280,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
                 if (retreadcount == 0)
                 {
-                    trackedTire.OTD = newTireProduct.OTD;
+                    trackedTire.OTD = newTireProduct != null ? newTireProduct.OTD : trackedTire.OTD;
                 }
                 else
                 {
@@ -304,6 +304,10 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             // Only tires not marked deleted are returned here.
             // GetTrackedTireIncludingDeletedByIdAsync applies no deleted filter to the tire.
             var trackedTire = await connection.Table<TrackedTire>().FirstOrDefaultAsync(x => x.Id == trackedTireId && x.IsDeleted == false);
+            if (trackedTire == null)
+            {
+                return null;
+            }
 
             var fleetNewTire = await connection.Table<FleetNewTire>().FirstOrDefaultAsync(x => x.Id == trackedTire.FleetNewTireId && x.IsDeleted == false);
             var newTireProduct = await connection.Table<NewTireProduct>().FirstOrDefaultAsync(x => x.Id == fleetNewTire.NewTireProductId);
@@ -510,12 +514,11 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 FROM trackedtirefitmenthistory ttfh 
                 LEFT OUTER JOIN OdometerReading ior ON ttfh.LastInspectionOdometerReadingId = ior.id 
                 LEFT OUTER JOIN OdometerReading ior1 ON ttfh.FitmentOdometerReadingId = ior1.id 
-                LEFT OUTER JOIN Damage d ON (CASE WHEN ttfh.LastInspectionOdometerReadingId IS NULL THEN ttfh.FitmentDamageId ELSE ttfh.LastInspectionDamageId END) = d.Id 
+                LEFT OUTER JOIN Damage d ON (CASE WHEN ttfh.LastInspectionOdometerReadingId IS NULL THEN ttfh.FitmentDamageId ELSE ttfh.LastInspectionDamageId END) = d.Id AND d.LanguageCode = ? 
                 INNER JOIN Vehicle v ON ttfh.IndividualVehicleId = v.Id 
                 INNER JOIN FleetVehicleType fvt ON fvt.Id = v.FleetVehicleTypeId
                 INNER JOIN VehicleLayoutMountingPosition vlmp ON fvt.VehicleLayoutId = vlmp.VehicleLayoutId AND ttfh.MountingPositionCode = vlmp.MountingPositionCode
-                WHERE d.LanguageCode = ? 
-                    AND ttfh.TrackedTireId = {trackedTireId}
+                WHERE ttfh.TrackedTireId = {trackedTireId}
                     AND ttfh.IsDeleted = 0 
                     AND v.IsDeleted = 0 
 
@@ -535,12 +538,11 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 FROM trackedtireinspection ttfh 
                 LEFT OUTER JOIN OdometerReading ior ON ttfh.LastInspectionOdometerReadingId = ior.id 
                 LEFT OUTER JOIN OdometerReading ior1 ON ttfh.FitmentOdometerReadingId = ior1.id 
-                LEFT OUTER JOIN Damage d ON (CASE WHEN ttfh.LastInspectionOdometerReadingId IS NULL THEN ttfh.FitmentDamageId ELSE ttfh.LastInspectionDamageId END) = d.Id 
+                LEFT OUTER JOIN Damage d ON (CASE WHEN ttfh.LastInspectionOdometerReadingId IS NULL THEN ttfh.FitmentDamageId ELSE ttfh.LastInspectionDamageId END) = d.Id AND d.LanguageCode = ? 
                 INNER JOIN Vehicle v ON ttfh.IndividualVehicleId = v.Id 
                 INNER JOIN FleetVehicleType fvt ON fvt.Id = v.FleetVehicleTypeId
                 INNER JOIN VehicleLayoutMountingPosition vlmp ON fvt.VehicleLayoutId = vlmp.VehicleLayoutId AND ttfh.MountingPositionCode = vlmp.MountingPositionCode
-                WHERE d.LanguageCode = ? 
-                    AND ttfh.TrackedTireId = {trackedTireId}
+                WHERE ttfh.TrackedTireId = {trackedTireId}
                     AND ttfh.IsDeleted = 0  
                     AND v.IsDeleted = 0
 
