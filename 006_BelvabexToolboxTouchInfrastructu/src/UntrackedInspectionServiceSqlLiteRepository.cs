@@ -32,7 +32,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
             // Vehicles sharing a depot give one depot lookup each; a null DepotId is still looked
             // up and matches no row.
-            var depotId = vehicle.Select(x => x.DepotId).Distinct();
+            var depotId = vehicle.Where(x => x != null).Select(x => x.DepotId).Distinct();
             foreach (int? _depotId in depotId)
             {
                 depots.Add(await connection.Table<Depot>().Where(x => x.Id == _depotId).FirstOrDefaultAsync());
@@ -299,9 +299,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         public List<StarRatingSetting> GetStarRatingSettings()
         {
             var connection = SqlConnection;
-            // This task is not awaited, so on a new database the query below can run before the
-            // table exists.
-            connection.CreateTableAsync<StarRatingSetting>();
+            // The table is created before querying, so on a new database the query below finds
+            // no rows instead of a missing table.
+            connection.CreateTableAsync<StarRatingSetting>().Wait();
             // LIMIT 1 returns at most one settings row; the list is empty when none has been
             // stored.
             var queryText = string.Format(@$"SELECT * FROM  {nameof(StarRatingSetting).ToUpper()} LIMIT 1");
