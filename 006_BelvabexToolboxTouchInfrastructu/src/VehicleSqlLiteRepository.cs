@@ -500,8 +500,8 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 
 		/// <summary>
 		/// Replaces the whole VehicleStandard table with the incoming list. The exception is a
-		/// locally edited vehicle: incoming standards for it are dropped. Because DeleteAllAsync
-		/// empties the table first, that vehicle's existing local standards are removed too.
+		/// locally edited vehicle: incoming standards for it are dropped, and its existing local
+		/// standards are kept.
 		/// </summary>
 		public async Task SaveAllVehicleStandardsAsync(List<VehicleStandard> vehicleStandards)
 		{
@@ -517,7 +517,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 				}
 			}
 
-			await connection.DeleteAllAsync<VehicleStandard>();
+			await connection.ExecuteAsync("DELETE FROM VehicleStandard WHERE IndividualVehicleId NOT IN (SELECT Id FROM Vehicle WHERE IsUpdated = 1)");
 			await connection.InsertAllAsync(vehicleStandards);
 		}
 
@@ -535,7 +535,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 				vehicleAxleDetails.RemoveAll((vehicleAxleDetail) => locallyModifiedVehicles.Any(localVehicle => localVehicle.Id == vehicleAxleDetail.IndividualVehicleId));
 			}
 
-			await connection.DeleteAllAsync<VehicleAxleDetail>();
+			await connection.ExecuteAsync("DELETE FROM VehicleAxleDetail WHERE IndividualVehicleId NOT IN (SELECT Id FROM Vehicle WHERE IsUpdated = 1)");
 			await connection.InsertAllAsync(vehicleAxleDetails);
 		}
 
@@ -591,7 +591,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 							// A temporary vehicle is matched to a server vehicle in the same fleet
 							// by Number.
 							var exsitingVehicle = await GetexistingNewVehicle(fleetId, newlyInsertedVehicle.Number);
-							if (exsitingVehicle != null)
+							if (exsitingVehicle != null && exsitingVehicle.Any())
 							{
 								//match the vehicletype for both the newly created and syncedup vehicle.
 								if (newlyInsertedVehicle.FleetVehicleTypeId == exsitingVehicle.FirstOrDefault().FleetVehicleTypeId)
@@ -1113,16 +1113,15 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
 		}
 
 		/// <summary>
-		/// Same scheme as the sensor mappings, but only active, non-deleted negative-id vehicles
-		/// count. A deleted vehicle holding the lowest id does not stop that id from being handed
-		/// out again.
+		/// Same scheme as the sensor mappings. Every negative-id vehicle counts, including deleted
+		/// or inactive ones, so an id still held by a stored row is not handed out again.
 		/// </summary>
 		public async Task<int> GetNextNewVehicleIdAsync()
 		{
 			var connection = await VerifyTableAndGetConnection<Vehicle>();
 			if (await connection.Table<Vehicle>().CountAsync() > 0)
 			{
-				var firstIdToSearch = await connection.Table<Vehicle>().Where(x => x.Id < 0 && x.IsActive == true && x.IsDeleted == false).OrderBy(x => x.Id)
+				var firstIdToSearch = await connection.Table<Vehicle>().Where(x => x.Id < 0).OrderBy(x => x.Id)
 										.FirstOrDefaultAsync();
 				if (firstIdToSearch != null)
 				{
