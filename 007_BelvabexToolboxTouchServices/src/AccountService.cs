@@ -87,10 +87,9 @@ namespace Belvabex.ToolboxTouch.Services
         /// <param name="userName">User name.</param>
         public async Task<User> LoginAsync(string userName, string password)
         {
-            // Starts as a blank User rather than null, so when offline the login proceeds with an
-            // empty user instead of returning null; only a null from the server download makes
-            // this method return null.
-            var user = new User();
+            // Starts as null, so when offline or when the server download returns null this
+            // method returns null.
+            User user = null;
             if (await platformService.IsConnectedToNetwork())
             {
                 user = await accountRepository.DownloadLoginAsync(userName, password);
@@ -236,8 +235,7 @@ namespace Belvabex.ToolboxTouch.Services
             try
             {
                 User user = await this.sessionService.Get<User>("AccountService_UserInfo");
-                // A session user with an empty UserId is treated as absent, which covers the blank
-                // User that LoginAsync creates when offline.
+                // A session user with an empty UserId is treated as absent.
                 if (user != null && user.UserId != Guid.Empty)
                 {
                     return user;
@@ -315,13 +313,16 @@ namespace Belvabex.ToolboxTouch.Services
 
         public async Task GetUserByUserNameAsync(string userName)
         {
-            // When offline this blank user is saved over the current one, with only the local
-            // device settings copied in.
-            var user = new User();
+            // When offline, or when the server returns no user, nothing is changed.
+            User user = null;
             if (await platformService.IsConnectedToNetwork())
             {
-                // A null from the server makes the property reads below throw.
                 user = await accountRepository.DownloadUserByUserNameAsync(userName);
+            }
+
+            if (user == null)
+            {
+                return;
             }
 
             // Server values win for language and hour tracking, while the device-side settings
@@ -444,11 +445,13 @@ namespace Belvabex.ToolboxTouch.Services
         public async Task<UserRole> GetRoleEnumFromRoleId(Guid roleId)
         {
             var result = await GetUserRoleFeatureByRoleIdAsync(roleId);
-            // Viewer is the default, but TryParse sets role to its default value on failure, so an
-            // unknown name yields the enum's zero value rather than Viewer. An empty feature list
-            // throws on FirstOrDefault().LoweredRoleName.
+            // Viewer is the default when the feature list is empty or the role name does not
+            // parse.
             var role = UserRole.Viewer;
-            Enum.TryParse(result.FirstOrDefault().LoweredRoleName, true, out role);
+            if (!Enum.TryParse(result?.FirstOrDefault()?.LoweredRoleName, true, out role))
+            {
+                role = UserRole.Viewer;
+            }
             return role;
         }
 
