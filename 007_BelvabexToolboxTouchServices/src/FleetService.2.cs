@@ -59,8 +59,11 @@ namespace Belvabex.ToolboxTouch.Services
                 fleetVehicle.IsUpdated = true;
                 fleetVehicle.LastUpdateBy = accountService.CurrentUser.UserName;
                 fleetVehicle.LastUpdateDateTime = DateTime.Now;
-                fleetVehicle.CreatedBy = accountService.CurrentUser.UserName;
-                fleetVehicle.CreatedDateTime = DateTime.Now;
+                if (fleetVehicle.Id < 0)
+                {
+                    fleetVehicle.CreatedBy = accountService.CurrentUser.UserName;
+                    fleetVehicle.CreatedDateTime = DateTime.Now;
+                }
             }
 
             // Reached when the server save succeeds and when offline, so the local cache holds the
