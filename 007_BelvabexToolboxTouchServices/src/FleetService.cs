@@ -93,10 +93,8 @@ namespace Belvabex.ToolboxTouch.Services
                 if (isConnectedToNetwork)
                 {
                     var result = await fleetHttpRepository.UploadFleetVehicleAsync(fleetVehicle);
-                    // A null result passes this check, and the lines below then read result
-                    // directly, so a null result from the upload throws rather than returning
-                    // false.
-                    if (result != null && result.HasError)
+                    // A null result or a server error returns false before result is read below.
+                    if (result == null || result.HasError)
                     {
                         return false;
                     }
@@ -306,11 +304,10 @@ namespace Belvabex.ToolboxTouch.Services
                 if ((await platformService.IsConnectedToNetwork()))
                 {
                     var result = await fleetHttpRepository.UploadFleetDepotAsync(Depot);
-                    // After a server error, success is set to false but the local save below still
-                    // runs and its result replaces it.
+                    // After a server error, false is returned and nothing is saved locally.
                     if (result != null && result.HasError)
                     {
-                        success = false;
+                        return false;
                     }
 
                     else
@@ -623,9 +620,9 @@ namespace Belvabex.ToolboxTouch.Services
 
                         isSaveSuccess = true;
                     }
-                    // IsUpdated is cleared even when the upload reported an error, so a failed
-                    // upload is not queued for a later sync.
-                    newTireProductPending.IsUpdated = false;
+                    // IsUpdated stays set when the upload reported an error, so a failed
+                    // upload is queued for a later sync.
+                    newTireProductPending.IsUpdated = !isSaveSuccess;
                 }
                 else
                 {
@@ -642,7 +639,7 @@ namespace Belvabex.ToolboxTouch.Services
 
         }
         /// <summary>
-        /// Same flow as SaveNewTireProductPendingAsync, including clearing IsUpdated after a failed
+        /// Same flow as SaveNewTireProductPendingAsync, including keeping IsUpdated set after a failed
         /// upload.
         /// </summary>
         public async Task<bool> SaveRetreadProductPendingAsync(RetreadProductPending retreadProductPending)
@@ -667,7 +664,7 @@ namespace Belvabex.ToolboxTouch.Services
                         }
                         isSaveSuccess = true;
                     }
-                    retreadProductPending.IsUpdated = false;
+                    retreadProductPending.IsUpdated = !isSaveSuccess;
 
                 }
                 else
