@@ -247,13 +247,13 @@ namespace Belvabex.ToolboxTouch.Services.Formatting
         }
                                
         /// <summary>
-        /// The value is clamped in the test instruction's unit but formatted by the user's override
-        /// field, which may be null and then falls through to N0.
+        /// The value is clamped and formatted in the test instruction's unit; unknown units fall
+        /// through to N0.
         /// </summary>
         public string ToFormattedString(decimal? value, CultureInfo culture)
         {
             value = GetPressureByTestInstructionPreference(value);
-            switch (currentUserPressureUnit)
+            switch (this.testInstructioncurrentUserPressureUnit)
             {
                 case PressureUnit.Psi:
                 case PressureUnit.Kpa:
