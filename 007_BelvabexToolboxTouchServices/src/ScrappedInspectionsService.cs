@@ -91,6 +91,10 @@ namespace Belvabex.ToolboxTouch.Services
             string fn;
 
             var file = await FileSystem.Current.GetFileFromPathAsync(path);
+            if (file == null)
+            {
+                return path;
+            }
             fn = file.Name;
 
             // The folder part is the text before the file name; for example "a/temp/x.jpg" with
@@ -303,6 +307,11 @@ namespace Belvabex.ToolboxTouch.Services
 
             var result = await scrappedInspectionsHttpRepository
                 .UploadScrappedInspectionGroup(inspectionGroup);
+
+            if (result.HasError)
+            {
+                return result;
+            }
 
             await SettleScrappedInspectionGroupAsync(inspectionGroup, scrappedInspections, result.Id);
 
