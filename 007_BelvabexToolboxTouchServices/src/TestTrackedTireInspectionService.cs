@@ -581,9 +581,9 @@ namespace Belvabex.ToolboxTouch.Services
             List<TestTrackedTireInspection> inspections = await GetLocallyCreatedTestTrackedTireInspectionByOdometer(vehicleId, oldTestOdometerId);
             foreach (TestTrackedTireInspection inspection in inspections)
             {
-                // Status 0 inspections reference the reading as fitment; every other status, null
-                // included, as inspection reading.
-                if (inspection.Status == 0)
+                // Status 0 or null inspections reference the reading as fitment; every other
+                // status as inspection reading.
+                if (!inspection.Status.HasValue || inspection.Status == 0)
                 {
                     inspection.FitmentTestOdometerReadingId = newTestOdometerId;
                 }
@@ -720,9 +720,13 @@ namespace Belvabex.ToolboxTouch.Services
                             List<TestTrackedTireInspectionPhoto> photos = await GetTestTrackedTireInspectionPhotosAsync(inspection.Id);
                             if (photos != null && photos.Any())
                             {
-                                // This call returns null when the upload throws, and the loop
-                                // below then fails with a null reference.
+                                // This call returns null when the upload throws; the photo steps
+                                // are then skipped for this inspection.
                                 List<Result> response = await UploadTestTrackedTireInspectionPhotosAsync(photos);
+                                if (response == null)
+                                {
+                                    continue;
+                                }
 
                                 // Update Test Inspection phot ids with the right ids
                                 foreach (Result res in response)
