@@ -640,7 +640,10 @@ namespace Belvabex.ToolboxTouch.Services
                         }
                         else
                         {
-                            unsuccessfulResults.Add(result);
+                            if (result != null)
+                            {
+                                unsuccessfulResults.Add(result);
+                            }
                             await this.sqlLiteRepository.UpdateCorrespondingTrackedTireIdTrackedTireInsertFailed(item.Id);                            
                         }
                     }
@@ -842,7 +845,7 @@ namespace Belvabex.ToolboxTouch.Services
                                             {
                                                 if (!string.IsNullOrEmpty(trackedTire.ImagePath))
                                                 {
-                                                    await this.UploadTrackedTirePhotoAsync(_result.Id, trackedTire.ImagePath);
+                                                    await this.UploadTrackedTirePhotoAsync(_result.OriginalId, trackedTire.ImagePath);
                                                 }
                                                 if (trackedTire.Id < 0)
                                                 {
@@ -1829,20 +1832,20 @@ namespace Belvabex.ToolboxTouch.Services
                             }
                         }
                     }
+                }
 
-                    if (trackerSyncResponseModel.TrackedTireResponseModels != null && trackerSyncResponseModel.TrackedTireResponseModels.Any())
+                if (trackerSyncResponseModel.TrackedTireResponseModels != null && trackerSyncResponseModel.TrackedTireResponseModels.Any())
+                {
+                    var trackedTireResponseModels = trackerSyncResponseModel.TrackedTireResponseModels;
+                    foreach (var trackedTireResponse in trackedTireResponseModels)
                     {
-                        var trackedTireResponseModels = trackerSyncResponseModel.TrackedTireResponseModels;
-                        foreach (var trackedTireResponse in trackedTireResponseModels)
+                        if (trackedTireResponse.IsSuccess)
                         {
-                            if (trackedTireResponse.IsSuccess)
+                            var trackedTire = await this.GetTrackedTireByIdAsync(trackedTireResponse.LocalRecordId);
+                            if (trackedTire != null)
                             {
-                                var trackedTire = await this.GetTrackedTireByIdAsync(trackedTireResponse.LocalRecordId);
-                                if (trackedTire != null)
-                                {
-                                    trackedTire.IsUpdated = false;
-                                    await sqlLiteRepository.InsertOrUpdateTrackedTire(trackedTire);
-                                }
+                                trackedTire.IsUpdated = false;
+                                await sqlLiteRepository.InsertOrUpdateTrackedTire(trackedTire);
                             }
                         }
                     }
