@@ -82,7 +82,7 @@ namespace Belvabex.ToolboxTouch.Services.Tracker
                 PrevlastInspectionPressure = null,
                 MountingPositionCode = existingInspection.MountingPositionCode,
                 FitmentOdometerReadingId = existingInspection.FitmentOdometerReadingId,
-                FitmentDamageId = existingInspection.LatestDamageId,
+                FitmentDamageId = null,
                 TrackedTireId = tireToMountId,
                 TrackedTireStatusId = ((int)TrackedTireStatus.OnVehicle).ToString(),
                 FitmentComment = null,
