@@ -170,6 +170,7 @@ namespace Belvabex.ToolboxTouch.Services
                     var untrackedInspections = await this.untrackedInspectionServiceHttpRepository.GetUntrackedInspectionsByVehicleId(vehicleId, lastDate);
                     
                     //Convert INSTA-168905 Utc Time
+                    if (untrackedInspections != null)
                     foreach (var ui in untrackedInspections)
                     {
                         // InspectionDateTime must have a value, because server times are converted
@@ -839,13 +840,13 @@ namespace Belvabex.ToolboxTouch.Services
         }
 
         /// <summary>
-        /// Both response lists are read here with Any(), so both must be non-null for processing to
-        /// begin. Groups are processed before inspections, and performance-tracking tires are only
+        /// Processing begins when either response list is non-null and has entries. Groups are
+        /// processed before inspections, and performance-tracking tires are only
         /// saved when at least one of the two lists has entries.
         /// </summary>
         public async Task DoProcessUpSyncResponse(INSTASyncResponseModel instaSyncResponseModel)
         {
-            if (instaSyncResponseModel != null && (instaSyncResponseModel.UntrackedInspectionUploadResponses.Any() || instaSyncResponseModel.UntrackedVehicleInspectionGroupResponses.Any()))
+            if (instaSyncResponseModel != null && (instaSyncResponseModel.UntrackedInspectionUploadResponses?.Any() == true || instaSyncResponseModel.UntrackedVehicleInspectionGroupResponses?.Any() == true))
             {
                 if (instaSyncResponseModel.UntrackedVehicleInspectionGroupResponses != null)
                 {
