@@ -522,9 +522,9 @@ namespace Belvabex.ToolboxTouch.Services
                     // A duplicate reported by the server surfaces as the same exception as the
                     // local check, so callers handle both cases the same way. Any other server
                     // error returns false and writes nothing locally.
-                    if (uploadResult != null && uploadResult.HasError)
+                    if (uploadResult == null || uploadResult.HasError)
                     {
-                        if (uploadResult.ErrorType == "DuplicateRecord")
+                        if (uploadResult?.ErrorType == "DuplicateRecord")
                         {
                             throw new DuplicateRecordException();
                         }
