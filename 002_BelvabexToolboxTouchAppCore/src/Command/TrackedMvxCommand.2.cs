@@ -77,7 +77,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Command
     /// Parameterless twin of TrackedMvxCommand&lt;T&gt;, which sends the same event with the same
     /// naming.
     /// </summary>
-    public abstract class TrackedMvxCommand : MvxCommand
+    public abstract class TrackedMvxCommand : MvxCommand, ICommand
     {
         string eventReportString;
         readonly string methodName;
@@ -99,7 +99,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Command
 
         /// <summary>
         /// As in the generic version, this hides the base method and sends the event before running
-        /// the action.
+        /// the action, also when called through ICommand.
         /// </summary>
         new public void Execute()
         {
@@ -109,6 +109,16 @@ namespace Belvabex.ToolboxTouch.App.Core.Command
             });
 
             base.Execute();
+        }
+
+        void ICommand.Execute(object parameter)
+        {
+            analyticsService.TrackEvent(eventReportString, new Dictionary<string, string>
+            {
+                {Constants.AppCenter.CommandTrackingMethodPropertyName, methodName }
+            });
+
+            base.Execute(parameter);
         }
 
         private void GenerateEventData(string moduleType)
