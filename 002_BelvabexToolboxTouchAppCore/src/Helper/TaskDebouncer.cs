@@ -43,7 +43,7 @@ namespace Belvabex.ToolboxTouch.App.Core.Helper
                         }
                     }
                     catch (OperationCanceledException) { }
-                });
+                }).Unwrap();
         }
     }
 }
