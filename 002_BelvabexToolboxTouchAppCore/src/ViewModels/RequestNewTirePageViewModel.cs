@@ -882,14 +882,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     this.NewTireProductPending.TRACodeId = this.TraCode.Id;
                 }
 
-                if (!string.IsNullOrWhiteSpace(this.LoadIndexSingle))
+                if (!string.IsNullOrWhiteSpace(this.LoadIndexSingle) && int.TryParse(this.LoadIndexSingle.ToString().Trim(), out var loadIndexSingleValue))
                 {
-                    this.NewTireProductPending.LoadIndexSingle = Convert.ToInt32(this.LoadIndexSingle.ToString().Trim());
+                    this.NewTireProductPending.LoadIndexSingle = loadIndexSingleValue;
                 }
 
-                if (!string.IsNullOrWhiteSpace(this.LoadIndexDual))
+                if (!string.IsNullOrWhiteSpace(this.LoadIndexDual) && int.TryParse(this.LoadIndexDual.ToString().Trim(), out var loadIndexDualValue))
                 {
-                    this.NewTireProductPending.LoadIndexDual = Convert.ToInt32(this.LoadIndexDual.ToString().Trim());
+                    this.NewTireProductPending.LoadIndexDual = loadIndexDualValue;
                 }
 
                 if (this.SpeedRating != null)
