@@ -280,9 +280,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
                     var position = VehicleLayoutMountingPositions.Where(x =>
                         x.MountingPositionCode == _selectedMountingPositions[0]).FirstOrDefault();
 
-                    // The first selected code must be in the vehicle layout. A null position
-                    // cannot be cast to bool.
-                    if ((bool) position?.IsOuterTire)
+                    // A code missing from the vehicle layout or a null IsOuterTire counts as
+                    // inner.
+                    if ((position?.IsOuterTire).GetValueOrDefault())
                     {
                         IsExtValveRequired = false;
                     }
