@@ -316,7 +316,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.ConvertToKnownTire
 
             var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
-            if (selection.SelectedItem != null)
+            if (selection?.SelectedItem != null)
             {
                 // A cancelled selection leaves the current casing unchanged.
                 Casing = FleetNewTires.FirstOrDefault(csing => csing.Id == selection.SelectedItem.Id);
@@ -334,7 +334,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.ConvertToKnownTire
 
             var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
-            if (selection.SelectedItem != null)
+            if (selection?.SelectedItem != null)
             {
                 // A cancelled selection leaves the current retread product unchanged.
                 RetreadProduct = FleetRetreads.FirstOrDefault(r => r.Id == selection.SelectedItem.Id);
