@@ -230,7 +230,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.Tracker
             this.SetLeftAlignedIconBackgroundColor(searchBar);
             // Capitalisation on the keyboard alone can be overridden by the user, so the all-caps
             // filter also uppercases typed and pasted text before it reaches VehiclesSearchText.
-            searchBar.InputType = InputTypes.TextFlagCapCharacters;
+            searchBar.InputType = InputTypes.ClassText | InputTypes.TextFlagCapCharacters;
             searchBar.SetFilters(new IInputFilter[] {new InputFilterAllCaps()});
 
             bindingSet.Bind(searchBar)
