@@ -445,7 +445,7 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
 
             BaseSelectionResult result = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
-            if (result.SelectedItem != null)
+            if (result?.SelectedItem != null)
             {
                 // Tyre size groups depend on the layout. A different layout makes the current
                 // group invalid, while picking the same layout again keeps it.
@@ -498,7 +498,7 @@ namespace Belvabex.Common.App.Core.ViewModels.Policy
 
             BaseSelectionResult result = await this.navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
-            if (result.SelectedItem != null)
+            if (result?.SelectedItem != null)
             {
                 this.SetPermittedTireSizeGroup(result.SelectedItem.Id.GetValueOrDefault());
                 this.UpdatePolicyName();
