@@ -884,7 +884,7 @@ namespace Belvabex.Common.App.Core.ViewModels
 
             var selectedItem = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
-            if (selectedItem.SelectedItem != null)
+            if (selectedItem?.SelectedItem != null)
             {
                 var item = selectionListVehicleTypes.Where(a => a.Id == selectedItem.SelectedItem.Id).FirstOrDefault();
                 if (item != null)
@@ -917,7 +917,7 @@ namespace Belvabex.Common.App.Core.ViewModels
 
             var selectedItem = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
-            if (selectedItem.SelectedItem != null)
+            if (selectedItem?.SelectedItem != null)
             {
                 var item = selectionListAxles.Where(a => a.Id == selectedItem.SelectedItem.Id).FirstOrDefault();
                 if (item != null)
@@ -949,7 +949,7 @@ namespace Belvabex.Common.App.Core.ViewModels
 
             var selectedItem = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
-            if (selectedItem.SelectedItem != null)
+            if (selectedItem?.SelectedItem != null)
             {
                 var item = selectionListWheels.Where(a => a.Id == selectedItem.SelectedItem.Id).FirstOrDefault();
                 if (item != null)
@@ -974,7 +974,7 @@ namespace Belvabex.Common.App.Core.ViewModels
 
             var selectedItem = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
-            if (selectedItem.SelectedItem != null)
+            if (selectedItem?.SelectedItem != null)
             {
                 var item = selectionListVehicleStructures.Where(a => a.Id == selectedItem.SelectedItem.Id).FirstOrDefault();
                 if (item != null)
@@ -1002,7 +1002,7 @@ namespace Belvabex.Common.App.Core.ViewModels
 
             var selectedTireSize = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
 
-            if (selectedTireSize.SelectedItem != null)
+            if (selectedTireSize?.SelectedItem != null)
                 fleetVehicleAxleWithTires.UpdateSelectedSize(Sizes.FirstOrDefault(t => t.Id == selectedTireSize.SelectedItem.Id));
             else
                 fleetVehicleAxleWithTires.ClearSelectedSize();
