@@ -3231,6 +3231,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(selectionArgs);
 
             // The header button clears the casing and stores 0 on the record.
+            if (selection == null)
+                return;
             if (selection.DidSelectHeaderButtonAction)
             {
                 SelectedCasing = null;
@@ -3297,6 +3299,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var selection = await navigationService.Navigate<SingleSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(selectionArgs);
 
             // The header button clears the retread and stores 0 on the record.
+            if (selection == null)
+                return;
             if (selection.DidSelectHeaderButtonAction)
             {
                 SelectedRetread = null;
