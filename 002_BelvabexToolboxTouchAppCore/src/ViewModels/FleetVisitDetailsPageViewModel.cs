@@ -247,7 +247,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             if (this.InitializeTask.IsNotCompleted)
             {
                 this.IsLoading = true;
-                await this.InitializeTask.Task;
+                await this.InitializeTask.TaskCompleted;
                 this.IsLoading = false;
             }
         }
