@@ -38,6 +38,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters.UntrackedInspection
             // binding context owner read below.
             convertView = GetBindableView(convertView, item, parent, Resource.Layout.group_item_untracked_inspection_collection);
             var bindingContextOwner = convertView.Tag as IMvxBindingContextOwner;
+            bindingContextOwner.ClearAllBindings();
             // A new binding set is built on every call, including for recycled views, so every
             // binding below is applied again each time the row is shown.
             var set = bindingContextOwner.CreateBindingSet<IMvxBindingContextOwner, UntrackedInspectionCollectionGroup>();
@@ -76,6 +77,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters.UntrackedInspection
 
             convertView = GetBindableView(convertView, item, parent, Resource.Layout.item_untracked_inspection_collection);
             var bindingContextOwner = convertView.Tag as IMvxBindingContextOwner;
+            bindingContextOwner.ClearAllBindings();
             var set = bindingContextOwner.CreateBindingSet<IMvxBindingContextOwner, UntrackedInspectionCollectionItem>();
 
             var viewColor = convertView.FindViewById<View>(Resource.Id.view_color);
