@@ -82,7 +82,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.UntrackedInspection
             set.Bind(searchEditText).For(v => v.Hint).To(vm => vm.VehiclesSearchPlaceholder);
             // The keyboard flag only suggests capitals; the all-caps filter also uppercases pasted
             // text and input from keyboards that ignore the flag.
-            searchEditText.InputType = InputTypes.TextFlagCapCharacters;
+            searchEditText.InputType = InputTypes.ClassText | InputTypes.TextFlagCapCharacters;
             searchEditText.SetFilters(new IInputFilter[] { new InputFilterAllCaps() });
             var searchFilterIcon = view.FindViewById<TextView>(Resource.Id.untrackedInspVehicleSearchFilterIcon);
             set.Bind(searchFilterIcon).For(v => v.Text).To(vm => vm.FilterIcon);
