@@ -22,15 +22,15 @@ namespace Belvabex.ToolboxTouch.Droid.App.Views.VehicleLayout
 
         /// <summary>
         /// Row count is the largest XAxis over all wheel positions plus one. With no wheel
-        /// positions, Max throws rather than returning 0; only a null view model or list gives 0.
+        /// positions, the largest XAxis counts as 0; a null view model or list gives 0.
         /// </summary>
-        protected override int CalculatedRowCount => ViewModel?.WheelPositions?.GroupBy(l => l.YAxis).Max(g => g.Max(i => i.XAxis)) + 1 ?? 0;
+        protected override int CalculatedRowCount => ViewModel?.WheelPositions?.GroupBy(l => l.YAxis).Select(g => g.Max(i => i.XAxis)).DefaultIfEmpty().Max() + 1 ?? 0;
 
         /// <summary>
         /// For example, wheel YAxis values 1 to 3 give 4 columns; the extra column is held for the
         /// arrow.
         /// </summary>
-        protected override int CalculatedColumnCount => ViewModel?.WheelPositions?.Max(l => l.YAxis) + 1 ?? 0;
+        protected override int CalculatedColumnCount => ViewModel?.WheelPositions?.Select(l => l.YAxis).DefaultIfEmpty().Max() + 1 ?? 0;
 
         /// <summary>
         /// Two columns means one axle column plus the arrow column.
