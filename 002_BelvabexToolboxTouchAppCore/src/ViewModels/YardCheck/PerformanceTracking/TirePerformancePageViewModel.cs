@@ -45,9 +45,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.PerformanceTrackin
         public string RetreadLabel => _resourceLoader.GetString("Retread");
         public string CasingLabel => _resourceLoader.GetString("Casing");
 
-        public string TireSizeValue => _productInfo.Size;
-        public string BrandValue => _productInfo.BrandName;
-        public string PatternValue => _productInfo.PatternName;
+        public string TireSizeValue => _productInfo?.Size;
+        public string BrandValue => _productInfo?.BrandName;
+        public string PatternValue => _productInfo?.PatternName;
 
         //mount
         public string MountDetailsHeaderLabel => _resourceLoader.GetString("MountDetails");
