@@ -1,5 +1,5 @@
 // The start: does what an Android device does when the user opens the app, and nothing more. It creates the
-// app's Android application (004's MainApplication, which runs Setup: settings from the Assets, the bundled
+// app's Android application (the Android head's MainApplication, which runs Setup: settings from the Assets, the bundled
 // database copied to the Personal folder, the platform registrations, then the App), launches the launcher
 // activity (which starts the App on its first screen), and hands back the screen that came up.
 using System;

@@ -38,11 +38,11 @@ namespace Belvabex.ToolboxTouch.App.Core
 
 			var assemblies = new[]
 			{
-				typeof(AccountService).Assembly,          // 007 services
-				typeof(AccountHttpRepository).Assembly,   // 005 HTTP repositories
-				typeof(BaseSqlLiteRepository).Assembly,   // 006 SQLite repositories
-				typeof(App).Assembly,                     // 002
-				typeof(BaseViewModel).Assembly            // 001
+				typeof(AccountService).Assembly,          // services
+				typeof(AccountHttpRepository).Assembly,   // HTTP repositories
+				typeof(BaseSqlLiteRepository).Assembly,   // SQLite repositories
+				typeof(App).Assembly,                     // this core
+				typeof(BaseViewModel).Assembly            // shared view models
 			};
 			foreach (var type in assemblies.SelectMany(a => a.GetTypes()))
 			{
