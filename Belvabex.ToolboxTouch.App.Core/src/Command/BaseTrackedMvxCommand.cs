@@ -3,15 +3,15 @@ using System;
 namespace Belvabex.ToolboxTouch.App.Core.Command
 {
     /// <summary>
-    /// A concrete typed synchronous tracked command.
+    /// A concrete synchronous tracked command with no arguments.
     /// </summary>
-    public class BaseTrackedMvxCommand<T> : TrackedMvxCommand<T>
+    public class BaseTrackedMvxCommand : TrackedMvxCommand
     {
-        public BaseTrackedMvxCommand(Action<T> execute, string moduleName) : base(execute, moduleName)
+        public BaseTrackedMvxCommand(Action execute, string moduleName) : base(execute, moduleName)
         {
         }
 
-        public BaseTrackedMvxCommand(Action<T> execute, Func<T, bool> canExecute, string moduleName) : base(execute, canExecute, moduleName)
+        public BaseTrackedMvxCommand(Action execute, Func<bool> canExecute, string moduleName) : base(execute, canExecute, moduleName)
         {
         }
     }

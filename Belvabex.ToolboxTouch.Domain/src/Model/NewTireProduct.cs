@@ -15,7 +15,7 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         [MaxLength(200)]
         public string ConcatenatedPatternName { get; set; }
 
-        // Columns the pattern queries select (MasterSqlLiteRepository.4.cs).
+        // Columns the pattern queries select (MasterSqlLiteRepository.BrandLookups.cs).
         public string RubberCompound { get; set; }
         public byte StarRating { get; set; }
         public int PlyRating { get; set; }

@@ -9,54 +9,57 @@ using MvvmCross.Commands;
 
 namespace Belvabex.ToolboxTouch.App.Core.Command
 {
-    public abstract class TrackedMvxAsyncCommand : MvxAsyncCommand
+    public abstract class TrackedMvxAsyncCommand<T> : MvxAsyncCommand<T>
     {
         /// <summary>
-        /// Must be registered before construction, because the field initializer resolves it.
+        /// Resolved when the field initializes, so the analytics service must be registered before
+        /// any command is built.
         /// </summary>
         private readonly IAnalyticsService analyticsService = Mvx.IoCProvider.Resolve<IAnalyticsService>();
         private string eventReportString;
         private readonly string methodName;
-
-        public TrackedMvxAsyncCommand(Func<Task> execute, string moduleType, Func<bool> canExecute = null, bool allowConcurrentExecutions = false) : base(execute, canExecute, allowConcurrentExecutions)
+        
+        public TrackedMvxAsyncCommand(Func<T, Task> execute, string moduleType, Func<T, bool> canExecute = null, bool allowConcurrentExecutions = false) : base(execute, canExecute, allowConcurrentExecutions)
         {
-            // The method name is reported as a property, so calls from different delegates can be
-            // told apart.
-            this.methodName = execute.Method.Name;
+            // For a lambda this is its generated method name, not the view model member.
+            methodName = execute.Method.Name;
             GenerateEventData(moduleType);
         }
-
-        public TrackedMvxAsyncCommand(Func<CancellationToken, Task> execute, string moduleType, Func<bool> canExecute = null,
+        
+        public TrackedMvxAsyncCommand(Func<T, CancellationToken, Task> execute, string moduleType, Func<T, bool> canExecute = null,
             bool allowConcurrentExecutions = false) : base(execute, canExecute, allowConcurrentExecutions)
         {
-            this.methodName = execute.Method.Name;
+            methodName = execute.Method.Name;
             GenerateEventData(moduleType);
         }
-
+        
         private void GenerateEventData(string moduleType)
         {
             var parser = new TrackableCommandViewModelParser();
             string viewModel = parser.DetermineCallingViewModel();
+            // The event name is "module - view model", fixed at construction.
             this.eventReportString = moduleType + " - " + viewModel;
         }
         
         /// <summary>
-        /// Hides the base Execute. Together with ExecuteAsyncImpl it records two events for the
-        /// same run.
+        /// Hides the base method rather than overriding it. Calls through a base reference skip
+        /// this path, but ExecuteAsyncImpl still tracks them.
         /// </summary>
         public void Execute()
         {
-            this.analyticsService.TrackEvent(this.eventReportString, new Dictionary<string, string> { { Constants.AppCenter.CommandTrackingMethodPropertyName, this.methodName } });
+            this.analyticsService.TrackEvent(this.eventReportString, new Dictionary<string, string> { { Constants.AppCenter.CommandTrackingMethodPropertyName,  this.methodName} });
             base.Execute();
         }
 
         /// <summary>
-        /// Tracks before the run starts, so a rejected or failing execution is still counted.
+        /// Every execution path reaches here, so calling Execute() on this type tracks the event
+        /// twice.
         /// </summary>
         protected override Task ExecuteAsyncImpl(object parameter)
         {
             this.analyticsService.TrackEvent(this.eventReportString, new Dictionary<string, string> { { Constants.AppCenter.CommandTrackingMethodPropertyName, this.methodName } });
             return base.ExecuteAsyncImpl(parameter);
         }
+
     }
 }
