@@ -82,7 +82,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             var allPattern = await GetRetreadPatternsAsync();
             var allProduct = await connection.Table<RetreadProduct>().Where(x => x.IsDeleted == false).ToListAsync();
             var allretreadPatternGroupPattern = await connection.Table<RetreadPatternGroupPattern>().Where(x => x.IsDeleted == false).ToListAsync();
-            var allretreadPatternGroup = await connection.Table<RetreadPatternGroup>().Where(x => x.IsDeleted == false).ToListAsync() as List<RetreadPatternGroup>;
+            var allretreadPatternGroup = await connection.Table<RetreadPatternGroup>().Where(x => x.IsDeleted == false).ToListAsync();
 
             // Each pattern can appear once per product and group link, so the joins can repeat it.
             // Distinct removes the repeats before sorting by name.

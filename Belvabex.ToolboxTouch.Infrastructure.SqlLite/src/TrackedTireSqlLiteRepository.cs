@@ -1153,7 +1153,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                     FleetId = fleetId,
                     TableName = "TRACKEDTIREINSPECTION",
                     Module = "TRACKER",
-                    LastDownload = (DateTime)lastDownload
+                    LastDownload = lastDownload
                 }
             };
 
@@ -1164,10 +1164,10 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 downsyncLogs.Add(new DownSyncLog
                 {
                     FleetId = fleetId,
-                    VehicleId = (int)vehicle.Id,
+                    VehicleId = vehicle.Id,
                     TableName = "TRACKEDTIREINSPECTION",
                     Module = "TRACKER",
-                    LastDownload = (DateTime)lastDownload
+                    LastDownload = lastDownload
                 });
             }
 

@@ -22,7 +22,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods
             {
                 return -1;
             }
-            return (int)await GetYardCheckConditionCount(ConditionType.ImmediateAction, self, vehicleService, vehicleConditionLookups, masterService);
+            return await GetYardCheckConditionCount(ConditionType.ImmediateAction, self, vehicleService, vehicleConditionLookups, masterService);
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods
             {
                 return -1;
             }
-            return (int)await GetYardCheckConditionCount(ConditionType.Warning, self, vehicleService, vehicleConditionLookups, masterService);
+            return await GetYardCheckConditionCount(ConditionType.Warning, self, vehicleService, vehicleConditionLookups, masterService);
         }
 
         /// <summary>

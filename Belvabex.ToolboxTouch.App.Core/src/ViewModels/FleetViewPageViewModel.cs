@@ -1960,7 +1960,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 Fleet = await _fleetService.GetFleetByIdAsync(fleetId);
             }
 
-            Depots = await _fleetService.GetDepotsAsync((int)fleetId);
+            Depots = await _fleetService.GetDepotsAsync(fleetId);
 
             IsLoading = false;
         }
@@ -2081,7 +2081,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             IsLoading = true;
 
-            var fleetVisits = await _fleetService.GetFleetVisitsByIdAsync((int)this.fleetId);
+            var fleetVisits = await _fleetService.GetFleetVisitsByIdAsync(this.fleetId);
             // The list is sorted by date, newest first, and then by status. The second sort keeps
             // equal items in order, so visits are grouped by status with the newest first within
             // each group. For example, two open visits from the 3rd and the 1st come before any

@@ -216,7 +216,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         SelectedFleetVisitAssignedTo = _accountService.CurrentUser.FullName;
                         FleetVisit.AssignedToFullName = SelectedFleetVisitAssignedTo;
                         FleetVisit.AssignedTo = _accountService.CurrentUser.UserName;
-                        SelectedFleetVisitStatus = (FleetVisitStatus)FleetVisitStatus.NotStarted;
+                        SelectedFleetVisitStatus = FleetVisitStatus.NotStarted;
 
                         // This is fetched separately from Fleets, so the fleet id passed in is
                         // used even when it is not in that list.
@@ -230,7 +230,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 {
                     FleetVisit = new FleetVisit();
                     FleetVisit.Id = await _fleetService.GetNextNewFleetVisitIdAsync();
-                    SelectedFleetVisitStatus = (FleetVisitStatus)FleetVisitStatus.NotStarted;
+                    SelectedFleetVisitStatus = FleetVisitStatus.NotStarted;
                 }
             }
 

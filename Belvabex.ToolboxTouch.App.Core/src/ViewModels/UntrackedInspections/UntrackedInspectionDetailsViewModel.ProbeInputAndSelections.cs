@@ -311,7 +311,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 				{
 					suggestedServiceTemp = new UntrackedInspectionDetailSuggestedServices();
 					suggestedServiceTemp.UntrackedVehicleInspectionDetailId = UntrackedInspectionDetail.Id;
-					suggestedServiceTemp.SuggestedService = (byte)item.Id;
+					suggestedServiceTemp.SuggestedService = item.Id;
 					suggestedServiceTemp.CreatedBy = _accountService.CurrentUser.UserName;
 					suggestedServiceTemp.LastUpdatedBy = _accountService.CurrentUser.UserName;
 					suggestedServiceTemp.CreatedDateTime = DateTime.Now;

@@ -340,7 +340,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
                 if (resultNumber != null)
                 {
                     _strLife = resultNumber != null ? resultNumber.ToString() : null;
-                    this.UntrackedInspectionDetail.Life = (byte?)resultNumber;
+                    this.UntrackedInspectionDetail.Life = resultNumber;
                 }
 
                 if (string.IsNullOrEmpty(value))

@@ -18,7 +18,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Selection.Models
         public override string DisplayText => suggestedService.Name;
 
         /// <summary>
-        /// The cast narrows the Id to int and can overflow if the source type is wider.
+        /// The cast widens the byte Id to int.
         /// </summary>
         public override int? Id => (int)suggestedService.Id;
     }
