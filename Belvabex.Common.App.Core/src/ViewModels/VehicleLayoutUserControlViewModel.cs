@@ -857,7 +857,7 @@ namespace Belvabex.Common.App.Core.ViewModels
             // A stored preference of 2 selects the US description. Null or any other value uses
             // the standard description.
             if (preferredMountingPositionDesc.HasValue
-                && preferredMountingPositionDesc.Value == 2)
+                && preferredMountingPositionDesc.Value == (byte)MountingPositionDesc.US)
             {
                 return mountingPosition.USDescription;
             }

@@ -33,7 +33,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods
         public static async Task<string> GetPreferredDescription(this VehicleLayoutMountingPosition self, IAccountService accountService)
         {
             var userCountry = await accountService.GetUserCountryAsync();
-            if (userCountry?.PreferredMountingPositionDesc == 2)
+            if (userCountry?.PreferredMountingPositionDesc == (byte)MountingPositionDesc.US)
                 return self.USDescription;
 
             return self.Description;

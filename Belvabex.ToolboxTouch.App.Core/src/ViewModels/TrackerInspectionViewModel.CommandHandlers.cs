@@ -480,7 +480,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 			// The lookup matches the position's displayed description, not its code; a preference
 			// of 2 uses the US descriptions. No match returns null, which SelectMountingPosition
 			// logs and ignores.
-			if (_preferredMountingPositionDesc != 2)
+			if (_preferredMountingPositionDesc != (byte)MountingPositionDesc.US)
 				return VehicleLayoutMountingPositions.Where(x => x.Description == Id).FirstOrDefault()?.MountingPositionCode;
 			else
 				return VehicleLayoutMountingPositions.Where(x => x.USDescription == Id).FirstOrDefault()?.MountingPositionCode;

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Belvabex.Common.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.Tracker;
 using Belvabex.ToolboxTouch.Domain.Model;
+using Belvabex.ToolboxTouch.Domain.Enums;
 using System.Linq;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
@@ -474,7 +475,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
            // A preferred description setting of 2 selects the US description. Any other value, or
            // null, uses the standard description. An unknown code gives null.
-           if (_preferredMountingPositionDesc != null && _preferredMountingPositionDesc == 2)
+           if (_preferredMountingPositionDesc != null && _preferredMountingPositionDesc == (byte)MountingPositionDesc.US)
             {
                return mountingPosition?.USDescription;
             }

@@ -307,7 +307,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             // A null position gives null.
             switch (_preferredMountingPositionDesc)
             {
-                case 2:
+                case (byte)MountingPositionDesc.US:
                     return position?.USDescription;
                 default:
                     return position?.Description;

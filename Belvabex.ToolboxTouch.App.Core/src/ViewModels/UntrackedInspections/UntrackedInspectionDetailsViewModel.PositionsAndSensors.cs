@@ -60,7 +60,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 			// A preferred description value of 2 selects the US position labels. Any other value,
 			// or none, selects the default labels. GetMountingPositionCodeById must use the same
 			// rule, or the lookups will not round-trip.
-			if (_preferredMountingPositionDesc.HasValue && _preferredMountingPositionDesc == 2)
+			if (_preferredMountingPositionDesc.HasValue && _preferredMountingPositionDesc == (byte)MountingPositionDesc.US)
 			{
 				return VehicleLayoutMountingPositions.FirstOrDefault((VehicleLayoutMountingPosition x) => x.MountingPositionCode == mountingPositionCode)?.USDescription;
 			}
@@ -69,7 +69,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
 
 		private string GetMountingPositionCodeById(string Id)
 		{
-			if (_preferredMountingPositionDesc.HasValue && _preferredMountingPositionDesc == 2)
+			if (_preferredMountingPositionDesc.HasValue && _preferredMountingPositionDesc == (byte)MountingPositionDesc.US)
 			{
 				return VehicleLayoutMountingPositions.FirstOrDefault((VehicleLayoutMountingPosition x) => x.USDescription == Id)?.MountingPositionCode;
 			}

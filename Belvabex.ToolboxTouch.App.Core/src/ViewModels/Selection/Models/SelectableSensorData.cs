@@ -1,5 +1,6 @@
 using Belvabex.ToolboxTouch.Domain.Constants;
 using Belvabex.ToolboxTouch.Domain.Data;
+using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Model;
 using Belvabex.Common.App.Core.ViewModels.Selection.Models;
 
@@ -52,7 +53,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Selection.Models
         /// </summary>
         public SelectableSensorData(VehicleMappedTirematicsSensorModel sensor, byte? preferredLocalization)
         {
-            var usalization = preferredLocalization == 2;
+            var usalization = preferredLocalization == (byte)MountingPositionDesc.US;
 
             var position = usalization ? sensor.MountingPositionCode_USDescription : sensor.MountingPositionCode_Description;
 

@@ -1,4 +1,5 @@
 using Belvabex.Common.App.Core.ViewModels.Interfaces;
+using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
@@ -51,7 +52,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.TireCard
             {   
                 // A preferred mounting position value of 2 selects the US descriptions; any other
                 // value, or none, keeps the regular ones.
-                if (prefMP != null && ((int?)prefMP) == 2)
+                if (prefMP != null && prefMP == (byte)MountingPositionDesc.US)
                 {
                     // Choosing to do this conversion here rather than in the service layer.
                     // Rather than have several OM classes with a property like:
