@@ -79,11 +79,11 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             var query = $@"SELECT DISTINCT d.* FROM vehicle v
                                                             INNER JOIN  depot d ON  v.DepotId =d.Id
                                                             WHERE v.Id={vehicleId} LIMIT 1";
-            var enrRtds = await connection.QueryAsync<Depot>(query);
+            var depots = await connection.QueryAsync<Depot>(query);
 
-            if (enrRtds.Any())
+            if (depots.Any())
             {
-                var q = $" UPDATE DOWNSYNCLOG SET LASTDOWNLOAD='{Utility.GetUpdatedDateTime()}' WHERE FLEETID={enrRtds.FirstOrDefault().FleetId} AND VehicleId={vehicleId}";
+                var q = $" UPDATE DOWNSYNCLOG SET LASTDOWNLOAD='{Utility.GetUpdatedDateTime()}' WHERE FLEETID={depots.FirstOrDefault().FleetId} AND VehicleId={vehicleId}";
                 await connection.ExecuteAsync(q);
             }
         }
@@ -210,8 +210,8 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         public async Task<bool> SaveOdoMeterReadingLocallyAsync(OdometerReading odometerReading)
         {
             var connection = await VerifyTableAndGetConnection<OdometerReading>();
-            var ometerResult = await connection.Table<OdometerReading>().FirstOrDefaultAsync(x => x.Id == odometerReading.Id);
-            if (ometerResult != null)
+            var odometerResult = await connection.Table<OdometerReading>().FirstOrDefaultAsync(x => x.Id == odometerReading.Id);
+            if (odometerResult != null)
             {
                 return await connection.UpdateAsync(odometerReading) > 0;
             }

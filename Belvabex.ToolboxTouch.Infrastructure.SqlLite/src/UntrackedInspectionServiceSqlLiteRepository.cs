@@ -21,9 +21,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             var depots = new List<Depot>();
             // Each distinct vehicle is looked up once; with an empty input no query runs and an
             // empty list comes back.
-            var individualvehicpleid = untrackedInspection.Select(x => x.IndividualVehicleId).Distinct();
+            var individualVehicleIds = untrackedInspection.Select(x => x.IndividualVehicleId).Distinct();
             var vehicle = new List<Vehicle>();
-            foreach (int vehicleId in individualvehicpleid)
+            foreach (int vehicleId in individualVehicleIds)
             {
                 // FirstOrDefaultAsync yields null for an inactive, deleted or missing vehicle, and
                 // that null is still added to the list.

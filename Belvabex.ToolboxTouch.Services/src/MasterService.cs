@@ -918,8 +918,8 @@ namespace Belvabex.ToolboxTouch.Services
 
         private async Task DownloadSizeCategoryAsync()
         {
-            var sizeCatselogories = await masterRepository.DownloadSizeCategoryAsync();
-            await masterSqlLiteRepository.SaveSizeCategoryAsync(sizeCatselogories);
+            var sizeCategories = await masterRepository.DownloadSizeCategoryAsync();
+            await masterSqlLiteRepository.SaveSizeCategoryAsync(sizeCategories);
         }
 
         /// <summary>

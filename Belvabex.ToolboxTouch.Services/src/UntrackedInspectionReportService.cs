@@ -121,7 +121,7 @@ namespace Belvabex.ToolboxTouch.Services
             var starRatingSettingss = sqlLiteRepository.GetStarRatingSettings();
             if (starRatingSettingss != null && starRatingSettingss.Count() > 0)
             {
-                var minSamply = starRatingSettingss.FirstOrDefault().MinimumSampleSize;
+                var minSampleSize = starRatingSettingss.FirstOrDefault().MinimumSampleSize;
                 // Only rows carrying both AxlePercentage and AxlePressure take part, both in the
                 // sample size and in the average.
                 var untrackedInspectionDetailsReports = untrackedInspectionDetailsReport.Where(list => list.AxlePercentage != null && list.AxlePressure != null)
@@ -133,7 +133,7 @@ namespace Belvabex.ToolboxTouch.Services
                 var numberOfTires = untrackedInspectionDetailsReports.Count();
                 var totalAxelescore = untrackedInspectionDetailsReports.Sum(x => x.AxleCoefficent);
 
-                if (numberOfTires < minSamply)
+                if (numberOfTires < minSampleSize)
                 {
                     assetRating = -1;
                 }
@@ -222,10 +222,10 @@ namespace Belvabex.ToolboxTouch.Services
 
         public async Task<Tuple<List<DamageChartData>, double, double>> CalculateDamagePrecentage(IEnumerable<UntrackedInspectionDetailsReport> untrackedInspectionDetailReport, string languageCode)
         {
-            var damageLiat = await sqlLiteRepository.GetDamageByLanguageCode(languageCode);
+            var damageList = await sqlLiteRepository.GetDamageByLanguageCode(languageCode);
             // This is an inner join. Reports whose DamageId is null or has no damage in this
             // language are excluded from every figure below.
-            var trackedTireInspectionList = untrackedInspectionDetailReport.Join(damageLiat, untrackedInspection => untrackedInspection.DamageId, damage => damage.Id, (untrackedInspection, damage) => new { untrackedInspection, damage })
+            var trackedTireInspectionList = untrackedInspectionDetailReport.Join(damageList, untrackedInspection => untrackedInspection.DamageId, damage => damage.Id, (untrackedInspection, damage) => new { untrackedInspection, damage })
                                                                      .Where(a => a.untrackedInspection.DamageId != null && a.damage.LanguageCode.ToLower() == languageCode.ToLower())
                                                                      .Select(a => new { a.damage.Name, a.damage.Code, a.damage.Category, a.damage.Level, RetreadId = a.untrackedInspection.FleetRetreadId, IsRegrooved = a.untrackedInspection.IsRegrooved });
 

@@ -440,8 +440,7 @@ namespace Belvabex.ToolboxTouch.Services
                 return vehicleListItem;
             }).AsParallel();
 
-            var bbb = await Task.WhenAll(taskResult);
-            return bbb;
+            return await Task.WhenAll(taskResult);
         }
 
         /// <summary>

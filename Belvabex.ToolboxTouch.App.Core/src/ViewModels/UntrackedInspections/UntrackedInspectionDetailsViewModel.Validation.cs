@@ -178,14 +178,14 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections
             // digit, the group separator and three digits, then an optional decimal part of one or
             // two digits. In en-US, "35", "35.25" and "1,234.5" match, but "12,345" and "35.123"
             // do not.
-            var rexPressuree = new Regex("^((\\d{1,4})|([1-9]{1}\\" + _userCultureInfo.NumberFormat.NumberGroupSeparator +
+            var pressureRegex = new Regex("^((\\d{1,4})|([1-9]{1}\\" + _userCultureInfo.NumberFormat.NumberGroupSeparator +
                                          "\\d{3}))(\\" + _userCultureInfo.NumberFormat.CurrencyDecimalSeparator + "(\\d\\d?))?$");
 
             try
             {
                 if (!string.IsNullOrEmpty(StrPressure))
                 {
-                    if (rexPressuree.IsMatch(StrPressure))
+                    if (pressureRegex.IsMatch(StrPressure))
                     {
                         if (!string.IsNullOrEmpty(StrPressure))
                         {

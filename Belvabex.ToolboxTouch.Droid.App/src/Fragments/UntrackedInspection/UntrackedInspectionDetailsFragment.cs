@@ -207,8 +207,8 @@ namespace Belvabex.ToolboxTouch.Droid.App.Fragments.UntrackedInspection
         /// </summary>
         private void BindChooseMpLayout(View view, MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<UntrackedInspectionDetailsFragment, UntrackedInspectionDetailsViewModel> bindingSet)
         {
-            var bladeChooseMp = view.FindViewById<AndroidX.ConstraintLayout.Widget.Group>(Resource.Id.group_choose_single_position);
-            bindingSet.Bind(bladeChooseMp)
+            var chooseSinglePositionGroup = view.FindViewById<AndroidX.ConstraintLayout.Widget.Group>(Resource.Id.group_choose_single_position);
+            bindingSet.Bind(chooseSinglePositionGroup)
                .For(c => c.Visibility)
                .To(vm => vm.ShowLargeVehicleLayout)
                .WithConversion<Belvabex.ToolboxTouch.Droid.App.Converters.BoolToVisibilityConverter>()

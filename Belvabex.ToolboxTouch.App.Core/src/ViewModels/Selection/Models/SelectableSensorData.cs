@@ -53,9 +53,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Selection.Models
         /// </summary>
         public SelectableSensorData(VehicleMappedTirematicsSensorModel sensor, byte? preferredLocalization)
         {
-            var usalization = preferredLocalization == (byte)MountingPositionDesc.US;
+            var useUsDescription = preferredLocalization == (byte)MountingPositionDesc.US;
 
-            var position = usalization ? sensor.MountingPositionCode_USDescription : sensor.MountingPositionCode_Description;
+            var position = useUsDescription ? sensor.MountingPositionCode_USDescription : sensor.MountingPositionCode_Description;
 
             IsInstalled = sensor.Status == SensorStatus.Installed;
 
