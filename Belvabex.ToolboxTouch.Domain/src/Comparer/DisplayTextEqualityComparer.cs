@@ -25,20 +25,7 @@ namespace Belvabex.ToolboxTouch.Domain.Comparer
 
         public int GetHashCode(IHasDisplayText obj)
         {
-            return GetStringComparer().GetHashCode(obj.DisplayText);
-        }
-
-        private StringComparer GetStringComparer()
-        {
-            switch (stringComparison)
-            {
-                case StringComparison.CurrentCulture: return StringComparer.CurrentCulture;
-                case StringComparison.CurrentCultureIgnoreCase: return StringComparer.CurrentCultureIgnoreCase;
-                case StringComparison.InvariantCulture: return StringComparer.InvariantCulture;
-                case StringComparison.InvariantCultureIgnoreCase: return StringComparer.InvariantCultureIgnoreCase;
-                case StringComparison.OrdinalIgnoreCase: return StringComparer.OrdinalIgnoreCase;
-                default: return StringComparer.Ordinal;
-            }
+            return StringComparer.FromComparison(stringComparison).GetHashCode(obj.DisplayText);
         }
     }
 }
