@@ -48,22 +48,24 @@ namespace Belvabex.ToolboxTouch.App.Core.Command
         {
             // The event is sent before the action runs, so it is recorded even if the action then
             // throws.
-            analyticsService.TrackEvent(eventReportString, new Dictionary<string, string>
-            {
-                {Constants.AppCenter.CommandTrackingMethodPropertyName, methodName }
-            });
+            TrackExecution();
 
             base.Execute();
         }
 
         void ICommand.Execute(object parameter)
         {
+            TrackExecution();
+
+            base.Execute(parameter);
+        }
+
+        private void TrackExecution()
+        {
             analyticsService.TrackEvent(eventReportString, new Dictionary<string, string>
             {
                 {Constants.AppCenter.CommandTrackingMethodPropertyName, methodName }
             });
-
-            base.Execute(parameter);
         }
 
         private void GenerateEventData(string moduleType)
@@ -103,22 +105,24 @@ namespace Belvabex.ToolboxTouch.App.Core.Command
         /// </summary>
         new public void Execute()
         {
-            analyticsService.TrackEvent(eventReportString, new Dictionary<string, string>
-            {
-                {Constants.AppCenter.CommandTrackingMethodPropertyName, methodName }
-            });
+            TrackExecution();
 
             base.Execute();
         }
 
         void ICommand.Execute(object parameter)
         {
+            TrackExecution();
+
+            base.Execute(parameter);
+        }
+
+        private void TrackExecution()
+        {
             analyticsService.TrackEvent(eventReportString, new Dictionary<string, string>
             {
                 {Constants.AppCenter.CommandTrackingMethodPropertyName, methodName }
             });
-
-            base.Execute(parameter);
         }
 
         private void GenerateEventData(string moduleType)
