@@ -174,11 +174,7 @@ namespace Belvabex.ToolboxTouch.Droid.App.Adapters.UntrackedInspection
             var editOdometerReadingButton = convertView.FindViewById<Button>(Resource.Id.select_vehicle_edit_odometer_reading_button);
 
             // Bindings from an earlier bind of a reused row are removed before the new set is applied.
-            owner?.ClearBindings(dateRead);
-            owner?.ClearBindings(odometerReading);
-            owner?.ClearBindings(hoursReading);
-            owner?.ClearBindings(createOdometerReadingButton);
-            owner?.ClearBindings(editOdometerReadingButton);
+            owner?.ClearAllBindings();
 
             set?.Bind(dateRead).For(c => c.Label).To((SelectableOdometerReading vm) => vm.DateLabel);
             // The date passes through the empty-value and short-date converters.
