@@ -235,6 +235,9 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var number = "TRK-" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
             page.Vehicle.Number = number;
+            // A horsepower typed, then cleared: the vehicle is saved without one.
+            page.VehicleHP = "400";
+            page.VehicleHP = "";
             // Location: the depot picker (a single-selection list).
             var before = program.Presenter.Shown.Count;
             page.SearchCommand.Execute("Depot");
@@ -259,43 +262,10 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var onServer = program.Server.Store.Find("Vehicle", "Number", number);
             Assert.NotNull(onServer);
             Assert.Equal("1", onServer["DepotId"].ToJsonString());
+            Assert.Null(onServer["HP"]);
             var stored = await Mvx.IoCProvider.Resolve<IVehicleSqlLiteRepository>().GetVehicleByDepotAndNumberAsync(1, number);
             Assert.Equal((int)global::Server.DataStore.Num(onServer["Id"]), stored.Id);
             Assert.Equal(1, stored.FleetVehicleTypeId);
-        }
-
-        [Fact]
-        public async Task RegisterVehicle_HorsepowerTypedThenCleared_IsSavedWithoutHorsepower()
-        {
-            var main = await program.OpenDemoFleetAsync();
-            var page = await PressAddOnProfileTabAsync<AddVehicleRegistrationPageViewModel>(main, "VEHICLES");
-            await WaitForAsync(() => page.Vehicle != null && page.InitializeTask.Task.IsCompleted);
-            var number = "TRK-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-            page.Vehicle.Number = number;
-            page.VehicleHP = "400";
-            page.VehicleHP = "";
-            var before = program.Presenter.Shown.Count;
-            page.SearchCommand.Execute("Depot");
-            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is SingleSelectionViewModel));
-            var depots = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<SingleSelectionViewModel>().Last();
-            await depots.ItemSelectedCommand.ExecuteAsync(depots.FilteredItems.Single(i => i.DisplayText == "MAIN"));
-            await WaitForAsync(() => page.SelectedDepot?.Id == 1);
-            before = program.Presenter.Shown.Count;
-            page.VehicleDetailsGeneralViewModel.ShowVehicleTypeCommand.Execute();
-            await WaitForAsync(() => program.Presenter.Shown.Skip(before).Any(s => s.ViewModel is BaseDualSelectionViewModel));
-            var types = program.Presenter.Shown.Skip(before).Select(s => s.ViewModel).OfType<BaseDualSelectionViewModel>().Last();
-            await WaitForAsync(() => types.FilteredItems.Any());
-            await types.ItemSelectedCommand.ExecuteAsync(types.FilteredItems.Single(i => i.DisplayText == "Tractor"));
-            await types.ItemSelectedCommand.ExecuteAsync(types.FilteredItems.Single(i => i.DisplayText == "Tractor"));
-            await WaitForAsync(() => page.Vehicle.FleetVehicleTypeId == 1 && !page.IsLoading);
-            await page.MoveNextCommand.ExecuteAsync();
-            await page.MoveNextCommand.ExecuteAsync();
-
-            var onServer = program.Server.Store.Find("Vehicle", "Number", number);
-            Assert.NotNull(onServer);
-            Assert.Null(onServer["HP"]);
-            var stored = await Mvx.IoCProvider.Resolve<IVehicleSqlLiteRepository>().GetVehicleByDepotAndNumberAsync(1, number);
             Assert.Null(stored.HP);
         }
     }

@@ -146,6 +146,12 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             _ = detail.RotateTiresCommand.ExecuteAsync();
             var rotation = await program.NextScreenAsync<TrackerTireRotationViewModel>(before);
             await WaitForAsync(() => rotation.MountingPositions.Any(), "the rotation's positions");
+            // Both sections of the screen hold a list with the same id; the first is the positions' list.
+            var screen = ((AndroidX.Fragment.App.Fragment)program.Presenter.Shown.Last(s => s.ViewModel == rotation).View).View;
+            var positions = screen.FindViewById<MvxListView>(Belvabex.ToolboxTouch.Droid.App.Resource.Id.includeListViewItems);
+            var unassigned = screen.FindViewById(Belvabex.ToolboxTouch.Droid.App.Resource.Id.includeTireRotationUnassigned).FindViewById<MvxListView>(Belvabex.ToolboxTouch.Droid.App.Resource.Id.includeListViewItems);
+            Assert.Same(rotation.MountingPositions, positions.ItemsSource);
+            Assert.Same(rotation.DemountedTires, unassigned.ItemsSource);
 
             // The right steer tyre goes left; the left one, now unassigned, goes right.
             await MoveAsync(rotation, "1L", selection => selection.MountingPositions.Single(p => p.MountingPositionCode == "1R"));
@@ -161,27 +167,6 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.All(mounted, i => Assert.True(i.IsRotation && i.IsUpdated && i.FitmentOdometerReadingId < 0));
             var movements = await Mvx.IoCProvider.Resolve<IInspectionSqlLiteRepository>().GetTrackedTireMovementHistoryIsUpdated();
             Assert.Equal(new[] { 1, 2 }, movements.Where(m => m.Activity == (int)TrackedTireMovementActivityStatus.Rotate).Select(m => m.TrackedTireId).OrderBy(id => id));
-            await LeaveTrackedVehicleAsync(detail);
-        }
-
-        [Fact]
-        public async Task RotateTires_Screen_ListsThePositionsAboveAndTheUnassignedTyresBelow()
-        {
-            var detail = await OpenTrackedVehicleAsync("TRK-002");
-            var before = program.Presenter.Shown.Count;
-            _ = detail.RotateTiresCommand.ExecuteAsync();
-            var rotation = await program.NextScreenAsync<TrackerTireRotationViewModel>(before);
-            await WaitForAsync(() => rotation.MountingPositions.Any(), "the rotation's positions");
-
-            // Both sections of the screen hold a list with the same id; the first is the positions' list.
-            var screen = ((AndroidX.Fragment.App.Fragment)program.Presenter.Shown.Last(s => s.ViewModel == rotation).View).View;
-            var positions = screen.FindViewById<MvxListView>(Belvabex.ToolboxTouch.Droid.App.Resource.Id.includeListViewItems);
-            var unassigned = screen.FindViewById(Belvabex.ToolboxTouch.Droid.App.Resource.Id.includeTireRotationUnassigned).FindViewById<MvxListView>(Belvabex.ToolboxTouch.Droid.App.Resource.Id.includeListViewItems);
-            Assert.Same(rotation.MountingPositions, positions.ItemsSource);
-            Assert.Same(rotation.DemountedTires, unassigned.ItemsSource);
-
-            await rotation.GoBackCommand.ExecuteAsync();
-            await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == rotation), "the rotation screen closing");
             await LeaveTrackedVehicleAsync(detail);
         }
 
