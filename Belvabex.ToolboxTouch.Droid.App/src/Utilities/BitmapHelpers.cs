@@ -56,12 +56,15 @@ namespace Belvabex.ToolboxTouch.Droid.App.Utilities
 
             ExifInterface exifInterface = new ExifInterface(fileName);
             string orientation = exifInterface.GetAttribute(ExifInterface.TagOrientation);
-            // EXIF orientation "6" means the photo must be rotated 90 degrees clockwise before
-            // display. "1" is upright. Any other value keeps the stored pixels as they are.
+            // EXIF orientations "6", "3" and "8" mean the photo must be rotated 90, 180 or 270
+            // degrees clockwise before display. "1" is upright. Any other value keeps the stored
+            // pixels as they are.
             switch (orientation)
             {
+                case "3":
                 case "6":
-                    mat.PostRotate(90);
+                case "8":
+                    mat.PostRotate(orientation == "6" ? 90 : orientation == "3" ? 180 : 270);
                     bitmap = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, mat, true);
                     // Caps the height at 1920 and keeps the aspect ratio. For example, a rotated
                     // 3024x4032 image gives a height of 1920 and a width of 3024*1920/4032 = 1440.
