@@ -636,7 +636,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Report
             {
                 // Keeps one inspection per calendar day, ordered from oldest to newest. Every
                 // entry kept has a date, which SourceList and the date search rely on.
-                this.UntrackedInspections = inspectionInspections.DistinctBy(x => x.InspectionDateTime.Value.Date).OrderBy(x => x.InspectionDateTime).ToList();
+                this.UntrackedInspections = inspectionInspections.Where(x => x.InspectionDateTime.HasValue).DistinctBy(x => x.InspectionDateTime.Value.Date).OrderBy(x => x.InspectionDateTime).ToList();
             }
             if (this.UntrackedInspections != null)
             {
