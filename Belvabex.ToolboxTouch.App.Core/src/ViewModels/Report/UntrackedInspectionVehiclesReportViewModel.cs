@@ -584,6 +584,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Report
             }
             catch (Exception ex)
             {
+                dialogManager.HideBusyIndicator();
                 analyticsService.TrackError(ex);
             }
         }
