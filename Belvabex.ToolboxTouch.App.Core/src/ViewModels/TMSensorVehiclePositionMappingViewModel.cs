@@ -362,10 +362,13 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         private void MountingPositionSelectedAsync(VehicleControlMessage vehicleControlMessage)
         {
-            // Returns null when the tapped code is not in the list, for example a spare tyre. The
-            // search handler then throws on its first line.
+            // Returns null when the tapped code is not in the list, for example a spare tyre. No
+            // picker opens for such a position.
             TirematicsSensorPositionOnVehicle selectedMountingPosition = TirematicsSensorPositionOnVehicleList.FirstOrDefault(a => a.MountingPositionCode == vehicleControlMessage.MountingPositionCode);
-            SensorSearchCommand.Execute(selectedMountingPosition);
+            if (selectedMountingPosition != null)
+            {
+                SensorSearchCommand.Execute(selectedMountingPosition);
+            }
         }
 
         private async void DoGoBack()
