@@ -1020,8 +1020,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             var isSyncSuccessful = false;
             DialogResult desiredUserAction = DialogResult.ForResponse(DialogResponse.Cancel);
-            // This repeats until a sync succeeds or the user picks Cancel. On success the response
-            // keeps its initial Cancel value, which ends the loop.
+            // This repeats until a sync succeeds or the user picks Cancel.
             do
             {
                 isSyncSuccessful = await navigationService
@@ -1039,7 +1038,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     desiredUserAction = await dialogManager.ShowMessageAsync("SyncUpErrorAndRetry", "SyncIncomplete", DialogButton.OkCancel, messageOverrides);
                 }
             }
-            while (desiredUserAction.Response != DialogResponse.Cancel);
+            while (!isSyncSuccessful && desiredUserAction.Response != DialogResponse.Cancel);
             return isSyncSuccessful;
         }
 
