@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 
 using Belvabex.Common.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.ConvertToKnownTire;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.Inspection;
 using Belvabex.ToolboxTouch.Domain.Enums;
 using Belvabex.ToolboxTouch.Domain.Model;
@@ -81,6 +82,37 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal(1, stored.FleetNewTireId);
             Assert.Equal((byte)TrackedTireStatus.InStock, stored.Status);
             Assert.DoesNotContain(program.Presenter.Shown, s => s.ViewModel == page);
+        }
+
+        /// <summary>
+        /// A placeholder tyre given its unique id as the tracker inspection offers it ("Set unique id"), marked as
+        /// retreaded: its retread history is stored for that tyre, pending upload.
+        /// </summary>
+        [Fact]
+        public async Task ConvertToKnownTire_Retreaded_StoresItsRetreadHistoryForTheTyre()
+        {
+            await OpenTrackerTabAsync();
+            var vehicle = await Mvx.IoCProvider.Resolve<IVehicleService>().GetVehicleAsync(2);
+            var placeholder = await Mvx.IoCProvider.Resolve<IUnknownTireService>().GenerateUnknownTire(1, vehicle, "1L");
+            var before = program.Presenter.Shown.Count;
+            var converted = Mvx.IoCProvider.Resolve<MvvmCross.Navigation.IMvxNavigationService>()
+                .Navigate<ConvertToKnownTireViewModel, ConvertToKnownTireArgs, TrackedTire>(new ConvertToKnownTireArgs(1, placeholder));
+            var page = await program.NextScreenAsync<ConvertToKnownTireViewModel>(before);
+            page.UniqueId = "TT-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            before = program.Presenter.Shown.Count;
+            _ = page.SelectCasingCommand.ExecuteAsync();
+            await PickAsync(before, "Roadmaster RM-250 295/80R22.5");
+            page.IsRetread = true;
+            before = program.Presenter.Shown.Count;
+            _ = page.SelectRetreadProductCommand.ExecuteAsync();
+            await PickAsync(before, "295/80R22.5 RC RT-100");
+            await WaitForAsync(() => page.IsValidForSave, "a complete form");
+            await page.SaveCommand.ExecuteAsync();
+            Assert.Equal(placeholder.Id, (await converted).Id);
+
+            var pending = await Mvx.IoCProvider.Resolve<ITrackedTireSqlLiteRepository>().GetLocalUpdatedTrackedTireRetreadHistory();
+            var history = Assert.Single(pending, h => h.TrackedTireId == placeholder.Id);
+            Assert.Equal(1, history.FleetRetreadId);
         }
 
         /// <summary>On the rotation screen, taps a position and picks in the selection screen the entry chosen.</summary>

@@ -373,6 +373,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels.Tracker.ConvertToKnownTire
             {
                 var retreadHistory = new TrackedTireRetreadHistory
                                      {
+                                         Id = await trackedTireService.GetNextNewTrackedTireRetreadHistoryIdAsync(),
+                                         TrackedTireId = TrackedTire.Id,
                                          FleetRetreadId = RetreadProduct.Id,
                                          Life = TimesRetreaded == null ? (byte?)null : byte.Parse(TimesRetreaded.ToString()),
                                          DOTWeek = RetreadDotWeek,
