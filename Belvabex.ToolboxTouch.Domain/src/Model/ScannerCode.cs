@@ -15,7 +15,7 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         public int Id { get; set; }
         [MaxLength(50)]
         public string HexadecimalCode { get; set; }
-        public int CompanyCodeDecimalCode { get; set; }
+        public long CompanyCodeDecimalCode { get; set; }
         public int ItemCodeDecimalCode { get; set; }
         public long SerialNumberDecimalCode { get; set; }
         public bool IsDeleted { get; set; }

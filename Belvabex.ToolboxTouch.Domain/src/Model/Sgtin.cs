@@ -12,7 +12,7 @@ namespace Belvabex.ToolboxTouch.Domain.Model
         public int Header { get; set; }
         public int Filter { get; set; }
         int _partition;
-        public int CompanyCode { get; set; }
+        public long CompanyCode { get; set; }
         public int ItemCode { get; set; }
         public long SerialNumber { get; set; }
         public bool IsValid { get; set; }
@@ -70,7 +70,7 @@ namespace Belvabex.ToolboxTouch.Domain.Model
                     sgtinInstance.Partition = Convert.ToInt32(value.Substring(11, 3), 2);
                     // Company and item lengths always sum to 44 for partitions 0 to 6, so the item
                     // code ends at bit 58 where the serial begins.
-                    sgtinInstance.CompanyCode = Convert.ToInt32(value.Substring(14, sgtinInstance.CompanyCodeLength), 2);
+                    sgtinInstance.CompanyCode = Convert.ToInt64(value.Substring(14, sgtinInstance.CompanyCodeLength), 2);
                     sgtinInstance.ItemCode = Convert.ToInt32(value.Substring(14 + sgtinInstance.CompanyCodeLength, sgtinInstance.ItemCodeLength), 2);
 
                     // The last 38 bits, 58 to 95; a long is needed since 38 bits exceed int.

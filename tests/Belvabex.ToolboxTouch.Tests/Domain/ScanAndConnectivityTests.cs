@@ -55,6 +55,11 @@ namespace Belvabex.ToolboxTouch.Tests.Domain
             Assert.Equal(614141, sgtin.CompanyCode);
             Assert.Equal(812345, sgtin.ItemCode);
             Assert.Equal(6789L, sgtin.SerialNumber);
+
+            // Partition 0: a 12-digit company prefix in 40 bits, item reference 7.
+            sgtin = SgtinHelper.ParseSGTIN("30223BF69FE505C000001A85");
+            Assert.True(sgtin.IsValid);
+            Assert.Equal((0, 614141000001L, 7, 6789L), (sgtin.Partition, sgtin.CompanyCode, sgtin.ItemCode, sgtin.SerialNumber));
         }
 
         public static TheoryData<Exception, bool> ConnectivityFailures => new TheoryData<Exception, bool>
