@@ -79,12 +79,12 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
                 var deltaMax = maxPerDayLimit * readingDayDifference;
 
                 // When the meter was replaced, the estimated old reading is checked against the
-                // new reading instead of the difference from the previous stored value.
+                // previous stored value instead of the new meter's reading.
                 if (estimatedReading != null)
                 {
-                    // Example: estimate 15000 and reading 5000 gives 10000. With one day allowed
+                    // Example: previous 10000 and estimate 15000 gives 5000. With one day allowed
                     // (2400), this returns TrackerEstimatedOdometerReadingLimitExceeded.
-                    var deltaOdometer = estimatedReading - reading;
+                    var deltaOdometer = estimatedReading - previousReading;
                     if (deltaOdometer > deltaMax)
                     {
                         return OdometerReadingSaveStatus.TrackerEstimatedOdometerReadingLimitExceeded;

@@ -127,6 +127,23 @@ namespace Belvabex.ToolboxTouch.Tests.SqlLite
         }
 
         /// <summary>
+        /// A meter replaced a day after the last reading of 10000: the old meter's estimated last
+        /// value (11000) is what the day's limit of 2400 is measured on, not the new meter's 500.
+        /// </summary>
+        [Fact]
+        public async Task OdometerSave_AReplacedMeterIsCheckedFromThePreviousReading()
+        {
+            var repository = new InspectionSqlLiteRepository(new PhotoSyncSqlLiteRepository());
+            await repository.SaveOdometerReading(new OdometerReading { Id = -880501, IndividualVehicleId = 880500, DateTime = DateTime.Today.AddDays(-1), Odometer = 10000 });
+            var replaced = new OdometerReading { Id = -880502, IndividualVehicleId = 880500, DateTime = DateTime.Today, Odometer = 500, IsReplaced = true, EstimatedOldReading = 11000 };
+
+            Assert.Equal(OdometerReadingSaveStatus.Success, await repository.IsOdometerReadingValueValidForUpdateAsync(replaced));
+            Assert.Equal(OdometerReadingSaveStatus.Success, await repository.IsOdometerReadingDeltaValidForUpdateAsync(replaced));
+            replaced.EstimatedOldReading = 15000;
+            Assert.Equal(OdometerReadingSaveStatus.TrackerEstimatedOdometerReadingLimitExceeded, await repository.IsOdometerReadingDeltaValidForUpdateAsync(replaced));
+        }
+
+        /// <summary>
         /// The tyre pickers list brands and patterns for a size through hand-written SQL that
         /// names columns; each runs on the tables the app creates itself (no "no such column")
         /// and gives an empty list when nothing matches.
