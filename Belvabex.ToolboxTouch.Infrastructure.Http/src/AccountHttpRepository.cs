@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Http;
@@ -32,9 +33,9 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
         {
             if (await this.platformService.IsConnectedToNetwork())
             {
-                // The user name is concatenated into the query without URL encoding, so a name
-                // containing '&', '#' or spaces changes the request.
-                var address = "GetUserByUserName?userName=" + userName;
+                // The user name is URL-encoded, so a name containing '+', '&', '#' or spaces
+                // reaches the server as typed.
+                var address = "GetUserByUserName?userName=" + WebUtility.UrlEncode(userName);
                 return await DownloadItem<User>(address);
             }
             // Offline yields a blank User rather than null; callers must not treat a non-null
@@ -46,7 +47,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
         {
             if (await this.platformService.IsConnectedToNetwork())
             {
-                var address = "GetUserFullName?userName=" + userName;
+                var address = "GetUserFullName?userName=" + WebUtility.UrlEncode(userName);
                 return await DownloadItem<string>(address);
             }
 
@@ -57,7 +58,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
         {
             if (await this.platformService.IsConnectedToNetwork())
             {
-                var address = "GetUserProfileSizeCategory?userName=" + userName;
+                var address = "GetUserProfileSizeCategory?userName=" + WebUtility.UrlEncode(userName);
                 return await DownloadItem<List<UserProfileSizeCategoryModel>>(address);
             }
 
@@ -101,7 +102,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
         {
             // No connectivity check here, so the outcome offline depends entirely on
             // DownloadPhoto.
-            var addresss = "GetUserPhotoByUserId?UserName=" + userName;
+            var addresss = "GetUserPhotoByUserId?UserName=" + WebUtility.UrlEncode(userName);
             return await DownloadPhoto(addresss);
         }
 
@@ -120,7 +121,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
 
         public async Task<string> GetVersionNumber(string platform, string application)
         {
-            // Both values are concatenated unencoded, as in the user lookups.
+            // Both values are concatenated unencoded, unlike the user names above.
             var addresss = "GetVersionNumber?platform=" + platform + "&application=" + application;
             return await DownloadItem<string>(addresss);
         }
@@ -145,7 +146,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.Http.Repositories
         {
             // The endpoint name is spelled as the service exposes it; correcting the spelling
             // would change the request path.
-            var addresss = "CheckUserMaigrated?username="+ username;
+            var addresss = "CheckUserMaigrated?username="+ WebUtility.UrlEncode(username);
             return await DownloadItem<bool>(addresss);
         }
         public async Task<User> ChangePassword(ChangePassword password)

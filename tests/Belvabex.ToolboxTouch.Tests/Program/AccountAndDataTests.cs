@@ -183,6 +183,25 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal((valveCap, rfid, "Light"), (restored.ValveCap, restored.UseRFID, restored.AppTheme));
         }
 
+        /// <summary>
+        /// A fleet visit's assignee is looked up on the server by user name when the visit is shown or saved; an
+        /// e-mail-style name with '+' reaches the server as typed.
+        /// </summary>
+        [Fact]
+        public async Task AssigneeFullName_IsFoundForAUserNameWithAPlus()
+        {
+            await program.SignInAsync();
+            program.Server.Store.Upsert("User", new JsonObject { ["UserId"] = "6d1e0c7a-2b4f-4e3a-9a51-0c8f2e7b5d31", ["UserName"] = "lee+fleet@example.com", ["FirstName"] = "Lee", ["LastName"] = "Park", ["CompanyId"] = 99 }, out _, "UserId");
+            try
+            {
+                Assert.Equal("Lee Park", await Resolve<IAccountService>().GetUserFullNameOnlineAsync("lee+fleet@example.com"));
+            }
+            finally
+            {
+                program.Server.Store.Remove("User", u => DataStore.Text(u["UserName"]) == "lee+fleet@example.com");
+            }
+        }
+
         /// <summary>J1: logout from the fleet list empties the session and shows login; logging in there opens the fleets again.</summary>
         [Fact]
         public async Task LogoutFromFleets_ShowsLogin_ThenLoginReturnsToFleets()
