@@ -41,12 +41,11 @@ namespace Belvabex.ToolboxTouch.App.Core.Command
         }
         
         /// <summary>
-        /// Hides the base Execute. Together with ExecuteAsyncImpl it records two events for the
-        /// same run.
+        /// Hides the base Execute. The event is sent once, by ExecuteAsyncImpl, which every run
+        /// reaches.
         /// </summary>
         public void Execute()
         {
-            this.analyticsService.TrackEvent(this.eventReportString, new Dictionary<string, string> { { Constants.AppCenter.CommandTrackingMethodPropertyName, this.methodName } });
             base.Execute();
         }
 

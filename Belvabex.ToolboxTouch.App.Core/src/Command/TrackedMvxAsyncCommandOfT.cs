@@ -42,18 +42,16 @@ namespace Belvabex.ToolboxTouch.App.Core.Command
         }
         
         /// <summary>
-        /// Hides the base method rather than overriding it. Calls through a base reference skip
-        /// this path, but ExecuteAsyncImpl still tracks them.
+        /// Hides the base method rather than overriding it. The event is sent by ExecuteAsyncImpl,
+        /// as for calls through a base reference.
         /// </summary>
         public void Execute()
         {
-            this.analyticsService.TrackEvent(this.eventReportString, new Dictionary<string, string> { { Constants.AppCenter.CommandTrackingMethodPropertyName,  this.methodName} });
             base.Execute();
         }
 
         /// <summary>
-        /// Every execution path reaches here, so calling Execute() on this type tracks the event
-        /// twice.
+        /// Every execution path reaches here, so each run is tracked once.
         /// </summary>
         protected override Task ExecuteAsyncImpl(object parameter)
         {
