@@ -34,7 +34,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             this.mvxNavigationService = mvxNavigationService;
         }
 
-        public Dictionary<long, string> FilteredCollectionList { get; set; }
+        public List<SearchViewHelper> FilteredCollectionList { get; set; }
 
         private List<SearchViewHelper> _collectionList;
         public List<SearchViewHelper> CollectionList
@@ -159,7 +159,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 // Every change to the search text refilters CollectionList by a case-insensitive
                 // substring match on Value. This requires CollectionList and the search text to be
                 // non-null.
-                FilteredCollectionList = (Dictionary<long, string>)CollectionList.Where(a => a.Value.ToLower().Contains(_searchstring.ToLower()));
+                FilteredCollectionList = CollectionList.Where(a => a.Value.ToLower().Contains(_searchstring.ToLower())).ToList();
                 RaisePropertyChanged(() => Searchstring);
                 RaisePropertyChanged(() => FilteredCollectionList);
             }

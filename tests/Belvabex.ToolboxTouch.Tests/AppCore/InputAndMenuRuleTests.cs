@@ -164,6 +164,24 @@ namespace Belvabex.ToolboxTouch.Tests.AppCore
         }
 
         /// <summary>
+        /// Typing in the option picker's search box narrows its options to those whose text
+        /// holds what was typed, whatever its case.
+        /// </summary>
+        [Fact]
+        public void SearchPicker_NarrowsItsOptionsAsTheUserTypes()
+        {
+            var picker = new SearchViewModel(Fake.Of<MvvmCross.Plugin.Messenger.IMvxMessenger>(), Fake.Of<ISessionService>(), Fake.Of<IMvxNavigationService>());
+            picker.Initialize(new List<Belvabex.ToolboxTouch.Domain.SearchViewHelper>
+            {
+                new() { Id = 1, Value = "TRK-001", Key = "VEHICLES" }, new() { Id = 2, Value = "TRK-002", Key = "VEHICLES" }, new() { Id = 3, Value = "TPMS-003", Key = "VEHICLES" },
+            });
+
+            picker.Searchstring = "trk";
+
+            Assert.Equal(new[] { "TRK-001", "TRK-002" }, picker.FilteredCollectionList.Select(i => i.Value));
+        }
+
+        /// <summary>
         /// The Out Service tab's location list binds its empty-list text as soon as it is shown,
         /// before the fleet's depots have loaded: it then says there are no locations.
         /// </summary>
