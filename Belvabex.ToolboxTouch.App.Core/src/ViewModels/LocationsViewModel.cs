@@ -38,8 +38,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 SetProperty(ref depotsSearchText, value);
                 // Every keystroke rebuilds the visible list from allDepots. If this is set before
-                // ViewAppearing has loaded allDepots, FilterDepots will dereference a null
-                // collection.
+                // ViewAppearing has loaded allDepots, the list stays empty until the load ends.
                 FilterDepots(value);
             }
         }
@@ -71,7 +70,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         readonly IFleetService fleetService;
         readonly IAccountService accountService;
 
-        IReadOnlyCollection<Depot> allDepots;
+        IReadOnlyCollection<Depot> allDepots = new List<Depot>();
 
         protected readonly IMvxNavigationService NavigationService;
         protected readonly IMvxMessenger Messenger;

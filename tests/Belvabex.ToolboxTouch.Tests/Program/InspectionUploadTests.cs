@@ -213,6 +213,7 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             locations.SetFleetId(fleet.Id);
             await locations.Initialize();
             locations.ViewAppearing();
+            locations.DepotsSearchText = "Main"; // typed while the depots are still loading
             await WaitForAsync(() => locations.HasDepots, "the fleet's depots");
             var depot = locations.Depots.First();
             _ = locations.ItemSelectedCommand.ExecuteAsync(depot);
