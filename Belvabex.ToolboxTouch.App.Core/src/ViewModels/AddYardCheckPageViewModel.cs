@@ -85,6 +85,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 SetProperty(ref isAbleToShareSurvey, value);
                 ShareSurveyCommand.RaiseCanExecuteChanged();
+                RaisePropertyChanged(() => CanShareSurvey);
             }
         }
 
