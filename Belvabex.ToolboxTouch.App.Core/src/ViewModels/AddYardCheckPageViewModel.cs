@@ -200,11 +200,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
         private async Task SetShareSurvyeAndLoadCompanies()
         {
-            // Casts RoleId to Guid with no null check, unlike LoadUserRole.
-            var shareYardCheckFeatures = await accountService.GetUserRoleFeatureByRoleIdAsync((Guid)accountService.CurrentUser.RoleId);
-            // The feature key is matched without regard to case. If the key is absent,
-            // FirstOrDefault gives the default element, which is dereferenced here.
-            IsAbleToShareSurvey = shareYardCheckFeatures.FirstOrDefault(a => a.Key.ToLower() == "FleetAudit.YardCheck.ShareWith".ToLower()).IsAllowed;
+            // As in LoadUserRole, a user with no role id has no features.
+            var shareYardCheckFeatures = accountService.CurrentUser.RoleId != null ? await accountService.GetUserRoleFeatureByRoleIdAsync((Guid)accountService.CurrentUser.RoleId) : new List<UserRoleFeatures>();
+            // The feature key is matched without regard to case. If the key is absent, sharing
+            // is not allowed.
+            IsAbleToShareSurvey = shareYardCheckFeatures.FirstOrDefault(a => a.Key.ToLower() == "FleetAudit.YardCheck.ShareWith".ToLower())?.IsAllowed == true;
             // Companies load only when sharing is allowed, so allCompanies stays null otherwise.
             // ShareSurvey is gated by the same flag.
             if (IsAbleToShareSurvey)

@@ -164,6 +164,34 @@ namespace Belvabex.ToolboxTouch.Tests.AppCore
         }
 
         /// <summary>
+        /// The new yard check page offers to share the survey only where the user's role allows
+        /// it; a role without that entry, or a user with no role, opens the page without it. A
+        /// view bound to CanShareSurvey shows what its last change notice said.
+        /// </summary>
+        [Theory]
+        [InlineData("FleetAudit.YardCheck.ShareWith=true", true, true)]
+        [InlineData("FleetAudit.YardCheck.View=true", true, false)]
+        [InlineData("FleetAudit.YardCheck.ShareWith=true", false, false)]
+        public async System.Threading.Tasks.Task AddYardCheck_OffersSharingOnlyWhereTheRoleAllowsIt(string features, bool hasRole, bool expected)
+        {
+            var roleId = Guid.NewGuid();
+            var roleFeatures = features.Split(' ').Select(f => new UserRoleFeatures { RoleId = roleId, Key = f.Split('=')[0], IsAllowed = bool.Parse(f.Split('=')[1]) }).ToList();
+            var account = Fake.Of<IAccountService>(
+                ("get_CurrentUser", a => new User { RoleId = hasRole ? roleId : null }),
+                ("GetUserRoleFeatureByRoleIdAsync", a => (Guid)a[0] == roleId ? roleFeatures : new List<UserRoleFeatures>()));
+            var page = new AddYardCheckPageViewModel(Fake.Of<IMvxNavigationService>(), Resources, Fake.Of<IUntrackedInspectionService>(), account,
+                Fake.Of<ICompanyService>(("RetrieveAllCompanies", a => new List<Company>())), Fake.Of<Belvabex.Common.App.Core.ViewModels.Selection.ISelectableObjectFactory>());
+            var shown = new List<bool>();
+            page.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(page.CanShareSurvey)) shown.Add(page.CanShareSurvey); };
+            page.Prepare(new Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.AddYardCheckArgs { DepotId = 1 });
+
+            await page.Initialize();
+
+            Assert.Equal(expected, page.IsAbleToShareSurvey);
+            Assert.Equal(expected, shown.Last());
+        }
+
+        /// <summary>
         /// Typing in the option picker's search box narrows its options to those whose text
         /// holds what was typed, whatever its case.
         /// </summary>
