@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Belvabex.ToolboxTouch.App.Core.Models;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.Domain;
@@ -21,16 +22,17 @@ namespace Belvabex.ToolboxTouch.App.Core
 
         /// <summary>
         /// Runs setup only on the first call; later calls are ignored until something sets
-        /// IsInitialized back to false, as ResetModuleManager does.
+        /// IsInitialized back to false, as ResetModuleManager does. The returned task ends once
+        /// the modules are built.
         /// </summary>
-        public void Initialize(IResourceLoader _resourceLoader, IAccountService accountService)
+        public async Task Initialize(IResourceLoader _resourceLoader, IAccountService accountService)
         {
             if (IsInitialized)
             {
                 return;
             }
             resourceLoader = _resourceLoader;
-            SetUp(accountService);
+            await SetUp(accountService);
             IsInitialized = true;
         }
 
@@ -44,11 +46,10 @@ namespace Belvabex.ToolboxTouch.App.Core
         }
 
         /// <summary>
-        /// Async void, so Initialize returns and sets IsInitialized before the feature list
-        /// arrives; _modules stays null until the await completes. Any exception, including a null
-        /// RoleId, is swallowed and leaves the menu empty.
+        /// Initialize awaits this, so _modules is built before IsInitialized is set. Any exception,
+        /// including a null RoleId, is swallowed and leaves the menu empty.
         /// </summary>
-        async void SetUp(IAccountService _accountService)
+        async Task SetUp(IAccountService _accountService)
         {
             if (_accountService.CurrentUser != null)
             {
