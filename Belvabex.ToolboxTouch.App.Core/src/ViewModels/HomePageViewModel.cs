@@ -199,10 +199,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             }
         }
 
-        void InitializeModuleManager(IResourceLoader _resourceLoader, IAccountService accountService)
+        async Task InitializeModuleManager(IResourceLoader _resourceLoader, IAccountService accountService)
         {
             ModuleManager moduleManager = new ModuleManager();
-            moduleManager.Initialize(_resourceLoader, accountService);
+            await moduleManager.Initialize(_resourceLoader, accountService);
             DependencyManager.RegisterInstance<IModuleManager>(moduleManager);
         }
 
@@ -419,7 +419,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         // no split-view modules.
                         if (DependencyManager.Resolve<IModuleManager>() == null || DependencyManager.Resolve<IModuleManager>().GetModulesForSplitView() == null)
                         {
-                            InitializeModuleManager(ResourceLoader, _accountService);
+                            await InitializeModuleManager(ResourceLoader, _accountService);
                         }
 
                         // A default fleet of 0 counts as no preference.
