@@ -1296,7 +1296,7 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         public async Task DeleteTrackerLocalRecords()
         {
             var connection = await VerifyTablesAndGetConnection<TrackedTire, TrackedTireInspection, TrackedTireRetreadHistory, TrackedTireFitmentHistory>();
-            await VerifyTablesAndGetConnection<TrackedTireInspectionPhoto, TrackedTireInspectionSuggestedService, TrackedTireMovementHistory, TrackedTireRimInspectionMapping>();
+            await VerifyTablesAndGetConnection<TrackedTireInspectionPhoto, TrackedTireInspectionSuggestedService, TrackedTireMovementHistory, TrackedTireRimInspectionMapping, TrackedTireOtherCost>();
 
             var trackedTires = await connection.Table<TrackedTire>().Where(x => x.Id < 0).ToListAsync();
             foreach (TrackedTire trackedTire in trackedTires)
@@ -1320,6 +1320,12 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
             foreach (TrackedTireFitmentHistory trackedTireFitmentHistory in trackedTireFitmentHistories)
             {
                 await connection.DeleteAsync(trackedTireFitmentHistory);
+            }
+
+            var trackedTireOtherCosts = await connection.Table<TrackedTireOtherCost>().Where(x => x.Id < 0).ToListAsync();
+            foreach (TrackedTireOtherCost trackedTireOtherCost in trackedTireOtherCosts)
+            {
+                await connection.DeleteAsync(trackedTireOtherCost);
             }
 
             var trackedTireInspectionPhotos = await connection.Table<TrackedTireInspectionPhoto>().Where(x => x.Id < 0).ToListAsync();

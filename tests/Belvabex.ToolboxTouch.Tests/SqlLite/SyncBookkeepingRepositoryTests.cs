@@ -83,6 +83,33 @@ namespace Belvabex.ToolboxTouch.Tests.SqlLite
         }
 
         /// <summary>
+        /// After a tracker upload (or a failed one) the upload job clears the tracker rows made on
+        /// the device (negative Id), so they are not sent again: a local other cost goes with them,
+        /// while one holding a server Id stays.
+        /// </summary>
+        [Fact]
+        public async Task TrackerClear_LocalOtherCostsGoAndDownloadedOnesStay()
+        {
+            var repository = new TrackedTireSqlLiteRepository();
+            try
+            {
+                Assert.True(await repository.SaveTrackedTireOtherCostLocallyAsync(new TrackedTireOtherCost { Id = -880401, TrackedTireId = -880400, Description = "SqlTest local", IsUpdated = true }));
+                Assert.True(await repository.SaveTrackedTireOtherCostLocallyAsync(new TrackedTireOtherCost { Id = 880402, TrackedTireId = 880400, Description = "SqlTest downloaded" }));
+
+                await repository.DeleteTrackerLocalRecords();
+
+                Assert.Null(await repository.GetTrackedTireOtherCostByIdAsync(-880401));
+                Assert.DoesNotContain(await repository.GetLocalUpdatedTrackedTireOthetCost(), c => c.Id == -880401);
+                Assert.NotNull(await repository.GetTrackedTireOtherCostByIdAsync(880402));
+            }
+            finally
+            {
+                await repository.DeleteTrackedTireOtherCostLocallyAsync(-880401);
+                await repository.DeleteTrackedTireOtherCostLocallyAsync(880402);
+            }
+        }
+
+        /// <summary>
         /// The login job stores the user by replacing the User table, so the app reads back the
         /// one who logged in last, not an earlier one; the profile screen's save then finds that
         /// user by name whatever the case and keeps the settings, and a user not stored is not
