@@ -222,9 +222,11 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             var searchModeCompanyCodeHint = resourceLoader.GetString("SearchForCompanyOrDealer");
             var args = BaseSelectionArgs.Create(companies, selectedCompany, resourceLoader.GetString("ShareSurvey"), null, searchModeCompanyCodeHint);
             var selectedCompanyToShareWith = await navigationService.Navigate<BaseSelectionViewModel, BaseSelectionArgs, BaseSelectionResult>(args);
-            // Maps the picked item back to its Company by id; an empty selection gives null and
-            // clears the share.
-            SelectedCompanyToShareSurveyWith = allCompanies.FirstOrDefault(c => c.Id == (int?)selectedCompanyToShareWith.SelectedItem?.Id);
+            // Leaving the picker without Done (back, or no result at all) keeps the share as it is.
+            // Otherwise maps the picked item back to its Company by id; an empty selection gives
+            // null and clears the share.
+            if (selectedCompanyToShareWith?.MadeSelection == true)
+                SelectedCompanyToShareSurveyWith = allCompanies.FirstOrDefault(c => c.Id == (int?)selectedCompanyToShareWith.SelectedItem?.Id);
         }
         private async Task CancelYardCheck()
         {

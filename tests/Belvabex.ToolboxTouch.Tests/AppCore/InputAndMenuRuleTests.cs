@@ -192,6 +192,36 @@ namespace Belvabex.ToolboxTouch.Tests.AppCore
         }
 
         /// <summary>
+        /// An edited yard check shared with a company stays shared when the user leaves the share
+        /// picker without Done: by back (the picker's cancelled result) or with no result at all.
+        /// </summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async System.Threading.Tasks.Task AddYardCheck_LeavingTheSharePickerKeepsTheShare(bool back)
+        {
+            var roleId = Guid.NewGuid();
+            var account = Fake.Of<IAccountService>(
+                ("get_CurrentUser", a => new User { RoleId = roleId }),
+                ("GetUserRoleFeatureByRoleIdAsync", a => new List<UserRoleFeatures> { new() { RoleId = roleId, Key = "FleetAudit.YardCheck.ShareWith", IsAllowed = true } }));
+            var navigation = Fake.Of<IMvxNavigationService>(("Navigate", a => back ? Belvabex.Common.App.Core.ViewModels.Selection.BaseSelectionResult.CancelledSelectionResult(null) : null));
+            var page = new AddYardCheckPageViewModel(navigation, Resources, Fake.Of<IUntrackedInspectionService>(), account,
+                Fake.Of<ICompanyService>(("RetrieveAllCompanies", a => new List<Company> { new() { Id = 7, Name = "Partner", IsShareSurvey = true } })),
+                new Belvabex.ToolboxTouch.App.Core.ViewModels.Selection.SelectableObjectFactory(Resources));
+            page.Prepare(new Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.AddYardCheckArgs
+            {
+                DepotId = 1,
+                UntrackedVehicleInspectionGroup = new UntrackedVehicleInspectionGroup { Id = 5, FleetDepotId = 1, Date = DateTime.Today, ShareWithCompanyId = 7 },
+            });
+            await page.Initialize();
+
+            await ((MvvmCross.Commands.IMvxAsyncCommand)page.ShareSurveyCommand).ExecuteAsync();
+
+            Assert.Equal(7, page.UntrackedVehicleInspectionGroup.ShareWithCompanyId);
+            Assert.Equal("Partner", page.SelectedCompanyToShareSurveyWith?.Name);
+        }
+
+        /// <summary>
         /// Typing in the option picker's search box narrows its options to those whose text
         /// holds what was typed, whatever its case.
         /// </summary>
