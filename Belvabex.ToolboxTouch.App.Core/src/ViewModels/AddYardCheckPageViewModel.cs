@@ -278,8 +278,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         private UntrackedVehicleInspectionGroup CheckForExistingYardCheck()
         {
             // Orders by id so the lowest-id match on the same date and depot is returned. A new
-            // group with id 0 never matches, so only edits raise the prompt.
+            // group with id 0 never matches, and the check being saved never matches itself.
             return existingYardChecks?.OrderBy(yardCheck => yardCheck.Id).FirstOrDefault(yardCheck => UntrackedVehicleInspectionGroup.Id != 0 &&
+                    yardCheck.Id != UntrackedVehicleInspectionGroup.Id &&
                     yardCheck.Date == YardCheckDate &&
                     yardCheck.FleetDepotId == UntrackedVehicleInspectionGroup.FleetDepotId);
         }
