@@ -444,13 +444,18 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 {
                     if (axleStandard.Pressure.HasValue)
                     {
-                        // The Pressure and limit checks only guard the axle standard.
-                        // CriticalLimit.Value and WarningLimit.Value throw when the vehicle has no
-                        // limit set. The exception leaves this method unhandled.
-                        maxCriticalValue = CalculateAbovePressureStandard(axleStandard.Pressure.Value, individualVehicle.CriticalLimit.Value);
-                        minCriticalValue = CalculateBelowPressureStandard(axleStandard.Pressure.Value, individualVehicle.CriticalLimit.Value);
-                        maxWarningValue = CalculateAbovePressureStandard(axleStandard.Pressure.Value, individualVehicle.WarningLimit.Value);
-                        minWarningValue = CalculateBelowPressureStandard(axleStandard.Pressure.Value, individualVehicle.WarningLimit.Value);
+                        // A band is set only when the vehicle has that limit. Without it, its
+                        // bounds stay null and the band flags nothing.
+                        if (individualVehicle.CriticalLimit.HasValue)
+                        {
+                            maxCriticalValue = CalculateAbovePressureStandard(axleStandard.Pressure.Value, individualVehicle.CriticalLimit.Value);
+                            minCriticalValue = CalculateBelowPressureStandard(axleStandard.Pressure.Value, individualVehicle.CriticalLimit.Value);
+                        }
+                        if (individualVehicle.WarningLimit.HasValue)
+                        {
+                            maxWarningValue = CalculateAbovePressureStandard(axleStandard.Pressure.Value, individualVehicle.WarningLimit.Value);
+                            minWarningValue = CalculateBelowPressureStandard(axleStandard.Pressure.Value, individualVehicle.WarningLimit.Value);
+                        }
                     }
                 }
 
@@ -458,8 +463,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
                 // The critical band is tested first, so a pressure outside both bands is drawn
                 // red, not orange. The bounds are inclusive: a reading exactly equal to a limit is
-                // flagged. When the axle has no standard or no standard pressure, every bound
-                // stays null and the wheel keeps the green default.
+                // flagged. When the axle has no standard or no standard pressure, or the vehicle
+                // has no limits, every bound stays null and the wheel keeps the green default.
                 if ((minCriticalValue.HasValue && pressureValue <= minCriticalValue) || (maxCriticalValue.HasValue && pressureValue >= maxCriticalValue))
                 {
                     backgroundColor = "#CF3135";

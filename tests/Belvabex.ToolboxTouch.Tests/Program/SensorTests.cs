@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -7,7 +8,9 @@ using Android.Devices.Pretend;
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.Selection;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
+using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Interfaces.SqlLite;
+using Belvabex.ToolboxTouch.Domain.Model;
 
 using MvvmCross;
 using MvvmCross.Commands;
@@ -101,6 +104,55 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             // Back to the fleet's main screen, as the back button does.
             mapping.GoBackCommand.Execute();
             await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == mapping), "the mapping screen closing");
+            await ((IMvxAsyncCommand)summary.GoBackCommand).ExecuteAsync();
+            await vehicles.GoBackCommand.ExecuteAsync();
+        }
+
+        /// <summary>
+        /// The vehicle as the server sends one whose warning and critical limits were never set (its axles keep
+        /// their standard pressure): the mapping screen opens without an error, and its wheels, a live reading
+        /// far below the standard among them, are coloured green, as a wheel with no standard is.
+        /// </summary>
+        [Fact]
+        public async Task LiveReading_OnAVehicleWithoutLimits_ColoursTheWheelGreen()
+        {
+            var (vehicles, summary) = await VehicleSummaryAsync(program, Vehicle);
+            var stored = Mvx.IoCProvider.Resolve<IVehicleSqlLiteRepository>();
+            var vehicle = await stored.GetVehicleAsync(3);
+            var (warning, critical) = (vehicle.WarningLimit, vehicle.CriticalLimit);
+            vehicle.WarningLimit = vehicle.CriticalLimit = null;
+            await stored.UpdateVehiclesAsync(new List<Vehicle> { vehicle });
+            var dongle = new PretendSteDongle();
+            try
+            {
+                dongle.Place();
+                var dialogs = program.Dialogs.Count;
+                _ = summary.TirematicsIconCommand.ExecuteAsync();
+                var mapping = await program.ScreenAsync<TMSensorVehiclePositionMappingViewModel>();
+                await mapping.InitializeTask.Task;
+                await WaitForAsync(() => !mapping.IsLoading, "the wheel list");
+                var wheel = mapping.TirematicsSensorPositionOnVehicleList.Single(w => w.MountingPositionCode == "1R");
+
+                Assert.Equal("#00801A", wheel.MountingPositionColorCode);
+
+                // The live reading is coloured and kept: a later download of the last readings leaves it.
+                dongle.SendReading("A1B2C301", 6.0, 60); // about 87 psi against the axle's standard of 120
+                await WaitForAsync(() => wheel.Pressure < 90, "the dongle's reading on 1R");
+                await mapping.DownloadLastSensorReadingCommand.ExecuteAsync();
+                Assert.True(wheel.Pressure < 90);
+                Assert.Equal("#00801A", wheel.MountingPositionColorCode);
+                var error = Mvx.IoCProvider.Resolve<IResourceLoader>().GetString("ErrorDownloadingContents");
+                Assert.DoesNotContain(program.Dialogs.Skip(dialogs), d => d.Title == error); // none as the screen opened
+
+                mapping.GoBackCommand.Execute();
+                await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == mapping), "the mapping screen closing");
+            }
+            finally
+            {
+                dongle.Remove();
+                (vehicle.WarningLimit, vehicle.CriticalLimit) = (warning, critical);
+                await stored.UpdateVehiclesAsync(new List<Vehicle> { vehicle });
+            }
             await ((IMvxAsyncCommand)summary.GoBackCommand).ExecuteAsync();
             await vehicles.GoBackCommand.ExecuteAsync();
         }
