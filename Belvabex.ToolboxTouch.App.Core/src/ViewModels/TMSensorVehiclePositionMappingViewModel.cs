@@ -697,8 +697,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 .Select(s => new SelectableSensorData(s));
 
             sensors = sensors.Except(sensorsOnVehicle).ToList();
-            IEnumerable<SelectableSensorData> selectableTirematicsSensors = sensors.Select(s => new SelectableSensorData(s, userLocalizedCountry.PreferredMountingPositionDesc));
-            IEnumerable<SelectableSensorData> selectableSensorOnVehicle = sensorsOnVehicle.Select(s => new SelectableSensorData(s, userLocalizedCountry.PreferredMountingPositionDesc));
+            IEnumerable<SelectableSensorData> selectableTirematicsSensors = sensors.Select(s => new SelectableSensorData(s, userLocalizedCountry?.PreferredMountingPositionDesc));
+            IEnumerable<SelectableSensorData> selectableSensorOnVehicle = sensorsOnVehicle.Select(s => new SelectableSensorData(s, userLocalizedCountry?.PreferredMountingPositionDesc));
 
             string titleSensorOnVehicle = $"{ResourceLoader.GetString("SensorsOnVehicle")} {individualVehicle.Number}";
 

@@ -156,5 +156,44 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await ((IMvxAsyncCommand)summary.GoBackCommand).ExecuteAsync();
             await vehicles.GoBackCommand.ExecuteAsync();
         }
+
+        /// <summary>
+        /// A user whose company has no country taps a wheel: the sensor picker opens, its sensors named with the
+        /// default position descriptions.
+        /// </summary>
+        [Fact]
+        public async Task SensorPicker_ForAUserWithNoCountry_Opens()
+        {
+            var (vehicles, summary) = await VehicleSummaryAsync(program, Vehicle);
+            _ = summary.TirematicsIconCommand.ExecuteAsync();
+            var mapping = await program.ScreenAsync<TMSensorVehiclePositionMappingViewModel>();
+            await mapping.InitializeTask.Task;
+            await WaitForAsync(() => !mapping.IsLoading, "the wheel list");
+            var database = Belvabex.ToolboxTouch.Infrastructure.SqlLite.DataBaseHelperClass.GetInstance().SqlConnection;
+            var company = (await Mvx.IoCProvider.Resolve<IMasterService>().GetCompaniesAsync()).Single(c => c.Id == Mvx.IoCProvider.Resolve<IAccountService>().CurrentUser.CompanyId);
+            var country = company.CountryId;
+            company.CountryId = 0; // no country row has this id
+            await database.UpdateAsync(company);
+            try
+            {
+                var search = mapping.SensorSearchCommand.ExecuteAsync(mapping.TirematicsSensorPositionOnVehicleList.Single(w => w.MountingPositionCode == "1L"));
+                await WaitForAsync(() => search.IsCompleted || program.Presenter.Shown.Any(s => s.ViewModel is TirematicsSensorSelectionViewModel), "the sensor picker");
+                var picker = await program.ScreenAsync<TirematicsSensorSelectionViewModel>(1);
+                await picker.InitializeTask.Task;
+                var description = DataStore.Text(program.Server.Store.Items("VehicleLayoutMountingPosition").First(p => DataStore.Text(p["MountingPositionCode"]) == "1R")["Description"]);
+                Assert.Contains(picker.FilteredItems, i => i.DisplayText == "A1B2C301" && i.AdditionalText == $"{Vehicle}: {description}");
+                await picker.GoBackCommand.ExecuteAsync();
+                await search;
+            }
+            finally
+            {
+                company.CountryId = country;
+                await database.UpdateAsync(company);
+            }
+            mapping.GoBackCommand.Execute();
+            await WaitForAsync(() => !program.Presenter.Shown.Any(s => s.ViewModel == mapping), "the mapping screen closing");
+            await ((IMvxAsyncCommand)summary.GoBackCommand).ExecuteAsync();
+            await vehicles.GoBackCommand.ExecuteAsync();
+        }
     }
 }
