@@ -15,6 +15,8 @@ using Belvabex.Common.App.Core.Messages;
 using MvvmCross;
 using MvvmCross.Plugin.Messenger;
 using Belvabex.ToolboxTouch.App.Core.ViewModels.YardCheck.Vehicles;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections;
+using Belvabex.ToolboxTouch.App.Core.ViewModels.NavigationArgs.UntrackedInspection;
 using Belvabex.ToolboxTouch.App.Core.Messages;
 using Belvabex.ToolboxTouch.App.Core.Helper;
 using Belvabex.ToolboxTouch.App.Core.ModelExtensionMethods;
@@ -734,7 +736,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         /// <summary>
         /// IsNavigateTo is set before the type check, so it is true even when nothing is opened.
-        /// Only a RegisterVehicleViewModel parameter leads anywhere.
+        /// A RegisterVehicleViewModel leads to registration, a vehicle to its inspection summary;
+        /// anything else (null among them) opens nothing.
         /// </summary>
         private async void NavigateToItemAsync(object parameter)
         {
@@ -748,6 +751,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                     if (isVehicleRegistered)
                         await NavigateToRegisterNewVehicle();
                 }
+                else if (parameter is Vehicle vehicle) // inspect vehicle
+                {
+                    await this.navigationService.Navigate<UntrackedInspectionVehicleSummaryViewModel, UntrackedInspectionVehicleSummaryArgs, int>(new UntrackedInspectionVehicleSummaryArgs(vehicle.Id, vehicle.IsTirematicsEquipped));
+                }
             }
             catch (Exception ex)
             {
@@ -759,7 +766,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
 
         /// <summary>
         /// The form is prefilled with the current search text. The vehicle returned is passed to
-        /// NavigateToItem, which acts only on a RegisterVehicleViewModel.
+        /// NavigateToItem, which opens it; a cancelled registration returns null and opens nothing.
         /// </summary>
         private async Task NavigateToRegisterNewVehicle()
         {

@@ -226,6 +226,27 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             await details.GoBackCommand.ExecuteAsync();
         }
 
+        /// <summary>
+        /// The depot's vehicle list MainPage reopens for the last depot (VehiclesPageView): tapping a
+        /// vehicle in it (the list's item click) opens that vehicle's inspection summary.
+        /// </summary>
+        [Fact]
+        public async Task VehiclesPage_TappingAVehicle_OpensItsInspectionSummary()
+        {
+            var main = await program.OpenDemoFleetAsync();
+            var vehicles = main.VehiclesPageViewModel;
+            // What MainPage passes when it reopens the depot's vehicles.
+            await vehicles.Initialize(new Belvabex.ToolboxTouch.Domain.Helpers.PageNavigationParameter { Parameters = { ["DepotId"] = "1", ["FleetId"] = "1" } });
+            var before = program.Presenter.Shown.Count;
+
+            await vehicles.VehicleNavigationCommand.ExecuteAsync(vehicles.DisplayedVehicles.OfType<VehicleListItemViewModel>().Single(v => v.Number == "TRK-002"));
+
+            var summary = await program.NextScreenAsync<Belvabex.ToolboxTouch.App.Core.ViewModels.UntrackedInspections.UntrackedInspectionVehicleSummaryViewModel>(before);
+            await summary.InitializeTask.Task;
+            Assert.Equal("TRK-002", summary.Title);
+            await ((MvvmCross.Commands.IMvxAsyncCommand)summary.GoBackCommand).ExecuteAsync();
+        }
+
         [Fact]
         public async Task RegisterVehicle_OnDemoFleet_IsOnServerAndInSqlite()
         {
