@@ -70,18 +70,25 @@ namespace Belvabex.ToolboxTouch.Services
         }
 
         /// <summary>
-        /// Only a read already faulted at this point is replaced by default(T). Any other task is
-        /// returned as is and may still fault when awaited.
+        /// A read already faulted at this point is replaced by default(T); a read still running
+        /// gives default(T) when it ends in a missing key; any other failure is thrown when awaited.
         /// </summary>
-        public Task<T> Get<T>(string key)
+        public async Task<T> Get<T>(string key)
         {
             var result = BlobCache.LocalMachine.GetObject<T>(key).ToTask();
             if (result == null || result.Exception != null)
             {
                 //If the key doesn't exist return the default value
-                return Task.FromResult(default(T));
+                return default(T);
             }
-            return result;
+            try
+            {
+                return await result.ConfigureAwait(false);
+            }
+            catch (KeyNotFoundException)
+            {
+                return default(T);
+            }
         }
 
         public Task Remove(string key)
