@@ -996,9 +996,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                         await SaveAsync();
                         break;
                     case "EXCLUSIVELOCATION":
-                        // Id 0 clears the location as well. The "PleaseSelect" entry built in
-                        // GetLocationsList has no AdditionalKey, so selecting it matches no case
-                        // and changes nothing.
+                        // The "PleaseSelect" entry has Id 0 as well, so choosing it clears the
+                        // location.
                         ExclusiveLocation = Depots.FirstOrDefault(x => x.Id == selectedMessage.Helper.Id);
                         await SaveAsync();
                         break;
@@ -1049,7 +1048,9 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             fleets.Insert(0, new SearchViewHelper()
             {
                 Id = 0,
-                Value = this["PleaseSelect"]
+                Value = this["PleaseSelect"],
+                Key = string.Empty,
+                AdditionalKey = source
             });
             return fleets;
         }

@@ -5,6 +5,7 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
 using Belvabex.ToolboxTouch.App.Core.ViewModels;
+using Belvabex.ToolboxTouch.Domain;
 using Belvabex.ToolboxTouch.Domain.Helpers;
 using Belvabex.ToolboxTouch.Domain.Interfaces.Services;
 using Belvabex.ToolboxTouch.Domain.Model;
@@ -181,6 +182,42 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             }
             var restored = await Resolve<IAccountService>().GetLocalDBUserAsync();
             Assert.Equal((valveCap, rfid, "Light"), (restored.ValveCap, restored.UseRFID, restored.AppTheme));
+        }
+
+        /// <summary>Taps a settings field (SearchCommand) and picks an entry in the list it opens, as the list's row tap does.</summary>
+        async Task PickAsync(SettingsPageViewModel settings, string field, Func<SearchViewHelper, bool> entry)
+        {
+            var before = Snapshot();
+            settings.SearchCommand.Execute(field);
+            var search = await NewScreenAsync<SearchWithAddViewModel>(before);
+            await search.DoSelectValue(search.CollectionList.First(entry));
+            await WaitForAsync(() => !settings.IsLoading, field + " saved");
+        }
+
+        /// <summary>J15: an exclusive location picked in Settings is stored, and the list's "please select" entry clears it.</summary>
+        [Fact]
+        public async Task ExclusiveLocation_IsStored_AndClearedByPleaseSelect()
+        {
+            await program.SignInAsync();
+            var settings = await OpenSettingsAsync();
+            var accounts = Resolve<IAccountService>();
+            try
+            {
+                await PickAsync(settings, "DEFAULTFLEET", e => e.Value == "Demo Fleet");
+                await WaitForAsync(() => settings.Depots?.Count > 0, "the fleet's depots");
+                await PickAsync(settings, "EXCLUSIVELOCATION", e => e.Id != 0);
+                Assert.NotNull((await accounts.GetLocalDBUserAsync()).ExclusiveLocation);
+
+                await PickAsync(settings, "EXCLUSIVELOCATION", e => e.Id == 0);
+                Assert.Null(settings.ExclusiveLocation);
+                Assert.Null((await accounts.GetLocalDBUserAsync()).ExclusiveLocation);
+            }
+            finally
+            {
+                await PickAsync(settings, "DEFAULTFLEET", e => e.Id == 0);
+                settings.GoBackCommand.Execute();
+            }
+            Assert.Null((await accounts.GetLocalDBUserAsync()).DefaultFleet);
         }
 
         /// <summary>
