@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
@@ -1231,7 +1232,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         {
             if (obj.Message.ToCharArray()[0] == 'T')
             {
-                TreadDepth = Convert.ToDouble(Regex.Replace(obj.Message, "[^0-9.]", ""));
+                TreadDepth = Convert.ToDouble(Regex.Replace(obj.Message, "[^0-9.]", ""), CultureInfo.InvariantCulture);
                 // After a tread depth reading, focus moves to pressure, and after pressure back to
                 // tread depth, so readings alternate.
                 IsFocusedPressure = true;
@@ -1241,7 +1242,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             }
             else if (obj.Message.ToCharArray()[0] == 'P')
             {
-                Pressure = Convert.ToDouble(Regex.Replace(obj.Message, "[^0-9.]", ""));
+                Pressure = Convert.ToDouble(Regex.Replace(obj.Message, "[^0-9.]", ""), CultureInfo.InvariantCulture);
                 IsFocusedRTD = true;
                 Task.Run(async () => await _platformService.PlaySound("pressure.wav", 1));
             }
