@@ -1611,8 +1611,8 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
         }
 
         /// <summary>
-        /// On confirmation DoRefreshMasterAsync rethrows download errors, so they leave this
-        /// command without clearing the Android busy state.
+        /// On confirmation a download error, which DoRefreshMasterAsync rethrows, is shown to the
+        /// user as the error-downloading message.
         /// </summary>
         public async Task RefreshMasterData()
         {
@@ -1631,7 +1631,15 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 var result = await UserDialogs.ShowMessageAsync(ResourceLoader.GetString("ConfirmRefreshMasterData"), ResourceLoader.GetString("RefreshMasterDataTextBlock"), DialogButton.OkCancel, Dialogbuttons);
                 if (result.Response == DialogResponse.Ok)
                 {
-                    await DoRefreshMasterAsync();
+                    try
+                    {
+                        await DoRefreshMasterAsync();
+                    }
+                    catch (Exception)
+                    {
+                        // DoRefreshMasterAsync has tracked the error and set MasterSyncMessage.
+                        await UserDialogs.ShowMessageAsync(MasterSyncMessage, "");
+                    }
                     IsLoading = false;
                 }
             }

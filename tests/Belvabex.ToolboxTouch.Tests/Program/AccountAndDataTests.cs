@@ -184,6 +184,29 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal((valveCap, rfid, "Light"), (restored.ValveCap, restored.UseRFID, restored.AppTheme));
         }
 
+        /// <summary>J2: a master data refresh from Settings whose download fails tells the user so, and the command ends.</summary>
+        [Fact]
+        public async Task SettingsRefresh_FailedDownload_ShowsTheErrorMessage()
+        {
+            await program.SignInAsync();
+            var settings = await OpenSettingsAsync();
+            // A damage the app cannot read (its level is not a number) makes the master download fail.
+            program.Server.Store.Upsert("Damage", new JsonObject { ["Id"] = 98, ["Name"] = "Unreadable", ["DisplayName"] = "Unreadable", ["LanguageCode"] = "en-US", ["Category"] = 1, ["Code"] = "UNREADABLE", ["Level"] = "high", ["IsDeleted"] = false });
+            var dialogsBefore = program.Dialogs.Count;
+            try
+            {
+                await settings.RefreshCommand.ExecuteAsync();
+
+                Assert.Contains(program.Dialogs.Skip(dialogsBefore), d => d.Message == settings["ErrorDownloadingContents"]);
+                Assert.False(settings.IsLoading);
+            }
+            finally
+            {
+                program.Server.Store.Remove("Damage", d => DataStore.Text(d["Code"]) == "UNREADABLE");
+                settings.GoBackCommand.Execute();
+            }
+        }
+
         /// <summary>Taps a settings field (SearchCommand) and picks an entry in the list it opens, as the list's row tap does.</summary>
         async Task PickAsync(SettingsPageViewModel settings, string field, Func<SearchViewHelper, bool> entry)
         {
