@@ -126,9 +126,10 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             set
             {
                 _valvecap = value;
-                // On Android each change away from the loaded value saves at once.
+                // On Android each change away from the last saved value saves at once.
                 if (_valvecap != OriginalValveCap && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
                 {
+                    OriginalValveCap = _valvecap;
                     SaveCommand.Execute();
                 }
                 RaisePropertyChanged("ValveCap");
@@ -165,6 +166,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 _extensionValve = value;
                 if (_extensionValve != OriginalExtnValve && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
                 {
+                    OriginalExtnValve = _extensionValve;
                     SaveCommand.Execute();
                 }
                 this.RaisePropertyChanged("ExtensionValve");
@@ -183,6 +185,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
                 _activatekPaConverstion = value;
                 if (_activatekPaConverstion != OriginalActivatekPaConverstion && ApplicationHelper.SelectedPlatform == ApplicationHelper.ApplicationPlatform.Android)
                 {
+                    OriginalActivatekPaConverstion = _activatekPaConverstion;
                     SaveCommand.Execute();
                 }
                 this.RaisePropertyChanged("ActivatekPaConverstion");

@@ -184,6 +184,33 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             Assert.Equal((valveCap, rfid, "Light"), (restored.ValveCap, restored.UseRFID, restored.AppTheme));
         }
 
+        /// <summary>J15: a switch turned and turned back on one visit to Settings is saved as it was turned back.</summary>
+        [Fact]
+        public async Task SettingsSwitch_TurnedBack_IsSavedAsTurnedBack()
+        {
+            await program.SignInAsync();
+            var settings = await OpenSettingsAsync();
+            var valveCap = settings.ValveCap;
+            try
+            {
+                settings.ValveCap = !valveCap;
+                await WaitForAsync(() => !settings.SaveCommand.IsRunning && !settings.IsLoading);
+                settings.ValveCap = valveCap;
+                await WaitForAsync(() => !settings.SaveCommand.IsRunning && !settings.IsLoading);
+
+                Assert.Equal(valveCap, (await Resolve<IAccountService>().GetLocalDBUserAsync()).ValveCap);
+            }
+            finally
+            {
+                // A new visit to Settings puts back what the test may have left.
+                settings.GoBackCommand.Execute();
+                settings = await OpenSettingsAsync();
+                settings.ValveCap = valveCap;
+                await WaitForAsync(() => !settings.SaveCommand.IsRunning && !settings.IsLoading);
+                settings.GoBackCommand.Execute();
+            }
+        }
+
         /// <summary>J2: a master data refresh from Settings whose download fails tells the user so, and the command ends.</summary>
         [Fact]
         public async Task SettingsRefresh_FailedDownload_ShowsTheErrorMessage()
