@@ -143,11 +143,12 @@ namespace Belvabex.ToolboxTouch.Infrastructure.SqlLite
         }
 
         /// <summary>
-        /// Uses InsertAllAsync rather than the no-delete variant used for the other histories.
+        /// Uses the no-delete variant, as the other histories do, so a fleet's first download keeps
+        /// the other costs of the fleets downloaded before it.
         /// </summary>
         public async Task InsertAllTrackedTireOtherCost(List<TrackedTireOtherCost> trackedTireOtherCosts)
         {
-            await InsertAllAsync(trackedTireOtherCosts);
+            await InsertAllNoDeleteAsync(trackedTireOtherCosts);
         }
 
         public async Task<List<TrackedTireOtherCost>> GetLocalUpdatedTrackedTireOthetCost()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Threading.Tasks;
 using Belvabex.ToolboxTouch.Domain.Enums;
@@ -106,6 +107,28 @@ namespace Belvabex.ToolboxTouch.Tests.SqlLite
             {
                 await repository.DeleteTrackedTireOtherCostLocallyAsync(-880401);
                 await repository.DeleteTrackedTireOtherCostLocallyAsync(880402);
+            }
+        }
+
+        /// <summary>
+        /// The download job stores a fleet's other costs in one insert on its first download: the
+        /// other costs of a fleet downloaded before stay.
+        /// </summary>
+        [Fact]
+        public async Task OtherCostDownload_ASecondFleetKeepsTheFirstFleetsCosts()
+        {
+            var repository = new TrackedTireSqlLiteRepository();
+            try
+            {
+                await repository.InsertAllTrackedTireOtherCost(new List<TrackedTireOtherCost> { new() { Id = 880403, TrackedTireId = 880400, Description = "SqlTest fleet A" } });
+                await repository.InsertAllTrackedTireOtherCost(new List<TrackedTireOtherCost> { new() { Id = 880404, TrackedTireId = 880410, Description = "SqlTest fleet B" } });
+
+                Assert.NotNull(await repository.GetTrackedTireOtherCostByIdAsync(880403));
+            }
+            finally
+            {
+                await repository.DeleteTrackedTireOtherCostLocallyAsync(880403);
+                await repository.DeleteTrackedTireOtherCostLocallyAsync(880404);
             }
         }
 
