@@ -398,7 +398,7 @@ namespace Belvabex.ToolboxTouch.App.Core.ViewModels
             {
                 try
                 {
-                    OnBluetoothTreadDepthReceived(null, Convert.ToDouble(Regex.Replace(obj.Message, "[^0-9.]", "")));
+                    OnBluetoothTreadDepthReceived(null, Convert.ToDouble(Regex.Replace(obj.Message, "[^0-9.]", ""), CultureInfo.InvariantCulture));
                 }
                 catch (Exception)
                 {
