@@ -119,7 +119,8 @@ namespace Belvabex.ToolboxTouch.Tests.Program
 
         /// <summary>
         /// J15: settings switched on the settings screen are saved in SQLite and on the server; the dark theme and
-        /// UseRFID are still set when the app is opened again.
+        /// UseRFID are still set when the app is opened again; a switch turned and turned back on one visit is saved
+        /// as turned back.
         /// </summary>
         [Fact]
         public async Task SettingsSwitch_SavesUserLocallyAndOnServer()
@@ -145,6 +146,13 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             var (valveCap, rfid) = (settings.ValveCap, settings.UseRFID);
             try
             {
+                // A switch turned and turned back on one visit is saved as it was turned back.
+                settings.ValveCap = !valveCap;
+                await WaitForAsync(() => !settings.SaveCommand.IsRunning && !settings.IsLoading);
+                settings.ValveCap = valveCap;
+                await WaitForAsync(() => !settings.SaveCommand.IsRunning && !settings.IsLoading);
+                Assert.Equal(valveCap, (await Resolve<IAccountService>().GetLocalDBUserAsync()).ValveCap);
+
                 // UseRFID goes with the next save: the valve-cap switch saves the whole user at once.
                 settings.UseRFID = !rfid;
                 settings.ValveCap = !valveCap;
@@ -182,33 +190,6 @@ namespace Belvabex.ToolboxTouch.Tests.Program
             }
             var restored = await Resolve<IAccountService>().GetLocalDBUserAsync();
             Assert.Equal((valveCap, rfid, "Light"), (restored.ValveCap, restored.UseRFID, restored.AppTheme));
-        }
-
-        /// <summary>J15: a switch turned and turned back on one visit to Settings is saved as it was turned back.</summary>
-        [Fact]
-        public async Task SettingsSwitch_TurnedBack_IsSavedAsTurnedBack()
-        {
-            await program.SignInAsync();
-            var settings = await OpenSettingsAsync();
-            var valveCap = settings.ValveCap;
-            try
-            {
-                settings.ValveCap = !valveCap;
-                await WaitForAsync(() => !settings.SaveCommand.IsRunning && !settings.IsLoading);
-                settings.ValveCap = valveCap;
-                await WaitForAsync(() => !settings.SaveCommand.IsRunning && !settings.IsLoading);
-
-                Assert.Equal(valveCap, (await Resolve<IAccountService>().GetLocalDBUserAsync()).ValveCap);
-            }
-            finally
-            {
-                // A new visit to Settings puts back what the test may have left.
-                settings.GoBackCommand.Execute();
-                settings = await OpenSettingsAsync();
-                settings.ValveCap = valveCap;
-                await WaitForAsync(() => !settings.SaveCommand.IsRunning && !settings.IsLoading);
-                settings.GoBackCommand.Execute();
-            }
         }
 
         /// <summary>J2: a master data refresh from Settings whose download fails tells the user so, and the command ends.</summary>
